@@ -1,0 +1,7 @@
+namespace Lookups
+{
+    internal class LookupTable
+    {
+        internal static readonly byte[,] Table;
+    }
+}

@@ -1,0 +1,167 @@
+using Microsoft.Win32;
+using VALLEVEX.Extensions;
+using VALLEVEX.GlobalEvent;
+using VALLEVEX.IO.NVECGWrapper;
+using VALLEVEX.IO.NVRecorderWrapper;
+using VALLEVEX.Themes;
+using VALLEVEX.Properties;
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using VALLEVEX.IO.BluetoothWrapper;
+using System.Collections.ObjectModel;
+using Xceed.Wpf.Toolkit;
+
+namespace VALLEVEX.Controls.PrepareRecorderWindow
+{
+    /// <summary>
+    /// RecorderInformationUC.xaml에 대한 상호 작용 논리
+    /// </summary>
+    public partial class RecorderInformationUC : UserControl
+    {
+         public enum TypeOfBattery : ushort
+        {
+            Alkaline,
+            Lithium,
+            NiMH,      
+        }
+
+        #region Properties
+        /// <summary>
+        /// The private setters and the absence of a constructor here mean these lists are filled
+        /// elsewhere in the class.
+        /// </summary>
+        public ObservableCollection<TypeOfBattery> BatteryType { get; private set; }
+        public ObservableCollection<ushort> RecordTime { get; private set; }
+        public string RecorderInformationTitle
+        {
+            get { return (string)GetValue(RecorderInformationTitleProperty); }
+            set { SetValue(RecorderInformationTitleProperty, value); }
+        }
+        public ushort SelectedRecordTime
+        {
+            get { return (ushort)GetValue(SelectedRecordTimeProperty); }
+            set { SetValue(SelectedRecordTimeProperty, value); }
+        }
+        public TypeOfBattery SelectedBatteryType
+        {
+            get { return (TypeOfBattery)GetValue(SelectedBatteryTypeProperty); }
+            set { SetValue(SelectedBatteryTypeProperty, value); }
+        }
+        public bool IsCheckedPacemakerDetection
+        {
+            get { return (bool)GetValue(IsCheckedPacemakerDetectionProperty); }
+            set { SetValue(IsCheckedPacemakerDetectionProperty, value); }
+        }
+        /// <summary>
+        /// Stays at the default SampleRate value until a radio button is checked, since no button
+        /// starts checked and nothing else sets it.
+        /// </summary>
+        public SampleRate SelectedSampleRate { get; private set; }
+        #endregion
+
+        #region DependencyProperties
+        public static readonly DependencyProperty RecorderInformationTitleProperty
+          = DependencyProperty.Register("RecorderInformationTitle", typeof(String), typeof(RecorderInformationUC), new UIPropertyMetadata());
+
+        /// <summary>
+        /// No default is given, so this reads 0 until set; it is not checked against RecordTime.
+        /// </summary>
+        public static readonly DependencyProperty SelectedRecordTimeProperty
+             = DependencyProperty.Register("SelectedRecordTime", typeof(ushort), typeof(RecorderInformationUC), new UIPropertyMetadata());
+
+        /// <summary>
+        /// Defaults to Alkaline, so a battery type is set even when the user never picks one.
+        /// </summary>
+        public static readonly DependencyProperty SelectedBatteryTypeProperty
+             = DependencyProperty.Register("SelectedBatteryType", typeof(TypeOfBattery), typeof(RecorderInformationUC), new UIPropertyMetadata(TypeOfBattery.Alkaline));
+
+        public static readonly DependencyProperty IsCheckedPacemakerDetectionProperty
+             = DependencyProperty.Register("IsCheckedPacemakerDetection", typeof(Boolean), typeof(RecorderInformationUC), new UIPropertyMetadata());
+        #endregion
+
+        #region EventHandler
+
+        /// <summary>
+        /// Each event is raised only when a handler is attached; with none, the click does nothing.
+        /// </summary>
+        public event EventHandler CancelClicked;
+        public event EventHandler BackClicked;
+        public event EventHandler CheckECGClicked;
+        public event EventHandler ProceedClicked;
+        
+
+        /// <summary>
+        /// Back forwards the clicked button as sender, while the other three events pass this
+        /// control.
+        /// </summary>
+        private void BtnBack_Click(object sender, RoutedEventArgs e)
+        {
+            if (BackClicked != null)
+            {
+                BackClicked(sender, e);
+            }
+        }       
+
+        private void BtnCheckECG_Click(object sender, RoutedEventArgs e)
+        {            
+            if (CheckECGClicked != null)
+                CheckECGClicked(this, e);
+        }
+
+        private void BtnCancel_Click(object sender, RoutedEventArgs e)
+        {
+            if (CancelClicked != null)
+            {
+                CancelClicked(this, e);
+            }
+        }
+
+        private void Button_Click(object sender, RoutedEventArgs e)
+        {
+            if (ProceedClicked != null)
+            {
+                ProceedClicked(this, e);
+            }
+        }
+
+        #endregion
+
+        #region SampleRate        
+        /// <summary>
+        /// Each rate handler only records the choice; clearing the other buttons is left to the
+        /// radio group.
+        /// </summary>
+        private void SampleRadioButton_250_Checked(object sender, RoutedEventArgs e)
+        {
+            SelectedSampleRate = SampleRate.TwoHundredFifty;
+        }
+
+        private void SampleRadioButton_500_Checked(object sender, RoutedEventArgs e)
+        {
+            SelectedSampleRate = SampleRate.FiveHundred;
+        }
+
+        private void SampleRadioButton_1000_Checked(object sender, RoutedEventArgs e)
+        {
+            SelectedSampleRate = SampleRate.OneThousand;
+        }
+        #endregion
+
+        /// <summary>
+        /// The Check ECG button shows only when the device is NV51C and connected over BT; any
+        /// other type or connection collapses it, so call this whenever the target device changes.
+        /// </summary>
+        internal void UpdateCheckECGVisibility(DeviceToBeConnected device)
+        {
+            if (device.Type == DeviceType.NV51C
+                && device.Connection == DeviceConnection.BT)
+            {
+                BtnCheckECG.Visibility = Visibility.Visible;
+                return;
+            }
+            BtnCheckECG.Visibility = Visibility.Collapsed;
+        }
+    }
+}

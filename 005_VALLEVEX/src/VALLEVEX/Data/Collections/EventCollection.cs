@@ -1,0 +1,68 @@
+using System;
+using System.Collections.Generic;
+using EvdaTix;
+using VALLEVEX.Data.Objects;
+using VALLEVEX.Events.DBO.Objects;
+
+namespace VALLEVEX.Data.Collections
+{
+    [Serializable]
+    public class EventCollection : List<EventObj>, ICloneable
+    {
+        /// <summary>
+        /// Marker meaning ModifiedValue has not been set; both constructors start with it.
+        /// </summary>
+        public const int NOT_MODIFIED_VALUE = -1;
+
+        private int m_OriginalMarkID;
+        public EventType eventType;
+
+        public int ModifiedValue
+        {
+            get { return m_OriginalMarkID; }
+            set { m_OriginalMarkID = value; }
+        }
+
+        public EventCollection(EventType eventType)
+        {
+            this.ModifiedValue = NOT_MODIFIED_VALUE;
+            this.eventType = eventType;
+        }
+
+        public EventCollection(EventType eventType, int capacity)
+            : base(capacity)
+        {
+            this.ModifiedValue = NOT_MODIFIED_VALUE;
+            this.eventType = eventType;
+        }
+        
+        /// <summary>
+        /// Hides List.Clear so clearing also releases capacity. Calls through a
+        /// List&lt;EventObj&gt; reference reach the base Clear and keep capacity.
+        /// </summary>
+        new public void Clear()
+        {
+            base.Clear();
+            this.TrimExcess();
+        }
+
+
+        #region ICloneable Members
+
+        /// <summary>
+        /// Deep copy of the items, but ModifiedValue is not copied: the clone always starts as
+        /// NOT_MODIFIED_VALUE.
+        /// </summary>
+        public object Clone()
+        {
+            EventCollection list = new EventCollection(this.eventType);
+            foreach (var obj in this)
+            {
+                list.Add(obj.Clone());
+            }
+            return list;
+        }
+
+        #endregion
+    }
+}

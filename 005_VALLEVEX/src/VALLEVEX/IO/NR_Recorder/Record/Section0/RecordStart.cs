@@ -1,0 +1,35 @@
+using System;
+
+namespace VALLEVEX.IO.NR_Recorder.Record.Section0
+{
+    /// <summary>
+    /// Builds the recording start time from a 4-byte date and a 3-byte time in the buffer.
+    /// </summary>
+    public class RecordStart
+    {
+        byte[] _dataBuffer;
+        private int _realTimeClockBufIndex;
+        private int _startTimeBufIndex;
+        DateTime _StartDateTime;
+
+        public DateTime StartDateTime
+        {
+            get { return _StartDateTime; }
+            private set { _StartDateTime = value; }
+        }
+        internal void ParseStartDateTime()
+        {
+            byte[] dateByteArray = new byte[4], timeByteArray = new byte[3];
+            Array.Copy(_dataBuffer, _realTimeClockBufIndex, dateByteArray, 0, dateByteArray.Length);
+            Array.Copy(_dataBuffer, _startTimeBufIndex, timeByteArray, 0, timeByteArray.Length);
+            // Year is split into century and year bytes, e.g. 20 and 24 give 2024; out-of-range
+            // fields make the DateTime constructor throw.
+            StartDateTime = new DateTime(year: dateByteArray[2] * 100 + dateByteArray[3],
+                                        month: dateByteArray[1],
+                                        day: dateByteArray[0],
+                                        hour: timeByteArray[0],
+                                        minute: timeByteArray[1],
+                                        second: timeByteArray[2]);
+        }
+    }
+}

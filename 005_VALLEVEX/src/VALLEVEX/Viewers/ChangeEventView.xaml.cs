@@ -1,0 +1,8 @@
+using System.Windows.Controls;
+
+namespace VALLEVEX.Viewers
+{
+	public partial class ChangeEventView: UserControl
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace VALLEVEX.Viewers
+{
+	/// <summary>
+	/// Adds no members; its table and handlers come from the base.
+	/// </summary>
+	public class CompatibilityVPB_Bigeminy : BaseCompatibilityEventType
+	{
+	}
+}
