@@ -8,6 +8,12 @@ namespace QUADEBEX.Data {
     /// Carries an ExceptionType so handlers can tell critical failures from descriptive ones.
     /// </summary>
     public class GDTException : Exception {
+        [MethodImplAttribute(MethodImplOptions.NoInlining)]
+        public GDTException(string message, Exception innerException, GDTExceptionType exceptionType)
+            : base(message, innerException) {
+            _ExceptionType = exceptionType;
+        }
+
         #region "Properties"
         /// <summary>
         /// Defaults to zero, which matches neither enum member, until a value is assigned.

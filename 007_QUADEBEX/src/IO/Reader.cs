@@ -54,7 +54,7 @@ namespace QUADEBEX.IO {
 
                         //determine the fk code of the field
                         //  the fk code is always prepended as the first four numbers in a field. ie 8310, 6101, 7110, etc...
-                        if (!rawFieldString.EndsWith("\0")) { continue; }
+                        if (!rawFieldString.EndsWith("\r\n")) { continue; }
 
                         // These offsets assume single-byte characters, so one char equals one
                         // byte.

@@ -1,0 +1,109 @@
+using System;
+using System.IO;
+using System.Threading;
+using System.Runtime.CompilerServices;
+using System.Runtime.Serialization.Formatters.Binary;
+using QUADEBEX.Data;
+using QUADEBEX.Handlers;
+
+namespace QUADEBEX.IO {
+    /// <summary>
+    /// Queues records as files in Settings.GDTQueueDirectory and writes them, oldest first, into
+    /// Settings.GDTDirectory as EDPToken + DeviceToken (receiver, then sender) with the static
+    /// extension, or else the first free number from 001 to 999. A file that is still there has
+    /// not been read by the practice software, so it is never overwritten: the record waits in the
+    /// queue. While started, the queue is written at once and then every
+    /// ExportScanPerioudInSeconds. Write failures go to ErrorHandlers and leave the queue as it is.
+    /// </summary>
+    public static class ExportManager {
+        private const string QueueExtension = ".queue";
+        private static readonly object _SyncRoot = new object();
+        private static readonly object _QueueRoot = new object();
+        private static Timer _Timer;
+
+        [MethodImplAttribute(MethodImplOptions.NoInlining)]
+        public static void Start() {
+            lock (_SyncRoot) {
+                if (_Timer == null) { _Timer = new Timer(Scan); }
+                _Timer.Change(TimeSpan.Zero, Timeout.InfiniteTimeSpan);
+            }
+        }
+
+        [MethodImplAttribute(MethodImplOptions.NoInlining)]
+        public static void Stop() {
+            lock (_SyncRoot) {
+                if (_Timer != null) { _Timer.Dispose(); _Timer = null; }
+            }
+        }
+
+        /// <summary>
+        /// Throws a critical GDTException for a set that is not a valid export, so only writable
+        /// records reach the queue.
+        /// </summary>
+        [MethodImplAttribute(MethodImplOptions.NoInlining)]
+        public static void ExportOrderToQueue(FieldsCollection transferSet) {
+            if (!transferSet.IsValidExport) { throw new GDTException("GDT process set passed was not a compatible type.", null, GDTExceptionType.Critical); }
+            lock (_QueueRoot) {
+                // Named by time, so the name order is the queue order.
+                long ticks = DateTime.UtcNow.Ticks;
+                while (File.Exists(GetQueueFileName(ticks))) { ticks++; }
+                using (FileStream fileStream = new FileStream(GetQueueFileName(ticks), FileMode.CreateNew)) {
+                    new BinaryFormatter().Serialize(fileStream, transferSet);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Writes the queue out now, whether or not the manager is started.
+        /// </summary>
+        [MethodImplAttribute(MethodImplOptions.NoInlining)]
+        public static void PurgeExportQueue() {
+            lock (_QueueRoot) {
+                try {
+                    string[] queueFileNames = Directory.GetFiles(Settings.GDTQueueDirectory, "*" + QueueExtension);
+                    Array.Sort(queueFileNames, StringComparer.Ordinal);
+                    foreach (string queueFileName in queueFileNames) {
+                        string fileName = GetExportFileName();
+                        if (fileName == null) { return; }
+                        FieldsCollection transferSet;
+                        using (FileStream fileStream = File.OpenRead(queueFileName)) {
+                            transferSet = (FieldsCollection)new BinaryFormatter().Deserialize(fileStream);
+                        }
+                        Writer.WriteFile(transferSet, fileName, Settings.GDTEncoding);
+                        File.Delete(queueFileName);
+                    }
+                } catch (Exception e) {
+                    ErrorHandlers.GDTExceptionHandlerRaise(new GDTException("GDT export failed: " + e.Message, e, GDTExceptionType.Critical));
+                }
+            }
+        }
+
+        [MethodImplAttribute(MethodImplOptions.NoInlining)]
+        private static void Scan(object timer) {
+            PurgeExportQueue();
+            lock (_SyncRoot) {
+                if (_Timer == timer) { _Timer.Change(TimeSpan.FromSeconds(Settings.ExportScanPerioudInSeconds), Timeout.InfiniteTimeSpan); }
+            }
+        }
+
+        [MethodImplAttribute(MethodImplOptions.NoInlining)]
+        private static string GetQueueFileName(long ticks) {
+            return Path.Combine(Settings.GDTQueueDirectory, ticks.ToString("D19") + QueueExtension);
+        }
+
+        /// <summary>
+        /// Null when every name the settings allow is taken.
+        /// </summary>
+        [MethodImplAttribute(MethodImplOptions.NoInlining)]
+        private static string GetExportFileName() {
+            string baseName = Path.Combine(Settings.GDTDirectory, Settings.EDPToken + Settings.DeviceToken + ".");
+            if (Settings.IsUsingStaticExtension) {
+                return File.Exists(baseName + Settings.StaticExtension) ? null : baseName + Settings.StaticExtension;
+            }
+            for (int number = 1; number <= 999; number++) {
+                if (!File.Exists(baseName + number.ToString("000"))) { return baseName + number.ToString("000"); }
+            }
+            return null;
+        }
+    }
+}
