@@ -60,6 +60,14 @@ namespace App.Reflection
             Bootstrapper.Warmup();
         }
 
+        /// <summary>
+        /// A MemberBinder has no instance delegate fields, so there is nothing to bind.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static void BindInstance(object instance)
+        {
+        }
+
         internal delegate void FieldAction(object o);
     }
 }

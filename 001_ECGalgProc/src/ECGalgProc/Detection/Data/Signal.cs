@@ -40,6 +40,16 @@ namespace ECGalgProc.Detection.Data
         #region Public interface.
 
         /// <summary>
+        /// Opens the file, or creates it when it is missing; other handles may read and write it too.
+        /// </summary>
+        public Signal(string filePath)
+        {
+            FilePath = filePath;
+            Locker = new object();
+            stream = new FileStream(filePath, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
+        }
+
+        /// <summary>
         /// Read whole input from HDD. Do it before input processing if input is completely stored on the HDD. Will increase performance since you will have to access only local Ram.
         /// </summary>
         public ushort[] GetBuffer()

@@ -16,6 +16,15 @@ namespace ECGalgProc.Detection.Data.Analysis
         private SignalParameters signalParameters;
         private AnalysisParameters analysisParameters;
 
+        public AnalyseOfflineResultsCollection(SignalParameters signalParameters, AnalysisParameters analysisParameters, uint forcedChunksNumber)
+        {
+            this.signalParameters = signalParameters;
+            this.analysisParameters = analysisParameters;
+            // One second of signal is left out at each split between chunks.
+            splittingNoisyRegionDurationInSamples = signalParameters.SampleRate;
+            InitializeContainers(forcedChunksNumber);
+        }
+
         private void InitializeContainers(uint forcedChunksNumber)
         {
             uint durationToAnalyzInSamples = analysisParameters.SamplesToAnalyze;

@@ -98,6 +98,18 @@ namespace ECGalgProc.Detection.Data.Analysis
         public uint[] eventEndBeatIndexArray;
 // ReSharper restore InconsistentNaming
         /// <summary>
+        /// Starts with no results: every array empty, so MergeWith and ResetFields find them set.
+        /// </summary>
+        public AnalyseOfflineResultsContainer(SignalParameters signalParameters, AnalysisContainerParameters analysysContainerParameters)
+        {
+            this.signalParameters = signalParameters;
+            this.analysysContainerParameters = analysysContainerParameters;
+            noisyRegionStartArray = new uint[0];
+            noisyRegionEndArray = new uint[0];
+            ResetFields();
+        }
+
+        /// <summary>
         /// Merges the whole information that resides in the container with the information
         /// residing in the container (argument)
         /// </summary>

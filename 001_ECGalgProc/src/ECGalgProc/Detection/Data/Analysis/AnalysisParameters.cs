@@ -4,8 +4,8 @@ using System.Runtime.CompilerServices;
 namespace ECGalgProc.Detection.Data.Analysis
 {
     /// <summary>
-    /// All setters are private and no constructor is shown, so code outside this class can read
-    /// these settings but cannot assign them.
+    /// All setters are private: the constructor sets these settings once, and code outside this
+    /// class can read them but cannot assign them.
     /// </summary>
     [Serializable]
     public class AnalysisParameters
@@ -19,6 +19,15 @@ namespace ECGalgProc.Detection.Data.Analysis
         private uint samplesToAnalyze;
         private string analysisParametersString;
         private double mainsFrequency;
+
+        public AnalysisParameters(bool[] analysisSelectedChannels, uint startAnalysisSample, uint samplesToAnalyze, string analysisParametersString, double mainsFrequency)
+        {
+            AnalysisSelectedChannels = analysisSelectedChannels;
+            StartAnalysisSample = startAnalysisSample;
+            SamplesToAnalyze = samplesToAnalyze;
+            AnalysisParametersString = analysisParametersString;
+            MainsFrequency = mainsFrequency;
+        }
 
         public bool[] AnalysisSelectedChannels
         {
