@@ -24,6 +24,33 @@ namespace DataFiles
         /// </summary>
         public DataFormat DataFormat { get; set; }
 
+		/// <summary>
+		/// Reads the Datrix recording fileName: its format from the name, then the header and the
+		/// samples and marks.
+		/// </summary>
+		public DatrixReader(string fileName, bool addToPatientList)
+			: base(fileName)
+		{
+			// Three channels of 8-bit samples at 128 Hz over 10 mV from -5 mV, until a header
+			// says otherwise.
+			Channels = 3;
+			SampleRate = 128;
+			Resolution = 8;
+			Range_mV = 10;
+			Min_mV = -5;
+			ADU2mV = Range_mV / (System.Math.Pow(2, Resolution) - 1);
+
+			GetFormat();
+			if (mInfoOnly)
+			{
+				LoadHeaderDatrixOnly();
+			}
+			else
+			{
+				LoadHeaderDatrix();
+			}
+		}
+
 		private void GetFormat()
 		{
 			//Read the main ECG file (there must be one).
@@ -190,7 +217,7 @@ namespace DataFiles
 
 					//Note the repository is named differently depending on the name of the file
                     string nonExtName = Path.GetFileNameWithoutExtension(FileName);
-                    if (!nonExtName.Equals(Resources2.StringTable.ubw(66422), StringComparison.InvariantCultureIgnoreCase) ||
+                    if (!nonExtName.Equals(Resources2.StringTable.ubw(66422), StringComparison.InvariantCultureIgnoreCase) &&
 						!nonExtName.Equals(Resources2.StringTable.ubw(66440), StringComparison.InvariantCultureIgnoreCase)
 						)
 					{

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
-using VALLEVEX.Service;
 using VALLEVEX.IO.NR_Recorder.Record;
 using System.Runtime.InteropServices;
 
@@ -32,6 +31,51 @@ namespace VALLEVEX.IO
         }
         #endregion
         #region Public Methods
+
+        public static bool IsFileExtension(string extension, string fileExtension)
+        {
+            return extension.Equals(fileExtension, StringComparison.InvariantCultureIgnoreCase);
+        }
+
+        /// <summary>
+        /// Each character that may not stand in a file name becomes '_'.
+        /// </summary>
+        public static string GetStringWithReplaceOfForbiddenFileCharacters(string text)
+        {
+            foreach (char c in Path.GetInvalidFileNameChars())
+            {
+                text = text.Replace(c, '_');
+            }
+            return text;
+        }
+
+        /// <summary>
+        /// Drops each character that may not stand in a file name.
+        /// </summary>
+        public static string CleanFileName(string fileName)
+        {
+            return new string(fileName.Where(c => !Path.GetInvalidFileNameChars().Contains(c)).ToArray());
+        }
+
+        public static void DeleteFile(string fileName)
+        {
+            if (File.Exists(fileName))
+            {
+                File.Delete(fileName);
+            }
+        }
+
+        /// <summary>
+        /// Creates the folder that is to hold fileName.
+        /// </summary>
+        public static void CreateIfDirNotExists(string fileName)
+        {
+            string dir = Path.GetDirectoryName(fileName);
+            if (!Directory.Exists(dir))
+            {
+                Directory.CreateDirectory(dir);
+            }
+        }
 
         public static string GetTempFullFileName() 
         {
@@ -293,9 +337,9 @@ namespace VALLEVEX.IO
                 var drive = drives[i];
                 if (drive.DriveType == driveType && drive.IsReady)
                 {
-                    // Only files named start.bat are looked at. None of them can satisfy
-                    // IsRecordFileInfo's name list, so this search finds nothing.
-                    var checkPoint = drive.RootDirectory.GetFiles().Where(f => f.Name.ToLower().Equals("start.bat")).GetEnumerator();
+                    // Every file in the drive's root is checked against IsRecordFileInfo's name
+                    // list; the first match is the record.
+                    var checkPoint = drive.RootDirectory.EnumerateFiles().GetEnumerator();
                     while (checkPoint.MoveNext())
                     {                        
                         var currentFile = checkPoint.Current;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using EvdaTix;
 using VALLEVEX.Data.Objects;
-using VALLEVEX.Events.DBO.Objects;
 
 namespace VALLEVEX.Data.Collections
 {

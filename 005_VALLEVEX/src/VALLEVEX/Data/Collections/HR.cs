@@ -1,8 +1,6 @@
 using System;
 using System.Runtime.Serialization;
-using EvdaTix;
 using VALLEVEX.Data.Objects;
-using VALLEVEX.Events.DBO.Collections;
 
 namespace VALLEVEX.Data.Collections
 {

@@ -87,8 +87,9 @@ namespace VALLEVEX.Data.Collections
             List<NoisyRegion> regionToRemove = new List<NoisyRegion>(), 
                               regionToAdd = new List<NoisyRegion>();
 
+            // Mended: the comparers are the nested NoisyRegion.NoisyRegionComparerBy* (were named bare).
             int firstIndex = this.BinarySearch(cutRegion,
-                                               new NoisyRegionComparerByStart());
+                                               new NoisyRegion.NoisyRegionComparerByStart());
 
             firstIndex = firstIndex >= 0 ? firstIndex : ~firstIndex;
 
@@ -96,7 +97,7 @@ namespace VALLEVEX.Data.Collections
                 firstIndex--;
 
             int lastIndex = this.BinarySearch(cutRegion,
-                                               new NoisyRegionComparerByEnd());
+                                               new NoisyRegion.NoisyRegionComparerByEnd());
 
             lastIndex = lastIndex >= 0 ? lastIndex : ~lastIndex;
 

@@ -4,13 +4,11 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 using System.Windows.Threading;
-using Nerves;
 using VALLEVEX.Data.Static;
 using VALLEVEX.Data.Objects;
 using System.Globalization;
 using System.Resources;
 using System.ComponentModel;
-using ECG.Interface;
 using VALLEVEX.Data.Tools;
 
 namespace VALLEVEX.Data.Report
@@ -180,8 +178,9 @@ namespace VALLEVEX.Data.Report
             _PropertyChanged = new SmartWeakEvent.FastSmartWeakEvent<PropertyChangedEventHandler>();
 
             //Attach to culture change callback
-            if (CultureResources.ResourceLoader.StaticCultureLoader != null)
-                CultureResources.ResourceLoader.StaticCultureLoader.CultureChangeEventHandler += new EventHandler(this.Nerves_CultureChangeEventHandler);
+            // Mended: the culture-change event is Nerves.CultureChangeEventHandler (was named through
+            // a CultureResources.ResourceLoader.StaticCultureLoader that exists nowhere).
+            Nerves.CultureChangeEventHandler += new EventHandler(this.Nerves_CultureChangeEventHandler);
 
             //Culture attachment for event handlers
            System.Threading.Thread.CurrentThread.CurrentCulture = CultureInfo.CurrentCulture;

@@ -54,7 +54,7 @@ namespace VALLEVEX.Data.Static
         /// </summary>
         public static ChannelNames LocalizedChnnelNames;
 
-        public static Setup CurrentSetup;
+        public static Report.Setup CurrentSetup;
 
         public static string DemoFilesPath;
 
@@ -101,7 +101,7 @@ namespace VALLEVEX.Data.Static
             // data folder.
             LockedPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "VALLEVEX");
             LocalizedChnnelNames = new ChannelNames();
-            CurrentSetup = new Setup();
+            CurrentSetup = new Report.Setup();
 
             // Where the demo file is stored
             DemoFilesPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\RenbeTor\ERS 3.0\";

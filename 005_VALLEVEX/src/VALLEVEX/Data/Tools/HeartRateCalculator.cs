@@ -1,6 +1,6 @@
 using System;
 using VALLEVEX.Data.Static;
-using VALLEVEX.Data.Static.Collections;
+using static VALLEVEX.Data.Static.Collections;
 using VALLEVEX.Data.Objects;
 
 namespace VALLEVEX.Data.Tools

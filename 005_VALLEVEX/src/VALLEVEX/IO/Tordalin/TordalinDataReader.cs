@@ -1,8 +1,6 @@
 using VALLEVEX.Controls;
 using VALLEVEX.Data;
 using VALLEVEX.Data.Tools;
-using VALLEVEX.DataProcessing;
-using VALLEVEX.Logging;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -16,6 +14,96 @@ namespace VALLEVEX.IO.Tordalin
 
         public bool IsEncrypted = false;
         readonly bool DontUse9Leads = false;
+
+        /// <summary>
+        /// Reads the record fileName: its first signal stream's layout and samples, then its
+        /// annotation streams.
+        /// </summary>
+        public TordalinDataReader(string fileName, bool addToPatientList)
+            : base(fileName)
+        {
+            IntPtr record = IntPtr.Zero;
+            RecordOpen(ref record);
+            try
+            {
+                IntPtr signalStream = NativeMethods.ECGLIB_SignalStreamOpen(record, GetSignalStreamName(record), NativeConstants.ECGLIB_READ);
+                if (signalStream == IntPtr.Zero)
+                {
+                    throw new Exception("File");
+                }
+                try
+                {
+                    SignalStreamRead(signalStream);
+                    AnnotationStreamOpen(ref signalStream);
+                }
+                finally
+                {
+                    NativeMethods.ECGLIB_SignalStreamClose(signalStream);
+                }
+            }
+            finally
+            {
+                NativeMethods.ECGLIB_RecordClose(record);
+            }
+        }
+
+        /// <summary>
+        /// The name of the first signal stream in the record's directory.
+        /// </summary>
+        string GetSignalStreamName(IntPtr record)
+        {
+            string name = null;
+            IntPtr dir = NativeMethods.ECGLIB_DirectoryOpen(record);
+            try
+            {
+                do
+                {
+                    if ((NativeMethods.ECGLIB_DirectoryGetFlags(dir) & NativeConstants.ECGLIB_FLAGS_SIGNALSTREAM) != 0)
+                    {
+                        name = Marshal.PtrToStringAnsi(NativeMethods.ECGLIB_DirectoryGetName(dir));
+                        break;
+                    }
+                }
+                while (NativeMethods.ECGLIB_DirectoryNext(dir) != 0);
+            }
+            finally
+            {
+                NativeMethods.ECGLIB_DirectoryClose(dir);
+            }
+            return name;
+        }
+
+        /// <summary>
+        /// Takes the stream's layout and scale, then copies its samples into FBuffer channel after
+        /// channel. Each read gives up to chunk samples of every channel, one channel after
+        /// another.
+        /// </summary>
+        unsafe void SignalStreamRead(IntPtr signalStream)
+        {
+            const int chunk = 4096;
+            int readCount;
+            long position = 0;
+
+            Channels = NativeMethods.ECGLIB_SignalStreamGetNumberOfChannels(signalStream);
+            SampleRate = (int)(NativeMethods.ECGLIB_SignalStreamGetSampleRateX65536(signalStream) / 65536);
+            Resolution = NativeMethods.ECGLIB_SignalStreamGetResolution(signalStream);
+            ChannelLength = NativeMethods.ECGLIB_SignalStreamLength(signalStream);
+            // Physical values are in mV: ADU 0 gives Min_mV, the highest ADU the top of the range.
+            Min_mV = NativeMethods.ECGLIB_SignalStreamADUToPhys(signalStream, 0);
+            ADU2mV = NativeMethods.ECGLIB_SignalStreamADUToPhys(signalStream, 1) - Min_mV;
+            Range_mV = NativeMethods.ECGLIB_SignalStreamADUToPhys(signalStream, Math.Pow(2, Resolution) - 1) - Min_mV;
+
+            FBuffer = new FileBuffer(Channels * ChannelLength);
+            ushort[] buffer = new ushort[chunk * Channels];
+            fixed (ushort* pBuffer = buffer)
+            {
+                while ((readCount = NativeMethods.ECGLIB_SignalStreamRead(signalStream, pBuffer, chunk)) > 0)
+                {
+                    FBuffer.SetFromTordalinBuffer(buffer, position, Channels, readCount, (uint)ChannelLength);
+                    position += readCount;
+                }
+            }
+        }
 
         
         /// <summary>
@@ -119,7 +207,7 @@ namespace VALLEVEX.IO.Tordalin
             {
                 // One 80-byte buffer is reused for every profile key, so each value must be
                 // converted to a string before the next read overwrites it.
-                int bufferSize = 80;
+                ushort bufferSize = 80;
                 byte[] profileBuffer = new byte[bufferSize];
 
                 fixed (byte* pProfileBuffer = profileBuffer)
@@ -240,11 +328,6 @@ namespace VALLEVEX.IO.Tordalin
         void RecordOpen(ref IntPtr ECGRecord)
         {
             string fileName;
-            string FileNotFound;
-            string corruptedMes;
-            string backupOption;
-            string backupStr;
-            System.Threading.Thread dlgThread;
             #region Try basic opening
             // The file name is converted to a short path before it is passed to the native
             // library.
@@ -263,103 +346,7 @@ namespace VALLEVEX.IO.Tordalin
                 }
                 else if (NativeMethods.ECGLIB_RecordIsPotentiallyRepairable(NativeMethods.ECGLIB_GetLastError()) > 0)
                 {
-                    FileNotFound = LocalizationHelper.GetLocalizedValue(Constants.FileFileNotFound, Constants.FileFileNotFound);
-                    corruptedMes = LocalizationHelper.GetLocalizedValue("FileCorruptedMes1", "FileCorruptedMes2");
-                    backupOption = LocalizationHelper.GetLocalizedValue(Constants.FileBackupCorrupted, Constants.FileBackupWouldDestroy);
-
-                    backupStr = string.Concat(
-                        new string[]
-                        {
-                            FileNotFound,
-                            Environment.NewLine,
-                            corruptedMes,
-                            Constants.CloseForTrialVersion,
-                            backupOption,
-                            Constants.Question
-                        }
-                        );
-                    if (DispatherMessageBox.Show(
-                        backupStr,
-                        Constants.Error, 
-                        MessageBoxButton.YesNo, 
-                        MessageBoxImage.Exclamation) == MessageBoxResult.Yes)
-                    {
-                        var res = System.Windows.Forms.DialogResult.None;
-                        var dlg = new System.Windows.Forms.FolderBrowserDialog();//folder select dialog
-                        dlg.SelectedPath = Path.GetDirectoryName(FileName);
-                        // The folder dialog runs on its own STA thread, and Join blocks until the
-                        // user closes it, so res is set before it is read.
-                        dlgThread = new System.Threading.Thread(delegate()
-                        {
-                            res = dlg.ShowDialog();
-                        });
-                        dlgThread.IsBackground = true;//exit thread when gui closed
-                        dlgThread.SetApartmentState(System.Threading.ApartmentState.STA);//neccessary for dialog
-                        dlgThread.Start();
-                        dlgThread.Join();//await dlg thread
-                         
-                        if (res == System.Windows.Forms.DialogResult.OK)
-                        {
-                            try
-                            {
-                                if(FileHelper.HasWriteAccessToFolder(dlg.SelectedPath))
-                                {
-                                    // SelectedPath and BackupFolder are joined by plain
-                                    // concatenation, so the separators in them decide the final
-                                    // path. An existing backup with the same name is overwritten.
-                                    File.Copy(FileName, dlg.SelectedPath + Constants.BackupFolder + Path.GetFileName(FileName), true);
-
-                                }
-                                else
-                                {
-                                    string titleMes = LocalizationHelper.GetLocalizedValue(Constants.FileFormatErrorTitle, Constants.FileFormatErrorTitle);
-                                    string DataFilesForMAC = LocalizationHelper.GetLocalizedValue("DataFilesForMACMes1",
-                                                                                  "DataFilesForMACMes2");
-
-                                    string errorMes = titleMes + Environment.NewLine +
-                                                      DataFilesForMAC + Environment.NewLine;
-
-                                    DispatherMessageBox.Show(errorMes, Constants.Error, MessageBoxButton.OK, MessageBoxImage.Error);
-                                }
-                            }
-                            catch(NotSupportedException)
-                            {
-                                // 错误信息内容
-                                string FileError_Mes = LocalizationHelper.GetLocalizedValue("FileFormatErrorMes1", "FileFormatErrorMes2");
-                                string DataFilesForMAC = LocalizationHelper.GetLocalizedValue("DataFilesForMACMes1", "DataFilesForMACMes2");
-
-                                string errorMes = FileError_Mes + Environment.NewLine +
-                                                  DataFilesForMAC + Environment.NewLine;
-
-                                DispatherMessageBox.Show(errorMes, Constants.Error, MessageBoxButton.OK, MessageBoxImage.Error);
-                            }
-                            catch
-                            {
-                            }
-                        }
-                        else
-                        {
-                            string errorReport = LocalizationHelper.GetLocalizedValue("ErrorReportTempTitle", "ErrorReportTempMes");
-                            DispatherMessageBox.Show(errorReport + Environment.NewLine, Constants.Error, MessageBoxButton.OK, MessageBoxImage.Error);
-                        }
-                        // The repair runs whether or not the backup succeeded and whether or not a
-                        // folder was chosen. Only a Yes to the first prompt leads here.
-                        if (NativeMethods.ECGLIB_RecordRepair(FileName, null, IntPtr.Zero) == 0)
-                        {
-                            // After a successful repair, the open is tried again from the start.
-                            // If the file fails the same way, the user is asked again, so each
-                            // round needs another Yes.
-                            RecordOpen(ref ECGRecord);
-                        }
-                        else
-                        {
-                            throw new Exception("File repairing failed");
-                        }
-                    }
-                    else
-                    {
-                        throw new Exception("File was corrupted");
-                    }
+                    AskToRepairRecord(ref ECGRecord);
                 }
                 else
                 {
@@ -367,6 +354,118 @@ namespace VALLEVEX.IO.Tordalin
                 }
             }
             #endregion
+        }
+
+        /// <summary>
+        /// Asks whether to back up and repair the damaged record; after a repair the open is
+        /// tried again. Kept apart from RecordOpen, so opening a sound record needs no window
+        /// types.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        void AskToRepairRecord(ref IntPtr ECGRecord)
+        {
+            string FileNotFound;
+            string corruptedMes;
+            string backupOption;
+            string backupStr;
+            System.Threading.Thread dlgThread;
+            FileNotFound = LocalizationHelper.GetLocalizedValue(Constants.FileFileNotFound, Constants.FileFileNotFound);
+            corruptedMes = LocalizationHelper.GetLocalizedValue("FileCorruptedMes1", "FileCorruptedMes2");
+            backupOption = LocalizationHelper.GetLocalizedValue(Constants.FileBackupCorrupted, Constants.FileBackupWouldDestroy);
+
+            backupStr = string.Concat(
+                new string[]
+                {
+                    FileNotFound,
+                    Environment.NewLine,
+                    corruptedMes,
+                    Constants.CloseForTrialVersion,
+                    backupOption,
+                    Constants.Question
+                }
+                );
+            if (DispatherMessageBox.Show(
+                backupStr,
+                Constants.Error, 
+                MessageBoxButton.YesNo, 
+                MessageBoxImage.Exclamation) == MessageBoxResult.Yes)
+            {
+                var res = System.Windows.Forms.DialogResult.None;
+                var dlg = new System.Windows.Forms.FolderBrowserDialog();//folder select dialog
+                dlg.SelectedPath = Path.GetDirectoryName(FileName);
+                // The folder dialog runs on its own STA thread, and Join blocks until the
+                // user closes it, so res is set before it is read.
+                dlgThread = new System.Threading.Thread(delegate()
+                {
+                    res = dlg.ShowDialog();
+                });
+                dlgThread.IsBackground = true;//exit thread when gui closed
+                dlgThread.SetApartmentState(System.Threading.ApartmentState.STA);//neccessary for dialog
+                dlgThread.Start();
+                dlgThread.Join();//await dlg thread
+                 
+                if (res == System.Windows.Forms.DialogResult.OK)
+                {
+                    try
+                    {
+                        if(FileHelper.HasWriteAccessToFolder(dlg.SelectedPath))
+                        {
+                            // SelectedPath and BackupFolder are joined by plain
+                            // concatenation, so the separators in them decide the final
+                            // path. An existing backup with the same name is overwritten.
+                            File.Copy(FileName, dlg.SelectedPath + Constants.BackupFolder + Path.GetFileName(FileName), true);
+
+                        }
+                        else
+                        {
+                            string titleMes = LocalizationHelper.GetLocalizedValue(Constants.FileFormatErrorTitle, Constants.FileFormatErrorTitle);
+                            string DataFilesForMAC = LocalizationHelper.GetLocalizedValue("DataFilesForMACMes1",
+                                                                          "DataFilesForMACMes2");
+
+                            string errorMes = titleMes + Environment.NewLine +
+                                              DataFilesForMAC + Environment.NewLine;
+
+                            DispatherMessageBox.Show(errorMes, Constants.Error, MessageBoxButton.OK, MessageBoxImage.Error);
+                        }
+                    }
+                    catch(NotSupportedException)
+                    {
+                        // 错误信息内容
+                        string FileError_Mes = LocalizationHelper.GetLocalizedValue("FileFormatErrorMes1", "FileFormatErrorMes2");
+                        string DataFilesForMAC = LocalizationHelper.GetLocalizedValue("DataFilesForMACMes1", "DataFilesForMACMes2");
+
+                        string errorMes = FileError_Mes + Environment.NewLine +
+                                          DataFilesForMAC + Environment.NewLine;
+
+                        DispatherMessageBox.Show(errorMes, Constants.Error, MessageBoxButton.OK, MessageBoxImage.Error);
+                    }
+                    catch
+                    {
+                    }
+                }
+                else
+                {
+                    string errorReport = LocalizationHelper.GetLocalizedValue("ErrorReportTempTitle", "ErrorReportTempMes");
+                    DispatherMessageBox.Show(errorReport + Environment.NewLine, Constants.Error, MessageBoxButton.OK, MessageBoxImage.Error);
+                }
+                // The repair runs whether or not the backup succeeded and whether or not a
+                // folder was chosen. Only a Yes to the first prompt leads here.
+                if (NativeMethods.ECGLIB_RecordRepair(FileName, null, IntPtr.Zero) == 0)
+                {
+                    // After a successful repair, the open is tried again from the start.
+                    // If the file fails the same way, the user is asked again, so each
+                    // round needs another Yes.
+                    RecordOpen(ref ECGRecord);
+                }
+                else
+                {
+                    throw new Exception("File repairing failed");
+                }
+            }
+            else
+            {
+                throw new Exception("File was corrupted");
+            }
         }
 
         /// <summary>

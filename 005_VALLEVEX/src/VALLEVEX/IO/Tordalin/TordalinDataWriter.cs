@@ -22,7 +22,7 @@ namespace VALLEVEX.IO.Tordalin
 				}
 				using (System.IO.StreamWriter streamWriter = File.CreateText(text3))
 				{
-					string dateText = string.Format("{0	}{1	}{2}", recordData.DOB, recordData.DOB, recordData.DOB);
+					string dateText = string.Format("{0}	{1}	{2}", recordData.DOB, recordData.DOB, recordData.DOB);
 					string genderText = string.Empty;
 					// A Gender value outside these three cases leaves genderText empty, and the
 					// record is still written.
@@ -41,7 +41,7 @@ namespace VALLEVEX.IO.Tordalin
 					// The record ends with the sex code, then Constants.TordalinOrder, then the
 					// order number.
 					contents = string.Format("{0}{1}{2}", genderText, Constants.TordalinOrder, recordData.Order);
-					text = string.Format("{0	}{1	}{2}	{3}{4}999999", new object[]
+					text = string.Format("{0}	{1}	{2}	{3}{4}999999", new object[]
 					{
 						recordData.LastName, recordData.FirstName, recordData.ID, dateText, contents
 					});

@@ -8,6 +8,13 @@ namespace VALLEVEX.Data.Tools.Undo
         private T[] _items;
         private int _headIndex;
 
+        /// <summary>Holds at most maxItemCount items; pushing more drops the oldest.</summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public LimitedStack(int maxItemCount)
+        {
+            _items = new T[maxItemCount];
+        }
+
         public int MaxItemCount
         {
             [MethodImpl(MethodImplOptions.NoInlining)]

@@ -16,6 +16,16 @@ namespace VALLEVEX.IO.NR_Recorder.Record.AES
         private readonly byte[] cipherKey;
 
         /// <summary>
+        /// The AES key and the magic number that opens each decrypted patient field. These are
+        /// stand-in values: records from a real recorder need the recorder maker's key and number.
+        /// </summary>
+        public AESManager()
+        {
+            cipherKey = new byte[] { 0x3C, 0x1F, 0x88, 0x52, 0xD4, 0x07, 0x6B, 0xE9, 0x21, 0xA0, 0x5D, 0x94, 0x7E, 0x33, 0xC6, 0x18 };
+            magicNumber = 0x5AA5;
+        }
+
+        /// <summary>
         /// Decrypts the patient information.
         /// </summary>
         /// <exception cref="System.ArgumentNullException">null</exception>

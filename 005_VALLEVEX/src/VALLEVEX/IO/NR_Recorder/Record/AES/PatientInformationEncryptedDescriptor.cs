@@ -7,6 +7,14 @@ namespace VALLEVEX.IO.NR_Recorder.Record.AES
         private byte[] magicNumber;
         private byte[] patientInformationData;
 
+        public PatientInformationEncryptedDescriptor(byte codePage, byte[] patientInformationDataSize, byte[] magicNumber, byte[] patientInformationData)
+        {
+            CodePage = codePage;
+            PatientInformationDataSize = patientInformationDataSize;
+            MagicNumber = magicNumber;
+            PatientInformationData = patientInformationData;
+        }
+
         public byte CodePage
         {
             get

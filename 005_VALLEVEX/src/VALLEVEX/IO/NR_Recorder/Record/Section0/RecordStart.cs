@@ -17,6 +17,17 @@ namespace VALLEVEX.IO.NR_Recorder.Record.Section0
             get { return _StartDateTime; }
             private set { _StartDateTime = value; }
         }
+
+        /// <summary>
+        /// The date (day, month, century, year) sits at bytes 149 to 152, right after the
+        /// password, and the time (hour, minute, second) at 153 to 155.
+        /// </summary>
+        public RecordStart(byte[] dataBuffer)
+        {
+            _dataBuffer = dataBuffer;
+            _realTimeClockBufIndex = 149;
+            _startTimeBufIndex = 153;
+        }
         internal void ParseStartDateTime()
         {
             byte[] dateByteArray = new byte[4], timeByteArray = new byte[3];

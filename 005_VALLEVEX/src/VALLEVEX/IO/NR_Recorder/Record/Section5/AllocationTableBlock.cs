@@ -21,6 +21,10 @@ namespace VALLEVEX.IO.NR_Recorder.Record.Section5
             fjz(this);
             ATIndexes = new List<AllocationTableIndex>();
         }
+        static void fjz(object instance)
+        {
+        }
+
         /// <summary>
         /// Parses the SD paket
         /// </summary>

@@ -10,6 +10,11 @@ namespace VALLEVEX.IO.NR_Recorder.Record.Section5
         /// called.
         /// </summary>
         private AllocationTableIndex allocationTableIndex;
+
+        public AllocationTableBlockMarker(AllocationTableIndex allocationTableIndex)
+        {
+            this.allocationTableIndex = allocationTableIndex;
+        }
         /// <summary>
         /// Checks the validity of the AT indexes
         /// </summary>

@@ -109,6 +109,25 @@ namespace VALLEVEX.IO.NR_Recorder.Record.Section6
 			return uints;
 		}
 
+		/// <summary>
+		/// Unpacks count 12-bit samples, two from each 3 bytes, as signed values.
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal short[] GetSamples(byte[] dataBuffer, int count)
+		{
+			short[] samples = new short[count];
+
+			for (int i = 0, offset = 0; i < count; i += 2, offset += 3)
+			{
+				samples[i] = DecodeAmplitudeValue(GetSampleXYZ(dataBuffer, offset));
+
+				if (i + 1 < count)
+					samples[i + 1] = DecodeAmplitudeValue(GetSampleXZ(dataBuffer, offset));
+			}
+
+			return samples;
+		}
+
 		//decode a 2 byte waveform point to 12-bit two's compliment
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private short DecodeAmplitudeValue(short amplitude)

@@ -1,8 +1,6 @@
 #region
 
 using System;
-using VALLEVEX.IO.NR_Recorder.Record.Attributes;
-using VALLEVEX.PortableDevice;
 
 #endregion
 

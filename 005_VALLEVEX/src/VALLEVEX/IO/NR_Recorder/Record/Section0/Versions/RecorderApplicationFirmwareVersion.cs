@@ -12,7 +12,7 @@ namespace VALLEVEX.IO.NR_Recorder.Record.Section0.Versions
         /// VersionBase on the full section 0 array.
         /// </summary>
         public RecorderApplicationFirmwareVersion(byte[] recordHeaderData)
-            : base(recordHeaderData)
+            : base(recordHeaderData, 52)
         {
         }
     }

@@ -12,7 +12,7 @@ namespace VALLEVEX.IO.NR_Recorder.Record.Section0.Versions
         /// using the full section 0 array.
         /// </summary>
         public RecorderBootFirmwareVersion(byte[] recordHeaderData)
-            : base(recordHeaderData)
+            : base(recordHeaderData, 36)
         {
         }
     }

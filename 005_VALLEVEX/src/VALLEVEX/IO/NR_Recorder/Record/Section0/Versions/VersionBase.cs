@@ -24,6 +24,18 @@ namespace VALLEVEX.IO.NR_Recorder.Record.Section0.Versions
             _data = dataBuffer;
         }
 
+        /// <summary>
+        /// The four 32-bit fields follow one another from fieldsOffset.
+        /// </summary>
+        protected VersionBase(byte[] dataBuffer, int fieldsOffset)
+            : this(dataBuffer)
+        {
+            MajorOffset = fieldsOffset;
+            MinorOffset = fieldsOffset + 4;
+            RevisionOffset = fieldsOffset + 8;
+            BuildOffset = fieldsOffset + 12;
+        }
+
         internal void ParseVersionFields()
         {
             _major = BitConverter.ToUInt32(_data, MajorOffset);
@@ -41,7 +53,7 @@ namespace VALLEVEX.IO.NR_Recorder.Record.Section0.Versions
         public class FileFormatVersion : VersionBase
         {
             public FileFormatVersion(byte[] dataBuffer)
-                : base(dataBuffer)
+                : base(dataBuffer, 20)
             {
             }
         }

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+using VALLEVEX.Data.Objects;
+
+namespace VALLEVEX.Data.Collections
+{
+    public class TemplateCollection : List<Template>
+    {
+    }
+}

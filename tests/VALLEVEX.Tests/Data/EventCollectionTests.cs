@@ -1,0 +1,58 @@
+using System.Linq;
+using VALLEVEX.Data;
+using VALLEVEX.Data.Collections;
+using VALLEVEX.Data.Objects;
+using VALLEVEX.Data.Static;
+using Xunit;
+
+namespace VALLEVEX.Tests.Data
+{
+    /// <summary>Rule: the shown events are one collection per event type, in report order, rebuilt from the kept events.</summary>
+    public class EventCollectionTests
+    {
+        [Fact]
+        public void OneCollectionPerEventTypeInReportOrder()
+        {
+            Recording.Open(Recording.Regular(250, 250, 4));
+
+            Collections.InitializeEventCollections();
+
+            var types = Collections.GlobalEventCollectionList.Select(c => c.eventType).ToList();
+            Assert.Equal(types.Distinct().Count(), types.Count);
+            Assert.DoesNotContain(EventType.All, types);
+            Assert.Equal(EventType.Pause, types[0]);
+            Assert.Equal(EventType.Symptoms_Button, types[1]);
+            Assert.True(types.IndexOf(EventType.VPB) < types.IndexOf(EventType.SVE));
+        }
+
+        [Fact]
+        public void KeptEventsAreShownUnderTheirTypeByStart()
+        {
+            Recording.Open(Recording.Regular(250, 250, 4));
+            var late = new EventObj(900, 1000, true, "", EventType.SVE, EventSources.User);
+            var early = new EventObj(100, 200, true, "", EventType.SVE, EventSources.User);
+            Collections.GlobalKeptEventCollectionList[EventType.SVE] = new EventCollection(EventType.SVE) { late, early };
+
+            Collections.InitializeEventCollections();
+
+            Assert.Equal(new[] { early, late }, Collections.GlobalEventCollectionList.Find(c => c.eventType == EventType.SVE));
+            Assert.Empty(Collections.GlobalEventCollectionList.Find(c => c.eventType == EventType.VPB));
+        }
+
+        [Fact]
+        public void KeepingWritesTheShownEventsBack()
+        {
+            Recording.Open(Recording.Regular(250, 250, 4));
+            Collections.InitializeEventCollections();
+            var added = new EventObj(100, 200, true, "", EventType.VPB, EventSources.Editor);
+            EventCollection shown = Collections.GlobalEventCollectionList.Find(c => c.eventType == EventType.VPB);
+            shown.Add(added);
+            shown.ModifiedValue = 3;
+
+            Nerves.KeepEvents();
+
+            Assert.Equal(new[] { added }, Collections.GlobalKeptEventCollectionList[EventType.VPB]);
+            Assert.Equal(3, Collections.GlobalKeptEventCollectionList[EventType.VPB].ModifiedValue);
+        }
+    }
+}
