@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Threading;
 using System.Runtime.CompilerServices;
 using System.Runtime.Serialization.Formatters.Binary;
 using QUADEBEX.Data;
@@ -17,23 +16,17 @@ namespace QUADEBEX.IO {
     /// </summary>
     public static class ExportManager {
         private const string QueueExtension = ".queue";
-        private static readonly object _SyncRoot = new object();
         private static readonly object _QueueRoot = new object();
-        private static Timer _Timer;
+        private static readonly ScanTimer _Timer = new ScanTimer(PurgeExportQueue, () => Settings.ExportScanPerioudInSeconds);
 
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         public static void Start() {
-            lock (_SyncRoot) {
-                if (_Timer == null) { _Timer = new Timer(Scan); }
-                _Timer.Change(TimeSpan.Zero, Timeout.InfiniteTimeSpan);
-            }
+            _Timer.Start();
         }
 
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         public static void Stop() {
-            lock (_SyncRoot) {
-                if (_Timer != null) { _Timer.Dispose(); _Timer = null; }
-            }
+            _Timer.Stop();
         }
 
         /// <summary>
@@ -75,14 +68,6 @@ namespace QUADEBEX.IO {
                 } catch (Exception e) {
                     ErrorHandlers.GDTExceptionHandlerRaise(new GDTException("GDT export failed: " + e.Message, e, GDTExceptionType.Critical));
                 }
-            }
-        }
-
-        [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        private static void Scan(object timer) {
-            PurgeExportQueue();
-            lock (_SyncRoot) {
-                if (_Timer == timer) { _Timer.Change(TimeSpan.FromSeconds(Settings.ExportScanPerioudInSeconds), Timeout.InfiniteTimeSpan); }
             }
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Threading;
 using System.Runtime.CompilerServices;
 using QUADEBEX.Data;
 using QUADEBEX.Handlers;
@@ -16,19 +15,15 @@ namespace QUADEBEX.IO {
     /// go to ErrorHandlers as critical GDTExceptions.
     /// </summary>
     public static class ImportManager {
-        private static readonly object _SyncRoot = new object();
         private static readonly object _ScanRoot = new object();
-        private static Timer _Timer;
+        private static readonly ScanTimer _Timer = new ScanTimer(Scan, () => Settings.ImportScanPerioudInSeconds);
 
         /// <summary>
         /// Starting again while started only brings the next scan forward.
         /// </summary>
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         public static void Start() {
-            lock (_SyncRoot) {
-                if (_Timer == null) { _Timer = new Timer(Scan); }
-                _Timer.Change(TimeSpan.Zero, Timeout.InfiniteTimeSpan);
-            }
+            _Timer.Start();
         }
 
         /// <summary>
@@ -36,13 +31,11 @@ namespace QUADEBEX.IO {
         /// </summary>
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         public static void Stop() {
-            lock (_SyncRoot) {
-                if (_Timer != null) { _Timer.Dispose(); _Timer = null; }
-            }
+            _Timer.Stop();
         }
 
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        private static void Scan(object timer) {
+        private static void Scan() {
             lock (_ScanRoot) {
                 try {
                     string pattern = Settings.DeviceToken + Settings.EDPToken + "." + (Settings.IsUsingStaticExtension ? Settings.StaticExtension : "*");
@@ -52,10 +45,6 @@ namespace QUADEBEX.IO {
                 } catch (Exception e) {
                     ErrorHandlers.GDTExceptionHandlerRaise(new GDTException("GDT import scan failed: " + e.Message, e, GDTExceptionType.Critical));
                 }
-            }
-            lock (_SyncRoot) {
-                // Only the timer of the current start scans again.
-                if (_Timer == timer) { _Timer.Change(TimeSpan.FromSeconds(Settings.ImportScanPerioudInSeconds), Timeout.InfiniteTimeSpan); }
             }
         }
 
