@@ -10,12 +10,14 @@
  *  - beats: the peak of every run of the first selected lead above a threshold halfway between
  *    the lead's mean and its maximum, at least 200 ms after the previous beat;
  *  - per beat: RR interval (samples since the previous beat), heart rate 60 * fs / RR (0 for the
- *    first beat), label 1 (the one beat class it knows), quality 0 clean / 1 noisy (peak height
+ *    first beat), label 'N' (the one beat class it knows), quality 0 clean / 1 noisy (peak height
  *    over the mean outside half to twice the beats' average), rhythm class 0 none /
- *    1 bradycardia (HR < 60) / 2 tachycardia (HR > 100), J point (end of the run above the
+ *    10 bradycardia (HR < 60) / 11 tachycardia (HR > 100), J point (end of the run above the
  *    threshold) and T peak (largest sample between J and halfway to the next beat);
  *  - marks: runs of beats of one non-zero rhythm class as uint triples (class, first beat, last
  *    beat), followed by a (0, 0, 0) triple that ends the list.
+ * Labels and rhythm classes are the codes of 005's model (Annotation and EventType in
+ * 005_VALLEVEX/src/VALLEVEX/Data/Enums.cs), which 005 takes as they come.
  * Filters are Hamming-windowed sinc FIR filters, cut-offs given as fractions of the sampling
  * rate. Arrays handed out are freed by ECGalg_delete_array, filters by ECGalg_delete_filter.
  * It reads no annotation files.
@@ -178,7 +180,7 @@ static int describe(const alg *a, const uint16_t *x, const uint32_t *r, uint32_t
         b->hr[i] = rr ? 60.0 * a->sfreq / rr : 0;
         b->ratio[i] = height > 0 ? (x[r[i]] - mean) / height : 0;
         b->quality[i] = b->ratio[i] < 0.5 || b->ratio[i] > 2;
-        b->rhythm[i] = b->hr[i] == 0 ? 0 : b->hr[i] < 60 ? 1 : b->hr[i] > 100 ? 2 : 0;
+        b->rhythm[i] = b->hr[i] == 0 ? 0 : b->hr[i] < 60 ? 10 : b->hr[i] > 100 ? 11 : 0;
         if (b->rhythm[i] && i && b->rhythm[i - 1] == b->rhythm[i])
             mark[-1] = i;
         else if (b->rhythm[i]) {
@@ -300,7 +302,7 @@ EXPORT int ECGalg_analyse_offline(alg *a, const char *annotation_file_name, uint
     *tj_points = array(n, sizeof **tj_points);
     for (i = 0; i < n; i++) {
         uint32_t end = i + 1 < n ? (r[i] + r[i + 1]) / 2 : a->length;
-        (*labels)[i] = 1;
+        (*labels)[i] = 'N';
         if (!b.quality[i])
             (*sinus_positions)[s++] = r[i];
         for (l = 0; l < leads; l++) {

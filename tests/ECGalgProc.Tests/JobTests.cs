@@ -77,8 +77,8 @@ namespace ECGalgProc.Tests
             }
 
             Assert.Equal(beats.Select(beat => (int)beat), result.refSampleArray);
-            // 75 bpm, then 21 bpm twice: one bradycardia event over beats 4 and 5.
-            Assert.Equal(new byte[] { 1 }, result.eventTypeArray);
+            // 75 bpm, then 21 bpm twice: one bradycardia event (code 10) over beats 4 and 5.
+            Assert.Equal(new byte[] { 10 }, result.eventTypeArray);
             Assert.Equal(new uint[] { 4 }, result.eventStartBeatIndexArray);
             Assert.Equal(new uint[] { 5 }, result.eventEndBeatIndexArray);
             File.Delete(file);

@@ -18,12 +18,12 @@ using VALLEVEX.Data.Collections;
 using VALLEVEX.Data.Objects;
 using VALLEVEX.Data.Static;
 using Bitmap = System.Drawing.Bitmap;
-using Graphics = System.Drawing.Graphics;
 using PointF = System.Drawing.PointF;
 
 namespace Rendering
 
 {
+    using Graphics = System.Drawing.Graphics;
     /// <summary>
     /// Static helpers for the recording viewer. They draw traces, convert between WPF and GDI+
     /// images, measure text, keep the view window inside the recording, hatch noisy regions and

@@ -8,6 +8,7 @@ using VALLEVEX.IO.Serialization;
 using System.Diagnostics;
 using VALLEVEX.Controls;
 using Archiving;
+using VALLEVEX.Common;
 
 namespace VALLEVEX.Data.PatientManager
 {

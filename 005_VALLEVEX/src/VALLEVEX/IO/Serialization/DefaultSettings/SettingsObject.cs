@@ -6,6 +6,7 @@ using System.IO;
 
 using VALLEVEX.Data.Static;
 using System.ComponentModel;
+using System.Windows;
 using System.Runtime.CompilerServices;
 
 namespace VALLEVEX.IO.Serialization.DefaultSettings

@@ -2,7 +2,6 @@ using System;
 using System.Runtime.Serialization;
 
 using VALLEVEX.Data.Objects;
-using VALLEVEX.Events;
 using System.Runtime.CompilerServices;
 
 namespace VALLEVEX.IO.Serialization.NoisyRegions
@@ -29,6 +28,22 @@ namespace VALLEVEX.IO.Serialization.NoisyRegions
         /// </summary>
         [DataMember]
         public int cnt;
+
+        public NoisyRegionsSerializableCollection()
+        {
+        }
+
+        public NoisyRegionsSerializableCollection(Data.Collections.NoisyRegionCollection noisyRegionCollection)
+        {
+            cnt = noisyRegionCollection.Count;
+            startsList = new long[cnt];
+            endList = new long[cnt];
+            for (var i = 0; i < cnt; i++)
+            {
+                startsList[i] = noisyRegionCollection[i].StartSample;
+                endList[i] = noisyRegionCollection[i].EndSample;
+            }
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void GetNoisyRegionCollection(out Data.Collections.NoisyRegionCollection noisyRegionCollection)

@@ -1,0 +1,93 @@
+using System;
+using System.IO;
+using System.Linq;
+using ECGalgProc.Detection.Data;
+using ECGalgProc.Detection.Data.Analysis;
+using VALLEVEX.Data;
+using VALLEVEX.Data.Collections;
+using VALLEVEX.Data.Objects;
+using VALLEVEX.Data.Static;
+using VALLEVEX.Detection;
+using VALLEVEX.IO;
+using Xunit;
+
+namespace VALLEVEX.Tests.Detection
+{
+    /// <summary>The in-process ECGalg (the stand-in libECGalg.so) on a recording the test writes.</summary>
+    public class ALGTests
+    {
+        const int Rate = 250;
+
+        // One channel of 20 s; beats every 200 samples (75 bpm), then two 700 samples apart (21 bpm).
+        static readonly int[] BeatSamples = { 200, 400, 600, 800, 1000, 1700, 2400 };
+
+        static string OpenRecording()
+        {
+            ushort[] samples = Enumerable.Repeat((ushort)2048, 20 * Rate).ToArray();
+            foreach (int beat in BeatSamples)
+                for (int i = -4; i <= 4; i++)
+                    samples[beat + i] = (ushort)(2848 - 200 * Math.Abs(i));
+            string file = Path.GetTempFileName();
+            File.WriteAllBytes(file, samples.SelectMany(BitConverter.GetBytes).ToArray());
+
+            Collections.ClearAll();
+            FileData.SampleRate = Rate;
+            FileData.ChannelLength = samples.Length;
+            FileData.Channels = 1;
+            FileData.Range_mV = 20;
+            FileData.FBuffer = new FileBuffer(file);
+            FileData.IsInitialized = true;
+            return file;
+        }
+
+        /// <summary>The helper's answer for the recording: its beats, all N, of one template.</summary>
+        static AnalyseOfflineResultsContainer Results()
+        {
+            var results = new AnalyseOfflineResultsContainer(new SignalParameters(0.005, (uint)FileData.ChannelLength, 0, false, string.Empty, 0, 20.0, 12, new uint[0], Rate), null);
+            int count = BeatSamples.Length;
+            results.refSampleArray = BeatSamples;
+            results.annotationArray = Enumerable.Repeat((byte)Annotation.N, count).ToArray();
+            results.templateIDArray = new uint[count];
+            results.hShiftInTemlateArray = new int[count];
+            results.vShiftInTemplateArray = new double[count];
+            results.stArray = new double[count];
+            results.qtArray = new int[count];
+            return results;
+        }
+
+        [Fact]
+        public void AnalysisResultsAndCalculatedEventsFillTheCollections()
+        {
+            string file = OpenRecording();
+
+            Collections.UpdateCollectionsFromObject(Results());
+            ALG.INIT_ALG(new[] { true }, 0, (uint)FileData.ChannelLength - 1, 50);
+            ALG.CalculateEvents(true, string.Empty);
+            Collections.InitializeEventCollections();
+
+            Assert.Equal(BeatSamples.Select(s => (long)s), Collections.GlobalBeatsList.Select(b => b.refSample));
+            Assert.Equal(700, Collections.GlobalBeatsList[6].rr);
+            Template template = Assert.Single(Collections.GlobalTemplatesList);
+            Assert.Equal(Annotation.N, template.TemplateAnnotation);
+            Assert.Equal(BeatSamples.Length, template.BeatsNumber);
+            // The two slow beats: one bradycardia event from beat 5 to beat 6.
+            EventObj bradycardia = Assert.Single(Collections.GlobalEventCollectionList.Find(c => c.eventType == EventType.Bradycardia));
+            Assert.Equal(1700, bradycardia.startSample);
+            Assert.Equal(2400, bradycardia.endSample);
+            Assert.Equal(EventSources.Analysis, bradycardia.eventSource);
+            Assert.Equal(1, Collections.GlobalKeptEventCollectionList.Values.Sum(c => c.Count));
+
+            FileData.FBuffer.Dispose();
+            File.Delete(file);
+        }
+
+        [Fact]
+        public void FailedAnnotationReadThrowsTheLibrarysError()
+        {
+            // The stand-in reads no annotation files: it answers ECGalg_ECG_READ_FAILURE.
+            Exception error = Assert.ThrowsAny<Exception>(() => ALG.ReadAnnotation(Path.Combine(Path.GetTempPath(), "pacer.ann"), 1000));
+
+            Assert.Equal("ECGalg_ECG_READ_FAILURE", error.Message);
+        }
+    }
+}
