@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using VALLEVEX.Data.Objects;
-using VALLEVEX.Data.Static.Collections;
+using static VALLEVEX.Data.Static.Collections;
 using VALLEVEX.Controls.SVEEditor;
 
 namespace EventOrdering

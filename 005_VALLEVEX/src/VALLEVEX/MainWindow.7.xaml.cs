@@ -332,22 +332,22 @@ namespace VALLEVEX {
 
                 [MethodImpl(MethodImplOptions.NoInlining)]
                 internal static bool IsFiltersEnabled2(object setup) {
-                    return ((Setup)setup).IsFiltersEnabled();
+                    return ((Data.Report.Setup)setup).IsFiltersEnabled();
                 }
 
                 [MethodImpl(MethodImplOptions.NoInlining)]
                 internal static bool IsEmgEnabled(object setup) {
-                    return ((Setup)setup).EMG;
+                    return ((Data.Report.Setup)setup).EMG;
                 }
 
                 [MethodImpl(MethodImplOptions.NoInlining)]
                 internal static bool IsNoiseEnabled(object setup) {
-                    return ((Setup)setup).Noise;
+                    return ((Data.Report.Setup)setup).Noise;
                 }
 
                 [MethodImpl(MethodImplOptions.NoInlining)]
                 internal static bool IsBlfEnabled(object setup) {
-                    return ((Setup)setup).BLF;
+                    return ((Data.Report.Setup)setup).BLF;
                 }
 
                 /// <summary>

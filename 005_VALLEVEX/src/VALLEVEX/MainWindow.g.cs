@@ -88,13 +88,13 @@ namespace VALLEVEX
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static object ReadDepartment(object obj)
 			{
-				return ((Setup)obj).Department;
+				return ((Data.Report.Setup)obj).Department;
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static object ReadAddress(object obj)
 			{
-				return ((Setup)obj).Address;
+				return ((Data.Report.Setup)obj).Address;
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
@@ -579,7 +579,7 @@ namespace VALLEVEX
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			internal static object GetDepartment(object setup)
 			{
-				return ((Setup)setup).Department;
+				return ((Data.Report.Setup)setup).Department;
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]

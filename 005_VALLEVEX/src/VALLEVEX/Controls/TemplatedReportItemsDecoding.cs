@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using VALLEVEX.Data.Converters;
 using VALLEVEX.Data.Report;
 using VALLEVEX.Data.Static;
-using VALLEVEX.Data.Static.Collections;
+using static VALLEVEX.Data.Static.Collections;
 
 namespace VALLEVEX.Controls
 {

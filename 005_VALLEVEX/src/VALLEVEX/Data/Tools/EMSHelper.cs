@@ -75,7 +75,7 @@ public static DateTime TryGetTestDate(String settingsFile, uint TestID, uint Use
                 // branch turns that into a logged message.
                 if (InitDb(out m_DBClass, DbType))
                 {
-                    Test test = new Test();
+                    EvdaTix.Test test = new EvdaTix.Test();
                     SetObjectId(test, TestID);
                     User user = new User();
                     SetObjectId(user, UserID);
@@ -150,7 +150,7 @@ public static bool InitializePatientAndEMSData(String settingsFile, uint TestID,
 
                 if (InitDb(out m_DBClass, DbType))
                 {
-                    Test test = new Test();
+                    EvdaTix.Test test = new EvdaTix.Test();
                     SetObjectId(test, TestID);
 
                     User user = new User();

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Controls;
-using VALLEVEX.Detection.ALG;
+using static VALLEVEX.Detection.ALG;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Shapes;

@@ -18,7 +18,7 @@ using VALLEVEX.Data;
 using VALLEVEX.PacerData.Devices;
 using VALLEVEX.Data.Converters;
 using VALLEVEX.Viewers.StripViewer.Dialogs;
-using VALLEVEX.Viewers.EventViewer;
+using static VALLEVEX.Viewers.EventViewer;
 using System.Windows.Shapes;
 using System.Windows.Xps.Packaging;
 using System.Windows.Documents;
