@@ -44,6 +44,25 @@ namespace VALLEVEX.IO.NVECGWrapper
         private static int[] _leadOffCountersNotSorted;
 
         /// <summary>
+        /// Connects and initialises the device: the COM port (0 for USB) is the mode of every
+        /// native call. The driver library must be present before the cable is read, the cable
+        /// gives the channels, and the buffers hold ten seconds of each channel one after another
+        /// (see OffsetBetweenChannels) before the derived device's Init runs.
+        /// </summary>
+        public AbstractECGDevice(SampleRate sampleRate, int comPort)
+        {
+            SampleRate = sampleRate;
+            _mode = comPort;
+            Initialize();
+            InitializeUntilLibrariesExist();
+            LeadsState = LeadsStateCreator.Create(ChannelsAmount);
+            _eCGData = new short[(int)ChannelsAmount * OffsetBetweenChannels];
+            _eCGFlags = new short[(int)ChannelsAmount * OffsetBetweenChannels];
+            _leadOffCountersNotSorted = new int[LeadsState._leadOffCountersNotSorted.Length];
+            Init();
+        }
+
+        /// <summary>
         /// Sample count covering ten seconds of one channel, e.g. 10 * 500 = 5000 at a 500 Hz rate,
         /// assuming the enum value is the rate in Hz.
         /// </summary>

@@ -1,5 +1,3 @@
-using VALLEVEX.AlgInterface;
-using VALLEVEX.IO.ZMEMSWrapper;
 
 namespace VALLEVEX.IO.NVECGWrapper
 {
