@@ -143,6 +143,28 @@ namespace QUADEBEX.Tests
         }
 
         [Fact]
+        public void ExportManager_KeepsADamagedQueueFileAndStillWritesTheRecordsAfterIt()
+        {
+            File.WriteAllBytes(Path.Combine(Settings.GDTQueueDirectory, "0000000000000000000.queue"), new byte[] { 1, 2, 3 });
+            ExportManager.ExportOrderToQueue(new FieldsCollection(FK.SentenceType6310, "02.10", "1234", DeviceValues.EKG04));
+            int errors = 0;
+            EventHandler count = (sender, e) => errors++;
+            ErrorHandlers.GDTExceptionHandler += count;
+            try
+            {
+                ExportManager.PurgeExportQueue();
+            }
+            finally
+            {
+                ErrorHandlers.GDTExceptionHandler -= count;
+            }
+
+            Assert.Equal(1, errors);
+            Assert.Single(Directory.GetFiles(Settings.GDTQueueDirectory));
+            Assert.Equal("1234", Assert.Single(Read(Path.Combine(Settings.GDTDirectory, "HAGA.GDT"), CodePage437)).GetFirstFieldValueByFK(FK.PatientID));
+        }
+
+        [Fact]
         public void Reader_ReturnsNullForABadLengthPrefix()
         {
             string path = WriteGdtFile("GAHA.GDT", "x138000" + "6301\r\n");

@@ -12,7 +12,7 @@ namespace QUADEBEX.IO {
     /// extension, or else the first free number from 001 to 999. A file that is still there has
     /// not been read by the practice software, so it is never overwritten: the record waits in the
     /// queue. While started, the queue is written at once and then every
-    /// ExportScanPerioudInSeconds. Write failures go to ErrorHandlers and leave the queue as it is.
+    /// ExportScanPerioudInSeconds. A record that fails goes to ErrorHandlers and stays queued.
     /// </summary>
     public static class ExportManager {
         private const string QueueExtension = ".queue";
@@ -52,21 +52,28 @@ namespace QUADEBEX.IO {
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         public static void PurgeExportQueue() {
             lock (_QueueRoot) {
+                string[] queueFileNames;
                 try {
-                    string[] queueFileNames = Directory.GetFiles(Settings.GDTQueueDirectory, "*" + QueueExtension);
-                    Array.Sort(queueFileNames, StringComparer.Ordinal);
-                    foreach (string queueFileName in queueFileNames) {
-                        string fileName = GetExportFileName();
-                        if (fileName == null) { return; }
+                    queueFileNames = Directory.GetFiles(Settings.GDTQueueDirectory, "*" + QueueExtension);
+                } catch (Exception e) {
+                    ErrorHandlers.GDTExceptionHandlerRaise(new GDTException("GDT export failed: " + e.Message, e, GDTExceptionType.Critical));
+                    return;
+                }
+                Array.Sort(queueFileNames, StringComparer.Ordinal);
+                // A record that fails is reported and stays queued; the records after it still go out.
+                foreach (string queueFileName in queueFileNames) {
+                    string fileName = GetExportFileName();
+                    if (fileName == null) { return; }
+                    try {
                         FieldsCollection transferSet;
                         using (FileStream fileStream = File.OpenRead(queueFileName)) {
                             transferSet = (FieldsCollection)new BinaryFormatter().Deserialize(fileStream);
                         }
                         Writer.WriteFile(transferSet, fileName, Settings.GDTEncoding);
                         File.Delete(queueFileName);
+                    } catch (Exception e) {
+                        ErrorHandlers.GDTExceptionHandlerRaise(new GDTException("GDT export failed: " + e.Message, e, GDTExceptionType.Critical));
                     }
-                } catch (Exception e) {
-                    ErrorHandlers.GDTExceptionHandlerRaise(new GDTException("GDT export failed: " + e.Message, e, GDTExceptionType.Critical));
                 }
             }
         }

@@ -36,6 +36,10 @@ namespace QUADEBEX.IO {
 
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         private void Run(object timer) {
+            // A callback queued before Stop finds its timer gone and scans no more.
+            lock (_SyncRoot) {
+                if (_Timer != timer) { return; }
+            }
             _Scan();
             lock (_SyncRoot) {
                 // Only the timer of the current start scans again.

@@ -80,13 +80,18 @@ namespace ECGalgProc.Job
             log = Log;
 
             // 005 holds this mutex until the progress map exists and is cleared.
+            MemoryMappedFile progressMap;
             using (Mutex ready = new Mutex(false, "from_process_data"))
-            using (MemoryMappedFile progressMap = MemoryMappedFile.OpenExisting("analysis_progress"))
-            using (signal = new Signal(signalParameters.SignalFileName))
             {
                 ready.WaitOne();
-                progress = progressMap.CreateViewAccessor(jobId, 1);
+                progressMap = MemoryMappedFile.OpenExisting("analysis_progress");
                 ready.ReleaseMutex();
+            }
+
+            using (progressMap)
+            using (signal = new Signal(signalParameters.SignalFileName))
+            {
+                progress = progressMap.CreateViewAccessor(jobId, 1);
 
                 NativeMethods.ECGalg_init_with_log(log, leads.Length);
                 fixed (uint* present = leads)

@@ -12,7 +12,8 @@ namespace ECGalgProc.Job
     /// comes as [int32 length][serialized container] in the map named by the mode argument
     /// ne(2956) + job id, and the channel's own file is filtered in place, since 005 merges those
     /// files afterwards. A filter job is given no sampling rate, so the cut-offs are fractions of
-    /// it: the EMG filter passes below 0.1, the baseline filter above 0.002.
+    /// it: the EMG filter passes below 0.1, the baseline filter above 0.002. For the same reason
+    /// the mains (noise) filter, whose notch lies at mainsFrequency, is not applied.
     /// </summary>
     public class FilterOfflineJob
     {

@@ -40,13 +40,13 @@ namespace ECGalgProc.Detection.Data
         #region Public interface.
 
         /// <summary>
-        /// Opens the file, or creates it when it is missing; other handles may read and write it too.
+        /// Opens the signal file, which must exist; other handles may read and write it too.
         /// </summary>
         public Signal(string filePath)
         {
             FilePath = filePath;
             Locker = new object();
-            stream = new FileStream(filePath, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
+            stream = new FileStream(filePath, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite);
         }
 
         /// <summary>
