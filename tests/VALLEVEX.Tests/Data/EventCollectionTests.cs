@@ -19,7 +19,7 @@ namespace VALLEVEX.Tests.Data
 
             var types = Collections.GlobalEventCollectionList.Select(c => c.eventType).ToList();
             Assert.Equal(types.Distinct().Count(), types.Count);
-            Assert.DoesNotContain(EventType.All, types);
+            Assert.Contains(EventType.Selected, types);
             Assert.Equal(EventType.Pause, types[0]);
             Assert.Equal(EventType.Symptoms_Button, types[1]);
             Assert.True(types.IndexOf(EventType.VPB) < types.IndexOf(EventType.SVE));

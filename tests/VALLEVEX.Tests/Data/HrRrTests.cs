@@ -51,8 +51,14 @@ namespace VALLEVEX.Tests.Data
             Assert.Equal(2750, evt.endSample);
             Assert.Equal(2000, evt.value);
 
-            rr.SetMaximum(1000);
-            Assert.Equal(1000, rr.GetMaxRREventIndex(false));
+            // Without beats 1000 and 1250 the longest interval ends at 1500; Init takes it.
+            Collections.DeleteBeatsInRange(1000, 1250, false, false);
+            rr.Init();
+            Assert.Equal(1500, rr.GetMaxRREventIndex(false));
+
+            rr.SetMaximum(500);
+            rr.Init();
+            Assert.Equal(500, rr.GetMaxRREventIndex(false));
         }
 
         [Fact]
@@ -72,6 +78,11 @@ namespace VALLEVEX.Tests.Data
             Assert.Equal(60 * 250, hr.GetMaxHR(true));
             Assert.Equal(60 * 250, hr.GetMaxHREvent(false));
             Assert.Equal(120, hr.GetMaximumHREvent().value);
+
+            // Without the beats of the second minute the first minute is the highest.
+            Collections.DeleteBeatsInRange(60 * 250 + 1, 120 * 250, false, false);
+            hr.Init();
+            Assert.Equal(0, hr.GetMaxHREvent(false));
         }
     }
 }

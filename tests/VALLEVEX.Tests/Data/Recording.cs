@@ -18,6 +18,7 @@ namespace VALLEVEX.Tests.Data
         public static void Open(long[] samples, Annotation[] labels = null)
         {
             Collections.ClearAll();
+            Nerves.ReCalculateEventsFlag = false;
             FileData.SampleRate = Rate;
             FileData.ChannelLength = Rate * 600L;
             FileData.Channels = 1;

@@ -1,4 +1,5 @@
 using System;
+using VALLEVEX.Data.Collections;
 using VALLEVEX.Data.Objects;
 using VALLEVEX.Data.Static;
 
@@ -63,7 +64,6 @@ namespace VALLEVEX.Data
         public static void FileAnalyzedTrigger(bool reCalculateEvents)
         {
             FileData.IsAnalised = true;
-            IsModified = true;
             if (reCalculateEvents)
                 ReCalculateEventsFlag = true;
             Raise(FileAnalyzed, EventArgs.Empty);
@@ -98,7 +98,13 @@ namespace VALLEVEX.Data
         /// </summary>
         public static void KeepEvents()
         {
-            Static.Collections.KeepEvents();
+            foreach (EventCollection shown in Static.Collections.GlobalEventCollectionList)
+            {
+                EventCollection kept = new EventCollection(shown.eventType, shown.Count);
+                kept.AddRange(shown);
+                kept.ModifiedValue = shown.ModifiedValue;
+                Static.Collections.GlobalKeptEventCollectionList[shown.eventType] = kept;
+            }
         }
 
         private static void Raise(EventHandler handler, EventArgs e)

@@ -98,11 +98,11 @@ namespace VALLEVEX.Detection
 
         /// <summary>
         /// Computes the variability of the global beats in the range for each series; ECGalg gets
-        /// the value of every beat, and its figures go to StoreVariability.
+        /// the value of every beat that has an RR, and its figures go to StoreVariability.
         /// </summary>
         public static void CalculateAllVariability()
         {
-            List<Beat> beats = Collections.GlobalBeatsList.GetBeatsInRange(firstSample, lastSample);
+            List<Beat> beats = Collections.GlobalBeatsList.GetBeatsInRange(firstSample, lastSample).FindAll(b => b.rr != 0);
             IntPtr handle = IntPtr.Zero;
 
             int result = Create(ref handle, Leads());

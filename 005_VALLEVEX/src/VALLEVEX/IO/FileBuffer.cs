@@ -41,20 +41,7 @@ namespace VALLEVEX.IO
             fileStream = new FileStream(bufferFileName, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
         }
 
-        public FileBuffer(ushort[] buffer)
-        {
-            bufferFileName = FileHelper.GetTempFullFileName();
-
-            fileStream = new FileStream(bufferFileName, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
-            foreach (ushort val in buffer)
-            {
-                fileStream.WriteByte((byte)(val & 0xFF));
-                fileStream.WriteByte((byte)((val & 0xFF00) >> 8));
-            }
-            fileStream.Flush();
-        }
-
-        public FileBuffer(List<ushort> buffer)
+        public FileBuffer(IEnumerable<ushort> buffer)
         {
             // The samples are written low byte first, matching the layout the indexer reads.
             bufferFileName = FileHelper.GetTempFullFileName();

@@ -17,6 +17,8 @@ namespace VALLEVEX.Data.Collections
 
         private long maximumSample = -1;
         private long minimumSample = -1;
+        // Set by SetMaximum and SetMinimum; until then Init takes the extremes from the beats.
+        private bool maximumSetByUser, minimumSetByUser;
         private int current = -1;
 
         /// <summary>Computes the values again from the global beats.</summary>
@@ -30,30 +32,32 @@ namespace VALLEVEX.Data.Collections
             sortedHRList.Sort();
             if (sortedHRList.Count == 0)
                 return;
-            if (maximumSample < 0)
+            if (!maximumSetByUser)
                 maximumSample = sortedHRList[sortedHRList.Count - 1].sample;
-            if (minimumSample < 0)
+            if (!minimumSetByUser)
                 minimumSample = sortedHRList[0].sample;
         }
 
         public void SetMaximum(long sample)
         {
             maximumSample = sample;
+            maximumSetByUser = true;
         }
 
         public void SetMaximum(EventObj maximumEvent)
         {
-            maximumSample = maximumEvent.interesSample;
+            SetMaximum(maximumEvent.interesSample);
         }
 
         public void SetMinimum(long sample)
         {
             minimumSample = sample;
+            minimumSetByUser = true;
         }
 
         public void SetMinimum(EventObj minimumEvent)
         {
-            minimumSample = minimumEvent.interesSample;
+            SetMinimum(minimumEvent.interesSample);
         }
 
         /// <summary>Sample of the highest value; browse moves the browse position there.</summary>

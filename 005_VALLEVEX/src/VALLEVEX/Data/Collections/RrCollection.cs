@@ -13,6 +13,8 @@ namespace VALLEVEX.Data.Collections
         private readonly bool abnormalRRMode;
         private long maximumSample = -1;
         private long minimumSample = -1;
+        // Set by SetMaximum and SetMinimum; until then Init takes the extremes from the beats.
+        private bool maximumSetByUser, minimumSetByUser;
         private int current = -1;
 
         public RrCollection(bool abnormalRRMode)
@@ -45,20 +47,22 @@ namespace VALLEVEX.Data.Collections
             Sort();
             if (Count == 0)
                 return;
-            if (maximumSample < 0)
+            if (!maximumSetByUser)
                 maximumSample = beats[this[Count - 1].beatIndex].refSample;
-            if (minimumSample < 0)
+            if (!minimumSetByUser)
                 minimumSample = beats[this[0].beatIndex].refSample;
         }
 
         public void SetMaximum(long sample)
         {
             maximumSample = sample;
+            maximumSetByUser = true;
         }
 
         public void SetMinimum(long sample)
         {
             minimumSample = sample;
+            minimumSetByUser = true;
         }
 
         /// <summary>Sample of the beat ending the longest interval; browse moves the browse position there.</summary>

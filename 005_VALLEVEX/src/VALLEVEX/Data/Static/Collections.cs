@@ -54,15 +54,13 @@ namespace VALLEVEX.Data.Static
 
         /// <summary>
         /// Rebuilds the shown events from the kept ones: one collection per event type (All,
-        /// Not_Event and Selected are no types of events), sorted by start, in report order.
+        /// Not_Event and Selected too), sorted by start, in report order.
         /// </summary>
         public static void InitializeEventCollections()
         {
             List<EventCollection> list = new List<EventCollection>();
             foreach (EventType type in Enum.GetValues(typeof(EventType)))
             {
-                if (type == EventType.All || type == EventType.Not_Event || type == EventType.Selected)
-                    continue;
                 EventCollection kept;
                 if (!GlobalKeptEventCollectionList.TryGetValue(type, out kept))
                 {
@@ -77,18 +75,6 @@ namespace VALLEVEX.Data.Static
             }
             list.Sort(new sortByEventCollectionByType());
             GlobalEventCollectionList = list;
-        }
-
-        /// <summary>Writes the shown events back into the kept ones (the same event objects).</summary>
-        internal static void KeepEvents()
-        {
-            foreach (EventCollection shown in GlobalEventCollectionList)
-            {
-                EventCollection kept = new EventCollection(shown.eventType, shown.Count);
-                kept.AddRange(shown);
-                kept.ModifiedValue = shown.ModifiedValue;
-                GlobalKeptEventCollectionList[shown.eventType] = kept;
-            }
         }
 
         /// <summary>Takes the events out of the shown and kept events and lists them as deleted.</summary>

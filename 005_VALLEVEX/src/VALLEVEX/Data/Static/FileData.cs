@@ -1,5 +1,6 @@
 using System;
 using VALLEVEX.IO;
+using VALLEVEX.IO.Serialization;
 
 namespace VALLEVEX.Data.Static
 {
@@ -46,6 +47,7 @@ namespace VALLEVEX.Data.Static
         public static void IniTialize(DataReader reader)
         {
             FileName = reader.FileName;
+            FileMD5 = SerializationHelper.GetMd5String(reader.FileName);
             Channels = reader.Channels;
             ChannelsSource = new bool[reader.Channels];
             for (int i = 0; i < ChannelsSource.Length; i++)
@@ -75,9 +77,7 @@ namespace VALLEVEX.Data.Static
         {
             if (FBuffer == null)
                 return Buffer[index];
-            ushort[] sample = new ushort[1];
-            FBuffer.CopyTo(sample, index);
-            return sample[0];
+            return (FilteredFBuffer ?? FBuffer)[index];
         }
 
         /// <summary>Fills target with the samples from startIndex on.</summary>
@@ -86,7 +86,7 @@ namespace VALLEVEX.Data.Static
             if (FBuffer == null)
                 Array.Copy(Buffer, startIndex, target, 0, target.Length);
             else
-                FBuffer.CopyTo(target, startIndex);
+                (FilteredFBuffer ?? FBuffer).CopyTo(target, startIndex);
         }
 
         /// <summary>The same, reading the file in chunks of bufferSize bytes.</summary>
@@ -95,7 +95,7 @@ namespace VALLEVEX.Data.Static
             if (FBuffer == null)
                 Array.Copy(Buffer, startIndex, target, 0, target.Length);
             else
-                FBuffer.CopyTo(target, startIndex, bufferSize);
+                (FilteredFBuffer ?? FBuffer).CopyTo(target, startIndex, bufferSize);
         }
     }
 }
