@@ -10,30 +10,14 @@ using VALLEVEX.IO.Serialization.TemplatesAndBeats;
 namespace VALLEVEX.IO.Serialization
 {
     /// <summary>
-    /// An analysed study as the archive (.hl4) stores it: the patient, study and analysis
-    /// properties by name, the templates with their beats, the events and the noisy regions.
+    /// An analysed study as the archive (.hl4) stores it: its head (the patient, study and
+    /// analysis properties by name and the start time), the templates with their beats, the events
+    /// and the noisy regions.
     /// </summary>
     [Serializable]
     [DataContract(Namespace = "NH300V4")]
-    [KnownType(typeof(List<bool>))]
-    [KnownType(typeof(Genders))]
-    [KnownType(typeof(StudyStatus))]
-    [KnownType(typeof(ScreenStates))]
-    public class IOData
+    public class IOData : IOTestData
     {
-        [DataMember]
-        public Dictionary<string, object> patientPropertiesDictionary;
-
-        [DataMember]
-        public Dictionary<string, object> studyPropertiesDictionary;
-
-        [DataMember]
-        public Dictionary<string, object> analysisDataPropertiesDictionary;
-
-        /// <summary>Start of the recording; DateTime.MinValue when not stored.</summary>
-        [DataMember]
-        public DateTime BaseStartTime;
-
         [DataMember]
         public TemplatesAndBeatsSerializableCollection tbc;
 
