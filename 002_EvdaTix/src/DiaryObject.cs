@@ -173,5 +173,11 @@ namespace EvdaTix
 			
 			return dbO;
 		}
-	}
+	
+		public DiaryObject(DataSet ds, int row, string table)
+			: base("", table)
+		{
+			initFields(ds, row);
+		}
+}
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using System.Windows.Forms;
-using System.Data.OleDb;
 using System.Security.Cryptography;
 using System.Runtime.InteropServices;
 using System.Net.Sockets;

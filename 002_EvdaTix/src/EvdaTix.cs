@@ -24,6 +24,7 @@ internal string getEntry(string	columnName, string defaultValue) {  switch (colu
 		case "WebsrvPassCode": return WebsrvPassCode;
 		default: break;  					}
 	return defaultValue;								}
+internal string GetSetting(string columnName, string defaultValue) { return getEntry(columnName, defaultValue); }
 //EXPORTPATIENT constructor
 public EXPORTRALLAVIOPATIENT() {
 		// Starts every field as an empty string, so getEntry returns "" rather than null for a

@@ -325,7 +325,22 @@ namespace EvdaTix
             return temp;
         }
        
-    }
+    
+        public ListsObjectDB(string connection, string table, string sqlstr, string procedure, string column, string objectname)
+            : this(connection, table, sqlstr, procedure, column, objectname, "")
+        {
+        }
+
+        public bool Initialize()
+        {
+            return initObjectList();
+        }
+
+        public int objectCount()
+        {
+            return m_List.Count;
+        }
+}
     
     
 }

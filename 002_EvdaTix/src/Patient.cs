@@ -689,5 +689,27 @@ namespace EvdaTix
             return m_db.deletePat(this);
         }
 
-    }
+    
+        public Patient()
+            : base("", "RegularPatient")
+        {
+            initializeWithDefault();
+        }
+
+        /// <summary>
+        /// One row of a patients list; table "RegularPatient" or "HL7Patient" says how the row is
+        /// read (see initFields), and the whole record is read.
+        /// </summary>
+        public Patient(DataSet ds, int row, string table)
+            : base("", table)
+        {
+            initializeWithDefault();
+            m_paramInitialize = 1;
+            initFields(ds, row);
+        }
+
+        public string MiddleName { get; set; } = "";
+        public string City { get; set; } = "";
+        public string Education { get; set; } = "";
+}
 }

@@ -1,7 +1,5 @@
 using System;
 using System.Data;
-using System.Data.OleDb;
-using ADOX;
 
 namespace EvdaTix
 {
@@ -442,5 +440,11 @@ namespace EvdaTix
             }
             return true;
         }
-    }
+    
+        public PlanTest(DataSet ds, int row)
+            : this()
+        {
+            initFields(ds, row);
+        }
+}
 }

@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
-using System.Data.OleDb;
 using System.IO;
-using ICSharpCode.SharpZipLib.GZip;
 using System.Windows.Forms;
 
 namespace EvdaTix

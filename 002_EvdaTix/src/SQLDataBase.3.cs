@@ -49,7 +49,7 @@ namespace EvdaTix
                 String query="";
 
                 query = String.Format("insert into PATIENT_CARD (ID,ID_NUMBER,FIRSTNAME,LASTNAME,PHONE1,PHONE2,BIRTHDATE,SEX,ADDRESS,STATUS) values ( {0},'{1}','{2}','{3}','{4}','{5}','{6}','{7}','{8}','{9}')",
-                    Chart, DataBase.antiGeresh(ch.IdNumber), DataBase.antiGeresh(ch.FirstName), DataBase.antiGeresh(ch.LastName), DataBase.antiGeresh(ch.Phone1), DataBase.antiGeresh(ch.Phone2), ch.BirthDate.ToString("MM/dd/yyyy"), Sex, DataBase.antiGeresh(ch.Address), "1");
+                    Chart, DataBase.antiGeresh(ch.IDNumber), DataBase.antiGeresh(ch.FirstName), DataBase.antiGeresh(ch.LastName), DataBase.antiGeresh(ch.Phone1), DataBase.antiGeresh(ch.Phone2), ch.BirthDate.ToString("MM/dd/yyyy"), Sex, DataBase.antiGeresh(ch.Address), "1");
 
                 if (m_db.executeReq(ConnectionString, query, new Object[0]) == false)
                     return false;

@@ -4,11 +4,7 @@ using System.Linq;
 using System.Windows.Forms;
 
 using System.Data.SqlClient;
-using System.Data.OleDb;
-using System.Data.Odbc;
 
-using ADOX;
-using Language;
 
 
 
@@ -49,7 +45,7 @@ namespace EvdaTix
                 type_str = Common.getStringType(t.Type);
                 if (type_str.Equals("")) return;
 
-                q = string.Format(e.r.avu(59204), type_str, DataBase.antiGeresh(t.PatientProp.LastName), DataBase.antiGeresh(t.Patient.MiddleName), Common.escapeWString(t.Patient.FirstName));
+                q = string.Format(e.r.avu(59204), type_str, DataBase.antiGeresh(t.PatientProp.LastName), DataBase.antiGeresh(t.PatientProp.MiddleName), Common.escapeWString(t.PatientProp.FirstName));
                 m_ldb = new ListsObjectDB(ConnectionString, e.r.avu(34878), q, "", e.r.avu(53452), "");
                 m_ldb.initObjectList();
                 if (m_ldb.m_List.Count <= 0) return;
@@ -59,7 +55,7 @@ namespace EvdaTix
                 order_db.m_dataSetName = order_db.Name.Trim();
                 if (order_db.m_dataSetName != "")
                     search_req.executeReq(ConnectionString, "", e.r.avu(58652), order_db.Name);
-                t.OrderNumber = order_db.m_dataSetName;
+                t.Order = order_db.m_dataSetName;
             }
             catch (Exception ex)
             {                
@@ -249,11 +245,11 @@ namespace EvdaTix
                 orderTime = Test.getServerOrderTime(t);
                 if (orderTime.Year != 1800)
                 {
-                    if (t.PatientProp.IDNumber.Equals("") == false && t.Patient.MiddleName.Equals("") == false && t.Patient.FirstName.Equals("") == false)
+                    if (t.PatientProp.IDNumber.Equals("") == false && t.PatientProp.MiddleName.Equals("") == false && t.PatientProp.FirstName.Equals("") == false)
                     {
                         if (!str.Equals(""))
                             str += e.r.avu(63034);
-                        str += string.Format(e.r.avu(63050), Common.escapeWString(t.PatientProp.IDNumber), Common.escapeWString(t.PatientProp.MiddleName), DataBase.antiGeresh(t.Patient.FirstName), Test.getServerOrderTime(t).ToString(e.r.avu(39078)));
+                        str += string.Format(e.r.avu(63050), Common.escapeWString(t.PatientProp.IDNumber), Common.escapeWString(t.PatientProp.MiddleName), DataBase.antiGeresh(t.PatientProp.FirstName), Test.getServerOrderTime(t).ToString(e.r.avu(39078)));
                     }
                     else
                     {
@@ -261,7 +257,7 @@ namespace EvdaTix
                         dt = dt1 = Test.getServerOrderTime(t);
                         dt = dt.Subtract(time_span);
                         dt1 = dt1.Add(time_span);
-                        if (t.Patient.LastName.Equals("") == false)
+                        if (t.PatientProp.LastName.Equals("") == false)
                         {
                             if (!str.Equals(""))
                                 str += e.r.avu(63034);
@@ -272,11 +268,11 @@ namespace EvdaTix
                         str += string.Format(e.r.avu(63504), dt.ToString(e.r.avu(39078)), dt1.ToString(e.r.avu(39078)));
                     }
                 }
-                else if (t.Patient.IDNumber.Equals("") == false && t.Patient.MiddleName.Equals("") == false && t.Patient.FirstName.Equals("") == false)
+                else if (t.PatientProp.IDNumber.Equals("") == false && t.PatientProp.MiddleName.Equals("") == false && t.PatientProp.FirstName.Equals("") == false)
                 {
                     if (!str.Equals(""))
                         str += e.r.avu(63034);
-                    str += string.Format(e.r.avu(63708), Common.escapeWString(t.Patient.IDNumber), DataBase.antiGeresh(t.PatientProp.MiddleName), DataBase.antiGeresh(t.Patient.FirstName));
+                    str += string.Format(e.r.avu(63708), Common.escapeWString(t.PatientProp.IDNumber), DataBase.antiGeresh(t.PatientProp.MiddleName), DataBase.antiGeresh(t.PatientProp.FirstName));
                 }
 
                 m_ldb = new ListsObjectDB(ConnectionString, e.r.avu(35064), str, e.r.avu(63966), "", e.r.avu(13316), e.r.avu(33458));

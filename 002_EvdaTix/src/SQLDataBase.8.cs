@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using System.Data.OleDb;
 using System.Data.Common;
 using System.Runtime.CompilerServices;
 

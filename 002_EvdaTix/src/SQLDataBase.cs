@@ -1,9 +1,7 @@
 using System;
 using System.Data.SqlClient;
-using System.Data.OleDb;
 using System.Data;
 using System.Runtime.CompilerServices;
-using ADOX;
 
 namespace EvdaTix
 {
@@ -13,7 +11,7 @@ namespace EvdaTix
         private object[] cmdParameters;
 
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        public void initParamValues(params Object[] parameterValues)
+        public override void initParamValues(params Object[] parameterValues)
         {
             try
             {
@@ -316,7 +314,7 @@ namespace EvdaTix
             try
             {
                 return pat.executeReq(ConnectionString, "", SQLgetInsPat(), 
-                    DataBase.antiGeresh(pat.FirstName), DataBase.antiGeresh(pat.LastName), DataBase.antiGeresh(pat.MRNNumber), pat.BirthDate, pat.Gender, pat.Weight, pat.Education, 
+                    DataBase.antiGeresh(pat.FirstName), DataBase.antiGeresh(pat.LastName), DataBase.antiGeresh(pat.MRNNumber), pat.BirthDate, pat.Sex, pat.Weight, pat.Education, 
                     pat.Group, pat.Phone1, pat.Phone2, pat.Fax, pat.EMail, DataBase.antiGeresh(pat.Address), DataBase.antiGeresh(pat.City), DataBase.antiGeresh(pat.Other), 
                     DataBase.antiGeresh(pat.Indications), DataBase.antiGeresh(pat.MRNNumber));
             }
@@ -332,7 +330,7 @@ namespace EvdaTix
             try
             {
                 return pat.executeReq(ConnectionString, "", SQLgetUpdPat(), 
-                    pat.ID, DataBase.antiGeresh(pat.FirstName), DataBase.antiGeresh(pat.LastName), DataBase.antiGeresh(pat.MRNNumber), pat.BirthDate, pat.Gender, pat.Weight, pat.Education, 
+                    pat.ID, DataBase.antiGeresh(pat.FirstName), DataBase.antiGeresh(pat.LastName), DataBase.antiGeresh(pat.MRNNumber), pat.BirthDate, pat.Sex, pat.Weight, pat.Education, 
                     pat.Group, pat.Phone1, pat.Phone2, pat.Fax, pat.EMail, DataBase.antiGeresh(pat.Address), DataBase.antiGeresh(pat.City), DataBase.antiGeresh(pat.Other), 
                     DataBase.antiGeresh(pat.Indications), DataBase.antiGeresh(pat.MRNNumber));
             }
@@ -368,11 +366,11 @@ namespace EvdaTix
                 setPropIDByName(2, test.RefPhysician, ref refph); //Ответственный физиолог
                 setPropIDByName(4, test.Category, ref kind);
                 return test.executeQuery(ConnectionString, "", SQLgetInsTest(),
-                    test.Patient.ID, test.TestDate, DataBase.antiGeresh(test.Indications), test.Bradycardia, test.Pause, test.Obliteration,
+                    test.PatientProp.ID, test.TestDateTime, DataBase.antiGeresh(test.Indications), test.Bradycardia, test.Pause, test.Obliteration,
                     test.Type, test.Minute, DataBase.antiGeresh(test.ExportDate), DataBase.antiGeresh(test.PrintDate), lid, DataBase.antiGeresh(test.Physician), refph, DataBase.antiGeresh(test.ReportPhysician),
                     repph, kind, test.ReportDate, test.BloodPressure, test.Sex, test.Requests, test.Arterial,
                     test.Mitral, test.Aortal, test.Effects, test.Order, test.CustomerID,
-                    test.ReportfileName, test.DataArchivefileName, test.Tachycardia, test.Aritmiya, test.Cardiogramma, DataBase.antiGeresh(test.AnalysisCenter),
+                    test.PDFReportName, test.DataArchivefileName, test.Tachycardia, test.Aritmiya, test.Cardiogramma, DataBase.antiGeresh(test.AnalysisCenter),
                     DataBase.antiGeresh(test.PICState), DataBase.antiGeresh(test.Indications), DataBase.antiGeresh(test.Medications));
             }
             catch (Exception exc)
@@ -430,7 +428,7 @@ namespace EvdaTix
                 setPropIDByName(1, test.ReportPhysician, ref repid);
                 setPropIDByName(2, test.RefPhysician, ref refid); //Ответственный физиолог
                 setPropIDByName(4, test.Category, ref kind);
-                return test.executeQuery(ConnectionString, "", SQLgetUpdTest(), test.ID, test.TestDate, DataBase.antiGeresh(test.Indications), test.Bradycardia,
+                return test.executeQuery(ConnectionString, "", SQLgetUpdTest(), test.ID, test.TestDateTime, DataBase.antiGeresh(test.Indications), test.Bradycardia,
                     test.Pause, test.Obliteration, test.Type, test.Minute, DataBase.antiGeresh(test.ExportDate), DataBase.antiGeresh(test.PrintDate), DataBase.antiGeresh(test.AlertDate),
                     DataBase.antiGeresh(test.Physician), test.ReportDate, test.PrintDate, test.ExportDate, test.AlertDate, test.Arterial, test.Mitral, test.Effects,
                     DataBase.antiGeresh(test.Physician), DataBase.antiGeresh(test.Other), refid, repid, kind, test.TestEndDateTime, test.DataArchivefileName, test.Tachycardia, test.Bradycardia,
@@ -510,8 +508,8 @@ namespace EvdaTix
             try
             {
                 if (sql.Equals(""))
-                    result = test.isExist(ConnectionString, "", SQLgetNTest(), test.Patient.PID, getTheGroupIdFromPatientId(test.Patient.PID), 
-                                            test.ID, test.TestDate, DataBase.antiGeresh(test.AlertDate), test.Minute);
+                    result = test.isExist(ConnectionString, "", SQLgetNTest(), test.PatientProp.ID, getTheGroupIdFromPatientId(test.PatientProp.ID), 
+                                            test.ID, test.TestDateTime, DataBase.antiGeresh(test.AlertDate), test.Minute);
                 else
                     result = test.isExist(ConnectionString, sql);
             }

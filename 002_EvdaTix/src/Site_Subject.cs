@@ -238,7 +238,21 @@ namespace EvdaTix
             return true;
         }
 
-    }
+    
+        public Site_Subject(DataSet ds, int row)
+        {
+            initFields(ds, row);
+        }
+
+        public int SiteID { get; set; }
+        public string MiddleName { get; set; } = "";
+        public int Sex_ID { get; set; }
+        public string Address { get; set; } = "";
+        public string State { get; set; } = "";
+        public int Province_ID { get; set; }
+        public string Comment { get; set; } = "";
+        public string UIC { get; set; } = "";
+}
 
 
 }

@@ -361,5 +361,24 @@ namespace EvdaTix
             m_Deleted = 0;
         }
         #endregion
-    }
+    
+        public Study(DataSet ds, int row, string table)
+            : this()
+        {
+            m_table = table;
+            initFields(ds, row);
+        }
+
+        public int SiteID { get; set; }
+        public string listPurpose { get; set; } = "";
+
+        // The study's values as the study request takes them.
+        public string textStatus() { return Status; }
+        public string textDepartment() { return Facility; }
+        public string textSponsorId() { return SponsorID.ToString(); }
+        public string textDetails() { return Summary; }
+        public string textMasking() { return Masking; }
+        public string textLastVarified() { return StartDate.ToString("yyyy-MM-dd"); }
+        public string textFirstReceived() { return CompletionDate.ToString("yyyy-MM-dd"); }
+}
 }

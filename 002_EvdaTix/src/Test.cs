@@ -691,5 +691,49 @@ return ret;
 
             return true;
         }
-    }
+    
+        #region constructors and the fields of the insert/update requests
+        public Test()
+        {
+            initAllFields();
+        }
+
+        /// <summary>
+        /// One row of a tests list; olddb marks the older table layout.
+        /// </summary>
+        public Test(DataSet ds, int row, bool olddb, string table)
+        {
+            initAllFields();
+            m_olddb = olddb;
+            m_table = table;
+            initFields(ds, row);
+        }
+
+        public int Minute { get; set; }
+        public int Obliteration { get; set; }
+        public string BloodPressure { get; set; } = "";
+        public uint Sex { get; set; }
+        public string Requests { get; set; } = "";
+        public string Arterial { get; set; } = "";
+        public string Mitral { get; set; } = "";
+        public string Aortal { get; set; } = "";
+        public string Effects { get; set; } = "";
+        public string DataArchivefileName { get; set; } = "";
+        public string Aritmiya { get; set; } = "";
+        public string Cardiogramma { get; set; } = "";
+        public string PICState { get; set; } = "";
+        public string Conclusion { get; set; } = "";
+        public string Other { get; set; } = "";
+        public string AccessionNumber { get; set; } = "";
+        public DateTime OrderDateTime { get; set; } = new DateTime(1800, 1, 1);
+
+        /// <summary>
+        /// The time the test's order was placed.
+        /// </summary>
+        public static DateTime getServerOrderTime(Test t)
+        {
+            return t.OrderDateTime;
+        }
+        #endregion
+}
 }

@@ -13,6 +13,11 @@ namespace EvdaTix
     [XmlRoot("UploaderSettings")]
     public class UploaderSettings : ISettings
     {
+        /// <summary>
+        /// The element (and application) name of these settings in the settings file.
+        /// </summary>
+        public const string XML_ELEM = "UploaderSettings";
+
         public string UploadName;
         public string ServerURL;
         public string FileDirectory;

@@ -217,5 +217,15 @@ namespace EvdaTix
 			this.initDB(connstring);
 			return this.m_db.isWLObjectExist(this, sqlstring); 
 		}
-	}
+	
+		public WorkListObject(DataSet ds, int row)
+		{
+			initFields();
+			initFields(ds, row);
+		}
+
+		public string WLGroup { get; set; } = "";
+		public DateTime Active { get; set; } = DateTime.Now;
+		public string Note { get; set; } = "";
+}
 }

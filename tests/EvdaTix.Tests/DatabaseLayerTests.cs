@@ -1,0 +1,169 @@
+using System;
+using System.Data;
+using System.IO;
+using EMSDB_dll;
+using EvdaTix;
+using Xunit;
+
+namespace EvdaTix.Tests
+{
+    public class DatabaseLayerTests
+    {
+        // A server that refuses at once: nothing listens on port 1.
+        private const string NoServer = "server=127.0.0.1,1;user id=u;password=p;database=ems;Connect Timeout=2";
+
+        private static string WriteFile(string text)
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xml");
+            File.WriteAllText(path, text);
+            return path;
+        }
+
+        [Fact]
+        public void UploaderSettingsAreReadFromTheXmlFile()
+        {
+            string path = WriteFile("<Settings><UploaderSettings>" +
+                "<DatabaseName>ems</DatabaseName><SQLServer>db1\\SQLExpress</SQLServer><Trusted>true</Trusted>" +
+                "<InboxFileDirectory>/data/inbox</InboxFileDirectory><SQL_ACCESS>1</SQL_ACCESS>" +
+                "<ValidatePatient enabled=\"yes\"><CheckID>1</CheckID></ValidatePatient>" +
+                "</UploaderSettings></Settings>");
+
+            FromXmlFile file = new FromXmlFile(FromXmlFile.UPLOADER_SETTINGS_SECTION, UploaderSettings.XML_ELEM, path);
+            UploaderSettings settings = (UploaderSettings)file.getSettingObject(FromXmlFile.UPLOADER_SETTINGS_SECTION);
+
+            Assert.Equal("1", settings.SQL_ACCESS);
+            Assert.Equal("/data/inbox", settings.InboxFileDirectory);
+            Assert.Equal("db1\\SQLExpress", settings.SQLServer);
+            Assert.Equal("ems", settings.DatabaseName);
+            Assert.Equal("true", file.GetSetting("", "Trusted", "false"));
+            Assert.Equal("yes", file.GetSetting("", "enabled", ""));
+            Assert.Null(file.getSettingObject(FromXmlFile.EXTERNAL_HIS_SETTINGS_SECTION));
+        }
+
+        [Fact]
+        public void ASavedSettingIsWrittenToTheFile()
+        {
+            string path = WriteFile("<Settings><UploaderSettings><DatabaseName>ems</DatabaseName></UploaderSettings></Settings>");
+            new FromXmlFile(FromXmlFile.UPLOADER_SETTINGS_SECTION, UploaderSettings.XML_ELEM, path).SaveSetting("UploaderSettings", "SQL_ACCESS", "1");
+
+            FromXmlFile again = new FromXmlFile(FromXmlFile.UPLOADER_SETTINGS_SECTION, UploaderSettings.XML_ELEM, path);
+            Assert.Equal("1", ((UploaderSettings)again.getSettingObject(FromXmlFile.UPLOADER_SETTINGS_SECTION)).SQL_ACCESS);
+            Assert.Equal("ems", again.GetSetting("", "DatabaseName", ""));
+        }
+
+        [Fact]
+        public void AMissingOrBrokenSettingsFileThrows()
+        {
+            Assert.ThrowsAny<Exception>(() => new FromXmlFile(FromXmlFile.UPLOADER_SETTINGS_SECTION, UploaderSettings.XML_ELEM, Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))));
+            string broken = WriteFile("<Settings><UploaderSettings>");
+            Assert.ThrowsAny<Exception>(() => new FromXmlFile(FromXmlFile.UPLOADER_SETTINGS_SECTION, UploaderSettings.XML_ELEM, broken));
+        }
+
+        [Fact]
+        public void TheSqlServerConnectionStringHasTwoForms()
+        {
+            DataBaseClass db = new DataBaseClass((int)DataBaseClass.PARAM.SQLServer);
+            db.initConnectionString("db1\\SQLExpress", "ems", "true", "u", "p");
+            Assert.Equal("server=db1\\SQLExpress;integrated security=true;database=ems", db.ConnectionString);
+            Assert.Equal(db.ConnectionString, db.Database.ConnectionString);
+
+            db.initConnectionString("db1", "ems", "True", "u", "p");
+            Assert.Equal("server=db1;user id=u;password=p;database=ems", db.ConnectionString);
+            Assert.IsType<SQLDataBase>(db.Database);
+        }
+
+        [Fact]
+        public void NoDatabaseNameKeepsTheConnectionString()
+        {
+            DataBaseClass db = new DataBaseClass((int)DataBaseClass.PARAM.SQLServer);
+            db.initConnectionString("db1", "ems", "true", "", "");
+            db.initConnectionString("db2", "", "true", "", "");
+            Assert.Equal("server=db1;integrated security=true;database=ems", db.ConnectionString);
+        }
+
+        [Fact]
+        public void APatientRowBecomesAPatient()
+        {
+            DataTable t = new DataTable("RegularPatient");
+            foreach (string c in new[] { "Patient_ID", "Last_Name", "First_Name", "Sex", "Weight", "height", "Address", "MRN" })
+                t.Columns.Add(c);
+            t.Columns.Add("BirthDate", typeof(DateTime));
+            t.Rows.Add("42", "Doe", "Jane", "F", "61.5", "170", "1 Main St", "M-7", new DateTime(1970, 5, 6));
+            DataSet ds = new DataSet();
+            ds.Tables.Add(t);
+
+            Patient p = new Patient(ds, 0, "RegularPatient");
+            Assert.Equal(42u, p.ID);
+            Assert.Equal("42", p.IDNumber);
+            Assert.Equal("Doe", p.LastName);
+            Assert.Equal("Jane", p.FirstName);
+            Assert.Equal((uint)Patient.Gender.Female, p.Sex);
+            Assert.Equal(61.5, p.Weight);
+            Assert.Equal(170.0, p.Height);
+            Assert.Equal(new DateTime(1970, 5, 6), p.BirthDate);
+
+            // Any other table reads nothing.
+            Patient other = new Patient(ds, 0, "Other");
+            Assert.Equal(0u, other.ID);
+            Assert.Equal("", other.LastName);
+        }
+
+        [Fact]
+        public void ATestRowBecomesATest()
+        {
+            DataTable t = new DataTable("Test");
+            foreach (string c in new[] { "GEMU_ID", "GEMU_PATIENTID", "GEMU_BACKUPID", "SEX", "GEMU_RECORD_TYPE", "GEMU_INACTIVE", "GEMU_FILENAME", "GEMU_IMPRESSION", "GEMU_TECHNAME", "GEMU_REFPHYSICIAN", "GEMU_Location", "GEMU_Category" })
+                t.Columns.Add(c);
+            foreach (string c in new[] { "GEMU_BEGINTIME", "GEMU_FILEDATE", "GEMU_UploadedDate" })
+                t.Columns.Add(c, typeof(DateTime));
+            DataRow r = t.NewRow();
+            r["GEMU_ID"] = "7"; r["GEMU_PATIENTID"] = "42"; r["GEMU_TECHNAME"] = "Tech"; r["GEMU_REFPHYSICIAN"] = "Dr Ref";
+            r["GEMU_Location"] = "Ward 3"; r["GEMU_Category"] = "Holter"; r["GEMU_BEGINTIME"] = new DateTime(2020, 1, 2, 8, 0, 0);
+            t.Rows.Add(r);
+            DataSet ds = new DataSet();
+            ds.Tables.Add(t);
+
+            Test test = new Test(ds, 0, false, "Test");
+            Assert.Equal(7u, test.ID);
+            Assert.Equal(42u, test.PatientID);
+            Assert.Equal(new DateTime(2020, 1, 2, 8, 0, 0), test.TestDateTime);
+            Assert.Equal("Dr Ref", test.RefPhysician);
+            Assert.Equal("Ward 3", test.Location);
+            Assert.Equal("Holter", test.Category);
+            Assert.NotNull(test.PatientProp);
+        }
+
+        [Fact]
+        public void AValueRowBecomesAListItem()
+        {
+            DataTable t = new DataTable("ORDERS");
+            t.Columns.Add("ID");
+            t.Columns.Add("THERAPY");
+            t.Rows.Add("5", "ABPM");
+            DataSet ds = new DataSet();
+            ds.Tables.Add(t);
+
+            ObjectDB named = new ObjectDB(ds, 0, "ID", "THERAPY");
+            Assert.Equal(5u, named.ID);
+            Assert.Equal("ABPM", named.Name);
+            ObjectDB first = new ObjectDB(ds, 0, "", "Return therapy");
+            Assert.Equal("5", first.Name);
+            Assert.Equal("5", first.getNum());
+        }
+
+        [Fact]
+        public void WithoutAServerNothingIsFoundAndNoListIsRead()
+        {
+            Test test = new Test();
+            test.ID = 7;
+            Assert.False(test.isExists(NoServer, ""));
+            User user = new User();
+            user.ID = 1;
+            Assert.False(user.isExist(NoServer));
+
+            ListsObjectDB list = new ListsObjectDB(NoServer, "RegularPatient", "select * from Patient where ID=42", "", "", "Patient", false);
+            Assert.False(list.initObjectList());
+            Assert.Empty(list.m_List);
+        }
+    }
+}
