@@ -39,6 +39,11 @@ namespace EcgReport
             }
         }
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public ShaderAdorner(UIElement adornedElement) : base(adornedElement)
+        {
+        }
+
         /// <summary>
         /// Fills the whole adorned element from its own origin. A null Background or StrokeBorder
         /// just leaves out the fill or the outline.

@@ -10,8 +10,9 @@ using VALLEVEX.Data.Tools.Undo;
 using System.Windows.Threading;
 using System.Runtime.CompilerServices;
 using Rendering;
+using EcgReport;
 
-namespace EcgReport
+namespace VALLEVEX
 {
 	public partial class WaitShaderAdorner : ShaderAdorner
 	{
@@ -64,6 +65,33 @@ namespace EcgReport
 			messageBorder = Brushes.Gray;
 
 			syncRoot = new object();
+		}
+
+		/// <summary>
+		/// Starts hidden (Show false): the overlay appears only while IsActive/Show is on.
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public WaitShaderAdorner(UIElement adornedElement) : base(adornedElement)
+		{
+			Visibility = System.Windows.Visibility.Collapsed;
+			VALLEVEX.Data.Nerves.CultureChangeEventHandler += OnCultureChanged;
+		}
+
+		/// <summary>
+		/// The name the main window uses for Show.
+		/// </summary>
+		public bool IsActive
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			get
+			{
+				return Show;
+			}
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			set
+			{
+				Show = value;
+			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

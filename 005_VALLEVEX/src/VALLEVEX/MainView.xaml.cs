@@ -23,6 +23,7 @@ namespace VALLEVEX
     using System.Windows.Controls;
     using System.Windows.Input;
     using System.Windows.Threading;
+    using Shared;
 
     public sealed partial class MainWindow : Window
     {
@@ -53,7 +54,7 @@ namespace VALLEVEX
 
                     UpdateAnalyzeButtonText(FileData.IsAnalised);
 
-                    clearData();
+                    Collections.ClearAll();
 
                     InitializeBeatList();
 
@@ -82,7 +83,7 @@ namespace VALLEVEX
                         // Only the first MinBeatCount beats of the kept atrial fibrillation events
                         // are flagged for printing; fewer are flagged if the collection holds
                         // fewer.
-                        for (int i = 0; i < k && i < ProgramData.CurrentSetup.MinBeatCount; i++)
+                        for (int i = 0; i < k && i < ProgramData.CurrentSetup.EventsPrintAutoAmount; i++)
                         {
                             pair.Value[i].print = true;
                         }
@@ -106,9 +107,9 @@ namespace VALLEVEX
                         // below.
                         ReportData.CalculateEventSVEPremature(ReportData.CurrentAnalysisData);
 
-                        ALG.CalculateEvents(false, ReportData.CurrentAnalysisData.AFBMode);
+                        ALG.CalculateEvents(false, ReportData.CurrentAnalysisData.AlgParametersString);
 
-                        int sve_couplet = SVEEditor.ConstantPrematurityRanges.Maximum_Range;
+                        int sve_couplet = Controls.SVEEditor.ConstantPrematurityRanges.Maximum_Range;
 
                         int sve_run = ProgramData.CurrentSetup.MinRunLength;
 
@@ -124,7 +125,7 @@ namespace VALLEVEX
 
                                     int local_index = Collections.GlobalBeatsList.IndexOf(start, new BeatStartComparer());
 
-                                    int prematurity = SVEEditor.PrematurityAfterAnalysis.CalculatePrematurity(local_index);
+                                    int prematurity = Controls.SVEEditor.PrematurityAfterAnalysis.CalculatePrematurity(local_index);
 
                                     // Events whose prematurity lies between MinRunLength and the
                                     // couplet maximum keep their S beats; the others have them
@@ -359,6 +360,32 @@ namespace VALLEVEX
             ret = request.inputResultsCollection.GetFinalResultsContainer();
 
             return ret;
+        }
+
+        /// <summary>
+        /// One handler for the lines the helper processes print; they go to the trace.
+        /// </summary>
+        private static DataReceivedEventHandler onErrorReceived;
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void OnProcessOutputReceived(object sender, DataReceivedEventArgs e)
+        {
+            if (e.Data != null)
+                Trace.WriteLine(e.Data);
+        }
+
+        /// <summary>
+        /// Puts every global beat back into its template, for templates rebuilt on a new beat list
+        /// (UpdateTemplate then drops the beats that list no longer holds).
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void initTemplatesList()
+        {
+            foreach (Beat beat in Collections.GlobalBeatsList)
+            {
+                if (beat.ParentTemplate != null && !beat.ParentTemplate.BEATsList.Contains(beat))
+                    beat.ParentTemplate.AddBeat(beat);
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -6,16 +6,11 @@ using System.IO.Ports;
 using System.Windows.Threading;
 using System.ComponentModel;
 using System.Threading;
-using VALLEVEX.Utilities;
-using Weldatra.Ecg.AlgorithmServerWCF;
-using Weldatra.Ecg.Common;
 using ECGalgProc.Detection;
-using ECGalgProc.ClinicalMeasurements;
+using ECGalgProc.Detection.Data.Analysis;
 using VALLEVEX.Controls;
-using VALLEVEX.Configurations;
 using System.IO.MemoryMappedFiles;
 using System.Diagnostics;
-using Weldatra.EMS.Companion.Configuration;
 
 namespace VALLEVEX
 {
@@ -29,6 +24,9 @@ namespace VALLEVEX
         /// </summary>
         private sealed partial class MappedFileWorker
         {
+            public AnalysisRequest Owner;
+            public string mmfName;
+
             public void DoWork(object sender, EventArgs e)
             {
                 if (Owner.worker == null)
@@ -66,6 +64,16 @@ namespace VALLEVEX
                 // The total is cut down to a whole number, so 49.9 is reported as 49.
                 Owner.worker.ReportProgress((int)total, string.Concat(Resources2.StringTable.ubw(70898), (int)total, Resources2.StringTable.ubw(70924)));
             }
+        }
+
+        /// <summary>
+        /// One offline analysis run: its worker, the window and the chunks with their results.
+        /// </summary>
+        private sealed class AnalysisRequest
+        {
+            public BackgroundWorker worker;
+            public MainWindow Owner;
+            public AnalyseOfflineResultsCollection inputResultsCollection;
         }
 
         /// <summary>

@@ -12,7 +12,6 @@ using System.ComponentModel;
 using VALLEVEX.Data;
 using VALLEVEX.Data.Tools;
 using VALLEVEX.Data.Report;
-using VALLEVEX.IO.Audio;
 using VALLEVEX.Controls;
 using VALLEVEX.Data.Static;
 using VALLEVEX.IO.NR_Recorder.Record;
@@ -21,25 +20,7 @@ using VALLEVEX.IO.Serialization;
 
 using VALLEVEX.Data.PatientManager;
 
-using VALLEVEX.Analysis;
-using VALLEVEX.Controls.ReportDetails;
-using VALLEVEX.IO.UniversalRecords;
-using VALLEVEX.Data.Wifi;
-using VALLEVEX.Serial;
-using VALLEVEX.Data.Peripheral;
-using VALLEVEX.IO.USB;
-using VALLEVEX.Data.Tools.OpResults;
-using VALLEVEX.Controls.Pagination;
-using VALLEVEX.Controls.Page;
-using VALLEVEX.Data.Report.Editors;
-using VALLEVEX.Data.Report.Layout;
-using VALLEVEX.IO.SettingsHelpers;
 using System.Diagnostics;
-using VALLEVEX.IO.SH;
-using VALLEVEX.Controls.NR_Recorder.Demo;
-using VALLEVEX.IO.BACKUP;
-using VALLEVEX.Data.PatientManager.RecordsLocations;
-using VALLEVEX.IO.PDF;
 using System.Windows.Automation.Peers;
 
 namespace VALLEVEX
@@ -75,9 +56,9 @@ namespace VALLEVEX
             // whatever case the file name has.
             string extension = System.IO.Path.GetExtension(Data.Static.FileData.FileName).ToLower();
 
-            isKnownRecordFile = FileHelper.IsFileExtension(extension, TordalinRecordInformationReader.FileExtention)
+            isKnownRecordFile = FileHelper.IsFileExtension(extension, IO.Tordalin.TordalinDataReader.FileExtention)
                || FileHelper.IsFileExtension(extension, Resources2.StringTable.ubw(128404))
-               || FileHelper.IsFileExtension(extension, CT320_Reader.FileExtention)
+               || FileHelper.IsFileExtension(extension, DataFileReader.FileExtention)
                || FileHelper.IsFileExtension(extension, Resources2.StringTable.ubw(17488))
                || FileHelper.IsFileExtension(extension, NR_RecorderDataReader.FileExtention);
          }
@@ -113,7 +94,7 @@ namespace VALLEVEX
          backgroundWorker.WorkerReportsProgress = true;
          backgroundWorker.WorkerSupportsCancellation = true;
 
-         appModeState.IsStandAlone = App.axk == App.ApplicationMode.StandAlone;
+         appModeState.IsStandAlone = App.Mode == App.ApplicationMode.StandAlone;
 
          string currentSavePath = Data.Static.ProgramData.CurrentSetup.SavePath;
 
@@ -135,7 +116,7 @@ namespace VALLEVEX
                ReportData.CurrentStudy.Status = StudyStatus.Reviewed;
             }
          }
-         else if (ReportData.CurrentAnalysisData.ReportStatus == ScreenStates.Analyzed)
+         else if (ReportData.CurrentAnalysisData.ScreenState == ScreenStates.Analyzed)
          {
             ReportData.CurrentStudy.Status = StudyStatus.Analysed;
          }
@@ -342,7 +323,7 @@ namespace VALLEVEX
                else
                {
                   recordData = inRecordData;
-                  recordData.SetSourceFileName(fi.FullName);
+                  recordData.SourceFileName = fi.FullName;
                }
 
                string deviceType = String.Empty;
@@ -352,8 +333,8 @@ namespace VALLEVEX
                switch (HolterRecordType)
                {
                   case RecordType.Tordalin:
-                     deviceType = TordalinRecordInformationReader.FileExtention;
-                     currentReaderType = typeof(TordalinRecordInformationReader);
+                     deviceType = IO.Tordalin.TordalinDataReader.FileExtention;
+                     currentReaderType = typeof(IO.Tordalin.TordalinDataReader);
                      break;
                   case RecordType.NR:
                      deviceType = NR_RecorderDataReader.FileExtention;
@@ -395,7 +376,7 @@ namespace VALLEVEX
 
             // Outside mode 3 the Datrix search is skipped. The empty exception lands in the
             // general catch below and shows its failure messages.
-            if (App.axf != 3)
+            if (App.AppMode != 3)
             {
                RunStartupSequence();
                throw new Exception();
@@ -442,7 +423,7 @@ namespace VALLEVEX
                if (inRecordData == null)
                {
                   recordData = new VALLEVEX.Data.Report.RecordData();
-                  recordData.SetSourceFileName(fi.FullName);
+                  recordData.SourceFileName = fi.FullName;
                }
                else
                {
@@ -574,12 +555,12 @@ namespace VALLEVEX
             {
                string extension = System.IO.Path.GetExtension(item).ToLower();
 
-               if (FileHelper.IsFileExtension(extension, TordalinRecordInformationReader.FileExtention))
+               if (FileHelper.IsFileExtension(extension, IO.Tordalin.TordalinDataReader.FileExtention))
                {
                   VALLEVEX.Data.Report.RecordData recordData = new VALLEVEX.Data.Report.RecordData();
-                  recordData.SetSourceFileName(item);
+                  recordData.SourceFileName = item;
 
-                  Type currentReaderType = typeof(TordalinRecordInformationReader);
+                  Type currentReaderType = typeof(IO.Tordalin.TordalinDataReader);
 
                   bool downloadResult = DownloadRecord(ref recordData, true, currentReaderType, extension, null, true);
 
@@ -594,7 +575,7 @@ namespace VALLEVEX
                else if (extension == NR_RecorderDataReader.FileExtention)
                {
                   VALLEVEX.Data.Report.RecordData recordData = new VALLEVEX.Data.Report.RecordData();
-                  recordData.SetSourceFileName(item);
+                  recordData.SourceFileName = item;
 
                   Type currentReaderType = typeof(NR_RecorderDataReader);
 
@@ -609,7 +590,7 @@ namespace VALLEVEX
                      LoadRecord(ref recordData, true, extension, deviceTypeLocalizedString, currentReaderType, deviceNameLocalizedString);
                   }
                }
-               else if (FileHelper.IsFileExtension(extension, CT320_Reader.FileExtention))
+               else if (FileHelper.IsFileExtension(extension, DataFileReader.FileExtention))
                {
                   string fileName = ImportDataFile(item);
                   if (String.IsNullOrEmpty(fileName) == false)
@@ -651,7 +632,7 @@ namespace VALLEVEX
 
          DownloadRecordMessageBox downloadRecordMessageBox;
 
-         if (currentReadertype != typeof(TordalinRecordInformationReader) && currentReadertype != typeof(NR_RecorderDataReader))
+         if (currentReadertype != typeof(IO.Tordalin.TordalinDataReader) && currentReadertype != typeof(NR_RecorderDataReader))
          {
             throw new Exception("Неизвестный тип устройства");
          }
@@ -676,7 +657,7 @@ namespace VALLEVEX
          downloadRecordMessageBox.SetOwner(Instance);
 
          bool isRecordSupported = false;
-         if (currentReadertype == typeof(TordalinRecordInformationReader))
+         if (currentReadertype == typeof(IO.Tordalin.TordalinDataReader))
          {
             isRecordSupported = IsEncryptedTordalin(dataReader);
          }
@@ -709,7 +690,7 @@ namespace VALLEVEX
          }
 
          bool isAppropriate = false;
-         if (currentReadertype == typeof(TordalinRecordInformationReader))
+         if (currentReadertype == typeof(IO.Tordalin.TordalinDataReader))
          {
             isAppropriate = downloadRecordMessageBox.IsAppropriateRecords();
          }

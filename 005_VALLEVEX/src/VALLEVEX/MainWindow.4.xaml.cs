@@ -21,13 +21,9 @@ using VALLEVEX.Data.Static;
 using VALLEVEX.Data.Collections;
 using VALLEVEX.Controls.SpinningDialog;
 using System.Drawing.Imaging;
-using VALLEVEX.Controls.Ruler;
-using VALLEVEX.Settings;
 using VALLEVEX.Controls.EcgAnimation;
 using System.Windows.Markup;
 using VALLEVEX.Detection;
-using VALLEVEX.Controls.PercentageBar;
-using VALLEVEX.Controls.FileExplorer;
 using System.Windows.Resources;
 using VALLEVEX.Data.Tools;
 using VALLEVEX.Data.Tools.Undo;
@@ -36,9 +32,7 @@ using System.Windows.Documents.Serialization;
 using System.Windows.Xps;
 using VALLEVEX.Viewers.Reporting;
 using VALLEVEX.Viewers.TemplatesViewer;
-using VALLEVEX.Settings.General;
 using VALLEVEX.Data.Objects;
-using VALLEVEX.Viewers.DataTool;
 using System.Windows.Media.Effects;
 
 namespace VALLEVEX {
@@ -62,7 +56,7 @@ namespace VALLEVEX {
             ResetLayout();
             ClearRecordState();
             graphsHrvView.Clear();
-            ((UndoManager)DataEditingViewer.GetUndoManager()).Clear();
+            UndoManager.Instance.Clear();
             ResetDataTool();
             reportViewer.Clear();
 
@@ -70,7 +64,7 @@ namespace VALLEVEX {
             UpdateUI(ApplicationState.NoFile);
             ResetStatusBar();
             Instance.Yield(1000L);
-            ReleaseUnusedMemory();
+            App.ClearMemory();
 
             App.dataToolIsUsing = false;
             GDTHelper.Initialize();

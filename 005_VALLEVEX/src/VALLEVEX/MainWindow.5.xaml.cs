@@ -96,7 +96,7 @@ namespace VALLEVEX
                 // Stand-alone mode moves the files into the records and doc folders. Other modes
                 // pack or move them into the EMS local path. Failures there are only logged, so
                 // ClearBase still runs.
-                if (App.DBInUse == App.ApplicationMode.StandAlone)
+                if (App.Mode == App.ApplicationMode.StandAlone)
                 {
                     ExportReportFiles(CreateEMSCOMTransferPath());
                 }
@@ -305,7 +305,7 @@ namespace VALLEVEX
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ExportDicomFile(FileInfo file)
         {
-            if (!Data.Static.ProgramData.CurrentSetup.ExportReportFilesEnabled)
+            if (!Data.Static.ProgramData.CurrentSetup.IsExportReportFilesSelected)
             {
                 Trace.WriteLine(Resources2.StringTable.GetString(134958));
                 return;
@@ -397,7 +397,7 @@ namespace VALLEVEX
             // The flag is set before ConfirmSaveChanges so that the confirm path sees the window
             // as closing.
             IsClosing2 = true;
-            ConfirmSaveChanges(false);
+            PrepareAnalysis(false);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

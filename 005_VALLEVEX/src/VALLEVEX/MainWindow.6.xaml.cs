@@ -12,10 +12,10 @@ using VALLEVEX.Data;
 using VALLEVEX.Data.Report;
 using VALLEVEX.Data.Static;
 using VALLEVEX.Data.Tools;
-using VALLEVEX.Controls.SettingsDialog;
 using VALLEVEX.Controls;
 using VALLEVEX.Viewers.AnalyzePropertiesVewer;
 using VALLEVEX.Data.Tools.Undo;
+using VALLEVEX.Analyzes;
 
 namespace VALLEVEX
 {
@@ -42,6 +42,41 @@ namespace VALLEVEX
         }
 
         #endregion
+
+        private static volatile bool isDownloadInProgress;
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void IsDownloadInProgress(bool value)
+        {
+            isDownloadInProgress = value;
+        }
+
+        /// <summary>
+        /// Analyses the range and channels chosen in the analysis properties.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void DoAnalyze()
+        {
+            Analyze(0, false);
+        }
+
+        /// <summary>
+        /// The viewers' name for Yield.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void WaitForUi(long ticks)
+        {
+            Yield(ticks);
+        }
+
+        /// <summary>
+        /// Locks the window behind the please-wait spinner while an edit runs, and unlocks it.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void ToggleNotAvailableState(bool notAvailable)
+        {
+            DecorationPleaseWait(notAvailable);
+        }
 
         #region Event handlers
 
@@ -76,7 +111,7 @@ namespace VALLEVEX
 
             // In strict mode only a non-empty ID counts. Otherwise a non-empty last name is
             // enough, and the ID is ignored.
-            if (ProgramData.CurrentSetup.UseStrictIdsForNewPatietns)
+            if (ProgramData.CurrentSetup.SetFileNameByID)
             {
                 return !string.IsNullOrEmpty(ReportData.CurrentPatient.ID);
             }
@@ -101,7 +136,7 @@ namespace VALLEVEX
             // The message names the same required field that IsPatientIdentified tests: the ID in
             // strict mode, the last name otherwise.
             Controls.DispatherMessageBox.Show(
-                MissedDataString + (ProgramData.CurrentSetup.UseStrictIdsForNewPatietns ? IdString : LastNameString) + Environment.NewLine,
+                MissedDataString + (ProgramData.CurrentSetup.SetFileNameByID ? IdString : LastNameString) + Environment.NewLine,
                 this.Title, MessageBoxButton.OK, MessageBoxImage.Hand);
 
             // The patient tab is selected twice, once through the tab and once through the tab
@@ -292,5 +327,18 @@ namespace VALLEVEX
             UpdateAnalysisControls(false);
         }
         #endregion
+
+        /// <summary>
+        /// The selected events were gathered again (EventViewer): the report, whose event strips
+        /// are the events marked for printing, is built again from them.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void ReloadPlayList(VALLEVEX.Data.Collections.EventCollection selectedEvents)
+        {
+            if (selectedEvents == null)
+                return;
+
+            Instance.reportViewer.BindItems(true);
+        }
     }
 }

@@ -246,7 +246,7 @@ namespace VALLEVEX {
                             // Outside stand-alone mode, the record must be linked to the external
                             // system. Any failure here aborts the whole load through the outer
                             // catch.
-                            if (App.axk != App.ApplicationMode.StandAlone) {
+                            if (App.Mode != App.ApplicationMode.StandAlone) {
                                 try {
                                     // Exactly five command-line tokens are required. Token 2 is
                                     // the data file, and tokens 3 and 4 must parse as unsigned

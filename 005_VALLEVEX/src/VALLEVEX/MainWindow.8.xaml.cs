@@ -26,6 +26,18 @@ namespace VALLEVEX
         {
             internal sealed partial class FieldAccessors
             {
+                /// <summary>The load this worker serves (owner window, file, ON/OFF texts, result).</summary>
+                public ReaderAccessors Window;
+
+                public DataReader Reader;
+
+                /// <summary>The saved session read from the header file.</summary>
+                public VALLEVEX.IO.Serialization.IOData SessionData;
+
+                public bool ShouldLoad;
+
+                public bool IsRefresh;
+
                 [MethodImpl(MethodImplOptions.NoInlining)]
                 internal static System.DateTime ReadDob(
 object a)
@@ -432,6 +444,9 @@ object chunkId)
 
             public string threadName;
 
+            /// <summary>Whether the last load through this object succeeded.</summary>
+            public bool _success;
+
             [MethodImpl(MethodImplOptions.NoInlining)]
             public ReaderAccessors()
             {
@@ -468,7 +483,7 @@ Thread.CurrentThread, threadName);
                     // layout.
                     InitializeFileData(
 Owner.dataReader);
-                    ProgramData.LocalizedChnnelNames.Refresh();
+                    ProgramData.LocalizedChnnelNames.RebuildNames();
                     // Patient and record details entered by the user replace whatever the reader
                     // took from the file.
                     WriteReaderFirstName(
@@ -603,6 +618,7 @@ Owner.backgroundWorker);
                         GC.Collect();
                         ReportData.CurrentStudy.ReportingDepartment = (string)ReadDepartment(ProgramData.CurrentSetup);
                         ReportData.CurrentStudy.ReportingDepartmentAddress = (string)ReadAddress(ProgramData.CurrentSetup);
+                        Nerves.NewFileLoadedTrigger();
                         // Returning here still runs the finally block, so the cleanup and
                         // UnloadRecord happen on success as well.
                         return;
@@ -637,7 +653,7 @@ Owner.backgroundWorker);
                     // whether the load succeeded, failed or was cancelled.
                     Owner.DecorationLoading(false);
                     DisposeComponent(Owner.backgroundWorker);
-                    Owner.ConfirmSaveChanges(false);
+                    Owner.PrepareAnalysis(false);
                     Owner.UnloadRecord();
                 }
             }

@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using VALLEVEX.IO.SCP;
 using ECGalgProc.Detection;
 using System.ComponentModel;
 using ECGalgProc.Detection.Data.Analysis;
@@ -9,29 +8,17 @@ using VALLEVEX.IO.Serialization;
 using System.Windows.Controls.Primitives;
 using VALLEVEX.Controls;
 using System.Diagnostics;
-using ECGalgProc.ECG;
 using VALLEVEX.Data;
-using VALLEVEX.Demo;
 using VALLEVEX.Data.Tools;
 using System.Printing;
 using System.IO;
 using System.Windows.Controls;
 using VALLEVEX.Data.PatientManager;
-using ECGalgProc.ECG.HRV;
-using VALLEVEX.Data.Configuration;
-using ECGalgProc.ECG.BL;
-using LicenceProvider;
 using System.Diagnostics.Eventing;
 using VALLEVEX.Data.Report;
-using NativeInterface.AppInterface.ECG045Native;
-using VALLEVEX.IO.GDT;
 using System.Threading;
 using System.Net.Sockets;
 using System.Collections.Concurrent;
-using PdfSharp.Pdf;
-using PdfSharp.Drawing;
-using NumberToChinesePackage;
-using NHLib.Properties;
 
 namespace VALLEVEX
 {

@@ -345,14 +345,14 @@ namespace VALLEVEX
                 analysisEnd = ReportData.CurrentAnalysisData.EndAnalysisSample;
                 // The mask is a copy, so changes made to the selection during the run do not alter
                 // the channels being analysed. AnalyzedChannels shares the selected array itself.
-                analysisMask = (bool[])ReportData.CurrentAnalysisData.AnalysisSelectedChannels.Clone();
+                analysisMask = ReportData.CurrentAnalysisData.AnalysisSelectedChannels.ToArray();
                 ReportData.CurrentAnalysisData.AnalyzedChannels = ReportData.CurrentAnalysisData.AnalysisSelectedChannels;
             }
 
             ReportData.CurrentAnalysisData.AnalyzedStartSample = ReportData.CurrentAnalysisData.GetAnalysisMinStartPoint();
             ReportData.CurrentAnalysisData.EndAnalysisSample = ReportData.CurrentAnalysisData.EndAnalysisSample;
 
-            string eventsType = ProgramData.CurrentSetup.EventsTypeString;
+            string eventsType = ProgramData.CurrentSetup.GetAlgParametersString();
             VALLEVEX.Detection.ALG._isEventsAutoExclude = ProgramData.CurrentSetup.EventsAutoExclude;
 
             // Get Global noisy
@@ -424,5 +424,75 @@ namespace VALLEVEX
                 }
             }
         }
+
+        #region Call helpers
+
+        // One-line forwarders to framework and model members, as the calls above use them.
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static object tad() { return System.Windows.Input.Cursors.Wait; }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static object tae() { return Brushes.Gray; }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static object tas() { return System.Windows.Input.Cursors.Hand; }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static object tbe() { return FontWeights.Bold; }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static object tbh() { return Brushes.Red; }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static int svc() { return FileData.Channels; }
+
+        /// <summary>
+        /// Detection of the range on the channels: the library is started on them with the mains
+        /// frequency, then the events are calculated and kept.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static void tbj(bool[] channels, uint first, uint last, string eventsType, double mainsFrequency) { VALLEVEX.Detection.ALG.INIT_ALG(channels, first, last, mainsFrequency); VALLEVEX.Detection.ALG.CalculateEvents(true, eventsType); }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static void suy(Stopwatch stopwatch) { stopwatch.Stop(); }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static void suc(string message) { Trace.WriteLine(message); }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static long suj(Stopwatch stopwatch) { return stopwatch.ElapsedMilliseconds; }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static void tbk(Stopwatch stopwatch) { stopwatch.Restart(); }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static void tbq(VALLEVEX.Data.Tools.Undo.UndoManager undoManager) { undoManager.Clear(); }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static void szn() { VALLEVEX.Data.Static.Collections.ClearAll(); }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static void tbr(VALLEVEX.Viewers.TemplatesViewer.TemplatesViewer viewer) { viewer.Clear(); }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static void szo(VALLEVEX.Viewers.HRV.HrvViewer viewer) { viewer.Clear(); }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static void szr(VALLEVEX.Viewers.Reporting.ReportViewer viewer) { viewer.Clear(); }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static void szt() { GC.WaitForPendingFinalizers(); }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static void szs(int generation) { GC.Collect(generation); }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static void tbs(int milliseconds) { System.Threading.Thread.Sleep(milliseconds); }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static string sua(Exception exception) { return exception.ToString(); }
+
+        #endregion
     }
 }

@@ -14,7 +14,6 @@ using VALLEVEX.Data.Report;
 using VALLEVEX.Data.Static;
 using VALLEVEX.Data.Tools;
 using VALLEVEX.IO;
-using VALLEVEX.localization;
 
 namespace VALLEVEX
 {
@@ -38,30 +37,30 @@ namespace VALLEVEX
                 {
                     var workItem = new AnalysisWorkItem();
                     workItem.State = state;
-                    workItem.signalParameters = new SignalParameters(FileData.LeadCount, FileData.ChannelLength, (uint) FileData.ChannelCount,
-                        FileData.LeadPresences, FileData.FBuffer.RecordingDate, FileData.LeadOnOffTimestamps,
+                    workItem.signalParameters = new SignalParameters(FileData.Channels, FileData.ChannelLength, (uint) FileData.Channels,
+                        FileData.ChannelsSource, FileData.BaseDateTime, FileData.LeadOnOffTimestamps,
                         FileData.Range_mV, (uint) FileData.Resolution, new uint[0], (uint) FileData.Subtype);
 
                     // The analysis range runs from sample 0 to ChannelLength - 1, inclusive. All
                     // channel flags start false.
-                    workItem.analysisParameters = new AnalysisParameters(new bool[FileData.ChannelCount], 0,
+                    workItem.analysisParameters = new AnalysisParameters(new bool[FileData.Channels], 0,
                         (uint) FileData.ChannelLength - 1, String.Empty, state.mainsFrequency);
 
                     // One count per channel. Every RunFilterChunk thread must signal exactly once,
                     // even when it fails, or the Wait below blocks forever.
-                    workItem.countdownEvent = new CountdownEvent(FileData.ChannelCount);
+                    workItem.countdownEvent = new CountdownEvent(FileData.Channels);
 
                     // Each channel holds ChannelLength 16-bit samples, so one channel's byte
                     // length is ChannelLength * 2; for 5000 samples the split size is 10000 bytes.
                     // The cast to int overflows for channels longer than int.MaxValue / 2 samples.
                     int dataLength = (int) FileData.ChannelLength*sizeof (short);
 
-                    workItem.filteredSignalFileNames = new string[FileData.ChannelCount];
+                    workItem.filteredSignalFileNames = new string[FileData.Channels];
 
                     FileHelper.SplitFile(FileData.FBuffer.InternalStream, dataLength, out workItem.filteredSignalFileNames);
 
                     workItem.ex = null;
-                    for (int index = 0; index < FileData.ChannelCount; index++)
+                    for (int index = 0; index < FileData.Channels; index++)
                     {
                         var thread = new Thread(workItem.RunFilterChunk);
                         thread.Start(index);
@@ -98,12 +97,29 @@ namespace VALLEVEX
             }
         }
 
+        /// <summary>
+        /// The helper process (analysis_process.exe) filters one channel when it gets this name as
+        /// its mode; the name also begins the shared memory the channel is handed over in.
+        /// </summary>
+        private static readonly string FilterMemoryMappedFileName = f.ResourceTable.ne(2956);
+
+        private const string ApplyFilterExecutableFileName = "analysis_process.exe";
+
+        /// <summary>
+        /// Exit codes of the filter helper.
+        /// </summary>
+        private enum ApplyFilterExitCode
+        {
+            Success = 0,
+            DataRead = 1
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void RunExternalFilterProcess(int fileIndex, FilterOfflineResultsContainer fileContainer)
         {
             try
             {
-                var serialData = WeakObjectUtil.SerializeObjectCustom(fileContainer);
+                var serialData = fileContainer.ToByteArray();
                 var mmfName = FilterMemoryMappedFileName + fileIndex;
 
                 // The mapping's capacity is serialData.Length, but the writer first writes a
@@ -137,9 +153,9 @@ namespace VALLEVEX
 
                     var process = new Process();
                     process.StartInfo = startInfo;
-                    // Output lines go to OnSingleFilterDataReceived through BeginOutputReadLine.
+                    // Output lines go to OnProcessOutputReceived through BeginOutputReadLine.
                     // Standard error and input are redirected but never read here.
-                    process.OutputDataReceived += OnSingleFilterDataReceived;
+                    process.OutputDataReceived += OnProcessOutputReceived;
                     process.Start();
                     process.PriorityClass = ProcessPriorityClass.High;
                     process.EnableRaisingEvents = true;
@@ -226,7 +242,7 @@ namespace VALLEVEX
 
             // Only these two reader types are accepted. Anything else is rejected before any state
             // is reset.
-            if (accessors.dataReaderType != typeof (RecordDataReader) && accessors.dataReaderType != typeof (LegacyRecordDataReader))
+            if (accessors.dataReaderType != typeof (IO.NR_Recorder.Record.NR_RecorderDataReader) && accessors.dataReaderType != typeof (IO.Tordalin.TordalinDataReader))
             {
                 throw new Exception("Unsupported data reader type.");
             }
@@ -315,6 +331,20 @@ namespace VALLEVEX
             FileData.IsInitialized = false;
             backgroundWorker.RunWorkerAsync();
             DecorationLoading(true);
+        }
+
+        /// <summary>
+        /// Completion of a record read by StartRecordLoad: the study, patient and file data are
+        /// taken from the reader as for an imported data file.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void OnReadECGFinished(object sender, RunWorkerCompletedEventArgs e)
+        {
+            var handlers = new FileLoadHandlers();
+            handlers.Owner = this;
+            handlers.localizedON = LocalizationHelper.GetLocalizedValue("STR_ON", "STR_ON");
+            handlers.localizedOFF = LocalizationHelper.GetLocalizedValue("STR_OFF", "STR_OFF");
+            handlers.LoadFileCompleted(sender, e);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -1,7 +1,5 @@
 using DataFiles;
-using EMSDB_dll;
 using QUADEBEX;
-using QuadeLia;
 using VALLEVEX.Controls;
 using VALLEVEX.Controls.SpinningDialog;
 using VALLEVEX.Data.Report;
@@ -11,7 +9,6 @@ using VALLEVEX.IO;
 using VALLEVEX.IO.Tordalin;
 using VALLEVEX.IO.DATRIX;
 using VALLEVEX.IO.NR_Recorder.Record.Section0.Descriptor;
-using VALLEVEX.IO.Test.VX3Plus;
 using VALLEVEX.Test;
 using System;
 using System.Data;
@@ -179,7 +176,7 @@ namespace VALLEVEX
             // file name, and the window goes back to its startup state.
             try
             {
-                reader = new aj.DataFileReader(download.FileName, true);
+                reader = new DataFileReader(download.FileName, true);
             }
             catch (Exception ex)
             {
@@ -272,7 +269,7 @@ namespace VALLEVEX
             download.uniqueExt = DateTime.Now.Ticks.ToString();
 
             string[] nameParts = new string[5];
-            nameParts[0] = record.FileName;
+            nameParts[0] = record.TargetFileName;
             nameParts[1] = StringTable.GetString(6626);
             nameParts[2] = Path.GetFileNameWithoutExtension(reader.FileName);
             nameParts[3] = StringTable.GetString(6626);
@@ -284,19 +281,19 @@ namespace VALLEVEX
             while (File.Exists(Path.Combine(download.savePath, targetName + StringTable.GetString(131112))))
             {
                 download.uniqueExt = DateTime.Now.Ticks.ToString();
-                // Retries build the name from record.FileName, replacing the placeholder with the
+                // Retries build the name from record.TargetFileName, replacing the placeholder with the
                 // new ticks. That gives a different pattern from the first candidate.
-                targetName = record.FileName.Replace(StringTable.GetString(6626), download.uniqueExt);
+                targetName = record.TargetFileName.Replace(StringTable.GetString(6626), download.uniqueExt);
             }
 
-            // The name the user picked is kept before record.FileName is overwritten with the full
+            // The name the user picked is kept before record.TargetFileName is overwritten with the full
             // target path.
-            download.originalTargetFileName = record.FileName;
-            record.FileName = Path.Combine(download.savePath, targetName + StringTable.GetString(131112));
+            download.originalTargetFileName = record.TargetFileName;
+            record.TargetFileName = Path.Combine(download.savePath, targetName + StringTable.GetString(131112));
             download.isVX3Plus = (reader as DatrixReader).DataFormat == VALLEVEX.IO.DATRIX.DataFormat.VX3Plus;
             DecorationPleaseWaitDownloading(true);
             download.downloadOK = false;
-            download._TargetFileName = record.FileName;
+            download._TargetFileName = record.TargetFileName;
             download._SourceFileName = record.SourceFileName;
             BackgroundTaskManager.RunBackgroundTask<Exception>(new Func<Exception>(download.SaveFile), new Action<Exception>(download.OnSaveCompleted));
             while (isBusy)
@@ -372,7 +369,7 @@ namespace VALLEVEX
             bool result = false;
             try
             {
-                result = ConfirmSaveChanges(true);
+                result = PrepareAnalysis(true);
             }
             catch (Exception ex)
             {
@@ -490,14 +487,14 @@ namespace VALLEVEX
                         // The block is released before Import runs, then released again in
                         // finally. ReleaseUnmanagedBlock is called twice when the user picks
                         // files.
-                        ReleaseUnmanagedBlock();
+                        EntryPoint.ReleaseUnmanagedBlock();
                         Import(dialog.FileNames);
                     }
                 }
             }
             finally
             {
-                ReleaseUnmanagedBlock();
+                EntryPoint.ReleaseUnmanagedBlock();
             }
         }
     }

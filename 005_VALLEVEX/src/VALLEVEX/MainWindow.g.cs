@@ -152,7 +152,7 @@ namespace VALLEVEX
 					Thread currentThread = (Thread)GetCurrentThread();
 					currentThread.Name = (string)GetLocalizedText(139204);
 					FileData.IsHeaderFile = false;
-					DataReader dataReader = this.Owner.dataReader = new aj.DataFileReader(fileName, true);
+					DataReader dataReader = this.Owner.dataReader = new DataFileReader(fileName, true);
 					ProgramData.LocalizedChnnelNames.BuildNames(dataReader.Channels);
 					FileData.IniTialize(dataReader);
 				}
@@ -232,6 +232,7 @@ namespace VALLEVEX
 						CollectGarbage();
 						ReportData.CurrentStudy.ReportingDepartment = (string)GetDepartment(ProgramData.CurrentSetup);
 						ReportData.CurrentStudy.ReportingDepartmentAddress = (ProgramData.CurrentSetup).Address;
+						Nerves.NewFileLoadedTrigger();
 						return;
 					}
 					return;
@@ -254,7 +255,7 @@ namespace VALLEVEX
 					GC.Collect();
 					this.Owner.DecorationLoading(false);
 					this.Owner.backgroundWorker.Dispose();
-					this.Owner.ConfirmSaveChanges(false);
+					this.Owner.PrepareAnalysis(false);
 				}
 			}
 

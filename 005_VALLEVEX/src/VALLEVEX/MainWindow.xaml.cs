@@ -1,7 +1,6 @@
 #define TRACE
 
 using System;
-using ECGalg;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data.SqlTypes;
@@ -17,35 +16,25 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Markup;
 using System.Windows.Threading;
-using InTheHand.Net.Sockets;
 using VALLEVEX;
 using VALLEVEX.Controls;
-using VALLEVEX.Controls.AnalyzerScript;
 using VALLEVEX.Controls.SpinningDialog;
 using VALLEVEX.Data;
-using VALLEVEX.Data.Advertising;
 using VALLEVEX.IO;
-using VALLEVEX.PrintReports;
 using VALLEVEX.Properties;
-using VALLEVEX.Tools;
 using VALLEVEX.Viewers;
 using VALLEVEX.Viewers.AnalyzePropertiesVewer;
 using VALLEVEX.Viewers.HRV;
 using VALLEVEX.Viewers.Reporting;
 using VALLEVEX.Viewers.StripViewer;
 using VALLEVEX.Viewers.TemplatesViewer;
-using AMNHECG.EMS.DB.ReportsData;
-using AMNHECG.SystemCommon;
 using ECGalgProc;
-using ReportsData;
-using UsbHid;
 using Application = System.Windows.Application;
 using EventHandler = System.EventHandler;
 using TimeSpan = System.TimeSpan;
 
 namespace VALLEVEX
 {
-    using VALLEVEX.Viewers.VerticalReview;
     using System.Net.Sockets;
     using System.Windows.Automation.Provider;
 

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using DataFiles;
 using VALLEVEX.IO.NR_Recorder.Record;
+using VALLEVEX.IO.Tordalin;
 using Xunit;
 
 namespace VALLEVEX.Tests.IO
@@ -19,6 +20,7 @@ namespace VALLEVEX.Tests.IO
         [Theory]
         [InlineData(typeof(DatrixReader))]
         [InlineData(typeof(NR_RecorderDataReader))]
+        [InlineData(typeof(TordalinDataReader))]
         public void UnknownFile_IsRefused(Type reader)
         {
             string file = RecordFiles.Write(RecordFiles.NewFolder(), "unknown.bin", Enumerable.Range(0, 600).Select(i => (byte)(i * 7)).ToArray());
@@ -28,10 +30,11 @@ namespace VALLEVEX.Tests.IO
         [Theory]
         [InlineData(typeof(DatrixReader))]
         [InlineData(typeof(NR_RecorderDataReader))]
+        [InlineData(typeof(TordalinDataReader))]
         public void TruncatedRecord_IsRefused(Type reader)
         {
             string folder = RecordFiles.NewFolder();
-            string file = reader == typeof(DatrixReader) ? RecordFiles.Vx3Plus(folder) : RecordFiles.Nr(folder);
+            string file = reader == typeof(DatrixReader) ? RecordFiles.Vx3Plus(folder) : reader == typeof(TordalinDataReader) ? RecordFiles.Tordalin(folder, "") : RecordFiles.Nr(folder);
             // For VX3Plus it is the header file that is cut short.
             string cut = reader == typeof(DatrixReader) ? Path.Combine(folder, "66398") : file;
             File.WriteAllBytes(cut, File.ReadAllBytes(cut).Take(40).ToArray());

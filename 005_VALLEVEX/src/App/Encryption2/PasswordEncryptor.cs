@@ -14,6 +14,15 @@ namespace App.Encryption2
     /// </summary>
     class PasswordEncryptor
     {
+        /// <summary>
+        /// Holds the password in encrypted form (EncryptedPassword) with the key in ByteArray.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public PasswordEncryptor(string plainPassword)
+        {
+            Encrypt(plainPassword);
+        }
+
         public string EncryptedPassword
         {
             get { return password; }

@@ -24,5 +24,11 @@ namespace VALLEVEX.Controls
             Code = code;
             Value = value.ToString();
         }
+
+        public CodedPair(String code, double value)
+        {
+            Code = code;
+            Value = value.ToString();
+        }
     }
 }

@@ -22,6 +22,18 @@ namespace VALLEVEX.Controls
 
 		#endregion
 
+		#region Constructor
+
+		/// <summary>
+		/// Constructor.
+		/// </summary>
+		/// <param name="action">Action to run on Execute.</param>
+		public CommandViewModel(Action action)
+		{
+			this.action = action;
+		}
+		#endregion
+
 		#region ICommand Members
 
 		/// <summary>

@@ -168,7 +168,7 @@ namespace VALLEVEX.Controls
         /// default report template defualt summary template path
         /// </summary>
         /// <returns></returns>
-        private string GetDefaultTemplateFullPath()
+        internal string GetDefaultTemplateFullPath()
         {
             StringBuilder templateFullPathConstructor;
 

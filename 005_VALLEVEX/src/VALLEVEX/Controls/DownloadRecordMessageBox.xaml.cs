@@ -131,5 +131,16 @@ namespace VALLEVEX.Controls
         {
             InitializeComponent();
         }
+
+        /// <summary>
+        /// Asks whether the order's patient details or the recorder's are kept; the choice is
+        /// written into recordData.
+        /// </summary>
+        public DownloadRecordMessageBox(ref RecordData recordData, DataReader dataReader)
+            : this()
+        {
+            this.RecordData = recordData;
+            this.dataReader = dataReader;
+        }
     }
 }

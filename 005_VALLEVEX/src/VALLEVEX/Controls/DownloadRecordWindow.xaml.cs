@@ -2,10 +2,10 @@ using System;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
-using VALLEVEX.Controls.Validation;
 using VALLEVEX.Data;
 using VALLEVEX.Data.Report;
 using VALLEVEX.Data.Tools;
+using VALLEVEX.Controls.Validation;
 using Xceed.Wpf.Toolkit;
 
 namespace VALLEVEX.Controls
@@ -32,10 +32,12 @@ namespace VALLEVEX.Controls
     /// <summary>
     ///   Initializes DownloadRecordWindow control
     /// </summary>
-    public DownloadRecordWindow()
+    public DownloadRecordWindow(ref RecordData record, bool identifyById)
     {
-      this.InitializeComponent();
-      // Runs after InitializeComponent, so the bindings declared in XAML exist and their
+      this.record = record;
+      this.identifyById = identifyById;
+      this.DataContext = record;
+      // Runs when InitializeComponent ends, so the bindings declared in XAML exist and their
       // validation rules can be swapped according to identifyById.
       this.Initialized += delegate
                             {
@@ -102,7 +104,7 @@ namespace VALLEVEX.Controls
                               // on OK.
                               this.orderIDTextBox.Text = this.record.Order;
                             };
-    
+      this.InitializeComponent();
     }
 
     /// <summary>

@@ -17,6 +17,10 @@ namespace VALLEVEX.Controls {
         internal System.Windows.Controls.Button btnCancel;
         
         private bool _contentLoaded;
+
+        public DuplicateRecordMessageBox() {
+            this.InitializeComponent();
+        }
         
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void Button_Click(object sender, System.Windows.RoutedEventArgs e) {
@@ -41,9 +45,16 @@ namespace VALLEVEX.Controls {
                 return;
             }
             _contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/VALLEVEX;component/controls/duplicaterecordmessagebox.xaml", System.UriKind.Relative);
+            System.Uri resourceLocater = new System.Uri("/VALLEVEX;component/src/vallevex/controls/duplicaterecordmessagebox.xaml", System.UriKind.Relative);
             
             System.Windows.Application.LoadComponent(this, resourceLocater);
+
+            // The XAML has no x:Class, so its named elements are connected here by name, in the
+            // order of their connection ids.
+            string[] connectedNames = new string[] { "btnOverwrite", "btnDownload", "btnCancel" };
+            for (int i = 0; i < connectedNames.Length; i++) {
+                ((System.Windows.Markup.IComponentConnector)this).Connect(i + 1, this.FindName(connectedNames[i]));
+            }
         }
         
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -135,7 +135,7 @@ namespace VALLEVEX.Controls {
             {
                 Data.Static.ProgramData.CurrentSetup.Physician = this.PhysicianName;
             }
-            this.NewEncryptedPassword = new App.Encryption2.PasswordEncryptor(this.passBoxBlNewPassword.Password).EncryptedPassword;
+            this.NewEncryptedPassword = new global::App.Encryption2.PasswordEncryptor(this.passBoxBlNewPassword.Password).EncryptedPassword;
             this.DialogResult = true;
         }
         
@@ -180,10 +180,10 @@ namespace VALLEVEX.Controls {
         
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private bool IsValidOldPasswordBox() {
-            App.Encryption2.PasswordEncryptor secureString;
+            global::App.Encryption2.PasswordEncryptor secureString;
             if ((Mode == PassworMode.Change))
             {
-                secureString = new App.Encryption2.PasswordEncryptor(this.passBoxBlOldPassword.Password);
+                secureString = new global::App.Encryption2.PasswordEncryptor(this.passBoxBlOldPassword.Password);
                 if ((secureString.EncryptedPassword.Equals(this.OldEncryptedPassword) == false))
                 {
                     this.ErrorMessage = Data.Tools.LocalizationHelper.GetLocalizedValue("ch.belvovex.emssetup.interfacesmemory.str776", "The entered password is incorrect");
@@ -196,8 +196,8 @@ namespace VALLEVEX.Controls {
         
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool IsEmptyPassword(string encodedPassword) {
-            App.Encryption2.PasswordEncryptor secureString;
-            secureString = new App.Encryption2.PasswordEncryptor(string.Empty);
+            global::App.Encryption2.PasswordEncryptor secureString;
+            secureString = new global::App.Encryption2.PasswordEncryptor(string.Empty);
             return secureString.EncryptedPassword.Equals(encodedPassword);
         }
         
@@ -209,9 +209,25 @@ namespace VALLEVEX.Controls {
                 return;
             }
             _contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/VALLEVEX;component/controls/editpasswordwindow.xaml", System.UriKind.Relative);
+            System.Uri resourceLocater = new System.Uri("/VALLEVEX;component/src/vallevex/controls/editpasswordwindow.xaml", System.UriKind.Relative);
             
             System.Windows.Application.LoadComponent(this, resourceLocater);
+
+            // The XAML has no x:Class, so its named elements are connected here by name, in the
+            // order of their connection ids; ids 4, 6 and 8 are the command bindings of the
+            // password boxes, and the window's Loaded handler is attached here too.
+            this.Loaded += new System.Windows.RoutedEventHandler(this.ShaderWindow_Loaded);
+            System.Windows.Markup.IComponentConnector connector = this;
+            connector.Connect(1, this.FindName("rowOldPassword"));
+            connector.Connect(2, this.FindName("txtBlPhysName"));
+            connector.Connect(3, this.FindName("passBoxBlOldPassword"));
+            connector.Connect(4, this.passBoxBlOldPassword.CommandBindings[0]);
+            connector.Connect(5, this.FindName("passBoxBlNewPassword"));
+            connector.Connect(6, this.passBoxBlNewPassword.CommandBindings[0]);
+            connector.Connect(7, this.FindName("passBoxBlConfirmNewPassword"));
+            connector.Connect(8, this.passBoxBlConfirmNewPassword.CommandBindings[0]);
+            connector.Connect(9, this.FindName("CancelButton"));
+            connector.Connect(10, this.FindName("OkButton"));
         }
         
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -7,6 +7,15 @@ namespace VALLEVEX.Controls
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
+        /// Starts on the default folder.
+        /// </summary>
+        public FolderPathSelectorVM(string defaultDirectoryPath)
+        {
+            DefaultDirectoryPath = defaultDirectoryPath;
+            DirtecoryPath = defaultDirectoryPath;
+        }
+
+        /// <summary>
         /// Resets the path to the default, not to the last saved value.
         /// </summary>
         internal void Cancel()
@@ -36,8 +45,7 @@ namespace VALLEVEX.Controls
 
         private string defaultDirectoryPath;
         /// <summary>
-        /// The setter is private and never called in this class, so the default stays null unless
-        /// set inside it.
+        /// The folder given at construction; Cancel returns to it.
         /// </summary>
         public string DefaultDirectoryPath
         {

@@ -4,7 +4,6 @@ namespace VALLEVEX.Controls
     using System.Windows;
     using System.Windows.Controls;
 
-    using QUADEBEX.SharedLibrary.Common;
 
     /// <summary>
     /// HrRangeSlider.xaml에 대한 상호 작용 논리

@@ -18,6 +18,11 @@ namespace VALLEVEX.Controls
         private readonly UIElement m_AdornerElement;
 
         /// <summary>
+        /// Greys out m_AdornerElement while the window is shown.
+        /// </summary>
+        private readonly GreyOutAdorner m_GreyOutAdorner;
+
+        /// <summary>
         /// Initializes a new instance of the <see cref="LoginWindow"/> class.
         /// </summary>
         /// <param name="AdornerElement">The element that is greyed out while the window is shown.</param>
@@ -45,6 +50,10 @@ namespace VALLEVEX.Controls
         /// </summary>
         /// <param name="sender">The sender.</param>
         /// <param name="e">The <see cref="System.Windows.RoutedEventArgs"/> instance containing the event data.</param>
+        private static void PrepareInstance(LoginWindow window)
+        {
+        }
+
         void LoginWindow_Unloaded(object sender, RoutedEventArgs e)
         {
             if (m_AdornerElement != null)

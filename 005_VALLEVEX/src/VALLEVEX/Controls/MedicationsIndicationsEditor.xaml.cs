@@ -51,6 +51,13 @@ namespace VALLEVEX.Controls
             }
         }
 
+        public MedicationsIndicationsEditor(EditMode mode)
+        {
+            InitializeComponent();
+            Mode = mode;
+            itemsList.ItemsSource = _StringCollection;
+        }
+
         private void OnAddClicked(object sender, RoutedEventArgs e)
         {
             string textToAdd;

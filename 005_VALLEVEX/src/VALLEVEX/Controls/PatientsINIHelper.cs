@@ -19,6 +19,11 @@ namespace VALLEVEX.Controls
         /// </summary>
         private string file;
 
+        public PatientsINIHelper(string file)
+        {
+            this.file = file;
+        }
+
         /// <summary>
         /// Loads INI file and parse its content
         /// </summary>

@@ -51,6 +51,12 @@ namespace VALLEVEX.Controls
         #endregion
 
 
+        public PhysicianPropertiesEditor()
+        {
+            InitializeComponent();
+            this.PhysicianText.Text = VALLEVEX.Data.Static.ProgramData.CurrentSetup.Physician;
+        }
+
         private void FriendlyPopup_Opened(object sender, RoutedEventArgs e)
         {
             

@@ -1,6 +1,5 @@
 using VALLEVEX.Data;
 using VALLEVEX.Data.Report;
-using VALLEVEX.Interfaces;
 using VALLEVEX.Controls.PrepareRecorderWindow;
 using VALLEVEX.Data.Static;
 using System;
@@ -17,6 +16,33 @@ namespace VALLEVEX.Controls
         private PatientInformationUC patientInformationUC;
         public bool IsDevicesToBeConnectedFoung { get; private set; } = false;
         private RecordData myRecordData;
+
+        /// <summary>
+        /// The worklist beside the patient form; the form drives the recorder preparation for
+        /// recordData and closes this window with its result.
+        /// </summary>
+        public PrepareRecorderWorklistShaderWindow(bool validateByID, RecordData recordData)
+        {
+            InitializeComponent();
+
+            worklistListView.DataContext = new WoklistItemVM();
+
+            myRecordData = recordData;
+            patientInformationUC = new PatientInformationUC(ref myRecordData, validateByID);
+            patientInformationUC.PrepareRecorderTitleConstructed += OnPrepareRecorderWindowConstructed;
+            patientInformationUC.DialogResultEvent += closeWindow;
+            patientInformationUCDockPanel.Children.Add(patientInformationUC);
+
+            IsDevicesToBeConnectedFoung = patientInformationUC.IsDevicesToBeConnectedFoung;
+        }
+
+        /// <summary>
+        /// True when a recorder to prepare was found.
+        /// </summary>
+        public bool HasRecords
+        {
+            get { return IsDevicesToBeConnectedFoung; }
+        }
 
         /// <summary>
         /// Takes the panel's prepare-recorder title as the window title once the panel reports it

@@ -11,8 +11,7 @@ namespace VALLEVEX.Controls
     public partial class SplashWindow : System.Windows.Window
     {
         /// <summary>
-        /// Seconds the fade-out animation lasts; it is never assigned in this class, so the fade
-        /// runs with a zero duration.
+        /// Seconds the fade-out animation lasts.
         /// </summary>
         private int fadeOutSeconds;
         /// <summary>
@@ -27,6 +26,12 @@ namespace VALLEVEX.Controls
             this.Dispatcher.ShutdownStarted += new System.EventHandler(this.OnDispatcherOnShutdownStarted);
             this.Activated += new System.EventHandler(this.this_Activated);
             return;
+        }
+
+        public SplashWindow(int fadeOutSeconds)
+            : this()
+        {
+            this.fadeOutSeconds = fadeOutSeconds;
         }
 
         private void this_Activated(object sender, System.EventArgs e)

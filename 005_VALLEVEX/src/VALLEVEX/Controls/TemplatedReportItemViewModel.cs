@@ -19,8 +19,19 @@ namespace VALLEVEX.Controls
 			});
 		}
 
+		/// <summary>
+		/// An entry of the report-template field menu: the placeholder text it inserts and the
+		/// pack URI of its icon.
+		/// </summary>
+		public TemplatedReportItemViewModel(string code, string imagePath) : this()
+		{
+			Code = code;
+			ImagePath = imagePath;
+		}
+
 		public string Description { get; set; }
 		public string Code { get; set; }
+		public string ImagePath { get; set; }
 		/// <summary>
 		/// Child items let an entry act as a submenu.
 		/// </summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using EcgReport.Data.Converters;
 using VALLEVEX.Data.Converters;
 using VALLEVEX.Data.Report;
 using VALLEVEX.Data.Static;

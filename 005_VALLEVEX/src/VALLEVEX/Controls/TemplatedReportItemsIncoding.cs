@@ -75,6 +75,12 @@ namespace VALLEVEX.Controls
 			}
 		}
 
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private TemplatedReportItemsIncoding()
+		{
+			this.InitVariables();
+		}
+
 		/// <summary>
 		/// Initiate values in ReportItemsList.
 		/// </summary>

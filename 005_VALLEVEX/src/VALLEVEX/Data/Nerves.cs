@@ -60,6 +60,12 @@ namespace VALLEVEX.Data
             Raise(NewFileLoading, EventArgs.Empty);
         }
 
+        /// <summary>A record was read into FileData and the report; the viewers take its channels.</summary>
+        public static void NewFileLoadedTrigger()
+        {
+            Raise(NewFileLoaded, EventArgs.Empty);
+        }
+
         /// <summary>The analysis finished; with reCalculateEvents the events are stale.</summary>
         public static void FileAnalyzedTrigger(bool reCalculateEvents)
         {

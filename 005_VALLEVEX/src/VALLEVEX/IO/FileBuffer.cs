@@ -28,6 +28,14 @@ namespace VALLEVEX.IO
         }
         bool disposed;
 
+        /// <summary>
+        /// Where the samples start in the buffer file, and whether they are stored inverted; a
+        /// buffer made here holds them from the start, as they are.
+        /// </summary>
+        public uint BufferOffset;
+        public bool InvData;
+        public long BufferStartPosition;
+
         readonly object syncObject = new object();
 
         /// <summary>

@@ -9,6 +9,7 @@ using VALLEVEX.Data.Tools;
 using VALLEVEX.Data.Report;
 using VALLEVEX.IO.Serialization;
 using VALLEVEX.IO.Serialization.DefaultSettings;
+using VALLEVEX.Setup.SetupItems;
 
 namespace VALLEVEX.Setup
 {
@@ -40,6 +41,25 @@ namespace VALLEVEX.Setup
         public static readonly DependencyProperty IsAdminModeProperty = DependencyProperty.Register("IsAdminMode", typeof(bool), typeof(Setup), new PropertyMetadata(false));
 
         #endregion Fields
+
+        public Setup()
+        {
+            InitializeComponent();
+
+            // The pages that exist, under their tree items.
+            contentDictionary.Add(AlgorithmItem, new AlgorithmSetupItem());
+            contentDictionary.Add(SaveItem, new SaveSetupItem());
+
+            // The signal-processing settings as the window opens; Window_Closing compares against
+            // them, with Noise encoded the same way.
+            dirtyEMG = ProgramData.CurrentSetup.EMG;
+            dirtyNoise = ProgramData.CurrentSetup.Noise ? ProgramData.CurrentSetup.Noise60 ? 60 : 50 : 0;
+            dirtyBLF = ProgramData.CurrentSetup.BLF;
+
+            this.Closing += Window_Closing;
+            this.Closed += Window_Closed;
+            Setup.IsOpen = true;
+        }
 
         #region Properties
 

@@ -8,6 +8,13 @@ namespace VALLEVEX.Test
         /// Static, so the typed text outlives the dialog and is shared by every instance.
         /// </summary>
         public static string _alg_params = "";
+
+        public TextInputWindow()
+        {
+            InitializeComponent();
+            // The dialog opens with the text typed last time.
+            txtBox.Text = _alg_params;
+        }
         
         private void Delete(object sender, RoutedEventArgs e)
         {

@@ -147,7 +147,10 @@ namespace VALLEVEX.Viewers
         /// Turns every S beat inside the kept atrial fibrillation episodes into N. Only the first
         /// kept collection of that event type is used.
         /// </summary>
-        public void ChangeGlobalKeptAFIBCollectionEventAnnotations(bool isDoSaveShallBeDone, bool beatDeletedShallBeTriggered = true, bool isAfterMainAnalysysRun=false)
+        /// <param name="isDoCover">Whether an undo snapshot covers the change.</param>
+        /// <param name="isUpdatingMainBtnsDataSource">Whether the beat-deleted trigger refreshes the views.</param>
+        /// <param name="isApplyingChangesComplete">Set by the run that follows the main analysis.</param>
+        public void ChangeGlobalKeptAFIBCollectionEventAnnotations(bool isDoCover, bool isUpdatingMainBtnsDataSource = true, bool isApplyingChangesComplete=false)
         {
             Annotation transFrom = Annotation.S;
             Annotation transTo = Annotation.N;
@@ -180,7 +183,7 @@ namespace VALLEVEX.Viewers
 
             AnnotationTransitionChanger trans = new AnnotationTransitionChanger();
 
-            trans.AnnotationsDoChange(segments, isDoSaveShallBeDone, beatDeletedShallBeTriggered);
+            trans.AnnotationsDoChange(segments, isDoCover, isUpdatingMainBtnsDataSource);
         }
     }
 }

@@ -1,5 +1,6 @@
 using VALLEVEX.Data;
 using VALLEVEX.Data.Objects;
+using Static = VALLEVEX.Data.Static;
 using System.Collections.Generic;
 
 namespace VALLEVEX.Viewers

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using VALLEVEX.Data;
 using VALLEVEX.Data.Objects;
+using Static = VALLEVEX.Data.Static;
 
 namespace VALLEVEX.Viewers
 {

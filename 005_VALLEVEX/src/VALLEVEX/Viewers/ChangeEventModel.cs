@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using VALLEVEX.Data;
-using VALLEVEX.Data.Interfaces;
 using VALLEVEX.Data.Objects;
 using VALLEVEX.Data.Tools.Undo;
 

@@ -8,6 +8,11 @@ namespace VALLEVEX.Viewers
     {
         private VALLEVEX.Data.EventType newEventType;
 
+        public ChangeEventType(VALLEVEX.Data.EventType newEventType)
+        {
+            this.newEventType = newEventType;
+        }
+
         /// <summary>
         /// Replaces each selected event with a user event of newEventType over the same samples.
         /// </summary>

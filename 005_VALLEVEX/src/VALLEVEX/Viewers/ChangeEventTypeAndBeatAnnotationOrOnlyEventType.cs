@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using VALLEVEX.Data;
+using Static = VALLEVEX.Data.Static;
 
 namespace VALLEVEX.Viewers
 {
@@ -47,7 +48,7 @@ namespace VALLEVEX.Viewers
 				{
 					var changeAnn = new ChangeBeatAnnotation(newAnnotation);
 					changeAnn.DoChangeBeatAnnotation(new List<Data.Objects.EventObj>() {evObj}, null,
-						shallChangeNn: false, shallChangeBeatsAnnotation:
+						undoDoSave: false, triggerBeatDeleted:
 						true, shallChangeEventType: shallChangeEventType,
 						isEventNewlyCreated: isEventNewlyCreated);
 					beatAnnotationCahnged = true;

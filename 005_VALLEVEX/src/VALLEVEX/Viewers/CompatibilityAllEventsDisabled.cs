@@ -1,7 +1,7 @@
 namespace VALLEVEX.Viewers
 {
 	/// <summary>
-	/// Adds no members; its table and handlers come from the base.
+	/// The base table as it is: every type disabled.
 	/// </summary>
 	public class CompatibilityAllEventsDisabled : BaseCompatibilityEventType
 	{

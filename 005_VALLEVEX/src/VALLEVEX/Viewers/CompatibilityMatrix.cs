@@ -19,6 +19,14 @@ namespace VALLEVEX.Viewers
             syncRoot = new object();
         }
 
+        private CompatibilityMatrix()
+        {
+            capacity = Enum.GetValues(typeof(EventType)).Length;
+            rows = new Dictionary<EventType, List<AllowableEventType>>();
+            FillRows();
+            FillAllDisabledRow();
+        }
+
         public static CompatibilityMatrix Instance
         {
             get

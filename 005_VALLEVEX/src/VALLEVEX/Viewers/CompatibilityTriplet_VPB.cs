@@ -1,9 +1,13 @@
 namespace VALLEVEX.Viewers
 {
 	/// <summary>
-	/// Adds no members; its table and handlers come from the base.
+	/// Every other type is allowed, with the handler the base assigns to that target type.
 	/// </summary>
 	public class CompatibilityTriplet_VPB : BaseCompatibilityEventType
 	{
+		public CompatibilityTriplet_VPB()
+		{
+			AllowAllExcept(VALLEVEX.Data.EventType.Triplet_VPB);
+		}
 	}
 }

@@ -3,9 +3,13 @@ using VALLEVEX.Data;
 namespace VALLEVEX.Viewers
 {
 	/// <summary>
-	/// Adds no members; its table and handlers come from the base.
+	/// Every other type is allowed, with the handler the base assigns to that target type.
 	/// </summary>
 	public class CompatibilityUnconducted_Pacer : BaseCompatibilityEventType
 	{
+		public CompatibilityUnconducted_Pacer()
+		{
+			AllowAllExcept(VALLEVEX.Data.EventType.Unconducted_Pacer);
+		}
 	}
 }

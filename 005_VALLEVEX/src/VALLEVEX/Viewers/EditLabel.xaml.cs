@@ -11,6 +11,12 @@ namespace VALLEVEX.Viewers
     {
         private string Label;
 
+        public EditLabelWindow(string label)
+        {
+            InitializeComponent();
+            Label = label;
+        }
+
         /// <summary>
         /// Runs on Loaded: puts Label into the text box and focuses it so typing starts at once.
         /// </summary>

@@ -47,7 +47,7 @@ namespace VALLEVEX.Viewers
             // Re-assigning ItemsSource resets the selection, so the index is saved and restored to
             // keep the chosen layout after the display names are re-localised.
             int layoutIndex = layoutCombo.SelectedIndex;
-            layoutCombo.ItemsSource = (EnumToItemsSource(typeof (GraphLayout)) as EnumDisplayer).DisplayNames;
+            layoutCombo.ItemsSource = (EnumToItemsSource(typeof (ViewModes)) as EnumDisplayer).DisplayNames;
             layoutCombo.SelectedIndex = layoutIndex;
 
             if (SelectedEvent == EventType.Max_HR || SelectedEvent == EventType.Min_HR)
@@ -112,7 +112,7 @@ namespace VALLEVEX.Viewers
             // sample; a negative difference (end not found or before start) is clamped to zero on
             // the next line.
             int beatscount = Collections.GlobalBeatsList.IndexOf(endSample) -
-                             Collections.GlobalBeatsList.BeatPositionIndex(startSample);
+                             Collections.GlobalBeatsList.IndexOf(startSample);
             beatscount = beatscount > -1 ? beatscount : 0;
             string durationCaption = LocalizationHelper.GetLocalizedValue("recDuration", "Recording Duration:");
             string averageCaption = LocalizationHelper.GetLocalizedValue("averageHR", "Average HR:");
@@ -150,7 +150,7 @@ namespace VALLEVEX.Viewers
             }
 
             var addEventPopupWindow = new NewEventWindow(newPOIname,
-                                                         IsVisible ? SelectedEvent : EventType.UserDefinednew);
+                                                         IsVisible ? SelectedEvent : EventType.UserDefined);
             addEventPopupWindow.Owner = MainWindow.Instance;
             bool? dialog = addEventPopupWindow.ShowDialog();
             if (!dialog.Value)
@@ -163,7 +163,7 @@ namespace VALLEVEX.Viewers
                 Mouse.OverrideCursor = Cursors.Wait;
                 bool print = addEventPopupWindow.printCheck.IsChecked.Value;
                 string label = addEventPopupWindow.labelTextBox.Text;
-                context.selectedEventType = addEventPopupWindow.SelectedEventType;
+                context.selectedEventType = addEventPopupWindow.SelectedEventTypeValue;
                 bool editorWasOpen = false;
                 Template template = null;
 
@@ -182,11 +182,11 @@ namespace VALLEVEX.Viewers
                     }
                 }
 
-                var newEvent = new EventObj(startSample, endSample, print, label, context.selectedEventType);
+                var newEvent = new EventObj(startSample, endSample, print, label, context.selectedEventType, EventSources.User);
                 Collections.RemoveNoisyRegion(startSample, endSample, false, false,
                                               Collections.NoisyRegionCollectionType.Both);
                 var factory = new CompatibilityEventTypeFactory();
-                var compatibilityType = (BaseCompatibilityEventType) factory.CreateEventType(EventType.UserDefined);
+                var compatibilityType = (BaseCompatibilityEventType) factory.CreateCompatibilityEventType(EventType.UserDefined);
                 List<AllowableEventType> rowElements = compatibilityType.GetRowElements();
                 // First() throws if no allowable row matches the chosen type; the finally block
                 // still restores the available state.
@@ -222,7 +222,7 @@ namespace VALLEVEX.Viewers
 			{
 				CurrentBeatRefSample = GetRefPos((EventObj) previewListBoxV2.SelectedItem);
 			}
-			else if (ShowMode == ShowModes.ShowPage)
+			else if (ShowMode == ShowModes.ShowStart)
 			{
 				CurrentBeatRefSample = GetRefPos((EventObj) previewListBoxV2.SelectedItem);
 			}
@@ -309,7 +309,7 @@ namespace VALLEVEX.Viewers
         {
             if (EventsList.SelectedItems.Count > 0)
             {
-                SelectedEvent = ((EventListView)EventsList.SelectedItem).eventName;
+                SelectedEvent = ((EventListView)EventsList.SelectedItem).EventTypeValue;
                 UpdateConvertButtonVisibility();
             }
         }
@@ -372,7 +372,7 @@ namespace VALLEVEX.Viewers
         private void ReloadAnalysisData()
         {
             LoadAnalysisData(ReportData.CurrentAnalysisData);
-            FillPreviewList(false, ReportData.CurrentAnalysisData.AlgParametersString);
+            VALLEVEX.Detection.ALG.CalculateEvents(false, ReportData.CurrentAnalysisData.AlgParametersString);
             Stopwatch timer = Stopwatch.StartNew();
             LoadHrData(Collections.GlobalHRCollection);
             LoadRrData(Collections.GlobalRRCollection);

@@ -35,7 +35,7 @@ namespace VALLEVEX.Viewers
               if ((SelectedEvt as EventListView).EventTypeValue == eventType2)
               {
                   result = true;
-                  if ((SelectedEvt as EventListView).EventsCount > 0)
+                  if ((SelectedEvt as EventListView).EventsNumber > 0)
                       EventsList.SelectedItem = SelectedEvt;
                   else
                       result = false;
@@ -48,7 +48,7 @@ namespace VALLEVEX.Viewers
               // fall back on the first event type that has occurrences
               foreach (var SelectedEvt in EventsList.Items)
               {
-                  if ((SelectedEvt as EventListView).EventsCount > 0)
+                  if ((SelectedEvt as EventListView).EventsNumber > 0)
                   {
                       EventsList.SelectedItem = SelectedEvt;
                       break;

@@ -1,13 +1,9 @@
 using EventGroups;
 using VALLEVEX.Controls;
-using VALLEVEX.CustomStyles;
 using VALLEVEX.Data;
 using VALLEVEX.Data.Collections;
-using VALLEVEX.Data.Managers;
 using VALLEVEX.Data.Objects;
-using VALLEVEX.Data.Settings;
 using VALLEVEX.Data.Static;
-using VALLEVEX.Extensions;
 using VALLEVEX.Viewers.Graphs;
 using System;
 using System.Collections.Generic;
@@ -102,7 +98,7 @@ namespace VALLEVEX.Viewers
                 {
                     foreach (EventObj listItem in previewListBoxV2.SelectedItems)
                     {
-                        listItem.Selected = true;
+                        listItem.print = true;
 
                         // Events created by the user keep their source. Any other event touched
                         // here is marked as changed in the editor.
@@ -134,9 +130,9 @@ namespace VALLEVEX.Viewers
                 foreach (EventObj item in previewListBoxV2.SelectedItems)
                 {
                     if (SelectedEvent == EventType.Selected)
-                        item.Selected = false;
+                        item.print = false;
                     else
-                        item.Selected = !(item.Selected);
+                        item.print = !(item.print);
 
                     if (item.eventSource != EventSources.User)
                     {
@@ -182,10 +178,10 @@ namespace VALLEVEX.Viewers
                 {
                     // Symptom-button events and the min/max HR and RR events are skipped, so they
                     // are never passed to DeleteEvents from here.
-                    if (selected.eventType == EventType.Symptoms_Button)
+                    if (selected.eventTypeValue == EventType.Symptoms_Button)
                         continue;
 
-                    if (selected.eventType == EventType.Max_HR || selected.eventTypeValue == EventType.Min_RR)
+                    if (selected.eventTypeValue == EventType.Max_HR || selected.eventTypeValue == EventType.Min_RR)
                         continue;
 
                     if (selected.eventTypeValue == EventType.Max_RR || selected.eventTypeValue == EventType.Min_HR)
@@ -382,7 +378,7 @@ namespace VALLEVEX.Viewers
             Nerves.KeepEvents();
             FillPreviewList();
             rrGraph.Refresh();
-            hrGraph.StaticRefresh();
+            hrGraph.Refresh();
         }
         #endregion
 
@@ -391,7 +387,7 @@ namespace VALLEVEX.Viewers
         {
             // Only min/max HR and RR events are swapped. Any other event leaves the Selected
             // collections as they were.
-            if (e.eventType == EventType.Max_HR || e.eventTypeValue == EventType.Max_RR || e.eventType == EventType.Min_HR || e.eventType == EventType.Min_RR)
+            if (e.eventTypeValue == EventType.Max_HR || e.eventTypeValue == EventType.Max_RR || e.eventTypeValue == EventType.Min_HR || e.eventTypeValue == EventType.Min_RR)
             {
                 foreach (EventCollection coll in Collections.GlobalEventCollectionList)
                 {
@@ -401,7 +397,7 @@ namespace VALLEVEX.Viewers
 
                         // Breaks after the first item since no need to continue iterating
                         foreach (EventObj @event in coll)
-                            if (@event.eventTypeValue == e.eventType)
+                            if (@event.eventTypeValue == e.eventTypeValue)
                             {
                                 queryToDelete = @event;
                                 break;
@@ -411,7 +407,7 @@ namespace VALLEVEX.Viewers
                         // only if it is selected.
                         coll.Remove(queryToDelete);
 
-                        if (e.Selected)
+                        if (e.print)
                             coll.Add(e);
                     }
                 }

@@ -4,11 +4,11 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using ErsatzDB.Modules;
 using EventGroups;
 using VALLEVEX.Data;
 using VALLEVEX.Data.Collections;
 using VALLEVEX.Data.Objects;
+using ErsatzDB.Modules;
 using static ErsatzDB.Modules.CommonFunctions;
 using static VALLEVEX.Data.Static.Collections;
 
@@ -90,7 +90,7 @@ namespace VALLEVEX.Viewers
             Nerves.KeepEvents();
             FillPreviewList();
             RefreshRRGraph(rrGraph);
-            hrGraph.ChangeXAxisIntervalToMostRecentSize();
+            hrGraph.Refresh();
         }
 
         private void RebuildMinimumEvents(object sender, RoutedEventArgs e)
@@ -342,17 +342,17 @@ namespace VALLEVEX.Viewers
             // The committed row is always marked for printing before its value is written.
             MarkEventForPrint(eventItem);
             SetEventValue(eventItem, eventCollection.ModifiedValue);
-            UpdateEventCollection(eventCollection);
+            SetModifiedStudyTotal(eventCollection);
         }
 
         private void SetEventValue(EventListView eventItem, int value)
         {
-            eventItem.Value = value;
+            eventItem.EventsNumber = value;
         }
 
         private void MarkEventForPrint(EventListView eventItem)
         {
-            eventItem.Print = true;
+            eventItem.IsModified = true;
         }
 
         private EventListView FindFirstEventOfType(EventType eventType)

@@ -8,11 +8,9 @@ using VALLEVEX.Viewers.Controls;
 using System.Windows;
 using System.Linq;
 using EventGroups;
-using VALLEVEX.CommonEventArgs;
 using VALLEVEX.Controls.SVEEditor;
 using VALLEVEX.Data.Objects;
 using VALLEVEX.Data.Static;
-using VALLEVEX.Data.Tools.NewProtocol;
 using VALLEVEX.Tools;
 namespace VALLEVEX.Viewers
 {
@@ -33,7 +31,7 @@ namespace VALLEVEX.Viewers
             eventsNumberEditor = new ModifyEventsNumber(instanceCount, layoutPassCount, numberStep);
             eventsNumberEditor.EventsNumber = ClickedEventListItem.EventsNumber;
             eventsNumberEditor.EventType = Extensions.GetEventType(ClickedEventListItem);
-            eventsNumberEditor.DialogResult += ModifyNumberOfEventsDialogResult;
+            eventsNumberEditor.DialogResultEvent += ModifyNumberOfEventsDialogResult;
             // The popup is placed at the screen position of the clicked control's parent, so it
             // opens next to the row rather than centred.
             Control parent = (sender as Control).Parent as Control;
@@ -212,13 +210,13 @@ namespace VALLEVEX.Viewers
                     ReportData.CurrentStudy.TotalVPB = valueToSet;
                     break;
                 case EventType.Couplet_VPB:
-                    ReportData.CurrentStudy.TotalVPairEvents = valueToSet;
+                    ReportData.CurrentStudy.TotalCoupletVPB = valueToSet;
                     break;
                 case EventType.Triplet_VPB:
-                    ReportData.CurrentStudy.TotalVTripletEvents = valueToSet;
+                    ReportData.CurrentStudy.TotalTripletVPB = valueToSet;
                     break;
                 case EventType.VPB_Tachycardia:
-                    ReportData.CurrentStudy.TotalVTachycardia = valueToSet;
+                    ReportData.CurrentStudy.TotalVTachicardia = valueToSet;
                     break;
                 case EventType.VPB_Bigeminy:
                     ReportData.CurrentStudy.TotalVBigeminy = valueToSet;
@@ -230,7 +228,7 @@ namespace VALLEVEX.Viewers
                     ReportData.CurrentStudy.TotalSVPairEvents = valueToSet;
                     break;
                 case EventType.SVE:
-                    ReportData.CurrentStudy.TotalSVE = valueToSet;
+                    ReportData.CurrentStudy.TotalSVEBeats = valueToSet;
                     break;
                 case EventType.SVE_Run:
                     ReportData.CurrentStudy.TotalSVERun = valueToSet;

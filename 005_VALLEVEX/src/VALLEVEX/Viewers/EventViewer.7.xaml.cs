@@ -8,7 +8,6 @@ using VALLEVEX.Data.Collections;
 using VALLEVEX.Data.Objects;
 using VALLEVEX.Data.Static;
 using VALLEVEX.Viewers.Graphs;
-using Xceed.Wpf.Toolkit.Core.Converters;
 using WPFLocalizeExtension.Engine;
 using EventGroups;
 
@@ -133,7 +132,7 @@ namespace VALLEVEX.Viewers
 					{
 						// Every selected event's sample range is changed from annotation S to N,
 						// which marks it as a normal beat.
-						annotationTransitions.Add(new AnnotationTransition(selectedEvent.StartSample, selectedEvent.EndSample, Annotation.S, Annotation.N));
+						annotationTransitions.Add(new AnnotationTransition(selectedEvent.startSample, selectedEvent.endSample, Annotation.S, Annotation.N));
 					}
 					var changer = new AnnotationTransitionChanger();
 					changer.AnnotationsDoChange(annotationTransitions, true, true);
@@ -155,7 +154,7 @@ namespace VALLEVEX.Viewers
 
 		private static bool IsAllEventType(EventListView view)
 		{
-			return view.EventType == EventType.All;
+			return view.EventTypeValue == EventType.All;
 		}
 
 		/// <summary>
@@ -163,9 +162,9 @@ namespace VALLEVEX.Viewers
 		/// </summary>
 		private static bool IsPredefinedEventType(EventListView view)
 		{
-			return view.EventType != EventType.All
-				&& view.EventType != EventType.Selected
-				&& !(view.EventType == EventType.UserDefined);
+			return view.EventTypeValue != EventType.All
+				&& view.EventTypeValue != EventType.Selected
+				&& !(view.EventTypeValue == EventType.UserDefined);
 		}
 
 		private static int GetEventsNumber(EventListView view)

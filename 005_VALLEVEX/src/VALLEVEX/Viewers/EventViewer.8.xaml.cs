@@ -4,14 +4,9 @@ using System.Resources;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using Lorvero.IO.Devices;
-using Lorvero.NeuroPrax;
-using VALLEVEX.Communications;
-using NeuroPrax;
 using VALLEVEX;
 using VALLEVEX.Data;
 using VALLEVEX.Data.Collections;
-using VALLEVEX.Data.Devices;
 using VALLEVEX.Data.Objects;
 using EventGroups;
 

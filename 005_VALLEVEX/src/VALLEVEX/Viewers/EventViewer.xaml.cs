@@ -18,23 +18,11 @@ using System.Windows.Threading;
 using VALLEVEX.Data;
 using VALLEVEX.Data.Static;
 using VALLEVEX.Data.Tools;
-using VALLEVEX.Data.Types;
-using VALLEVEX.Data.Types.EMSRecord;
-using VALLEVEX.Data.Types.Shared;
-using VALLEVEX.EMS;
-using VALLEVEX.Editor.Data.Types;
-using VALLEVEX.Generation;
-using VALLEVEX.IFX;
-using VALLEVEX.Lib;
-using VALLEVEX.Viewers.Editing;
-using VALLEVEX.Viewers.Editing.Util;
 using VALLEVEX.Viewers.Graphs;
-using VALLEVEX.Viewers.ImageHandling;
 using VALLEVEX.Viewers.StripViewer;
 using VALLEVEX.IO.Serialization;
 using VALLEVEX.IO;
 using VALLEVEX.IO.Serialization.DefaultSettings;
-using NHFW.EMSMemoryMgr;
 using SmartWeakEvent;
 
 
@@ -134,13 +122,13 @@ namespace VALLEVEX.Viewers {
                             // For HR, the graph positions itself on the extreme value. For RR, the
                             // position comes from the global RR collection through
                             // CurrentBeatRefSample.
-                            instance.hrGraph.ShowMaximum();
+                            instance.hrGraph.MaxHREvent();
                             instance.currentValueTextBlock_.Text = instance.BuildHrValueText();
                             instance.btnSetMaximum.Visibility = Visibility.Visible;
                             instance.btnSetMinimum.Visibility = Visibility.Collapsed;
                         }
                         else {
-                            instance.hrGraph.ShowMinimum();
+                            instance.hrGraph.MinHREvent();
                             instance.currentValueTextBlock_.Text = instance.BuildMinHrValueText();
                             instance.btnSetMaximum.Visibility = Visibility.Collapsed;
                             instance.btnSetMinimum.Visibility = Visibility.Visible;
@@ -334,10 +322,10 @@ namespace VALLEVEX.Viewers {
                     // the catch below handles it.
                     var channelBits = new System.Collections.BitArray(new int[] { parsedInt });
 
-                    var enabledChannels = new List<bool>(this.channelsSelector.Count);
+                    var enabledChannels = new List<bool>(this.channelsSelector.ChannelsList.Count);
                     bool hasEnabledChannel = false;
 
-                    for (int i = 0; i < this.channelsSelector.Count; i++) {
+                    for (int i = 0; i < this.channelsSelector.ChannelsList.Count; i++) {
                         enabledChannels.Add(channelBits[i]);
                         hasEnabledChannel |= channelBits[i];
                     }

@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Data;
 using System.Globalization;
-using EcgReport.Data.Static;
+using VALLEVEX.Data.Static;
 
 namespace EcgReport.Data.Converters
 {

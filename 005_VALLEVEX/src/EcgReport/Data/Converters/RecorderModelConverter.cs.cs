@@ -1,8 +1,7 @@
 using System;
 using System.Windows.Data;
 using System.Globalization;
-using EcgReport.IO.NR_Recorder.Record.Section0;
-using EcgReport.Data.Static;
+using Descriptor = VALLEVEX.IO.NR_Recorder.Record.Section0.Descriptor;
 
 namespace EcgReport.Data.Converters
 {

@@ -1,8 +1,9 @@
 using System;
 using System.Windows.Data;
 using System.Globalization;
-using EcgReport.Data.Tools;
 using EcgReport.Viewers;
+using VALLEVEX.Viewers;
+using VALLEVEX.Data.Tools;
 
 namespace EcgReport.Data.Converters
 {

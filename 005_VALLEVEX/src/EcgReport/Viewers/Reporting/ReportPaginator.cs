@@ -5,10 +5,11 @@ using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Media;
 using EcgReport.Data;
-using EcgReport.Data.Report;
+using VALLEVEX.Data.Tools;
+using VALLEVEX;
+using VALLEVEX.Data;
+using VALLEVEX.Data.Static;
 using System.Windows.Interop;
-using EcgReport.Data.Tools;
-using EcgReport.Data.Static;
 
 namespace EcgReport.Viewers.Reporting
 {
@@ -128,17 +129,17 @@ namespace EcgReport.Viewers.Reporting
         [MethodImpl(MethodImplOptions.NoInlining)]
         public ReportPaginator(FlowDocument document, Definition def, int TotalPages = 0, bool SkipFirstPageHeader = false)
         {
-            sHeaderTitle = (string)EcgReport.Data.Tools.LocalizationHelper.GetLocalizedValue("string-4e537461-20d5-4e58-993b-e0d69750c9d6", "string-07c002e6-191d-493a-b854-961cee68d4c0");
-            sDisclaimerLongString = (string)EcgReport.Data.Tools.LocalizationHelper.GetLocalizedValue("string-a40a359e-038a-487b-8b6c-cf4d47fb6e2e", "string-c3f1d9a5-d44b-4331-9c2e-38948c673cb1");
-            sHeaderSubTitlePatient = (string)EcgReport.Data.Tools.LocalizationHelper.GetLocalizedValue("string-ee0f0296-ea28-4ecd-be7c-8412b5ef2499", "string-7fe2bb89-afda-4e32-8835-22ead53c97dc");
-            sHeaderSubTitleID = (string)EcgReport.Data.Tools.LocalizationHelper.GetLocalizedValue("string-9a8fa119-c254-495e-b082-8eec3948e898", "string-8318ede5-616c-4642-b4df-caec23cc2de0");
-            sHeaderSubTitleAge = (string)EcgReport.Data.Tools.LocalizationHelper.GetLocalizedValue("string-64ac3df7-9e81-4f1b-9ea0-0050defbbb87", "string-d37401dd-371d-482b-bf6c-236be189da07");
-            sHeaderSubTitleSex = (string)EcgReport.Data.Tools.LocalizationHelper.GetLocalizedValue("string-7c33901e-90ff-4b94-b828-e14881d98998", "string-cb7eb92c-12c8-4c93-8d1f-79fac25551f7");
-            sFooterCaption = (string)EcgReport.Data.Tools.LocalizationHelper.GetLocalizedValue("string-15f9b718-b685-4f3f-8932-1f131c5b605b", "string-72c63ccd-f1a6-4e3a-ba13-00a659823e77");
-            sDemoText = (string)EcgReport.Data.Tools.LocalizationHelper.GetLocalizedValue("string-ed8be431-f221-4b30-971b-05828c5eb26a", "string-01e1db70-a127-4a80-9e04-8316e9fac910");
-            sHeaderSubTitleAcquisitionStart = (string)EcgReport.Data.Tools.LocalizationHelper.GetLocalizedValue("string-e3c7fca7-075d-4801-9649-facf79e1a7c2", "string-183504bd-2272-40df-9942-2c93d3ec5475");
-            sHeaderSoftwareVersion = (string)EcgReport.Data.Tools.LocalizationHelper.GetLocalizedValue("string-ff9c5b41-af50-492c-87d7-158001e0aefa", "string-b8e4918a-3c54-468e-b7ae-c5eb1144a753");
-            sHeaderSoftwareUser = (string)EcgReport.Data.Tools.LocalizationHelper.GetLocalizedValue("string-63807f0a-4850-4b7a-afbc-cf26d60580ac", "string-6c8489c9-4bc2-49eb-a85f-e7f73a78a420");
+            sHeaderTitle = (string)LocalizationHelper.GetLocalizedValue("string-4e537461-20d5-4e58-993b-e0d69750c9d6", "string-07c002e6-191d-493a-b854-961cee68d4c0");
+            sDisclaimerLongString = (string)LocalizationHelper.GetLocalizedValue("string-a40a359e-038a-487b-8b6c-cf4d47fb6e2e", "string-c3f1d9a5-d44b-4331-9c2e-38948c673cb1");
+            sHeaderSubTitlePatient = (string)LocalizationHelper.GetLocalizedValue("string-ee0f0296-ea28-4ecd-be7c-8412b5ef2499", "string-7fe2bb89-afda-4e32-8835-22ead53c97dc");
+            sHeaderSubTitleID = (string)LocalizationHelper.GetLocalizedValue("string-9a8fa119-c254-495e-b082-8eec3948e898", "string-8318ede5-616c-4642-b4df-caec23cc2de0");
+            sHeaderSubTitleAge = (string)LocalizationHelper.GetLocalizedValue("string-64ac3df7-9e81-4f1b-9ea0-0050defbbb87", "string-d37401dd-371d-482b-bf6c-236be189da07");
+            sHeaderSubTitleSex = (string)LocalizationHelper.GetLocalizedValue("string-7c33901e-90ff-4b94-b828-e14881d98998", "string-cb7eb92c-12c8-4c93-8d1f-79fac25551f7");
+            sFooterCaption = (string)LocalizationHelper.GetLocalizedValue("string-15f9b718-b685-4f3f-8932-1f131c5b605b", "string-72c63ccd-f1a6-4e3a-ba13-00a659823e77");
+            sDemoText = (string)LocalizationHelper.GetLocalizedValue("string-ed8be431-f221-4b30-971b-05828c5eb26a", "string-01e1db70-a127-4a80-9e04-8316e9fac910");
+            sHeaderSubTitleAcquisitionStart = (string)LocalizationHelper.GetLocalizedValue("string-e3c7fca7-075d-4801-9649-facf79e1a7c2", "string-183504bd-2272-40df-9942-2c93d3ec5475");
+            sHeaderSoftwareVersion = (string)LocalizationHelper.GetLocalizedValue("string-ff9c5b41-af50-492c-87d7-158001e0aefa", "string-b8e4918a-3c54-468e-b7ae-c5eb1144a753");
+            sHeaderSoftwareUser = (string)LocalizationHelper.GetLocalizedValue("string-63807f0a-4850-4b7a-afbc-cf26d60580ac", "string-6c8489c9-4bc2-49eb-a85f-e7f73a78a420");
 
             this.EnumresourceDisplayer = new EnumDisplayer(typeof(Genders));
             oft(this);
@@ -252,7 +253,7 @@ namespace EcgReport.Viewers.Reporting
                 this.sHeaderSubTitleAge,
                 ReportData.CurrentPatient.Age,
                 this.sHeaderSubTitleSex,
-                EnumresourceDisplayer.hmv(genderAttributes)));
+                EnumresourceDisplayer.GetDisplayString(genderAttributes)));
             this.theFormattedHeaderRight = this.GetFormatedText(String.Format(
                 "{0}\r\n{1} {2} {3}\r\n{4}\r\n{5}", 
                 sDisclaimerLongString, 
@@ -330,7 +331,7 @@ namespace EcgReport.Viewers.Reporting
             finally
             {
                 if (context != null)
-                    context.Dispose();
+                    ((IDisposable)context).Dispose();
             }
         }
 

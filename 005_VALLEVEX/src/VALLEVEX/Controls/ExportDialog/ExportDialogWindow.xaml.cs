@@ -31,6 +31,17 @@ namespace VALLEVEX.Controls.ExportDialog
         public static readonly DependencyProperty IsAnyCheckBoxCheckedProperty = DependencyProperty
        .Register("IsAnyCheckBoxChecked", typeof(bool), typeof(ExportDialogWindow), new PropertyMetadata(false));
 
+        /// <summary>
+        /// The formats chosen at the last export are checked again.
+        /// </summary>
+        public ExportDialogWindow()
+        {
+            InitializeComponent();
+            csvCheckBox.IsChecked = ProgramData.CurrentSetup.LastStateExportCSVFile;
+            dataCheckBox.IsChecked = ProgramData.CurrentSetup.LastStateExportDATFile;
+            IsAnyCheckBoxChecked = csvCheckBox.IsChecked.Value || dataCheckBox.IsChecked.Value;
+        }
+
         public string TargetFolder 
         {
             get => (string)GetValue(TargetFolderProperty);

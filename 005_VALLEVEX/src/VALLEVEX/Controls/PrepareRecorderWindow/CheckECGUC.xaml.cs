@@ -185,6 +185,9 @@ namespace VALLEVEX.Controls.PrepareRecorderWindow {
             this.buildLeadsViewer();
         }
 
+        private static void InitializeControl(CheckECGUC control) {
+        }
+
         static CheckECGUC() {
             CheckECGUC.CheckECGUCTitleProperty = DependencyProperty.Register("CheckECGUCTitle", typeof(string), typeof(CheckECGUC), new UIPropertyMetadata());
         }

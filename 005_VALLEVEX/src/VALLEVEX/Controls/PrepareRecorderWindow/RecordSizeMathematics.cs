@@ -28,6 +28,19 @@ namespace VALLEVEX.Controls.PrepareRecorderWindow
 
 		private double tenHertzChannelCount_;
 
+		public RecordSizeMathematics(double recordDurationInDays, double ecgChannelCount, double ecgSamplingFrequency, double ecgSampleBits, double tenBitChannelCount, double twelveBitChannelCount, double burstChannelCount, double eventChannelCount, double tenHertzChannelCount)
+		{
+			recordDurationInDays_ = recordDurationInDays;
+			ecgChannelCount_ = ecgChannelCount;
+			ecgSamplingFrequency_ = ecgSamplingFrequency;
+			ecgSampleBits_ = ecgSampleBits;
+			tenBitChannelCount_ = tenBitChannelCount;
+			twelveBitChannelCount_ = twelveBitChannelCount;
+			burstChannelCount_ = burstChannelCount;
+			eventChannelCount_ = eventChannelCount;
+			tenHertzChannelCount_ = tenHertzChannelCount;
+		}
+
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public double CalculateTotalMaximumSizeOfRecordInMegabytes()
 		{

@@ -1,15 +1,10 @@
 using Microsoft.Win32;
-using VALLEVEX.Extensions;
-using VALLEVEX.GlobalEvent;
 using VALLEVEX.IO.NVECGWrapper;
-using VALLEVEX.IO.NVRecorderWrapper;
-using VALLEVEX.Themes;
 using VALLEVEX.Properties;
 using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using VALLEVEX.IO.BluetoothWrapper;
 using System.Collections.ObjectModel;
 using Xceed.Wpf.Toolkit;
 

@@ -1,8 +1,8 @@
 namespace VALLEVEX.Controls.PrepareRecorderWindow
 {
-    using VALLEVEX.Controls.PrepareRecorderWindow.BluetoothNetworking;
     using VALLEVEX.IO.Tordalin;
     using VALLEVEX.IO.NR_Recorder.Setup;
+    using VALLEVEX.Controls.PrepareRecorderWindow.BluetoothNetworking;
     using System;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;

@@ -3,7 +3,6 @@ using System.Globalization;
 using System.Windows.Data;
 using System.Collections.ObjectModel;
 using System.Windows.Controls;
-using InTheHand.Net.Sockets;
 
 namespace VALLEVEX.Controls.PrepareRecorderWindow
 {

@@ -106,6 +106,38 @@ namespace VALLEVEX.Data.Collections
             return this.IndexOf(new Beat(sample), comparer);
         }
 
+		/// <summary>
+		/// The index of the first beat at or after the sample (Count when there is none).
+		/// </summary>
+		public int BeatPositionIndex(long sample)
+		{
+			int index = this.BinarySearch(new Beat(sample), new BeatStartComparer());
+			return index < 0 ? ~index : index;
+		}
+
+		/// <summary>
+		/// The index of the beat nearest to the sample; -1 for an empty list.
+		/// </summary>
+		public int BinarySearchNearestIndex(long sample)
+		{
+			if (this.Count == 0)
+				return -1;
+			int index = BeatPositionIndex(sample);
+			if (index == this.Count)
+				return index - 1;
+			if (index > 0 && sample - this[index - 1].refSample <= this[index].refSample - sample)
+				return index - 1;
+			return index;
+		}
+
+		/// <summary>
+		/// The index of the beat at or before the sample; -1 when the sample lies before the first beat.
+		/// </summary>
+		public int FindBeatIndex(long sample)
+		{
+			return this.IndexOf(new Beat(sample), new BeatStartComparer());
+		}
+
 		public int IndexOf(Beat beat, IComparer<Beat> comparer)
 		{
 			int index = this.BinarySearch(beat, comparer);

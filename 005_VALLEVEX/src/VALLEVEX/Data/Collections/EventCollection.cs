@@ -45,6 +45,27 @@ namespace VALLEVEX.Data.Collections
         }
 
 
+        /// <summary>
+        /// Drops the events gathered in from other types (an event whose own type is not this
+        /// collection's), keeping the collection's own events.
+        /// </summary>
+        public void ClearUnselected()
+        {
+            RemoveAll(evn => evn.eventTypeValue != eventType);
+        }
+
+        /// <summary>
+        /// The number of global beats inside the events of this collection, each event counted
+        /// from its start to its end sample.
+        /// </summary>
+        public int GetTotalBeatsAmount()
+        {
+            int total = 0;
+            foreach (EventObj evn in this)
+                total += VALLEVEX.Data.Static.Collections.GlobalBeatsList.GetBeatsInRange(evn.startSample, evn.endSample).Count;
+            return total;
+        }
+
         #region ICloneable Members
 
         /// <summary>

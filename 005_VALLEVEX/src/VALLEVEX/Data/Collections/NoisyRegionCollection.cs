@@ -13,6 +13,7 @@ namespace VALLEVEX.Data.Collections
     {
         public NoisyRegionCollection() { }
         public NoisyRegionCollection(int capacity) : base(capacity) { }
+        public NoisyRegionCollection(IEnumerable<NoisyRegion> regions) : base(regions) { }
 
         /// <summary>
         /// Merges the new region with every region it touches or overlaps, so that one region

@@ -98,6 +98,15 @@ namespace VALLEVEX.Data.Collections
             return this[isReverseWay ? Count - 1 - index : index];
         }
 
+        /// <summary>Sample of the next longer (up) or shorter interval from the browse position.</summary>
+        public long NextRR(bool up)
+        {
+            int next = current + (up ? 1 : -1);
+            if (next < 0 || next >= Count)
+                next = current;
+            return Browse(next, true);
+        }
+
         public EventObj GetMaximumRREvent()
         {
             return CreateEvent(maximumSample, EventType.Max_RR);

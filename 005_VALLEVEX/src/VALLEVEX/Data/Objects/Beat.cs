@@ -32,6 +32,11 @@ namespace VALLEVEX.Data.Objects
         [NonSerialized]
         public Template ParentTemplate;
 
+        public long Sample
+        {
+            get { return refSample; }
+        }
+
         public Beat(long refSample)
         {
             this.refSample = refSample;

@@ -164,6 +164,35 @@ namespace VALLEVEX.Data.Objects
 
         #endregion
 
+        /// <summary>Other names the viewers use for the fields above.</summary>
+        public long StartSample
+        {
+            get { return startSample; }
+            set { startSample = value; }
+        }
+
+        public long EndSample
+        {
+            get { return endSample; }
+            set { endSample = value; }
+        }
+
+        public long sample
+        {
+            get { return interesSample; }
+            set { interesSample = value; }
+        }
+
+        public EventType eventType
+        {
+            get { return eventTypeValue; }
+            set { eventTypeValue = value; }
+        }
+
+        /// <summary>Marked in the event list (not saved).</summary>
+        [field: NonSerialized]
+        public bool Selected { get; set; }
+
         #region Constructors
         /// <summary>
         /// Parameterless constructor kept private so Clone can build an empty object and copy every
@@ -196,6 +225,25 @@ namespace VALLEVEX.Data.Objects
             label = Label;
             eventTypeValue = EventTypeValue;
             eventSource = EventSource;
+        }
+        /// <summary>
+        /// Creates an event the user made.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public EventObj(long StartSample, long EndSample, bool Print, string Label, EventType EventTypeValue)
+            : this(StartSample, EndSample, Print, Label, EventTypeValue, EventSources.User)
+        {
+        }
+
+        /// <summary>
+        /// Creates an event with its point of interest and value given.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public EventObj(long StartSample, long EndSample, long InteresSample, double Value, bool Print, string Label, EventType EventTypeValue, EventSources EventSource)
+            : this(StartSample, EndSample, Print, Label, EventTypeValue, EventSource)
+        {
+            interesSample = InteresSample;
+            value = Value;
         }
         #endregion
 

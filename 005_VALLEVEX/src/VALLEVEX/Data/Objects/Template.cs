@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using VALLEVEX.Data.Collections;
 
 namespace VALLEVEX.Data.Objects
@@ -73,6 +74,25 @@ namespace VALLEVEX.Data.Objects
             int index = BEATsList.BinarySearch(beat, new BeatStartComparer());
             BEATsList.Insert(index < 0 ? ~index : index, beat);
             beat.ParentTemplate = this;
+        }
+
+        public int TotalBeats
+        {
+            get { return BeatsNumber; }
+        }
+
+        /// <summary>Takes every beat of the other template into this one.</summary>
+        public void MergeWith(Template other)
+        {
+            foreach (Beat beat in other.BEATsList.ToArray())
+                AddBeat(beat);
+        }
+
+        /// <summary>Drops the given beats from this template.</summary>
+        public void RemoveAll(IEnumerable<Beat> beats)
+        {
+            HashSet<Beat> toRemove = new HashSet<Beat>(beats);
+            BEATsList.RemoveAll(b => toRemove.Contains(b));
         }
 
         public void RemoveBeat(Beat beat)

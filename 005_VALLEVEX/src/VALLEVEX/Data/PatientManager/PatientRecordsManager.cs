@@ -502,6 +502,85 @@ namespace VALLEVEX.Data.PatientManager
         }
 
         /// <summary>
+        /// Finds the record whose study was made from a source recording with the given MD5
+        /// </summary>
+        /// <param name="sourceFileMd5">Md5 hash of the source recording</param>
+        /// <param name="record">Output record</param>
+        /// <returns> Returns true if a matching record was found </returns>
+        public bool TryGetRecordBySourceFileMd5(string sourceFileMd5, out PatientRecord record)
+        {
+            IOTestData hL4TestData;
+            IOData hL4Data;
+            object value;
+            record = null;
+            foreach (KeyValuePair<string, PatientRecord> current in RecordsDictionary)
+            {
+                hL4TestData = SerializationEngine.ReadIOTestData(current.Value.FileName);
+                if (hL4TestData != null)
+                {
+                    hL4Data = new IOData();
+                    hL4Data.studyPropertiesDictionary = hL4TestData.studyPropertiesDictionary;
+                }
+                else
+                {
+                    hL4Data = SerializationEngine.ReadIOData(current.Value.FileName);
+                }
+                if (hL4Data == null || hL4Data.studyPropertiesDictionary == null)
+                {
+                    continue;
+                }
+                if (hL4Data.studyPropertiesDictionary.TryGetValue(SourceFileMD5PropertyKey, out value) && sourceFileMd5.Equals(value as string, StringComparison.InvariantCultureIgnoreCase))
+                {
+                    record = current.Value;
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Key of the source recording's MD5 among the stored study properties
+        /// </summary>
+        private const string SourceFileMD5PropertyKey = "SourceFileMD5";
+
+        /// <summary>
+        /// Finds the record made from the same source recording, before that recording is loaded again
+        /// </summary>
+        public bool TryToPriorityLoadFullPatientRecordFromSource(string sourceFileMd5, out PatientRecord record)
+        {
+            return TryGetRecordBySourceFileMd5(sourceFileMd5, out record);
+        }
+
+        /// <summary>
+        /// Finds the archived record made from the same source recording
+        /// </summary>
+        public bool TryGetRecordFromArchive(string sourceFileMd5, out PatientRecord record)
+        {
+            return TryGetRecordBySourceFileMd5(sourceFileMd5, out record);
+        }
+
+        /// <summary>
+        /// Removes the record a newly loaded recording replaces, with its files (see Delete)
+        /// </summary>
+        public void RemoveRecordAfterSwitch(PatientRecord patientRecord)
+        {
+            if (patientRecord == null)
+            {
+                return;
+            }
+            Delete(patientRecord);
+        }
+
+        /// <summary>
+        /// Adds or updates the record of a study file just saved into the records folder
+        /// </summary>
+        public void SaveRecord(string HL4FileName)
+        {
+            Update(HL4FileName);
+            SaveRecords();
+        }
+
+        /// <summary>
         /// Creates new dictionary with records by scanning all HL4 files in the folder
         /// </summary>
         public void CreateNew(bool fromScratch)

@@ -163,6 +163,28 @@ namespace VALLEVEX.Data.Report
         public static readonly DependencyProperty LastAnalysisVersionProperty = DependencyProperty.Register(
     "LastAnalysisVersion", typeof(string), typeof(AnalysisData), new UIPropertyMetadata(string.Empty));
 
+        //analysis range of the shown analysis results
+        public static readonly DependencyProperty CurentAnalysisSampleProperty =
+            DependencyProperty.Register("CurentAnalysisSample", typeof(uint), typeof(AnalysisData), new UIPropertyMetadata((uint)0));
+        public static readonly DependencyProperty CurentAnalysisEndSampleProperty =
+            DependencyProperty.Register("CurentAnalysisEndSample", typeof(uint), typeof(AnalysisData), new UIPropertyMetadata((uint)0));
+
+        //antialias state when the analysis started and now, and whether they differ
+        public static readonly DependencyProperty AntialiasStartProperty =
+            DependencyProperty.Register("AntialiasStart", typeof(bool), typeof(AnalysisData), new UIPropertyMetadata(false));
+        public static readonly DependencyProperty AntialiasEndProperty =
+            DependencyProperty.Register("AntialiasEnd", typeof(bool), typeof(AnalysisData), new UIPropertyMetadata(false));
+        public static readonly DependencyProperty IsAntialiasChangedProperty =
+            DependencyProperty.Register("IsAntialiasChanged", typeof(bool), typeof(AnalysisData), new UIPropertyMetadata(false));
+
+        //AG state the analysis used and the one chosen now, and whether they differ
+        public static readonly DependencyProperty AGEnabledProperty =
+            DependencyProperty.Register("AGEnabled", typeof(bool), typeof(AnalysisData), new UIPropertyMetadata(false));
+        public static readonly DependencyProperty EnableAGProperty =
+            DependencyProperty.Register("EnableAG", typeof(bool), typeof(AnalysisData), new UIPropertyMetadata(false));
+        public static readonly DependencyProperty IsAGChangedProperty =
+            DependencyProperty.Register("IsAGChanged", typeof(bool), typeof(AnalysisData), new UIPropertyMetadata(false));
+
         #endregion
 
         #region Class constructor
@@ -1140,6 +1162,64 @@ namespace VALLEVEX.Data.Report
         {
             get { return (string)GetValue(LastAnalysisVersionProperty); }
             set { SetValue(LastAnalysisVersionProperty, value); }
+        }
+
+        public uint CurentAnalysisSample
+        {
+            get { return (uint)GetValue(CurentAnalysisSampleProperty); }
+            set { SetValue(CurentAnalysisSampleProperty, value); }
+        }
+        public uint CurentAnalysisEndSample
+        {
+            get { return (uint)GetValue(CurentAnalysisEndSampleProperty); }
+            set { SetValue(CurentAnalysisEndSampleProperty, value); }
+        }
+        public bool AntialiasStart
+        {
+            get { return (bool)GetValue(AntialiasStartProperty); }
+            set { SetValue(AntialiasStartProperty, value); }
+        }
+        public bool AntialiasEnd
+        {
+            get { return (bool)GetValue(AntialiasEndProperty); }
+            set { SetValue(AntialiasEndProperty, value); }
+        }
+        public bool IsAntialiasChanged
+        {
+            get { return (bool)GetValue(IsAntialiasChangedProperty); }
+            set { SetValue(IsAntialiasChangedProperty, value); }
+        }
+        public bool AGEnabled
+        {
+            get { return (bool)GetValue(AGEnabledProperty); }
+            set { SetValue(AGEnabledProperty, value); }
+        }
+        public bool EnableAG
+        {
+            get { return (bool)GetValue(EnableAGProperty); }
+            set { SetValue(EnableAGProperty, value); }
+        }
+        public bool IsAGChanged
+        {
+            get { return (bool)GetValue(IsAGChangedProperty); }
+            set { SetValue(IsAGChangedProperty, value); }
+        }
+
+        /// <summary>
+        /// Last sample of the whole signal, the end the analysis range goes back to on reset.
+        /// </summary>
+        public uint SignalStopSamples
+        {
+            get { return (uint)FileData.ChannelLength - 1; }
+        }
+
+        /// <summary>
+        /// First sample the analysis covers: the analysis start, but not before the start node of
+        /// the recording.
+        /// </summary>
+        public uint GetAnalysisMinStartPoint()
+        {
+            return Math.Max(StartSample, StartAnalysisSample);
         }
 
         #region UI Logic

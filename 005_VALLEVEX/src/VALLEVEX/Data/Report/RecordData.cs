@@ -106,6 +106,32 @@ namespace VALLEVEX.Data.Report
                 }
             }
         }
+        private Genders _optGender;
+        public Genders optGender
+        {
+            get { return _optGender; }
+            set
+            {
+                if (value != _optGender)
+                {
+                    _optGender = value;
+                    NotifyPropertyChanged("optGender");
+                }
+            }
+        }
+        private Int64 _RecordLengthTicks;
+        public Int64 RecordLengthTicks
+        {
+            get { return _RecordLengthTicks; }
+            set
+            {
+                if (value != _RecordLengthTicks)
+                {
+                    _RecordLengthTicks = value;
+                    NotifyPropertyChanged("RecordLengthTicks");
+                }
+            }
+        }
         private DateTime _DOB;
         public DateTime DOB
         {

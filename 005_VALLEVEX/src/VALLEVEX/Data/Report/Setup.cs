@@ -338,6 +338,14 @@ namespace VALLEVEX.Data.Report
             get { return (string)GetValue(SavePathProperty); }
             set { SetValue(SavePathProperty, value); }
         }
+
+        /// <summary>
+        /// The folder of the analysed studies: the data folder.
+        /// </summary>
+        public string RecordsPath
+        {
+            get { return SavePath; }
+        }
         #endregion
 
         #region DocSavePath
@@ -1256,6 +1264,39 @@ namespace VALLEVEX.Data.Report
         {
             get { return (int)GetValue(SVEPrematurityPercentageToProperty); }
             set { SetValue(SVEPrematurityPercentageToProperty, value); }
+        }
+
+        #endregion
+
+        #region MinRunLength
+
+        /// <summary>
+        /// Lowest prematurity (percent) at which the SVE events found after an analysis with manual
+        /// prematurity keep their S beats; the S beats of the events below it become N.
+        /// </summary>
+        public static readonly DependencyProperty MinRunLengthProperty =
+            DependencyProperty.Register("MinRunLength", typeof(int), typeof(Setup), new UIPropertyMetadata(3));
+
+        public int MinRunLength
+        {
+            get { return (int)GetValue(MinRunLengthProperty); }
+            set { SetValue(MinRunLengthProperty, value); }
+        }
+
+        #endregion
+
+        #region LoadECGScpFilterIndex
+
+        /// <summary>
+        /// Filter the open-ECG-file dialog starts with (1-based, as FileDialog.FilterIndex).
+        /// </summary>
+        public static readonly DependencyProperty LoadECGScpFilterIndexProperty =
+            DependencyProperty.Register("LoadECGScpFilterIndex", typeof(int), typeof(Setup), new UIPropertyMetadata(1));
+
+        public int LoadECGScpFilterIndex
+        {
+            get { return (int)GetValue(LoadECGScpFilterIndexProperty); }
+            set { SetValue(LoadECGScpFilterIndexProperty, value); }
         }
 
         #endregion

@@ -67,6 +67,35 @@ namespace VALLEVEX.Data.Report
 
         #endregion
 
+        #region ID
+
+        /// <summary>
+        /// Identifier of the stored patient record of this study; 0 while the study has none.
+        /// </summary>
+        public static readonly DependencyProperty IDProperty =
+            DependencyProperty.Register("ID", typeof(int), typeof(Study), new UIPropertyMetadata(0));
+
+        public int ID
+        {
+            get { return (int)GetValue(IDProperty); }
+            set { SetValue(IDProperty, value); }
+        }
+
+        #endregion
+
+        #region ReportFileName
+
+        public static readonly DependencyProperty ReportFileNameProperty =
+            DependencyProperty.Register("ReportFileName", typeof(string), typeof(Study), new UIPropertyMetadata(string.Empty));
+
+        public string ReportFileName
+        {
+            get { return (string)GetValue(ReportFileNameProperty); }
+            set { SetValue(ReportFileNameProperty, value); }
+        }
+
+        #endregion
+
         #region Status
 
         /// <summary>
@@ -670,6 +699,22 @@ namespace VALLEVEX.Data.Report
             }
         }
 
+
+        #endregion
+
+        #region StudyDurationSec
+
+        /// <summary>
+        /// Seconds from the first to the last beat of the analysis.
+        /// </summary>
+        public static readonly DependencyProperty StudyDurationSecProperty =
+            DependencyProperty.Register("StudyDurationSec", typeof(int), typeof(Study), new UIPropertyMetadata(0));
+
+        public int StudyDurationSec
+        {
+            get { return (int)GetValue(StudyDurationSecProperty); }
+            set { SetValue(StudyDurationSecProperty, value); }
+        }
 
         #endregion
 

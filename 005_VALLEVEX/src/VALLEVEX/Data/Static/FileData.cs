@@ -34,9 +34,22 @@ namespace VALLEVEX.Data.Static
         public static double Range_mV;
         public static int Resolution;
 
+        /// <summary>Lead on/off times and the recorder subtype, where the record gives them.</summary>
+        public static uint[] LeadOnOffTimestamps;
+        public static int Subtype;
+
         public static ushort[] Buffer;
         public static FileBuffer FBuffer;
         public static FileBuffer FilteredFBuffer;
+
+        /// <summary>
+        /// Takes the range and channels an analysis ran on, so the event calculations that follow
+        /// work on the same samples.
+        /// </summary>
+        public static void SetAnalysisRange(bool[] channels, uint first, uint last, double mainsFrequency)
+        {
+            VALLEVEX.Detection.ALG.INIT_ALG(channels, first, last, mainsFrequency);
+        }
 
         public static bool IsStrongFileNameSet
         {

@@ -72,6 +72,28 @@ namespace VALLEVEX.Data.Static
         /// <summary>
         /// This method deletes all data of the currently loaded Setup.
         /// </summary>
+        /// <summary>
+        /// Raised when changed settings are to be applied, so open editors reload what the
+        /// settings point at.
+        /// </summary>
+        public static event EventHandler ApplyingChangesRequested;
+
+        /// <summary>
+        /// The amplitude measurements of the open study; nothing in the program fills them yet, so
+        /// the report menu never waits for a confirmed report because of them.
+        /// </summary>
+        public static class Measurement
+        {
+            public static double[] AmplitudeValues;
+        }
+
+        public static void RequestApplyingChanges()
+        {
+            EventHandler handler = ApplyingChangesRequested;
+            if (handler != null)
+                handler(null, EventArgs.Empty);
+        }
+
         public static void ResetAll()
         {
             ResetDpProperties(CurrentSetup);

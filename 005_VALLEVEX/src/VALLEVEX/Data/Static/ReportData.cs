@@ -104,6 +104,15 @@ namespace VALLEVEX.Data.Static
                 DpObj.ClearValue(Enumerator.Current.Property);
             }
         }
+        /// <summary>
+        /// Recalculates the SVE prematurity of the analysed beats with the setup's manual bounds
+        /// (beats no longer premature enough lose their S label).
+        /// </summary>
+        public static void CalculateEventSVEPremature(AnalysisData analysisData)
+        {
+            new VALLEVEX.Controls.SVEEditor.PrematurityAfterAnalysis().ApplyPrematurityProcess();
+        }
+
         public static void ResetAll()
         {
             // Set before clearing, since the reset itself changes report data.

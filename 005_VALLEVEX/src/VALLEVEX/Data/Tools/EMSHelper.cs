@@ -261,6 +261,20 @@ public static bool InitializePatientAndEMSData(String settingsFile, uint TestID,
             }
         }
 
+        /// <summary>
+        /// Brings the records list of the records tab, the studies of the patients, in step with
+        /// the records folder. Nothing is done before the list is opened.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+public static void UpdateCurrentPatientStudyList()
+        {
+            VALLEVEX.Controls.RecordsListControl recordsList = MainWindow.Instance.RecordsList;
+            if (recordsList != null && recordsList.patientRecordsManager != null)
+            {
+                recordsList.RefreshList();
+            }
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
 private static bool InitDb(out DataBaseClass m_DBClass, DBTYPE dbtype)
         {

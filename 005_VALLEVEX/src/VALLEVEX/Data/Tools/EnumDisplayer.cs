@@ -36,6 +36,17 @@ namespace VALLEVEX.Data.Tools
                 value = found;
         }
 
+        /// <summary>Other names the viewers use for GetDisplayString.</summary>
+        public string GetLocalizedValue(DisplayStringAttribute[] attributes)
+        {
+            return GetDisplayString(attributes);
+        }
+
+        public string hmv(DisplayStringAttribute[] attributes)
+        {
+            return GetDisplayString(attributes);
+        }
+
         public string GetDisplayString(DisplayStringAttribute[] attributes)
         {
             if (attributes == null || attributes.Length == 0)

@@ -761,7 +761,7 @@ namespace VALLEVEX.Data.Tools
                 // alone mode, not demo, setup not open, no file data initialized, and the main
                 // window not closing. The && chain stops at the first false condition, so later
                 // members are not read once an earlier one fails.
-                result = IsAutoImportEnabled(VALLEVEX.Data.Static.ProgramData.CurrentSetup) && App.axk == App.ApplicationMode.StandAlone && !IsDemoMode() && !IsSetupOpen() && !VALLEVEX.Data.Static.FileData.IsInitialized && !MainWindow.Instance.IsClosing;
+                result = IsAutoImportEnabled(VALLEVEX.Data.Static.ProgramData.CurrentSetup) && App.Mode == App.ApplicationMode.StandAlone && !IsDemoMode() && !IsSetupOpen() && !VALLEVEX.Data.Static.FileData.IsInitialized && !MainWindow.Instance.IsClosing;
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]

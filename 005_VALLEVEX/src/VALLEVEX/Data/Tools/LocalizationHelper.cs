@@ -8,6 +8,18 @@ namespace VALLEVEX.Data.Tools
 {
     public class LocalizationHelper
     {
+        /// <summary>The key stands for its own text when the dictionary has none.</summary>
+        public static string GetLocalizedValue(string FullKey)
+        {
+            return GetLocalizedValue(FullKey, FullKey);
+        }
+
+        /// <summary>Text of the application-wide string of that key.</summary>
+        public static string GetGlobalString(string key)
+        {
+            return GetLocalizedValue(key, key);
+        }
+
         public static string GetLocalizedValue(string FullKey, string DefaultValue)
         {
             string value = null;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.InteropServices;
-using NINFileIO;
 
 using System.Windows;
 using System.Windows.Controls;
@@ -132,8 +131,8 @@ namespace VALLEVEX.IO.HLT
         public class CEvent
         {
             public int MeasSave;
-            public byte[] m_pMeas;
-            public byte[] Data;
+            public byte[] m_pMeas = new byte[qrs_struct_bytes_size];
+            public byte[] Data = new byte[2];
             public UInt32 m_Sample;
             public UInt32 m_SampleEnd;
             public UInt32 m_Type;
@@ -143,6 +142,29 @@ namespace VALLEVEX.IO.HLT
             public byte m_bUserAdd_Del;
         };
         public CEvent[] m_eventList;
+
+        /// <summary>
+        /// A Holter file to be read with readFile (header and samples) or readPartial (header).
+        /// The arrays are sized for what read fills: 16 hospital address and 8 phone lines, 3
+        /// signals, 19 rhythm event pairs and 2 sign values.
+        /// </summary>
+        public FileFormatHolter(string fileName)
+            : base(fileName, 0)
+        {
+            m_szSummary = "";
+            m_szReason = "";
+            m_szModel = "";
+            m_szSerial = "";
+            m_szMedication = "";
+            m_szAdditional = "";
+            m_szHospAddr = new string[16];
+            m_szHospPhone = new string[8];
+            m_aSignal = new int[3];
+            m_lpdwSign16 = new int[2];
+            m_lpdwRythmEvent16 = new int[19][];
+            for (int i = 0; i < m_lpdwRythmEvent16.Length; i++)
+                m_lpdwRythmEvent16[i] = new int[2];
+        }
 
         protected override void getDescr()
         {

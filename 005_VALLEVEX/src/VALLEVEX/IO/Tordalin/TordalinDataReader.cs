@@ -11,6 +11,11 @@ namespace VALLEVEX.IO.Tordalin
     [Serializable]
     class TordalinDataReader : DataReader
     {
+        /// <summary>
+        /// Extension of a Tordalin record. A stand-in value: the recorder's own extension must be
+        /// put here.
+        /// </summary>
+        public const string FileExtention = ".ecg";
 
         public bool IsEncrypted = false;
         readonly bool DontUse9Leads = false;
@@ -220,7 +225,7 @@ namespace VALLEVEX.IO.Tordalin
                         pProfileBuffer,
                         bufferSize
                         );
-                    RecorderModel = StringFromNativeUtf8((IntPtr)pProfileBuffer);
+                    RecorderModel = DeviceModel = StringFromNativeUtf8((IntPtr)pProfileBuffer);
                     NativeMethods.ECGLIB_AnnotationStreamReadProfileString(
                         annotationStream,
                         "recorder.serial",

@@ -11,6 +11,14 @@ namespace VALLEVEX.Setup.SetupItems
     {
         bool isRestartRequired;
 
+        public AlgorithmSetupItem()
+        {
+            InitializeComponent();
+            this.Loaded += new RoutedEventHandler(AlgorithmSetupItem_Loaded);
+            // The controls start with the current setup.
+            Cancel();
+        }
+
         /// <summary>
         /// Each sensitivity label takes its text and colour from its annotation, so the labels
         /// match how those beat classes are drawn elsewhere. This runs on every Loaded event.

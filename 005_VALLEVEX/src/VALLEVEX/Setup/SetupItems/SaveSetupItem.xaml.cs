@@ -75,7 +75,7 @@ namespace VALLEVEX.Setup.SetupItems
         {
             // Outside stand-alone mode, the local-path rows are disabled, collapsed to zero
             // height, and their controls are disabled too, so the user cannot edit them.
-            if ( App.applicationMode != App.ApplicationMode.StandAlone )
+            if ( App.Mode != App.ApplicationMode.StandAlone )
             {
                 this.gridRowDataFileLocation.IsEnabled = this.gridRowSetFileNameBy.IsEnabled = this.gridRowReportFilesLocation.IsEnabled = this.gridRowIniFile.IsEnabled = false;
 
@@ -155,7 +155,7 @@ namespace VALLEVEX.Setup.SetupItems
 
             string exceptionString = LocalizationHelper.GetLocalizedValue( "is_not_specified_or_does_not_exist", "is not specified or does not exist" );
 
-            if ( App.applicationMode == App.ApplicationMode.StandAlone )
+            if ( App.Mode == App.ApplicationMode.StandAlone )
             {
                 // Only the folders used in local-file mode are checked. With DALLEDOR selected they
                 // are skipped, and the export folder is still checked below.
@@ -227,7 +227,7 @@ namespace VALLEVEX.Setup.SetupItems
 
                 currentSetup.PatientFileINIFileName = this.validFileNameTextBox.Text;
 
-                if ( App.applicationMode == App.ApplicationMode.StandAlone )
+                if ( App.Mode == App.ApplicationMode.StandAlone )
                 {
                     // The list is rebuilt from the new paths first. ReloadList runs only when
                     // ValidateRecords(false) reports that the rebuilt records are not valid.

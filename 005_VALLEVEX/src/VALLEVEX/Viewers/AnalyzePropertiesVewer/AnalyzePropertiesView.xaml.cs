@@ -4,15 +4,11 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Threading;
-using MetroDatabase;
-using FileFormat;
 using VALLEVEX.Controls;
 using VALLEVEX.Data;
 using VALLEVEX.Data.Static;
 using VALLEVEX.Test;
-using VALLEVEX.TmpControls;
 using QUADEBEX;
-using VALLEVEX.Controls.AlgorithmParameters;
 
 namespace VALLEVEX.Viewers.AnalyzePropertiesVewer
 {

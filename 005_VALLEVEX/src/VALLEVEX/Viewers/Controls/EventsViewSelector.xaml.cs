@@ -195,10 +195,16 @@ namespace VALLEVEX.Viewers.Controls
                 return;
             }
             _contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/VALLEVEX;component/viewers/controls/eventsviewselector.xaml", System.UriKind.Relative);
+            System.Uri resourceLocater = new System.Uri("/VALLEVEX;component/src/vallevex/viewers/controls/eventsviewselector.xaml", System.UriKind.Relative);
 
 #line 1 "..\..\..\Viewers\Controls\EventsViewSelector.xaml"
             System.Windows.Application.LoadComponent(this, resourceLocater);
+            // The XAML has no x:Class, so its named elements are connected here.
+            string[] names = { "SelectorControl", "MainExpander", "InfoTextBlock", "SelectionGrid" };
+            for (int i = 0; i < names.Length; i++)
+            {
+                ((System.Windows.Markup.IComponentConnector)this).Connect(i + 1, FindName(names[i]));
+            }
 
 #line default
 #line hidden

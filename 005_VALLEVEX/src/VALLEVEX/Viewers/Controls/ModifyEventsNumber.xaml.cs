@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using VALLEVEX.Data;
 using VALLEVEX.Data.Tools;
 
 namespace VALLEVEX.Viewers.Controls
@@ -9,6 +10,17 @@ namespace VALLEVEX.Viewers.Controls
     /// </summary>
     public partial class ModifyEventsNumber : UserControl
     {
+        /// <summary>
+        /// The count can be set from minimum to maximum, in steps of increment.
+        /// </summary>
+        public ModifyEventsNumber(int minimum, int maximum, int increment)
+        {
+            InitializeComponent();
+            this.numericUpDownControlEventsAmount.Minimum = minimum;
+            this.numericUpDownControlEventsAmount.Maximum = maximum;
+            this.numericUpDownControlEventsAmount.Increment = increment;
+        }
+
         #region AttributeProperty
         #region AttributeProperty DialogResultEventHandler
         /// <summary>
@@ -73,6 +85,39 @@ namespace VALLEVEX.Viewers.Controls
             }
         }
         #endregion AttributeProperty EventsNumber
+
+        /// <summary>
+        /// The event type whose count is edited; shown through EventDescription.
+        /// </summary>
+        public EventType EventType
+        {
+            get { return this._eventType; }
+            set
+            {
+                this._eventType = value;
+                DisplayStringAttribute[] attributes = (DisplayStringAttribute[])typeof(EventType).GetField(value.ToString())
+                    .GetCustomAttributes(typeof(DisplayStringAttribute), true);
+                this.EventDescription = enumDisplayer.GetDisplayString(attributes) ?? value.ToString();
+            }
+        }
+        private EventType _eventType;
+        private static readonly EnumDisplayer enumDisplayer = new EnumDisplayer(typeof(EventType));
+
+        /// <summary>
+        /// A note under the count (e.g. that it is the original value); shares the error line.
+        /// </summary>
+        public string ModificationLabel
+        {
+            set { this.ErrorDescription = value; }
+        }
+
+        /// <summary>
+        /// The count the user set.
+        /// </summary>
+        public int ModifiedEventsNumber
+        {
+            get { return this.EventsNumber; }
+        }
         #endregion AttributeProperty
 
         #region EventHandling 

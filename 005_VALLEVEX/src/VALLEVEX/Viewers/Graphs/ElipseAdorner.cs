@@ -14,6 +14,15 @@ namespace VALLEVEX.Viewers.Graphs
         {
         }
 
+        /// <summary>A segment from start to end with a circle at each end.</summary>
+        public ElipseAdorner(UIElement adornedElement, Point startPoint, Point endPoint)
+            : base(adornedElement)
+        {
+            this.startPoint = startPoint;
+            this.endPoint = endPoint;
+            IsHitTestVisible = false;
+        }
+
         protected override void OnRender(DrawingContext drawingContext)
         {
             // Points above the top edge are clamped to Y = 0 so the segment and its end circles

@@ -26,6 +26,13 @@ namespace VALLEVEX.Viewers.Graphs
         {
         }
 
+        public MarkerAdorner(UIElement adornedElement, double x)
+            : base(adornedElement)
+        {
+            X = x;
+            IsHitTestVisible = false;
+        }
+
         public double X
         {
             get { return (double)GetValue(XProperty); }

@@ -276,7 +276,7 @@ namespace VALLEVEX.Viewers.HRV
             int gridLineStep = 1;
             using (Bitmap block = new Bitmap(columns * gridLineStep, rows * gridLineStep))
             {
-                using (Graphics b = Graphics.FromImage(block))
+                using (System.Drawing.Graphics b = System.Drawing.Graphics.FromImage(block))
                 {
                     for (i = 0; i < columns; ++i)
                     {

@@ -14,6 +14,17 @@ namespace VALLEVEX.Viewers.PageView
 		private List<EventType> eventTypes;
 		private static EnumDisplayer enumDisplayer;
 
+		/// <summary>
+		/// infoMessage is shown above the label box; selectedEventType is preselected in the list.
+		/// </summary>
+		public NewEventWindow(string infoMessage, EventType selectedEventType)
+		{
+			InitializeComponent();
+			this.infoMessage = infoMessage;
+			eventTypes = new List<EventType>();
+			SelectedEventTypeValue = selectedEventType;
+		}
+
 		public EventType SelectedEventTypeValue
 		{
 			[MethodImpl(MethodImplOptions.NoInlining)]

@@ -8,6 +8,12 @@ namespace VALLEVEX.Viewers.PageView
 {
 	public class PageNavigation
 	{
+		public PageNavigation(WicEcgItem wic)
+		{
+			this._wic = wic;
+			Nerves.NewFileLoaded += this.OnNewFileLoaded;
+		}
+
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void OnNewFileLoaded(object sender, EventArgs e)
 		{

@@ -10,7 +10,6 @@ using VALLEVEX.Data;
 using VALLEVEX.Data.Report;
 using VALLEVEX.Data.Static;
 using VALLEVEX.Data.Tools;
-using VALLEVEX.InitBasics;
 using Color = System.Windows.Media.Color;
 using FontFamily = System.Windows.Media.FontFamily;
 using MatrixTransform = System.Windows.Media.MatrixTransform;
@@ -77,6 +76,42 @@ namespace VALLEVEX.Viewers.Reporting
         private string ofLabel;
         private EnumDisplayer enumDisplayer;
 
+        /// <summary>
+        /// Wraps paginator with a header (patient, print and recording dates) and a footer (page
+        /// number, program and version) on pages of pageSize with 10 mm margins; the wrapped
+        /// content is laid out in the area between them. A stand-alone page shows the patient
+        /// details on every page.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public DocumentPaginatorWrapper(DocumentPaginator paginator, Size pageSize, Typeface typeface, double fontSize, bool isStandAlonePage)
+        {
+            wrapper = paginator;
+            typeFace = typeface;
+            emSize = fontSize;
+            IsStandAlonePage = isStandAlonePage;
+
+            marginBorder = new Thickness(37.8);
+            pageRect = new Rect(marginBorder.Left, marginBorder.Top,
+                pageSize.Width - (marginBorder.Left + marginBorder.Right), pageSize.Height - (marginBorder.Top + marginBorder.Bottom));
+            footerHeight = emSize;
+            usableHeight = emSize;
+
+            nameLabel = Strings.LabelName;
+            idLabel = Strings.LabelID;
+            ageLabel = Strings.LabelAge;
+            genderLabel = Strings.LabelGender;
+            printDateLabel = Strings.LabelPrintDate;
+            recordDateLabel = Strings.LabelRecordDate;
+            pageLabel = Strings.LabelPage;
+            ofLabel = Strings.LabelOf;
+            programName = typeof(DocumentPaginatorWrapper).Assembly.GetName().Name;
+            demoText = Strings.NoPrint;
+            leftFooterText = string.Empty;
+            enumDisplayer = new EnumDisplayer(typeof(Genders));
+
+            wrapper.PageSize = pageSize;
+        }
+
         #region Headers/Footers
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -92,7 +127,7 @@ namespace VALLEVEX.Viewers.Reporting
                 // Gender text comes from the DisplayStringAttribute on the matching Genders field
                 // and is passed through the localizer.
                 var descriptions = (DisplayStringAttribute[])typeof(Genders).GetField(gender.ToString()).GetCustomAttributes(typeof(DisplayStringAttribute), true);
-                var genderString = enumDisplayer.GetLocalizedValue(descriptions);
+                var genderString = enumDisplayer.GetDisplayString(descriptions);
 
                 // Placeholders are used out of order so gender ({7}: {8}) comes before age ({5}:
                 // {6}).
@@ -233,7 +268,7 @@ namespace VALLEVEX.Viewers.Reporting
             if (MainWindow.Demo)
             {
                 //ALL PHOTOS WATERMARK
-                containerVisual.Children.Add(CreateDemoVisualExp(wrapper.PageSize.Width, wrapper.PageSize.Height, Locale.NoPrint));
+                containerVisual.Children.Add(CreateDemoVisualExp(wrapper.PageSize.Width, wrapper.PageSize.Height, Strings.NoPrint));
             }
 
             // Add the wrapping visual

@@ -14,14 +14,11 @@ using System.Windows.Xps.Packaging;
 using System.Windows.Markup;
 using System.Printing;
 using VALLEVEX.IO;
-using VALLEVEX.Data.Enums;
 using VALLEVEX.Data.Static;
 using VALLEVEX.Controls;
 using VALLEVEX.Data.Report;
 using VALLEVEX.Data.Tools;
-using VALLEVEX.Viewers.Reporting.Class;
 using System.Runtime.CompilerServices;
-using VALLEVEX.Viewers.Reporting.Structures;
 using Rendering;
 using EcgStrip;
 
@@ -205,7 +202,7 @@ namespace VALLEVEX.Viewers.Reporting
       catch (Exception exc)
       {
         // Printing errors are shown to the user instead of being propagated.
-        Controls.DispatherMessageBox.Show(exc.Message, exc.Source, MessageBoxButton.OK, MessageBoxImage.Hand);
+        VALLEVEX.Controls.DispatherMessageBox.Show(exc.Message, exc.Source, MessageBoxButton.OK, MessageBoxImage.Hand);
       }
     }
 

@@ -124,7 +124,7 @@ void ShowProgress(string text, bool openCancelWindow = false)
                     return;
                 }
 
-                if (App.axk == App.ApplicationMode.StandAlone &&
+                if (App.Mode == App.ApplicationMode.StandAlone &&
                     !string.IsNullOrEmpty((string)GetPhysicianEncryptedPassword(ProgramData.CurrentSetup)))
                 {
                     CheckPasswordWindow dlgProtected = new CheckPasswordWindow();
@@ -285,7 +285,7 @@ void ShowProgress(string text, bool openCancelWindow = false)
 
                 string serviceLocale = LocalizationHelper.GetLocalizedValue((string)GetResourceName(113722), (string)GetResourceName(113846));
                 document.Info.Title = serviceLocale;
-                document.Info.Producer = (string)GetResourceName(10000);
+                document.Info.Elements.SetString("/Producer", (string)GetResourceName(10000));
                 document.Info.Creator = (string)GetResourceName(113862);
 
                 document.Save(noteFileName);
@@ -417,23 +417,6 @@ void ShowProgress(string text, bool openCancelWindow = false)
 
         #endregion
 
-        #region IComponentConnector Members
-
-        /// <summary>
-        /// InitializeComponent
-        /// </summary>
-        [System.Diagnostics.DebuggerNonUserCode()]
-        [System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-            if (contentLoaded) {
-                return;
-            }
-                contentLoaded = true; 
-                Uri resourceLocater = new Uri("/VALLEVEX;component/viewers/reporting/reportviewer.xaml", UriKind.Relative);
-            Application.LoadComponent(this, resourceLocater);
-        }
-        #endregion
 
 
     }

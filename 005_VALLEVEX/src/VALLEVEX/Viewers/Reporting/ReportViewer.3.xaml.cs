@@ -13,8 +13,6 @@ namespace VALLEVEX.Viewers.Reporting
     using System.Windows.Xps;
     using System.Windows.Documents;
     using System.Printing;
-    using Data.Nerves_Classes;
-    using VALLEVEX.Pdfer;
     using System.Threading;
     using System.IO;
     using System.IO.Packaging;
@@ -22,7 +20,6 @@ namespace VALLEVEX.Viewers.Reporting
     using VALLEVEX.Data.Report;
     using Data.Static;
     using System.Diagnostics;
-    using VALLEVEX.Globals;
 
     public partial class ReportViewer : UserControl
     {

@@ -6,8 +6,6 @@ namespace VALLEVEX.Viewers.Reporting
     using VALLEVEX.Data.Static;
     using VALLEVEX.Data.Tools;
     using VALLEVEX.Detection;
-    using PdfSharp.Pdf;
-    using PdfSharp.Pdf.IO;
     using System;
     using System.Diagnostics;
     using System.IO;
@@ -20,6 +18,8 @@ namespace VALLEVEX.Viewers.Reporting
     using System.Windows.Input;
     using System.Windows.Threading;
     using System.Windows.Xps.Packaging;
+    using PdfSharp.Pdf;
+    using PdfSharp.Pdf.IO;
 
     /// <summary>
     /// Interaction logic for ReportViewer.xaml

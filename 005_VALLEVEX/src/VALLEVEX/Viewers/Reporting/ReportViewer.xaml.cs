@@ -7,7 +7,6 @@ using System.Windows.Documents;
 using System.Windows.Threading;
 using System.Windows.Xps;
 using System.Windows.Xps.Packaging;
-using VALLEVEX.Viewers.Holter;
 using VALLEVEX.Data.Tools;
 using System.IO;
 using System.Printing;
@@ -15,8 +14,9 @@ using System.Reflection;
 using VALLEVEX.Controls;
 using System.Text;
 using VALLEVEX.Data.Static;
-using VALLEVEX.Data.BaseClasses;
-using VALLEVEX.Controls.NonTopMostPopup;
+using System.Linq;
+using System.Windows.Markup;
+using EcgReport.Viewers.Reporting;
 
 
 namespace VALLEVEX.Viewers.Reporting
@@ -190,18 +190,18 @@ namespace VALLEVEX.Viewers.Reporting
 
 
 		public static readonly DependencyProperty PrintProgressPrecentProperty = DependencyProperty.Register("PrintProgressPrecent", typeof(int), typeof(ReportViewer), new FrameworkPropertyMetadata(0, FrameworkPropertyMetadataOptions.AffectsRender));
-		public static readonly DependencyProperty PrintFormatProperty = DependencyProperty.Register("PrintFormat", typeof(PrintFormats), typeof(ReportViewer), new PropertyMetadata(OnPrintFormatChanged));
+		public static readonly DependencyProperty PrintFormatProperty = DependencyProperty.Register("PrintFormat", typeof(PrintFormats), typeof(ReportViewer), new PropertyMetadata(PrintFormats.min60, OnPrintFormatChanged));
 
-		public static readonly DependencyProperty ShowSummaryProperty = DependencyProperty.Register("ShowSummary", typeof(bool), typeof(ReportViewer), new PropertyMetadata(OnDependencyPropertiesChange));
-		public static readonly DependencyProperty ShowEventsProperty = DependencyProperty.Register("ShowEvents", typeof(bool), typeof(ReportViewer), new PropertyMetadata(OnDependencyPropertiesChange));
-		public static readonly DependencyProperty ShowTabularEventsProperty = DependencyProperty.Register("ShowTabularEvents", typeof(bool), typeof(ReportViewer), new PropertyMetadata(OnDependencyPropertiesChange));
+		public static readonly DependencyProperty ShowSummaryProperty = DependencyProperty.Register("ShowSummary", typeof(bool), typeof(ReportViewer), new PropertyMetadata(true, OnDependencyPropertiesChange));
+		public static readonly DependencyProperty ShowEventsProperty = DependencyProperty.Register("ShowEvents", typeof(bool), typeof(ReportViewer), new PropertyMetadata(true, OnDependencyPropertiesChange));
+		public static readonly DependencyProperty ShowTabularEventsProperty = DependencyProperty.Register("ShowTabularEvents", typeof(bool), typeof(ReportViewer), new PropertyMetadata(true, OnDependencyPropertiesChange));
 		public static readonly DependencyProperty ShowFullDisclosureProperty = DependencyProperty.Register("ShowFullDisclosure", typeof(bool), typeof(ReportViewer), new PropertyMetadata(OnDependencyPropertiesChange));
 		public static readonly DependencyProperty ShowHRVProperty = DependencyProperty.Register("ShowHRV", typeof(bool), typeof(ReportViewer), new PropertyMetadata(OnDependencyPropertiesChange));
 		public static readonly DependencyProperty ShowQTProperty = DependencyProperty.Register("ShowQT", typeof(bool), typeof(ReportViewer), new PropertyMetadata(OnDependencyPropertiesChange));
 		public static readonly DependencyProperty ShowQTcProperty = DependencyProperty.Register("ShowQTc", typeof(bool), typeof(ReportViewer), new PropertyMetadata(OnDependencyPropertiesChange));
 		public static readonly DependencyProperty ShowSTProperty = DependencyProperty.Register("ShowST", typeof(bool), typeof(ReportViewer), new PropertyMetadata(OnDependencyPropertiesChange));
 
-		public static readonly DependencyProperty FullDisclosureGainProperty = DependencyProperty.Register("FullDisclosureGain", typeof(double), typeof(ReportViewer), new PropertyMetadata(OnFullDisclosureGainChange));
+		public static readonly DependencyProperty FullDisclosureGainProperty = DependencyProperty.Register("FullDisclosureGain", typeof(double), typeof(ReportViewer), new PropertyMetadata(1.25, OnFullDisclosureGainChange));
 		public static readonly DependencyProperty FDChannelsProperty = DependencyProperty.Register("FDChannels", typeof(List<bool>), typeof(ReportViewer), new PropertyMetadata(OnDependencyPropertiesChange));
 		public static readonly DependencyProperty SummaryConfigurationSelectionProperty = DependencyProperty.Register("SummaryConfigurationSelection", typeof(SummaryReportConfigurationTypes), typeof(ReportViewer), new PropertyMetadata(OnDependencyPropertiesChange));
 
@@ -345,7 +345,7 @@ namespace VALLEVEX.Viewers.Reporting
 
 			// Toggle-button uncheck prevention is suspended while the report is prepared and the
 			// buttons are first registered, and resumed before the group is reset.
-			toggleUncheckPreventer.Suspend();
+			toggleUncheckPreventer.DisableRestore();
 
 			PrepareReport();
 
@@ -357,7 +357,7 @@ namespace VALLEVEX.Viewers.Reporting
 				isAnalysisLoaded = true;
 			}
 
-			toggleUncheckPreventer.Resume();
+			toggleUncheckPreventer.EnableRestore();
 			ResetToggleGroup();
 
 			Trace.WriteLine("ReportViewer GenerateReport: elapsed " + s.Elapsed.ToString());
@@ -368,7 +368,7 @@ namespace VALLEVEX.Viewers.Reporting
 			// the work starts.
 			if (IsSummaryReportTemplateShouldBeRefreshedAfterAnalysis)
 			{
-				VALLEVEX.Controls.LoadingShader.Open(MainWindow.PleaseWaitShader, true);
+				MainWindow.PleaseWaitShader.Show = true;
 
 				DispatcherTimer timer = new DispatcherTimer(DispatcherPriority.ContextIdle);
 				timer.Interval = new TimeSpan(0, 0, 0, 0, 100);
@@ -410,7 +410,7 @@ namespace VALLEVEX.Viewers.Reporting
 
 			// For recordings longer than a week, HRV, QT and QTc are disabled. Otherwise only HRV
 			// is re-enabled, so QT and QTc stay in whatever enabled state they already had.
-			if (VALLEVEX.Data.Static.ReportData.CurrentAnalysisData.IsRecordTimeOverWeek)
+			if (VALLEVEX.Data.Static.ReportData.CurrentAnalysisData.IsRecordTimeMoreThanWeek())
 			{
 				chkHRV.IsEnabled = false;
 				chkQT.IsEnabled = false;
@@ -434,6 +434,306 @@ namespace VALLEVEX.Viewers.Reporting
 			FullDisclosureGain = (double)(CBoxGainSelector.SelectedItem as ComboBoxItem).Tag;
 		}
 
+
+		#region Construction
+
+		static ReportViewer()
+		{
+			// One temp path per AppDomain: every ReportViewer writes its preview there, and the
+			// PDF export and printing read it from there.
+			GeneratedReportPath = VALLEVEX.IO.FileHelper.GetTempFullFileName();
+		}
+
+		public ReportViewer()
+		{
+			InitializeComponent();
+
+			printDocument = new PrintDocumentXPS();
+			toggleUncheckPreventer = new AllToggleButtonsUncheckPreventer();
+			IsSummaryReportFirstTimeLoaded = true;
+
+			ReportFileManger.TemplatesAmountReduced += ClearSummaryReportTemplate;
+			ReportFileManger.TemplatesAmountIncreased += LoadSummaryReportTemplate;
+		}
+
+		#endregion
+
+		/// <summary>
+		/// Any change of a report section or setting invalidates the current preview, as a print
+		/// format change does.
+		/// </summary>
+		static void OnDependencyPropertiesChange(DependencyObject obj, DependencyPropertyChangedEventArgs e)
+		{
+			ReportViewer repViwe = obj as ReportViewer;
+
+			repViwe.IsEditedFlag = true;
+			repViwe.documentViewer.Document = null;
+			VALLEVEX.Data.Nerves.IsReportConfirmedInSession = false;
+			repViwe.ClearMemory();
+		}
+
+		static void OnFullDisclosureGainChange(DependencyObject obj, DependencyPropertyChangedEventArgs e)
+		{
+			OnDependencyPropertiesChange(obj, e);
+		}
+
+		void ClearMemory()
+		{
+			documentViewer.Document = null;
+
+			if (xpsDocument != null)
+			{
+				xpsDocument.Close();
+				xpsDocument = null;
+			}
+
+			// Finalizers run after the collection, so memory released only by finalizers is freed
+			// before the call returns.
+			System.GC.Collect();
+			System.GC.WaitForPendingFinalizers();
+		}
+
+		public void Clear()
+		{
+			ClearMemory();
+			IsSummaryReportFirstTimeLoaded = true;
+		}
+
+		void ShowProgressIndeterminate()
+		{
+			decorationProgressBar.IsIndeterminate = true;
+		}
+
+		void ResetProgressBar()
+		{
+			decorationProgressBar.IsIndeterminate = false;
+		}
+
+		void OnRefreshTimerTick(object sender, EventArgs e)
+		{
+			try
+			{
+				(sender as DispatcherTimer).Stop();
+
+				CalculateEventsReloadSummarySaveCurrentStudy();
+				IsSummaryReportTemplateShouldBeRefreshedAfterAnalysis = false;
+				IsEditedFlag = false;
+			}
+			finally
+			{
+				// The shader is hidden even when the refresh fails.
+				MainWindow.PleaseWaitShader.Show = false;
+			}
+		}
+
+		/// <summary>
+		/// Runs the pending event and HRV calculations before the summary is refreshed.
+		/// </summary>
+		void CalculateEvents()
+		{
+			AnalysisRunner runner = new AnalysisRunner();
+			runner.Viewer = this;
+			runner.algParameters = VALLEVEX.Data.Static.ReportData.CurrentAnalysisData.AlgParametersString;
+			runner.RunAnalysis();
+		}
+
+		void RefreshSummaryReportTemplateEditor()
+		{
+			summaryReportTemplateEditor.ReloadTemplate();
+		}
+
+		/// <summary>
+		/// The report was changed elsewhere (an event it lists was replaced): the preview is
+		/// dropped and has to be generated again.
+		/// </summary>
+		public void BindItems(bool invalidatePreview)
+		{
+			if (!invalidatePreview)
+				return;
+
+			IsEditedFlag = true;
+			documentViewer.Document = null;
+			VALLEVEX.Data.Nerves.IsReportConfirmedInSession = false;
+		}
+
+		public void EnableMainButtons(bool enable)
+		{
+			reportConfigurationPanel.IsEnabled = enable;
+		}
+
+		/// <summary>
+		/// Builds the report of the chosen sections, writes it to GeneratedReportPath (the file the
+		/// PDF export and printing use) and shows it.
+		/// </summary>
+		void PrepareReport()
+		{
+			if (!FileData.IsInitialized)
+				return;
+
+			if (viewerDecoration == null)
+				viewerDecoration = new ReportViewerDecoration();
+
+			ReportPaginator.Definition definition = viewerDecoration.PaginatorDefinition;
+			Size pageSize = new Size(definition.ContentSize.Width, definition.ContentSize.Height - definition.Margins.Top);
+
+			FlowDocument document = new FlowDocument();
+
+			if (ShowSummary)
+				AddSummarySection(document.Blocks);
+
+			if (ShowTabularEvents)
+				AddTabularEventsSection(document.Blocks);
+
+			if (ShowEvents)
+				AddEventsSection(document.Blocks, pageSize);
+
+			if (ShowFullDisclosure)
+				AddFullDisclosureSection(document.Blocks, pageSize);
+
+			ReportPaginator paginator = new ReportPaginator(document, definition, 0, SkipFirstPageHeader);
+
+			if (File.Exists(GeneratedReportPath))
+				File.Delete(GeneratedReportPath);
+
+			using (XpsDocument target = new XpsDocument(GeneratedReportPath, FileAccess.ReadWrite))
+			{
+				XpsDocument.CreateXpsDocumentWriter(target).Write(paginator);
+			}
+
+			xpsDocument = new XpsDocument(GeneratedReportPath, FileAccess.Read);
+			documentViewer.Document = xpsDocument.GetFixedDocumentSequence();
+
+			if (reportPreviewDoneHandler != null)
+				reportPreviewDoneHandler(this, EventArgs.Empty);
+		}
+
+		/// <summary>
+		/// The summary is the text of the summary template editor.
+		/// </summary>
+		void AddSummarySection(BlockCollection blocks)
+		{
+			FlowDocument summary = (FlowDocument)XamlReader.Parse(XamlWriter.Save(summaryReportTemplateEditor.TemplateViewer.TemplateRTB.Document));
+
+			foreach (Block block in summary.Blocks.ToList())
+			{
+				summary.Blocks.Remove(block);
+				blocks.Add(block);
+			}
+		}
+
+		/// <summary>
+		/// One row per event type: the type and the number of its events.
+		/// </summary>
+		void AddTabularEventsSection(BlockCollection blocks)
+		{
+			Table table = new Table();
+			table.BreakPageBefore = blocks.Count > 0;
+			table.Columns.Add(new TableColumn());
+			table.Columns.Add(new TableColumn());
+
+			TableRowGroup rows = new TableRowGroup();
+			foreach (VALLEVEX.Data.Collections.EventCollection events in Collections.GlobalEventCollectionList)
+			{
+				TableRow row = new TableRow();
+				row.Cells.Add(new TableCell(new Paragraph(new Run(events.eventType.ToString()))));
+				row.Cells.Add(new TableCell(new Paragraph(new Run(events.Count.ToString()))));
+				rows.Rows.Add(row);
+			}
+
+			table.RowGroups.Add(rows);
+			blocks.Add(table);
+		}
+
+		/// <summary>
+		/// A strip around each event marked for the report, four to a page.
+		/// </summary>
+		void AddEventsSection(BlockCollection blocks, Size pageSize)
+		{
+			double stripHeight = pageSize.Height / 4 - 30;
+			int stripsOnPage = 0;
+
+			foreach (VALLEVEX.Data.Collections.EventCollection events in Collections.GlobalEventCollectionList)
+			{
+				foreach (VALLEVEX.Data.Objects.EventObj eventObj in events)
+				{
+					if (!eventObj.print)
+						continue;
+
+					double sectionLength = 25d / (0.26458333333333334 * FileData.SampleRate);
+					int samplesInRow = (int)(pageSize.Width / sectionLength);
+					long start = Math.Max(0, eventObj.interesSample - samplesInRow / 2);
+
+					string caption = events.eventType.ToString() + "  " + FileData.BaseDateTime.AddMilliseconds(FileData.SampleTo_ms(eventObj.interesSample)).ToLongTimeString();
+
+					ReportVisualEcg strip = new ReportVisualEcg((int)start, caption);
+					strip.Width = pageSize.Width;
+					strip.Height = stripHeight;
+
+					BlockUIContainer container = new BlockUIContainer(strip);
+					container.BreakPageBefore = stripsOnPage == 0 && blocks.Count > 0;
+					blocks.Add(container);
+
+					stripsOnPage = (stripsOnPage + 1) % 4;
+				}
+			}
+		}
+
+		/// <summary>
+		/// The whole recording of each chosen channel, PrintFormat minutes to a page.
+		/// </summary>
+		void AddFullDisclosureSection(BlockCollection blocks, Size pageSize)
+		{
+			string wincm = LocalizationHelper.GetLocalizedValue(Strings.StrWindowSize, "5 x 5\nсм");
+			int sectionLength = FileData.SampleRate * (int)PrintFormat * 60;
+
+			for (int channel = 0; channel < FileData.ChannelsSource.Length; channel++)
+			{
+				bool selected = FDChannels != null && channel < FDChannels.Count ? FDChannels[channel] : FileData.ChannelsSource[channel];
+				if (!selected)
+					continue;
+
+				for (long start = 0; start < FileData.ChannelLength; start += sectionLength)
+				{
+					int sampleCount = (int)Math.Min(sectionLength, FileData.ChannelLength - start);
+					viewerDecoration.AddFullDisclosureBlock(blocks, pageSize, channel, (int)start, sampleCount, PrintFormat, "", wincm, FullDisclosureGain);
+				}
+			}
+		}
+
+		void QuickPrint2(PrintDocumentXPS document, int sample, string remarks, FontStyle fontStyle, FontWeight fontWeight, FontStretch fontStretch, double fontSize)
+		{
+			document.QuickPrint(sample, remarks, fontStyle, fontWeight, fontStretch, fontSize);
+		}
+
+		void QuickPrintStandardSelection(PrintDocumentXPS document, int channel, int sampleStart, int sampleEnd, string remarks, FontStyle fontStyle, FontWeight fontWeight, FontStretch fontStretch, double fontSize)
+		{
+			document.QuickPrintStandartSelection(channel, sampleStart, sampleEnd, remarks, fontStyle, fontWeight, fontStretch, fontSize);
+		}
+
+		internal static object GetResourceName(int a)
+		{
+			return global::Resources2.StringTable.ubw(a);
+		}
+
+		internal static bool GetNervesIsModified()
+		{
+			return VALLEVEX.Data.Nerves.IsModified;
+		}
+
+		internal static object GetPhysicianEncryptedPassword(object a)
+		{
+			return ((VALLEVEX.Data.Report.Setup)a).PhysicianEncryptedPassword;
+		}
+
+		internal static DateTime GetCurrentDateTime()
+		{
+			return DateTime.Now;
+		}
+
+		internal static void SetStudyReportDate(object a, DateTime b)
+		{
+			((VALLEVEX.Data.Report.Study)a).ReportDate = b;
+		}
 		#endregion Methods
 	}
 }

@@ -24,6 +24,12 @@ namespace VALLEVEX.Viewers.Reporting
         /// </summary>
         private bool m_RestoreEnabled;
 
+        public AllToggleButtonsUncheckPreventer()
+        {
+            m_ButtonCollection = new List<System.Windows.Controls.Primitives.ToggleButton>();
+            m_RestoreEnabled = true;
+        }
+
         /// <summary>
         /// While restore is off, unchecking any button is let through, so all buttons may end up
         /// unchecked until CheckIfNoneChecked is called.

@@ -10,6 +10,21 @@ namespace VALLEVEX.Viewers.StripViewer
 	/// </summary>
 	public partial class CaliperAdorner : Adorner
 	{
+		private readonly bool mbShowCaliper;
+		private readonly string mstrLabelText;
+		private readonly Point mstrPoint;
+
+		/// <summary>
+		/// A caliper label with the given text, its box's top left corner at the point.
+		/// </summary>
+		public CaliperAdorner( UIElement adornedElement, string labelText, Point point, bool showCaliper )
+			: base( adornedElement )
+		{
+			this.mstrLabelText = labelText;
+			this.mstrPoint = point;
+			this.mbShowCaliper = showCaliper;
+		}
+
 		/// <summary>
 		/// Draws the caliper.
 		/// </summary>

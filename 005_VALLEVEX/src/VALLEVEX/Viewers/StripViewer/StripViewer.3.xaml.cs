@@ -12,12 +12,8 @@ using VALLEVEX.Properties;
 using VALLEVEX.Data.Static;
 using VALLEVEX.Data.Objects;
 using VALLEVEX.Data.Collections;
-using VALLEVEX.Data.Frames;
-using QuadeLia;
 using VALLEVEX.Data;
-using VALLEVEX.PacerData.Devices;
 using VALLEVEX.Data.Converters;
-using VALLEVEX.Viewers.StripViewer.Dialogs;
 using static VALLEVEX.Viewers.EventViewer;
 using System.Windows.Shapes;
 using System.Windows.Xps.Packaging;
@@ -173,7 +169,7 @@ namespace VALLEVEX.Viewers.StripViewer
                     // If p is exactly the first event of the selected type, that event's own
                     // extent and stored value are used. Otherwise a 10-second window centred on p
                     // is measured. Only the first collection of the matching type is examined.
-                    if (eventCollection[0].sample == p)
+                    if (eventCollection[0].interesSample == p)
                     {
                         eventLength = eventCollection[0].endSample - eventCollection[0].startSample;
                         heartRate = (int)eventCollection[0].value;

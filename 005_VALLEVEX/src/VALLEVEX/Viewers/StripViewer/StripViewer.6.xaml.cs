@@ -185,7 +185,7 @@ namespace VALLEVEX.Viewers.StripViewer
                 // beat.
                 if (!added)
                 {
-                    Template newTemplate = new Template(newBeat.annotation, -2, Template.TemplateStatus.Default);
+                    Template newTemplate = new Template(newBeat.annotation, -2, Data.Objects.Template.TemplateStatus.Default);
                     newTemplate.AddBeat(newBeat);
                     AddTemplate(Collections.GlobalTemplatesList, newTemplate);
                 }
@@ -284,7 +284,7 @@ namespace VALLEVEX.Viewers.StripViewer
 
                 if (!added)
                 {
-                    Template newTemplate = new Template(annotation, -2, Template.TemplateStatus.Default);
+                    Template newTemplate = new Template(annotation, -2, Data.Objects.Template.TemplateStatus.Default);
                     newTemplate.AddBeat(beat);
                     AddTemplate(Collections.GlobalTemplatesList, newTemplate);
                 }

@@ -8,6 +8,102 @@ namespace VALLEVEX.Viewers.StripViewer {
     public partial class StripViewer : System.Windows.Controls.UserControl, 
 System.Windows.Markup.IComponentConnector, System.Windows.Markup.IStyleConnector {
 
+        internal StripViewer root;
+        
+        internal System.Windows.Controls.DockPanel stripViewerDockPanel;
+        
+        internal System.Windows.Controls.Grid topToolBarGrid;
+        
+        internal System.Windows.Controls.CheckBox filtersCheckBox;
+        
+        internal VALLEVEX.Controls.ScanControl scanControl;
+        
+        internal System.Windows.Controls.Primitives.ToggleButton ButtonShowCaliper;
+        
+        internal System.Windows.Controls.ComboBox chnnelsCombo;
+        
+        internal System.Windows.Controls.Slider scaleSlider;
+        
+        internal System.Windows.Controls.Slider gainSlider;
+        
+        internal System.Windows.Controls.ComboBox printCombo;
+        
+        internal VALLEVEX.Controls.TimePicker TimePicker;
+        
+        internal System.Windows.Controls.Border rrBorder;
+        
+        internal System.Windows.Controls.Canvas rrCanvas;
+        
+        internal System.Windows.Controls.Primitives.ScrollBar timeSlider;
+        
+        internal System.Windows.Controls.Border marchBorder;
+        
+        internal System.Windows.Controls.Canvas marchCanvas;
+        
+        internal System.Windows.Controls.TextBlock marchText;
+        
+        internal System.Windows.Controls.Border gainBorder;
+        
+        internal System.Windows.Controls.Canvas gainCanvas;
+        
+        internal System.Windows.Controls.Border canvasBorder;
+        
+        internal System.Windows.Controls.Canvas stripCanvas;
+        
+        internal System.Windows.Controls.ContextMenu stripCanvasContextMenu;
+        
+        internal System.Windows.Controls.MenuItem deleteBeatMenuItem;
+        
+        internal System.Windows.Controls.MenuItem addBeatMenuItem;
+        
+        internal VALLEVEX.Controls.AnnotationSelector.AnnotationSelector addAnnotationSelector;
+        
+        internal System.Windows.Controls.MenuItem changeAnnotationMenuItem;
+        
+        internal VALLEVEX.Controls.AnnotationSelector.AnnotationSelector changeAnnotationSelector;
+        
+        internal System.Windows.Controls.Separator templatesMenuSeparator;
+        
+        internal System.Windows.Controls.MenuItem showInTemplateMenuItem;
+        
+        internal VALLEVEX.Viewers.StripViewer.Controls.Caliper caliper;
+        
+        internal System.Windows.Controls.MenuItem caliperContextMenuDelete;
+        
+        internal System.Windows.Controls.MenuItem changeRangeAnnotationMenuItem;
+        
+        internal VALLEVEX.Controls.AnnotationSelector.AnnotationSelector changeRangeAnnotationSelector;
+        
+        internal System.Windows.Controls.Separator sepCaliperSetMaxMin;
+        
+        internal System.Windows.Controls.MenuItem setMaximuHRMenuItem;
+        
+        internal System.Windows.Controls.MenuItem setMinimumHRMenuItem;
+        
+        internal System.Windows.Controls.Separator addUserSeparator;
+        
+        internal System.Windows.Controls.MenuItem addUserEventMenuItem;
+        
+        internal System.Windows.Controls.Separator addNoisySeparatorItem;
+        
+        internal System.Windows.Controls.MenuItem addNoisyMenuItem;
+        
+        private bool contentLoaded;
+        
+        /// <summary>
+        /// InitializeComponent
+        /// </summary>
+        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
+        public void InitializeComponent() {
+            if (contentLoaded) {
+                return;
+            }
+            contentLoaded = true;
+            System.Uri resourceLocater = new System.Uri("/VALLEVEX;component/src/vallevex/viewers/stripviewer/stripviewer.xaml", System.UriKind.Relative);
+            System.Windows.Application.LoadComponent(this, resourceLocater);
+        }
+
         [System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]

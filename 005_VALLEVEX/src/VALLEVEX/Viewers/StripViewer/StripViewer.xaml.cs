@@ -21,8 +21,9 @@ namespace VALLEVEX.Viewers.StripViewer
 
         #region Dependency properties and properties for binding
 
-        public static readonly DependencyProperty CanEditProperty = DependencyProperty.Register("CanEdit", typeof(bool),
-            typeof(StripViewer), new PropertyMetadata(false));
+        // This and the other six dependency properties of the control are registered once, in the
+        // static constructor (StripViewer.8.xaml.cs), with their defaults.
+        public static readonly DependencyProperty CanEditProperty;
 
         public bool CanEdit
         {
@@ -48,9 +49,7 @@ namespace VALLEVEX.Viewers.StripViewer
         private System.Windows.Media.PointCollection[] channelTraces;
         private bool isDragging;
 
-        public static readonly DependencyProperty ActualSampleProperty = DependencyProperty.Register("ActualSample",
-            typeof(long), typeof(StripViewer),
-            new UIPropertyMetadata(0L, OnActualSampleChanged));
+        public static readonly DependencyProperty ActualSampleProperty;
 
         private static void OnActualSampleChanged(DependencyObject sender,
             DependencyPropertyChangedEventArgs e)
@@ -59,9 +58,7 @@ namespace VALLEVEX.Viewers.StripViewer
             InvokeRefresh(source);
         }
 
-        public static readonly DependencyProperty IsRRVisibleProperty =
-            DependencyProperty.Register("IsRRVisible", typeof(bool), typeof(StripViewer),
-            new PropertyMetadata(OnIsRRVisibleChanged));
+        public static readonly DependencyProperty IsRRVisibleProperty;
 
         private static void OnIsRRVisibleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -76,8 +73,7 @@ namespace VALLEVEX.Viewers.StripViewer
             set { SetValue(IsRRVisibleProperty, value); }
         }
 
-        public static readonly DependencyProperty ShowCaliperProperty = DependencyProperty.Register("ShowCaliper",
-            typeof(bool), typeof(StripViewer), new PropertyMetadata(OnShowCaliperChanged));
+        public static readonly DependencyProperty ShowCaliperProperty;
 
         private static void OnShowCaliperChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -110,8 +106,7 @@ namespace VALLEVEX.Viewers.StripViewer
             set { SetValue(ShowCaliperProperty, value); }
         }
 
-        public static readonly DependencyProperty GainProperty = DependencyProperty.Register("Gain", typeof(double),
-            typeof(StripViewer), new PropertyMetadata(0.0, OnGainChanged));
+        public static readonly DependencyProperty GainProperty;
 
         private static void OnGainChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -146,8 +141,7 @@ namespace VALLEVEX.Viewers.StripViewer
             }
         }
 
-        public static readonly DependencyProperty ScaleProperty = DependencyProperty.Register("Scale", typeof(double),
-           typeof(StripViewer), new PropertyMetadata(OnScaleChanged));
+        public static readonly DependencyProperty ScaleProperty;
 
         private static void OnScaleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -303,8 +297,7 @@ namespace VALLEVEX.Viewers.StripViewer
             set { SetValue(IsFiltersEnabledProperty, value); }
         }
 
-        public static readonly DependencyProperty IsFiltersEnabledProperty =
-            DependencyProperty.Register("IsFiltersEnabled", typeof(bool), typeof(StripViewer), new FrameworkPropertyMetadata(OnIsFiltersEnabledChanged));
+        public static readonly DependencyProperty IsFiltersEnabledProperty;
 
         private static void OnIsFiltersEnabledChanged(DependencyObject a, DependencyPropertyChangedEventArgs b)
         {

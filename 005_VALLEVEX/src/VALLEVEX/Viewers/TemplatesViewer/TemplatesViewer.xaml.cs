@@ -102,7 +102,7 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 		}
 		private static void IsShowSuperMenuItemchanged(DependencyObject owner, DependencyPropertyChangedEventArgs e) {
 			var me = owner as TemplatesViewer;
-			foreach (TemplateItem item in me.TemplatesPanel.Items) {
+			foreach (ItemTemplateControl item in me.TemplatesPanel.Items) {
 				item.IsShowSuper = (bool)e.NewValue;
 			}
 		}
@@ -175,8 +175,8 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 			MainWindow.Instance.DecorationPleaseWait(true);
 			// Falls back to the first selected tile when no tile holds the given template. This
 			// needs at least one selected item.
-			var currTemplate = (TemplateItem)TemplatesPanel.SelectedItems[0];
-			foreach (TemplateItem item in TemplatesPanel.Items) {
+			var currTemplate = (ItemTemplateControl)TemplatesPanel.SelectedItems[0];
+			foreach (ItemTemplateControl item in TemplatesPanel.Items) {
 				if (item.template == template) {
 					currTemplate = item;
 					break;
@@ -207,7 +207,7 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 						currTemplate.template.RemoveAll(removedBeats);
 						// BinarySearch relies on removedBeats being sorted by BeatStartComparer.
 						// After the trimming above, the list stays in that order.
-						GlobalBeatsList.RemoveAll(b => removedBeats.BinarySearch(b, new az.BeatStartComparer()) > -1);
+						GlobalBeatsList.RemoveAll(b => removedBeats.BinarySearch(b, new BeatStartComparer()) > -1);
 						ALG.hqt(GlobalBeatsList);
 					}
 
@@ -289,7 +289,7 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 
 		private void templates_list_SelectionChanged(object sender, SelectionChangedEventArgs e) {
 			if (TemplatesPanel.SelectedItem != null) {
-				SelectedTemplate = (TemplatesPanel.SelectedItem as TemplateItem).template;
+				SelectedTemplate = (TemplatesPanel.SelectedItem as ItemTemplateControl).template;
 			}
 			ResetSingleTemplateCheckBoxes();
 		}
@@ -305,10 +305,10 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 			}
 			var editedItemsCount = 0;
 			foreach (var item in TemplatesPanel.Items) {
-				if (!(item is TemplateItem)) {
+				if (!(item is ItemTemplateControl)) {
 					continue;
 				}
-				var currItem = item as TemplateItem;
+				var currItem = item as ItemTemplateControl;
 				if (!currItem.IsSelected) {
 					continue;
 				}
@@ -318,7 +318,7 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 				editedItemsCount++;
 			}
 			var hasOneSelected = TemplatesPanel.SelectedItems.Count == 1;
-			var singleEdited = hasOneSelected ? (TemplatesPanel.SelectedItems[0] as TemplateItem).Status == TemplateStatus.Edited : false;
+			var singleEdited = hasOneSelected ? (TemplatesPanel.SelectedItems[0] as ItemTemplateControl).Status == TemplateStatus.Edited : false;
 			var allChecked = TemplatesPanel.SelectedItems.Count == editedItemsCount;
 			if (hasOneSelected) {
 				CanMark = !singleEdited;
@@ -332,7 +332,7 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 		private void OnChangeAnnotationBeatMenuItemClicked(object sender, RoutedEventArgs e) {
 			if (TemplatesPanel.SelectedItems.Count > 0) {
 				var annotation = (e as AnnotationSelector.AnnotationSelectorEventArgs).Annotation;
-				ChangeBeatAnnotation((TemplateItem)TemplatesPanel.SelectedItems[0], annotation);
+				ChangeBeatAnnotation((ItemTemplateControl)TemplatesPanel.SelectedItems[0], annotation);
 				if (contextMenu.IsOpen) {
 					contextMenu.IsOpen = false;
 				}
@@ -343,7 +343,7 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 		/// Moves the current beat of the tile into the collecting template (id -2) for the new
 		/// annotation, creating that template when none exists.
 		/// </summary>
-		private void ChangeBeatAnnotation(TemplateItem templateItem, Annotation annotation) {
+		private void ChangeBeatAnnotation(ItemTemplateControl templateItem, Annotation annotation) {
 			// Lets pending UI work run before the change. The meaning of the argument is defined
 			// by Yield.
 			MainWindow.Instance.Yield(100000L);
@@ -397,7 +397,7 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 			}
 			Init(true);
 			Nerves.ReCalculateEventsFlag = true;
-			// Runs after Init because Init rebuilds every TemplateItem; selecting before it would
+			// Runs after Init because Init rebuilds every ItemTemplateControl; selecting before it would
 			// act on discarded items.
 			SelectItemBySample(currSample);
 		}
@@ -419,7 +419,7 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 			UndoManager.Instance.RecordSnapshot();
 			// The selection is copied first, because setting ItemAnnotation can raise events that
 			// change the selection.
-			foreach (var templateItem in TemplatesPanel.SelectedItems.Cast<TemplateItem>().ToList()) {
+			foreach (var templateItem in TemplatesPanel.SelectedItems.Cast<ItemTemplateControl>().ToList()) {
 				templateItem.ItemAnnotation = annotation;
 			}
 			if (contextMenu.IsOpen) {
@@ -443,7 +443,7 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 
 				var sveBeats = new List<Beat>();
 				foreach (var item in TemplatesPanel.SelectedItems) {
-					var templateItem = (TemplateItem)item;
+					var templateItem = (ItemTemplateControl)item;
 					if (templateItem.ItemAnnotation != Annotation.S) {
 						continue;
 					}
@@ -460,9 +460,9 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 			var args = e as Nerves.ActualSampleEventArgs;
 			SelectItemBySample(args.ActualSample);
 		}
-		// Selects TemplateItem in listView by beat sample
+		// Selects ItemTemplateControl in listView by beat sample
 		public void SelectItemBySample(int sampleToFind) {
-			foreach (TemplateItem tItem in TemplatesPanel.Items) {
+			foreach (ItemTemplateControl tItem in TemplatesPanel.Items) {
 				var idx = 1;
 				foreach (var beat in tItem.template.BEATsList) {
 					if (beat.refSample == sampleToFind) {
@@ -496,7 +496,7 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 		///  Clear viewer content
 		/// </summary>
 		internal void Clear() {
-			foreach (TemplateItem item in TemplatesPanel.Items) {
+			foreach (ItemTemplateControl item in TemplatesPanel.Items) {
 				ClearAllControlersContent(item);
 			}
 			SelectedTemplate = null;
@@ -508,7 +508,7 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 		/// Detaches everything that SetAllTemplateControlersAndBindings attaches, so a discarded
 		/// item is no longer kept alive by the template's AnnotattionChanged event.
 		/// </summary>
-		private void ClearAllControlersContent(TemplateItem templateItem) {
+		private void ClearAllControlersContent(ItemTemplateControl templateItem) {
 			var currItem = templateItem;
 			currItem.MouseWheel -= ListItemMouseWheel;
 			currItem.PreviewMouseDown -= TemplateItem_MouseDown;
@@ -517,7 +517,7 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 			currItem.Clear();
 		}
 
-		private void SetAllTemplateControlersAndBindings(TemplateItem item) {
+		private void SetAllTemplateControlersAndBindings(ItemTemplateControl item) {
 			Binding binding, sbinding, currentBeatBinding;
 			item.MouseWheel += ListItemMouseWheel;
 			sbinding = new Binding(Resources2.StringTable.ubw(1144));
@@ -529,9 +529,9 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 			// OneWayToSource lets the tile push its current beat sample up to the viewer, never
 			// the other way.
 			currentBeatBinding.Mode = BindingMode.OneWayToSource;
-			item.SetBinding(TemplateItem.GainProperty, binding);
-			item.SetBinding(TemplateItem.ScaleProperty, sbinding);
-			item.SetBinding(TemplateItem.CurrentBeatRefSampleProperty, currentBeatBinding);
+			item.SetBinding(ItemTemplateControl.GainProperty, binding);
+			item.SetBinding(ItemTemplateControl.ScaleProperty, sbinding);
+			item.SetBinding(ItemTemplateControl.CurrentBeatRefSampleProperty, currentBeatBinding);
 			item.PreviewMouseDown += TemplateItem_MouseDown;
 			item.template.AnnotattionChanged += OnTemplateAnnotationChanged;
 		}
@@ -550,19 +550,19 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 			var selectedBeatIdx = -1;
 			var selectedTemplateIndex = -1;
 			if (TemplatesPanel.SelectedItems != null && TemplatesPanel.SelectedItems.Count > 0) {
-				selectedBeatIdx = (TemplatesPanel.SelectedItems[0] as TemplateItem).CurrentBeatIndex;
+				selectedBeatIdx = (TemplatesPanel.SelectedItems[0] as ItemTemplateControl).CurrentBeatIndex;
 				selectedTemplateIndex = TemplatesPanel.SelectedIndex;
 			}
 			Clear();
 			foreach (var template in GlobalTemplatesList) {
-				var item = new TemplateItem(template.TemplateAnnotation, this, template, TemplatesPanel.Items.Count + 1);
+				var item = new ItemTemplateControl(template.TemplateAnnotation, this, template, TemplatesPanel.Items.Count + 1);
 				item.Height = templatesBorder.ActualHeight > 0 && templatesBorder.ActualHeight != double.NaN ? templatesBorder.ActualHeight : 200;
 				// The wheel handler is attached here and again in
 				// SetAllTemplateControlersAndBindings, so each tile gets it twice.
 				item.MouseWheel += ListItemMouseWheel;
 				TemplatesPanel.Items.Add(item);
 			}
-			foreach (TemplateItem item in TemplatesPanel.Items) {
+			foreach (ItemTemplateControl item in TemplatesPanel.Items) {
 				SetAllTemplateControlersAndBindings(item);
 			}
 			ApplyFilters();
@@ -574,7 +574,7 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 					// The restored beat index is limited to the range 1 through Count - 1. For
 					// example, a saved index of 7 with 5 beats becomes 4, and 0 becomes 1.
 					TemplatesPanel.SelectedIndex = selectedTemplateIndex;
-					((TemplateItem)TemplatesPanel.Items[selectedTemplateIndex]).CurrentBeatIndex = Math.Max(1, Math.Min(selectedBeatIdx, ((TemplateItem)TemplatesPanel.SelectedItems[0]).template.BEATsList.Count - 1));
+					((ItemTemplateControl)TemplatesPanel.Items[selectedTemplateIndex]).CurrentBeatIndex = Math.Max(1, Math.Min(selectedBeatIdx, ((ItemTemplateControl)TemplatesPanel.SelectedItems[0]).template.BEATsList.Count - 1));
 				}
 			}
 			templatesRemoved = false;
@@ -582,7 +582,7 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 			// a selection.
 			if (TemplatesPanel.SelectedItems.Count == 0 && TemplatesPanel.Items.Count > 0) {
 				TemplatesPanel.SelectedItem = TemplatesPanel.Items[0];
-				(TemplatesPanel.SelectedItems[0] as TemplateItem).CurrentBeatIndex = 1;
+				(TemplatesPanel.SelectedItems[0] as ItemTemplateControl).CurrentBeatIndex = 1;
 			}
 
 			TemplatesPanel_SizeChanged(null, null);
@@ -617,9 +617,9 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 					break;
 				}
 				if (sameAnnotationTemplate != null) {
-					TemplateItem changedItem = null;
-					TemplateItem masterItem = null;
-					foreach (TemplateItem templateItem in TemplatesPanel.Items) {
+					ItemTemplateControl changedItem = null;
+					ItemTemplateControl masterItem = null;
+					foreach (ItemTemplateControl templateItem in TemplatesPanel.Items) {
 						if (templateItem.template == changedTemplate) {
 							changedItem = templateItem;
 						}
@@ -638,7 +638,7 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 
 		private void ListItemMouseWheel(object sender, MouseWheelEventArgs e) {
 
-			TemplateItem templateItem = sender as TemplateItem;
+			ItemTemplateControl templateItem = sender as ItemTemplateControl;
 			if (templateItem.IsShowSuper) {
 				templateItem.IsShowSuper = false;
 			}
@@ -675,17 +675,17 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 			} else {
 				templatesBorderHeight = 0;
 			}
-			foreach (TemplateItem templateItem in TemplatesPanel.Items) {
+			foreach (ItemTemplateControl templateItem in TemplatesPanel.Items) {
 				templateItem.Height = templatesBorderHeight;
 				templateItem.Width = itemWidth;
 			}
 		}
 		private void TemplateItem_MouseDown(object sender, MouseButtonEventArgs e) {
 			foreach (var item in TemplatesPanel.Items) {
-				if ((TemplateItem)item != (TemplateItem)sender) {
+				if ((ItemTemplateControl)item != (ItemTemplateControl)sender) {
 					continue;
 				}
-				CurrentBeatRefSample = (int)(sender as TemplateItem).CurrentBeatRefSample;
+				CurrentBeatRefSample = (int)(sender as ItemTemplateControl).CurrentBeatRefSample;
 			}
 		}
 
@@ -706,7 +706,7 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 				}
 			}
 			ApplyFilters();
-			foreach (TemplateItem item in TemplatesPanel.Items) {
+			foreach (ItemTemplateControl item in TemplatesPanel.Items) {
 				item.Height = templatesBorder.ActualHeight;
 			}
 		}
@@ -743,7 +743,7 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 		private bool Filter(object a) {
 			// Accepts either a tile or a bare Annotation value. Annotations without a filter
 			// button are always shown.
-			Annotation ann = a is TemplateItem ? ((TemplateItem)a).ItemAnnotation : (Annotation)a;
+			Annotation ann = a is ItemTemplateControl ? ((ItemTemplateControl)a).ItemAnnotation : (Annotation)a;
 
 			switch (ann) {
 				case Annotation.N:
@@ -769,6 +769,31 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 			OpenTemplateEditor();
 		}
 		/// <summary>
+		/// Opens the editor on the given template.
+		/// </summary>
+		public void OpenEditor(Template template) {
+			SelectedTemplate = template;
+			OpenTemplateEditor();
+		}
+
+		/// <summary>
+		/// Rebuilds the tiles from GlobalTemplatesList.
+		/// </summary>
+		public void RefreshView() {
+			Init(false);
+		}
+
+		/// <summary>
+		/// Turns every annotation filter button on again, so every tile can be shown.
+		/// </summary>
+		public void CancelFilter(bool applyNow) {
+			SetFilterButtons(true);
+			if (applyNow) {
+				ApplyFilters();
+			}
+		}
+
+		/// <summary>
 		/// The editor is always added as the second child of mainGrid. CoerceViewMode removes that
 		/// child when returning to Templates.
 		/// </summary>
@@ -790,10 +815,10 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 			}
 			var isMarked = false;
 			foreach (var item in TemplatesPanel.Items) {
-				if (!(item is TemplateItem)) {
+				if (!(item is ItemTemplateControl)) {
 					continue;
 				}
-				var templateListItem = item as TemplateItem;
+				var templateListItem = item as ItemTemplateControl;
 				if (!templateListItem.IsSelected) {
 					continue;
 				}
@@ -822,10 +847,10 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 			}
 			var isUnmarked = false;
 			foreach (var item in TemplatesPanel.Items) {
-				if (!(item is TemplateItem)) {
+				if (!(item is ItemTemplateControl)) {
 					continue;
 				}
-				var templateListItem = item as TemplateItem;
+				var templateListItem = item as ItemTemplateControl;
 				if (!templateListItem.IsSelected) {
 					continue;
 				}
@@ -855,7 +880,7 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 				return;
 			}
 			singleMenuItem.IsEnabled = false;
-			foreach (TemplateItem item in TemplatesPanel.Items) {
+			foreach (ItemTemplateControl item in TemplatesPanel.Items) {
 				if (item.IsSelected && item.IsShowSuper) {
 					singleMenuItem.IsEnabled = true;
 					break;
@@ -867,7 +892,7 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 			deleteTemplateMenuItem.IsEnabled = true;
 
 			bool isWorking = false;
-			foreach (TemplateItem msItem in TemplatesPanel.Items) {
+			foreach (ItemTemplateControl msItem in TemplatesPanel.Items) {
 				if (msItem.IsSelected && msItem.IsShowSuper) {
 					isWorking |= msItem._worker.IsBusy;
 				}
@@ -879,7 +904,7 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 			// Deleting a template is offered only when at least two templates exist and at least
 			// two beats would remain after removing the first selected template's beats.
 			if (GlobalTemplatesList.Count >= 2 && GlobalBeatsList.Count >= 3
-				&& GlobalBeatsList.Count - (TemplatesPanel.SelectedItems[0] as TemplateItem).template.BEATsList.Count >= 2) {
+				&& GlobalBeatsList.Count - (TemplatesPanel.SelectedItems[0] as ItemTemplateControl).template.BEATsList.Count >= 2) {
 				deleteTemplateMenuItem.IsEnabled = true;
 			} else {
 				deleteTemplateMenuItem.IsEnabled = false;
@@ -901,7 +926,7 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 		/// <summary>
 		/// Reads the first selected tile only, so it needs a non-empty selection.
 		/// </summary>
-		private bool IsOverlayAllBeatsChecked { get { return ((TemplateItem)TemplatesPanel.SelectedItems[0]).modeCheck.IsChecked.Value; } }
+		private bool IsOverlayAllBeatsChecked { get { return ((ItemTemplateControl)TemplatesPanel.SelectedItems[0]).modeCheck.IsChecked.Value; } }
 		/// <summary>
 		/// Key handling: repeats are swallowed. Space toggles marks. Shift+Delete deletes the
 		/// template, and Delete deletes the current beat. Shift plus a label key relabels the
@@ -923,10 +948,10 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 				if (TemplatesPanel.SelectedItems.Count > 1) {
 					var isTypedIn = false;
 					foreach (var item in TemplatesPanel.Items) {
-						if (!(item is TemplateItem)) {
+						if (!(item is ItemTemplateControl)) {
 							continue;
 						}
-						var template = item as TemplateItem;
+						var template = item as ItemTemplateControl;
 						if (!template.IsSelected) {
 							continue;
 						}
@@ -943,9 +968,9 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 						Nerves.IsModified = true;
 						ResetSingleTemplateCheckBoxes();
 					}
-				} else if (TemplatesPanel.SelectedItems.Count > 0 && TemplatesPanel.SelectedItems[0] is TemplateItem) {
+				} else if (TemplatesPanel.SelectedItems.Count > 0 && TemplatesPanel.SelectedItems[0] is ItemTemplateControl) {
 					UndoManager.Instance.RecordSnapshot();
-					(TemplatesPanel.SelectedItems[0] as TemplateItem).Status = (((TemplatesPanel.SelectedItems[0] as TemplateItem).Status == TemplateStatus.Edited) ? TemplateStatus.Default : TemplateStatus.Edited);
+					(TemplatesPanel.SelectedItems[0] as ItemTemplateControl).Status = (((TemplatesPanel.SelectedItems[0] as ItemTemplateControl).Status == TemplateStatus.Edited) ? TemplateStatus.Default : TemplateStatus.Edited);
 					Nerves.IsModified = true;
 					ResetSingleTemplateCheckBoxes();
 				}
@@ -961,7 +986,7 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 			if (e.Key == Key.Delete) {
 				// Delete is swallowed while the tile shows all beats overlaid, because no single
 				// beat is current.
-				var overlayAllIsChecked = ((TemplateItem)TemplatesPanel.SelectedItems[0]).modeCheck.IsChecked;
+				var overlayAllIsChecked = ((ItemTemplateControl)TemplatesPanel.SelectedItems[0]).modeCheck.IsChecked;
 				if (overlayAllIsChecked.Value) {
 					e.Handled = true;
 					return;
@@ -996,10 +1021,10 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 			if (TemplatesPanel.SelectedItems.Count <= 0) {
 				return;
 			}
-			if (((TemplateItem)TemplatesPanel.SelectedItems[0]).modeCheck.IsChecked.Value) {
+			if (((ItemTemplateControl)TemplatesPanel.SelectedItems[0]).modeCheck.IsChecked.Value) {
 				return;
 			}
-			ChangeBeatAnnotation((TemplateItem)TemplatesPanel.SelectedItems[0], ann);
+			ChangeBeatAnnotation((ItemTemplateControl)TemplatesPanel.SelectedItems[0], ann);
 		}
 		/// <summary>
 		/// Selects all items in TemplatesPanel
@@ -1011,7 +1036,7 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 		}
 
 		private void OnSelectSuperMenuItem(object sender, RoutedEventArgs e) {
-			foreach (TemplateItem item in TemplatesPanel.Items) {
+			foreach (ItemTemplateControl item in TemplatesPanel.Items) {
 				if (!item.IsSelected) {
 					continue;
 				}
@@ -1019,7 +1044,7 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 			}
 		}
 		private void OnSelectSingleMenuItem(object sender, RoutedEventArgs e) {
-			foreach (TemplateItem item in TemplatesPanel.Items) {
+			foreach (ItemTemplateControl item in TemplatesPanel.Items) {
 				if (!item.IsSelected) {
 					continue;
 				}
@@ -1037,9 +1062,9 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 		private void MenuMergeItem_Click() {
 			if (TemplatesPanel.SelectedItems.Count > 1) {
 				UndoManager.Instance.RecordSnapshot();
-				var masterItem = TemplatesPanel.Items[TemplatesPanel.SelectedIndex] as TemplateItem;
-				var slaveItems = new List<TemplateItem>();
-				foreach (TemplateItem item in TemplatesPanel.Items) {
+				var masterItem = TemplatesPanel.Items[TemplatesPanel.SelectedIndex] as ItemTemplateControl;
+				var slaveItems = new List<ItemTemplateControl>();
+				foreach (ItemTemplateControl item in TemplatesPanel.Items) {
 					if (!item.IsSelected) {
 						continue;
 					}
@@ -1054,7 +1079,7 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 					slaveItems.RemoveAt(0);
 					// MergeItems leaves only the merged tile selected, so SelectedItem is the
 					// result of the previous merge.
-					slaveItems.Insert(0, TemplatesPanel.SelectedItem as TemplateItem);
+					slaveItems.Insert(0, TemplatesPanel.SelectedItem as ItemTemplateControl);
 				}
 				MergeItems(masterItem, slaveItems[0], false);
 			}
@@ -1062,7 +1087,7 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 				if (TemplatesPanel.SelectedItem == null) {
 					TemplatesPanel.SelectedItem = TemplatesPanel.Items[0];
 				}
-				(TemplatesPanel.SelectedItems[0] as TemplateItem).CurrentBeatIndex = 1;
+				(TemplatesPanel.SelectedItems[0] as ItemTemplateControl).CurrentBeatIndex = 1;
 			}
 		}
 		/// <summary>
@@ -1070,7 +1095,7 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 		/// template keeps the master's annotation and id, and it is Edited only if both inputs
 		/// were.
 		/// </summary>
-		public void MergeItems(TemplateItem masterItem, TemplateItem slaveItem, bool undoable) {
+		public void MergeItems(ItemTemplateControl masterItem, ItemTemplateControl slaveItem, bool undoable) {
 			var masterIndex = TemplatesPanel.Items.IndexOf(masterItem);
 			// Removing the slave before the master shifts the master one place left. For example,
 			// with master at 3 and slave at 1, the insert goes at 2.
@@ -1104,7 +1129,7 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 			TemplatesPanel.Items.Remove(slaveItem);
 			GlobalTemplatesList.InsertObserve(masterIndex, templ);
 
-			var item = new TemplateItem(templ.TemplateAnnotation, this, templ, masterItem.TemplateNumber);
+			var item = new ItemTemplateControl(templ.TemplateAnnotation, this, templ, masterItem.TemplateNumber);
 			item.Height = templatesBorder.ActualHeight > 0 && templatesBorder.ActualHeight != double.NaN ? templatesBorder.ActualHeight : 200;
 			TemplatesPanel.Items.Insert(masterIndex, item);
 			SetAllTemplateControlersAndBindings(item);
@@ -1114,7 +1139,7 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 				if (TemplatesPanel.SelectedItem == null) {
 					TemplatesPanel.SelectedItem = TemplatesPanel.Items[0];
 				}
-				((TemplateItem)TemplatesPanel.SelectedItems[0]).CurrentBeatIndex = 1;
+				((ItemTemplateControl)TemplatesPanel.SelectedItems[0]).CurrentBeatIndex = 1;
 				TemplatesPanel_SizeChanged(null, null);
 			}
 		}
@@ -1130,7 +1155,7 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 			if (TemplatesPanel.SelectedItems.Count <= 0) {
 				return;
 			}
-			if (GlobalBeatsList.Count - ((TemplateItem)TemplatesPanel.SelectedItems[0]).template.BEATsList.Count <= 1) {
+			if (GlobalBeatsList.Count - ((ItemTemplateControl)TemplatesPanel.SelectedItems[0]).template.BEATsList.Count <= 1) {
 				return;
 			}
 			if (GlobalTemplatesList.Count <= 1) {
@@ -1140,13 +1165,13 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 				UndoManager.Instance.RecordSnapshot();
 			}
 			if (!keepBeats) {
-				var templateBeats = ((TemplateItem)TemplatesPanel.SelectedItems[0]).template.BEATsList;
+				var templateBeats = ((ItemTemplateControl)TemplatesPanel.SelectedItems[0]).template.BEATsList;
 				// BinarySearch relies on the template's beat list being sorted by
 				// BeatStartComparer.
-				GlobalBeatsList.RemoveAll(b => templateBeats.BinarySearch(b, new az.BeatStartComparer()) > -1);
+				GlobalBeatsList.RemoveAll(b => templateBeats.BinarySearch(b, new BeatStartComparer()) > -1);
 				ALG.hqt(GlobalBeatsList);
 			}
-			GlobalTemplatesList.Remove(((TemplateItem)TemplatesPanel.SelectedItems[0]).template);
+			GlobalTemplatesList.Remove(((ItemTemplateControl)TemplatesPanel.SelectedItems[0]).template);
 			templatesRemoved = true;
 			Init(false);
 			FilterButton_Click(null, null);
@@ -1164,7 +1189,7 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 			if (TemplatesPanel.SelectedItems.Count <= 0) {
 				return;
 			}
-			var _selectedItem = (TemplateItem)TemplatesPanel.SelectedItems[0];
+			var _selectedItem = (ItemTemplateControl)TemplatesPanel.SelectedItems[0];
 			Trace.WriteLine(Resources2.StringTable.ubw(122910) + _selectedItem.CurrentBeatRefSample);
 			var beat = _selectedItem.template.BEATsList[_selectedItem.CurrentBeatIndex - 1];
 			int currBeatIdx = _selectedItem.CurrentBeatIndex;

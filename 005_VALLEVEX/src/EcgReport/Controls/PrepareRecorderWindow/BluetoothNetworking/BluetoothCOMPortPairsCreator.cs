@@ -1,11 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using InTheHand.Net.Sockets;
-using InTheHand.Net.Bluetooth;
 using System.Text.RegularExpressions;
+using InTheHand.Net.Sockets;
 
-namespace EcgReport.Controls.PrepareRecorderWindow.BluetoothNetworking
+namespace VALLEVEX.Controls.PrepareRecorderWindow.BluetoothNetworking
 {
     public class BluetoothCOMPortPairsCreator
     {

@@ -1,7 +1,6 @@
-using InTheHand.Net.Bluetooth;
 using InTheHand.Net.Sockets;
 
-namespace EcgReport.Controls.PrepareRecorderWindow.BluetoothNetworking
+namespace VALLEVEX.Controls.PrepareRecorderWindow.BluetoothNetworking
 {
     public class BluetoothDevicesExplorer
     {

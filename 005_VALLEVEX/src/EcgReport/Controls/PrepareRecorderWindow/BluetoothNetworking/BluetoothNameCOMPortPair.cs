@@ -1,4 +1,4 @@
-namespace EcgReport.Controls.PrepareRecorderWindow.BluetoothNetworking
+namespace VALLEVEX.Controls.PrepareRecorderWindow.BluetoothNetworking
 {
     /// <summary>
     /// One recorder that can be offered for selection: its Bluetooth name and the COM port number

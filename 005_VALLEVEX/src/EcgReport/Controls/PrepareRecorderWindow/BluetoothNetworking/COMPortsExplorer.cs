@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Management;
 
-namespace EcgReport.Controls.PrepareRecorderWindow.BluetoothNetworking
+namespace VALLEVEX.Controls.PrepareRecorderWindow.BluetoothNetworking
 {
     public class COMPortsExplorer
     {

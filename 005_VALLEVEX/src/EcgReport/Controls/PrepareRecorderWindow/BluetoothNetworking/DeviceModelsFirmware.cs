@@ -1,4 +1,4 @@
-namespace EcgReport.Controls.PrepareRecorderWindow.BluetoothNetworking
+namespace VALLEVEX.Controls.PrepareRecorderWindow.BluetoothNetworking
 {
     /// <summary>
     /// Each model supplies the name prefix that a recorder's Bluetooth name must start with.

@@ -1,4 +1,4 @@
-namespace EcgReport.Controls.PrepareRecorderWindow.BluetoothNetworking
+namespace VALLEVEX.Controls.PrepareRecorderWindow.BluetoothNetworking
 {
     /// <summary>
     /// One serial port from WMI: its number and its PNP device id.

@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using EcgReport.Data.Static;
 
 namespace EcgReport.Viewers.HRV.Controls
 {

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Threading;
-using VALLEVEX.Analyzes;
 using VALLEVEX.Data;
 using VALLEVEX.Data.Collections;
 using VALLEVEX.Data.Static;
@@ -125,8 +124,17 @@ namespace VALLEVEX.Data.Tools.Undo
             }
         }
 
+        /// <summary>
+        /// The event viewer's name for RecordSnapshot.
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal void Undo()
+        internal void SaveState()
+        {
+            RecordSnapshot();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal bool Undo()
         {
             try
             {
@@ -136,9 +144,9 @@ namespace VALLEVEX.Data.Tools.Undo
                     // Undo does nothing when the history is empty, while the templates viewer is
                     // in editor mode, or before file data is initialized; the finally block still
                     // resets IsBusy.
-                    if (stack.Count <= 0) return;
-                    if (MainWindow.Instance.templatesViewer.ViewMode == ViewModes.Editor) return;
-                    if (!FileData.IsInitialized) return;
+                    if (stack.Count <= 0) return false;
+                    if (MainWindow.Instance.templatesViewer.ViewMode == ViewModes.Editor) return false;
+                    if (!FileData.IsInitialized) return false;
                     MainWindow.Instance.Yield(1000L);
                     UndoSnapshot undoData = stack.Pop();
                     undoData.Undo();
@@ -150,6 +158,7 @@ namespace VALLEVEX.Data.Tools.Undo
                     GC.Collect();
                     GC.WaitForPendingFinalizers();
                     Steps = stack.Count;
+                    return true;
                 }
             }
             finally

@@ -6,6 +6,11 @@ namespace VALLEVEX.Viewers.StripViewer.Controls
 {
     public class MoveThumb : Thumb
     {
+        public MoveThumb()
+        {
+            DragDelta += OnDragDelta;
+        }
+
 #pragma warning disable IDE1006 // 命名样式
         private void OnDragDelta(object sender, DragDeltaEventArgs e)
         {

@@ -528,10 +528,44 @@ namespace VALLEVEX.Viewers.TemplatesViewer.Controls
 
                 this.Loaded += new System.Windows.RoutedEventHandler(ItemTemplateControl_Loaded);
             }
+
+            /// <summary>
+            /// A tile of the templates viewer for one template. The template is also the
+            /// DataContext, which Loaded reads back.
+            /// </summary>
+            public ItemTemplateControl(VALLEVEX.Data.Annotation annotation,
+                TemplatesViewer viewer, VALLEVEX.Data.Objects.Template template, int templateNumber)
+                : this()
+            {
+                this.template = template;
+                this.DataContext = template;
+                TemplateNumber = templateNumber;
+                ItemAnnotation = annotation;
+            }
+
+            /// <summary>
+            /// The mark state of the tile's template.
+            /// </summary>
+            public VALLEVEX.Data.Objects.Template.TemplateStatus Status
+            {
+                get { return template.Status; }
+                set { template.Status = value; }
+            }
+
+            /// <summary>
+            /// Stops an unfinished overlay render and drops what the tile has drawn.
+            /// </summary>
+            public void Clear()
+            {
+                if (_worker.IsBusy && _worker.WorkerSupportsCancellation)
+                    _worker.CancelAsync();
+                stripCanvas.Children.Clear();
+                superCanvas.Children.Clear();
+            }
             #region Dragable Template Control
             private System.Windows.Point _dragStartPoint;
             private bool _isDragging = false;
-            bh.DragAdorner _adorner;
+            DragAdorner _adorner;
             System.Windows.Documents.AdornerLayer _Layer;
             System.Windows.FrameworkElement _DragScope;
             private bool _DisableDrop = false;
@@ -615,7 +649,7 @@ namespace VALLEVEX.Viewers.TemplatesViewer.Controls
                 System.Windows.QueryContinueDragEventHandler dragQuit = new System.Windows.QueryContinueDragEventHandler(DragScope_QueryContinueDrag);
                 this.DragScope.QueryContinueDrag += dragQuit;
                 // The adorner shows a half-transparent copy of this item that follows the pointer.
-                this._adorner = new bh.DragAdorner(this.DragScope, this, true, 0.5);
+                this._adorner = new DragAdorner(this.DragScope, this, true, 0.5);
                 this._Layer = System.Windows.Documents.AdornerLayer.GetAdornerLayer(this.DragScope);
                 this._Layer.Add(this._adorner);
                 this._isDragging = true;

@@ -1,0 +1,8 @@
+namespace PanInteraction
+{
+    partial class ContentPanner
+    {
+        /// <summary>Obfuscator-left start-up call of the constructor: there is nothing to prepare.</summary>
+        static void RegisterInstance(object o) { }
+    }
+}
