@@ -7,7 +7,8 @@ using Xunit;
 
 namespace VALLEVEX.Tests.Data
 {
-    /// <summary>Rule: the shown events are one collection per event type, in report order, rebuilt from the kept events.</summary>
+    /// <summary>Rule: the shown events are one collection per event type, in report order, rebuilt from the kept events;
+    /// the selected events let go of the events gathered in from other types.</summary>
     public class EventCollectionTests
     {
         [Fact]
@@ -53,6 +54,18 @@ namespace VALLEVEX.Tests.Data
 
             Assert.Equal(new[] { added }, Collections.GlobalKeptEventCollectionList[EventType.VPB]);
             Assert.Equal(3, Collections.GlobalKeptEventCollectionList[EventType.VPB].ModifiedValue);
+        }
+
+        [Fact]
+        public void SelectedEventsLetGoOfTheEventsGatheredFromOtherTypes()
+        {
+            var own = new EventObj(100, 200, true, "", EventType.Selected, EventSources.User);
+            var gathered = new EventObj(300, 400, true, "", EventType.SVE, EventSources.Analysis);
+            var selected = new EventCollection(EventType.Selected) { gathered, own };
+
+            selected.ClearUnselected();
+
+            Assert.Equal(new[] { own }, selected);
         }
     }
 }

@@ -26,6 +26,20 @@ namespace VALLEVEX.Tests.Data
         }
 
         [Fact]
+        public void BrowsingStepsToTheNextLongerOrShorterIntervalAndStopsAtTheEnds()
+        {
+            // Intervals of 1 s (ending at 250), 0.5 s (375), 2 s (875) and 1.5 s (1250).
+            Recording.Open(new long[] { 0, 250, 375, 875, 1250 });
+            var rr = new RrCollection(true);
+            rr.Init();
+
+            Assert.Equal(375, rr.GetMinRR(true));
+            Assert.Equal(375, rr.NextRR(false));
+            Assert.Equal(new long[] { 250, 1250, 875, 875 }, new[] { rr.NextRR(true), rr.NextRR(true), rr.NextRR(true), rr.NextRR(true) });
+            Assert.Equal(1250, rr.NextRR(false));
+        }
+
+        [Fact]
         public void WithoutAbnormalRrModeOnlyIntervalsBetweenNormalBeatsCount()
         {
             var labels = new List<Annotation>();

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using DataFiles;
+using VALLEVEX.IO;
 using VALLEVEX.IO.NR_Recorder.Record;
 using VALLEVEX.IO.Tordalin;
 using Xunit;
@@ -21,6 +22,7 @@ namespace VALLEVEX.Tests.IO
         [InlineData(typeof(DatrixReader))]
         [InlineData(typeof(NR_RecorderDataReader))]
         [InlineData(typeof(TordalinDataReader))]
+        [InlineData(typeof(DataFileReader))]
         public void UnknownFile_IsRefused(Type reader)
         {
             string file = RecordFiles.Write(RecordFiles.NewFolder(), "unknown.bin", Enumerable.Range(0, 600).Select(i => (byte)(i * 7)).ToArray());
@@ -31,10 +33,12 @@ namespace VALLEVEX.Tests.IO
         [InlineData(typeof(DatrixReader))]
         [InlineData(typeof(NR_RecorderDataReader))]
         [InlineData(typeof(TordalinDataReader))]
+        [InlineData(typeof(DataFileReader))]
         public void TruncatedRecord_IsRefused(Type reader)
         {
             string folder = RecordFiles.NewFolder();
-            string file = reader == typeof(DatrixReader) ? RecordFiles.Vx3Plus(folder) : reader == typeof(TordalinDataReader) ? RecordFiles.Tordalin(folder, "") : RecordFiles.Nr(folder);
+            string file = reader == typeof(DatrixReader) ? RecordFiles.Vx3Plus(folder) : reader == typeof(TordalinDataReader) ? RecordFiles.Tordalin(folder, "")
+                : reader == typeof(DataFileReader) ? RecordFiles.Hlt(folder, 200) : RecordFiles.Nr(folder);
             // For VX3Plus it is the header file that is cut short.
             string cut = reader == typeof(DatrixReader) ? Path.Combine(folder, "66398") : file;
             File.WriteAllBytes(cut, File.ReadAllBytes(cut).Take(40).ToArray());

@@ -108,6 +108,29 @@ namespace VALLEVEX.Tests.IO
             }));
         }
 
+        // ---- HLT (EMS Holter), version 1001, two channels: the head as FileFormatHolter.write writes it, then the
+        // record offset, the signal words and the samples in the HolterHelper stand-in's plain layout (frames of
+        // three signals, whatever the channel count).
+
+        static readonly byte[][] HltFrames = { new byte[] { 10, 100, 200 }, new byte[] { 11, 101, 201 }, new byte[] { 12, 102, 202 }, new byte[] { 13, 103, 203 } };
+
+        internal static string Hlt(string folder, short sampleRate)
+        {
+            var holter = new VALLEVEX.IO.HLT.FileFormatHolter("")
+            {
+                FileVer = "EMS1001", Channels = 2, Resolution = 8, SampleRate = sampleRate, TestSmp = HltFrames.Length,
+                TestDateTime = new DateTime(2024, 5, 6, 7, 8, 9), RecorderModel = "H3", RecorderSerial = "SN-9"
+            };
+            holter.Patient.setPatient("P-7", "ANNA", "BERG", new DateTime(1970, 1, 2), (uint)EvdaTix.Patient.Gender.Female, 61);
+            return Write(folder, "record" + DataFileReader.FileExtention, Bytes(w =>
+            {
+                holter.write(w);
+                w.Write(0);                                                                         // record offset
+                w.Write(1); w.Write(0u);                                                            // one signal word
+                foreach (byte[] frame in HltFrames) w.Write(frame);
+            }));
+        }
+
         // ---- NR recorder record: sections 0 to 4, the allocation table (section 5), the packets (section 6).
 
         internal static readonly short[][] NrEcg = Enumerable.Range(0, 3)
