@@ -37,6 +37,13 @@ namespace VALLEVEX.Tests.Data
             Assert.Equal(375, rr.NextRR(false));
             Assert.Equal(new long[] { 250, 1250, 875, 875 }, new[] { rr.NextRR(true), rr.NextRR(true), rr.NextRR(true), rr.NextRR(true) });
             Assert.Equal(1250, rr.NextRR(false));
+
+            // Recalculated after beats went (undo, relabel): browsing starts again from the shortest.
+            rr.GetMaxRR(true);
+            Recording.Open(new long[] { 0, 250, 375 });
+            rr.Init();
+            Assert.Equal(375, rr.NextRR(true));
+            Assert.Equal(500, rr.GetCurrentRR(false).rrInMs);
         }
 
         [Fact]

@@ -25,6 +25,7 @@ namespace VALLEVEX.Data.Collections
         public void Init()
         {
             Clear();
+            current = -1;
             long step = (long)StepInSec * FileData.SampleRate;
             for (long start = 0; step > 0 && start < FileData.ChannelLength; start += step)
                 Add(new HR { hr = HeartRateCalculator.GetHrForSampleRange(start, step), sample = start, source = EventSources.HR });

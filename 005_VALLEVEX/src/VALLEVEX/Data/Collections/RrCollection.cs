@@ -34,6 +34,7 @@ namespace VALLEVEX.Data.Collections
         public void Init(double endSample, int minRrInMs, int maxRrInMs)
         {
             Clear();
+            current = -1;
             BeatCollection beats = Static.Collections.GlobalBeatsList;
             for (int i = 1; i < beats.Count && beats[i].refSample < endSample; i++)
             {

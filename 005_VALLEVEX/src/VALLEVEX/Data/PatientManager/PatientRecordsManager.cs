@@ -213,8 +213,10 @@ namespace VALLEVEX.Data.PatientManager
                 Trace.WriteLine("Delete Failed: " + e.Message);
                 return;
             }
-            // Rescanning the folder saves the index, since the removed record counts as a change.
+            // The record left the dictionary before the rescan, so the rescan sees no change and the
+            // index is saved here.
             Update();
+            SaveRecords();
         }
         #endregion
 
