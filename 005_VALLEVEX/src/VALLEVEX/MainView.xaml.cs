@@ -80,7 +80,7 @@ namespace VALLEVEX
 
                         int k = pair.Value.GetTotalBeatsAmount();
 
-                        // Only the first MinBeatCount beats of the kept atrial fibrillation events
+                        // Only the first EventsPrintAutoAmount beats of the kept atrial fibrillation events
                         // are flagged for printing; fewer are flagged if the collection holds
                         // fewer.
                         for (int i = 0; i < k && i < ProgramData.CurrentSetup.EventsPrintAutoAmount; i++)

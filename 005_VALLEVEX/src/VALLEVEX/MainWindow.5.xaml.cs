@@ -394,8 +394,8 @@ namespace VALLEVEX
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void OnWindowClosing(object sender, RoutedEventArgs e)
         {
-            // The flag is set before ConfirmSaveChanges so that the confirm path sees the window
-            // as closing.
+            // The flag is set before PrepareAnalysis asks to save, so that the confirm path sees the
+            // window as closing.
             IsClosing2 = true;
             PrepareAnalysis(false);
         }

@@ -103,45 +103,21 @@ namespace VALLEVEX
             get { return ResourceManager.GetString("ReportTemplateFileExtension", resourceCulture); }
         }
 
-        internal static string NoPrint
-        {
-            get { return ResourceManager.GetString("NoPrint", resourceCulture); }
-        }
 
         internal static string PleaseSelectEventsMessage
         {
             get { return ResourceManager.GetString("PleaseSelectEventsMessage", resourceCulture); }
         }
 
-        internal static string LabelName
-        {
-            get { return ResourceManager.GetString("LabelName", resourceCulture); }
-        }
 
-        internal static string LabelID
-        {
-            get { return ResourceManager.GetString("LabelID", resourceCulture); }
-        }
 
-        internal static string LabelAge
-        {
-            get { return ResourceManager.GetString("LabelAge", resourceCulture); }
-        }
 
-        internal static string LabelGender
-        {
-            get { return ResourceManager.GetString("LabelGender", resourceCulture); }
-        }
 
         internal static string LabelPrintDate
         {
             get { return ResourceManager.GetString("LabelPrintDate", resourceCulture); }
         }
 
-        internal static string LabelRecordDate
-        {
-            get { return ResourceManager.GetString("LabelRecordDate", resourceCulture); }
-        }
 
         internal static string LabelPage
         {

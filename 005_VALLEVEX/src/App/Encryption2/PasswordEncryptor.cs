@@ -15,7 +15,9 @@ namespace App.Encryption2
     class PasswordEncryptor
     {
         /// <summary>
-        /// Holds the password in encrypted form (EncryptedPassword) with the key in ByteArray.
+        /// Holds the password in encrypted form (EncryptedPassword), encrypted with the key in
+        /// ByteArray. Nothing in the program sets that key, so until it is set the encryption
+        /// throws and no password check passes.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public PasswordEncryptor(string plainPassword)

@@ -223,6 +223,8 @@ namespace VALLEVEX.Setup
             {
                 IOSettingsSerializer.Save(true);
             }
+            // Open editors reload what the applied settings point at.
+            ProgramData.RequestApplyingChanges();
         }
 
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)

@@ -60,6 +60,12 @@ namespace VALLEVEX.Viewers
 
             InitializeComponent();
 
+            // The strip's properties are registered under names from the string table, so they are
+            // bound by property, not by name.
+            stripViewer.SetBinding(StripViewer.StripViewer.ActualSampleProperty, new Binding { Source = this, Path = new PropertyPath(CurrentBeatRefSampleProperty), Mode = BindingMode.TwoWay });
+            stripViewer.SetBinding(StripViewer.StripViewer.GainProperty, new Binding { Source = this, Path = new PropertyPath(GainProperty) });
+            stripViewer.SetBinding(StripViewer.StripViewer.ScaleProperty, new Binding { Source = this, Path = new PropertyPath(ScaleProperty) });
+
             previewListBoxV2.ItemsSource = eventObjects;
             EventsList.ItemsSource = eventItems;
             changeEventView.DataContext = eventChangeViewModel;

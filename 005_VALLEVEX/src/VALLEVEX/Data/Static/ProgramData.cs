@@ -70,9 +70,6 @@ namespace VALLEVEX.Data.Static
         public static string LockedPath;
 
         /// <summary>
-        /// This method deletes all data of the currently loaded Setup.
-        /// </summary>
-        /// <summary>
         /// Raised when changed settings are to be applied, so open editors reload what the
         /// settings point at.
         /// </summary>
@@ -94,6 +91,9 @@ namespace VALLEVEX.Data.Static
                 handler(null, EventArgs.Empty);
         }
 
+        /// <summary>
+        /// This method deletes all data of the currently loaded Setup.
+        /// </summary>
         public static void ResetAll()
         {
             ResetDpProperties(CurrentSetup);

@@ -96,16 +96,18 @@ namespace VALLEVEX.Viewers.Reporting
             footerHeight = emSize;
             usableHeight = emSize;
 
-            nameLabel = Strings.LabelName;
-            idLabel = Strings.LabelID;
-            ageLabel = Strings.LabelAge;
-            genderLabel = Strings.LabelGender;
+            // The patient labels, the record start and the demo mark are the report header's texts
+            // of the localization dictionary.
+            nameLabel = (string)LocalizationHelper.GetLocalizedValue("string-ee0f0296-ea28-4ecd-be7c-8412b5ef2499", "string-7fe2bb89-afda-4e32-8835-22ead53c97dc");
+            idLabel = (string)LocalizationHelper.GetLocalizedValue("string-9a8fa119-c254-495e-b082-8eec3948e898", "string-8318ede5-616c-4642-b4df-caec23cc2de0");
+            ageLabel = (string)LocalizationHelper.GetLocalizedValue("string-64ac3df7-9e81-4f1b-9ea0-0050defbbb87", "string-d37401dd-371d-482b-bf6c-236be189da07");
+            genderLabel = (string)LocalizationHelper.GetLocalizedValue("string-7c33901e-90ff-4b94-b828-e14881d98998", "string-cb7eb92c-12c8-4c93-8d1f-79fac25551f7");
             printDateLabel = Strings.LabelPrintDate;
-            recordDateLabel = Strings.LabelRecordDate;
+            recordDateLabel = (string)LocalizationHelper.GetLocalizedValue("string-e3c7fca7-075d-4801-9649-facf79e1a7c2", "string-183504bd-2272-40df-9942-2c93d3ec5475");
             pageLabel = Strings.LabelPage;
             ofLabel = Strings.LabelOf;
             programName = typeof(DocumentPaginatorWrapper).Assembly.GetName().Name;
-            demoText = Strings.NoPrint;
+            demoText = Locale.NoPrint;
             leftFooterText = string.Empty;
             enumDisplayer = new EnumDisplayer(typeof(Genders));
 
@@ -127,7 +129,7 @@ namespace VALLEVEX.Viewers.Reporting
                 // Gender text comes from the DisplayStringAttribute on the matching Genders field
                 // and is passed through the localizer.
                 var descriptions = (DisplayStringAttribute[])typeof(Genders).GetField(gender.ToString()).GetCustomAttributes(typeof(DisplayStringAttribute), true);
-                var genderString = enumDisplayer.GetDisplayString(descriptions);
+                var genderString = enumDisplayer.GetLocalizedValue(descriptions);
 
                 // Placeholders are used out of order so gender ({7}: {8}) comes before age ({5}:
                 // {6}).
@@ -268,7 +270,7 @@ namespace VALLEVEX.Viewers.Reporting
             if (MainWindow.Demo)
             {
                 //ALL PHOTOS WATERMARK
-                containerVisual.Children.Add(CreateDemoVisualExp(wrapper.PageSize.Width, wrapper.PageSize.Height, Strings.NoPrint));
+                containerVisual.Children.Add(CreateDemoVisualExp(wrapper.PageSize.Width, wrapper.PageSize.Height, Locale.NoPrint));
             }
 
             // Add the wrapping visual

@@ -632,10 +632,12 @@ namespace VALLEVEX.Viewers.Reporting
 			table.Columns.Add(new TableColumn());
 
 			TableRowGroup rows = new TableRowGroup();
+			EnumDisplayer displayer = new EnumDisplayer(typeof(VALLEVEX.Data.EventType));
 			foreach (VALLEVEX.Data.Collections.EventCollection events in Collections.GlobalEventCollectionList)
 			{
 				TableRow row = new TableRow();
-				row.Cells.Add(new TableCell(new Paragraph(new Run(events.eventType.ToString()))));
+				DisplayStringAttribute[] attributes = (DisplayStringAttribute[])typeof(VALLEVEX.Data.EventType).GetField(events.eventType.ToString()).GetCustomAttributes(typeof(DisplayStringAttribute), true);
+				row.Cells.Add(new TableCell(new Paragraph(new Run(displayer.GetDisplayString(attributes)))));
 				row.Cells.Add(new TableCell(new Paragraph(new Run(events.Count.ToString()))));
 				rows.Rows.Add(row);
 			}

@@ -35,6 +35,14 @@ namespace VALLEVEX.Viewers.StripViewer
             analysisState = new PanInteraction.ContentPanner(stripCanvas, layoutHandle);
 
             printCombo.SetBinding(ItemsControl.ItemsSourceProperty, new Binding("DisplayNames") { Source = enumDisplayer });
+            // The viewer's own properties are registered under names from the string table, so the
+            // controls bind to them by property, not by name.
+            filtersCheckBox.SetBinding(ToggleButton.IsCheckedProperty, new Binding { Source = this, Path = new PropertyPath(IsFiltersEnabledProperty), Mode = BindingMode.TwoWay });
+            scanControl.SetBinding(ScanControl.ActualSampleProperty, new Binding { Source = this, Path = new PropertyPath(ActualSampleProperty), Mode = BindingMode.TwoWay });
+            scaleSlider.SetBinding(RangeBase.ValueProperty, new Binding { Source = this, Path = new PropertyPath(ScaleProperty), Mode = BindingMode.TwoWay });
+            gainSlider.SetBinding(RangeBase.ValueProperty, new Binding { Source = this, Path = new PropertyPath(GainProperty), Mode = BindingMode.TwoWay });
+            TimePicker.SetBinding(VALLEVEX.Controls.TimePicker.ValueProperty, new Binding { Source = this, Path = new PropertyPath(ActualSampleProperty), Mode = BindingMode.TwoWay, Converter = (IValueConverter)Resources["sampleToTimeSpanConverter"] });
+            timeSlider.SetBinding(RangeBase.ValueProperty, new Binding { Source = this, Path = new PropertyPath(ActualSampleProperty), Mode = BindingMode.TwoWay });
 
             Loaded += OnViewerLoaded;
             timeSlider.Loaded += OnSliderLoaded;
