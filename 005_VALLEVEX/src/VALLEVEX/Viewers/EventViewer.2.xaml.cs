@@ -112,7 +112,7 @@ namespace VALLEVEX.Viewers
             // sample; a negative difference (end not found or before start) is clamped to zero on
             // the next line.
             int beatscount = Collections.GlobalBeatsList.IndexOf(endSample) -
-                             Collections.GlobalBeatsList.IndexOf(startSample);
+                             Collections.GlobalBeatsList.BeatPositionIndex(startSample);
             beatscount = beatscount > -1 ? beatscount : 0;
             string durationCaption = LocalizationHelper.GetLocalizedValue("recDuration", "Recording Duration:");
             string averageCaption = LocalizationHelper.GetLocalizedValue("averageHR", "Average HR:");

@@ -185,14 +185,14 @@ namespace VALLEVEX.Viewers
 
         /// <summary>
         /// Writes a per-type total into the current study. Event types that are not listed here
-        /// leave the study unchanged. The Pause type writes to the symptoms-button total.
+        /// leave the study unchanged.
         /// </summary>
         public static void SetCurrentStudyTotal(EventType eventType, int valueToSet)
         {
             switch (eventType)
             {
                 case EventType.Pause:
-                    ReportData.CurrentStudy.TotalSymptomsButtonEvents = valueToSet;
+                    ReportData.CurrentStudy.TotalPause = valueToSet;
                     break;
                 case EventType.Tachycardia:
                     ReportData.CurrentStudy.TotalTachycardia = valueToSet;

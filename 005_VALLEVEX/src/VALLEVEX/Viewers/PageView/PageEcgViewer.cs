@@ -49,6 +49,9 @@ namespace VALLEVEX.Viewers
             Content = page;
             Focusable = true;
             IsVisibleChanged += (a, b) => { if (IsVisible) Refresh(); };
+            // PageNavigation moves only while the page's Width and Height are set, so they follow
+            // the viewer's size.
+            SizeChanged += (a, b) => { page.Width = ActualWidth; page.Height = ActualHeight; };
         }
 
         public void Refresh()
