@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows.Media;
+using VALLEVEX.Data;
 
 namespace VALLEVEX
 {
@@ -49,6 +50,10 @@ namespace VALLEVEX
 
             ConnectMainMenu();
             CommandBindings.Add(new CommandBinding(ApplicationCommands.Undo, OnUndoExecuted));
+
+            // A record read in (Nerves.NewFileLoaded) opens the start tab's Next button again,
+            // which RunStartupSequence closed, and shows the record's channels.
+            Nerves.NewFileLoaded += new EventHandler(this.OnWindowLoaded3);
 
             // The constructor goes on to look up the template's parts and to adorn the content
             // through Instance, before the window is shown: the one main window is published now,

@@ -56,7 +56,7 @@ namespace VALLEVEX
         private static string LOCALIZE_VALLEVEX_MAINWINDOW_ERROR_IN_FILE_LOAD
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
-            get { return LocalizationHelper.GetLocalizedValue("LOCALIZE_VALLEVEX_MAINWINDOW_ERROR_IN_FILE_LOAD", "Error in file load"); }
+            get { return LocalizationHelper.GetLocalizedValue("LOCALIZE_VALLEVEX_MAINWINDOW_ERROR_IN_FILE_LOAD", @"Ошибка загрузки файла"); }
         }
 
         #region Menu items

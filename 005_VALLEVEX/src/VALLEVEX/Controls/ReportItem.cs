@@ -15,7 +15,7 @@ namespace VALLEVEX.Controls
         Address = 0,
         [Description("(Age)")]
         Age = 1,
-        [Description("(DOB)")]
+        [Description("(Date of Birth)")]
         DOB = 2,
         [Description("(First Name)")]
         FirstName = 3,
