@@ -44,16 +44,16 @@ namespace VALLEVEX.Controls
             this.Unloaded += new RoutedEventHandler(LoginWindow_Unloaded);
         }
 
+        private static void PrepareInstance(LoginWindow window)
+        {
+        }
+
         /// <summary>
         /// handles LoginWindow window Unloaded event to remove
         /// adorner added in LoginWindow window Loaded event
         /// </summary>
         /// <param name="sender">The sender.</param>
         /// <param name="e">The <see cref="System.Windows.RoutedEventArgs"/> instance containing the event data.</param>
-        private static void PrepareInstance(LoginWindow window)
-        {
-        }
-
         void LoginWindow_Unloaded(object sender, RoutedEventArgs e)
         {
             if (m_AdornerElement != null)

@@ -678,7 +678,7 @@ namespace VALLEVEX.Controls
             isRecorderPrepared = false;
             setupWriter = new NR_RecorderSetupWriter();
 
-            if (_selectConnectionUC.SelectedDevice.Type == DeviceType.NR301)
+            if (_selectConnectionUC.SelectedDevice.Type == DeviceType.NRRecorder)
             {
                 List<KeyValuePair<Section2DescriptorType, string>> section2Descriptors = new List<KeyValuePair<Section2DescriptorType, string>>();
                 section2Descriptors.Add(new KeyValuePair<Section2DescriptorType, string>(Section2DescriptorType.LastName, RecorderRecordData.LastName));
@@ -771,7 +771,7 @@ namespace VALLEVEX.Controls
             {
                 string message = string.Empty;
 
-                if (_selectConnectionUC.SelectedDevice.Connection == DeviceConnection.BT && _selectConnectionUC.SelectedDevice.Type == DeviceType.NR301)
+                if (_selectConnectionUC.SelectedDevice.Connection == DeviceConnection.BT && _selectConnectionUC.SelectedDevice.Type == DeviceType.NRRecorder)
                 {
                     BluetoothDeviceToBeConnected bluetoothDevice = _selectConnectionUC.SelectedDevice as BluetoothDeviceToBeConnected;
 

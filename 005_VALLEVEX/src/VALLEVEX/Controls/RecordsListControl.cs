@@ -66,12 +66,15 @@ namespace VALLEVEX.Controls
             string recordsPath = ProgramData.CurrentSetup.RecordsPath;
             Directory.CreateDirectory(recordsPath);
 
+            // The path is set before the manager is built: reading the folder, the manager turns
+            // the watcher back on, which fails while the watcher has no folder.
             watcher.EnableRaisingEvents = false;
-            patientRecordsManager = new PatientRecordsManager(recordsPath, RecordsFileName);
-
             watcher.Path = recordsPath;
             watcher.Filter = LocalizationDictionaryFilter();
             watcher.NotifyFilter = NotifyFilters.FileName | NotifyFilters.LastWrite;
+
+            patientRecordsManager = new PatientRecordsManager(recordsPath, RecordsFileName);
+
             watcher.Created -= OnRecordsFolderChanged;
             watcher.Deleted -= OnRecordsFolderChanged;
             watcher.Renamed -= OnRecordsFolderChanged;

@@ -7,14 +7,7 @@ namespace VALLEVEX.Controls.PrepareRecorderWindow
         /// Starts at 0, so the values can be used directly as list or combo-box indexes.
         /// </summary>
         NRRecorder,
-        TordalinRecorder,
-
-        /// <summary>
-        /// The NR recorder under the model names the preparation pages test: NR301 for writing
-        /// its setup, NV51C for its live ECG check over Bluetooth.
-        /// </summary>
-        NR301 = NRRecorder,
-        NV51C = NRRecorder
+        TordalinRecorder
     }
 
     //The fields should start at index 0

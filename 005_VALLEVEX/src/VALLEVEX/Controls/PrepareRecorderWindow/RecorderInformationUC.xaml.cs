@@ -150,7 +150,7 @@ namespace VALLEVEX.Controls.PrepareRecorderWindow
         /// </summary>
         internal void UpdateCheckECGVisibility(DeviceToBeConnected device)
         {
-            if (device.Type == DeviceType.NV51C
+            if (device.Type == DeviceType.NRRecorder
                 && device.Connection == DeviceConnection.BT)
             {
                 BtnCheckECG.Visibility = Visibility.Visible;

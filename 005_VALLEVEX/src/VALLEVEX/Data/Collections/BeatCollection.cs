@@ -130,14 +130,6 @@ namespace VALLEVEX.Data.Collections
 			return index;
 		}
 
-		/// <summary>
-		/// The index of the beat at or before the sample; -1 when the sample lies before the first beat.
-		/// </summary>
-		public int FindBeatIndex(long sample)
-		{
-			return this.IndexOf(new Beat(sample), new BeatStartComparer());
-		}
-
 		public int IndexOf(Beat beat, IComparer<Beat> comparer)
 		{
 			int index = this.BinarySearch(beat, comparer);
