@@ -127,7 +127,9 @@ namespace VALLEVEX
             ShowPleaseWaitShader();
 
             this.Loaded += new RoutedEventHandler(OnRoutedEventReceived);
-            this.Initialized += new EventHandler(OnWindowLoaded2);
+            // Initialized was raised inside InitializeComponent already; the startup work runs once the
+            // window is shown (it needs the window's presentation source).
+            this.Loaded += delegate(object sender, RoutedEventArgs e) { OnWindowLoaded2(sender, e); };
 
             // Any change in the analysis setup's channel selector is mirrored to every strip view
             // through RefreshChannels.
