@@ -390,19 +390,60 @@ namespace VALLEVEX
         #region Records
 
         /// <summary>
-        /// Opens the record on the window's thread through the file-load worker (LoadFile), waits
-        /// on this thread until the worker has finished, and gives a downloaded record the patient
-        /// details the download asked for. True when the record is loaded.
+        /// Opens the record through the file-load worker (AccessorHolder.FieldAccessors.LoadFile)
+        /// and gives a downloaded record the patient details the download asked for. A saved
+        /// study (.hl4) is read as the session to restore, and the recording it names
+        /// (SourceFileName) is read with it; any other file is a new recording. The files are
+        /// read on this thread, the worker runs on the window's thread. True when the record is
+        /// loaded.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private bool LoadFileCore(string fileName, string DownloadedFirstName, string DownloadedLastName, string DownloadID)
         {
-            Dispatcher.Invoke(new Action(() => LoadFile(fileName, false)));
+            var accessors = new AccessorHolder.FieldAccessors();
+            accessors.Window = new ReaderAccessors();
+            accessors.Window.Owner = this;
+            accessors.ShouldLoad = true;
 
-            while (isBusy)
+            Dispatcher.Invoke(new Action(() =>
             {
-                System.Threading.Thread.Sleep(41);
+                RunStartupSequence();
+                dataReader = null;
+                accessors.Window.localizedON = LocalizationHelper.GetLocalizedValue("STR_ON", "STR_ON");
+                accessors.Window.localizedOFF = LocalizationHelper.GetLocalizedValue("STR_OFF", "STR_OFF");
+                FileData.IsInitialized = false;
+                DecorationLoading(true);
+            }));
+
+            try
+            {
+                FileData.IsHeaderFile = Data.PatientManager.PatientRecordsManager.IsHl4File(fileName);
+                string recordFileName = fileName;
+                if (FileData.IsHeaderFile)
+                {
+                    IO.Serialization.IOData sessionData = null;
+                    Archiving.SerializationEngine.PopulateIOData(fileName, ref sessionData);
+                    accessors.SessionData = sessionData;
+                    // The study names its recording as the records list reads it.
+                    Data.Report.Study study = new Data.Report.Study();
+                    IO.Serialization.SerializationHelper.LoadPropertyDictionary(sessionData.studyPropertiesDictionary, study);
+                    recordFileName = study.SourceFileName;
+                }
+                accessors.Window.fileName = recordFileName;
+                accessors.Reader = dataReader = CreateRecordReader(recordFileName);
+                FileData.IniTialize(accessors.Reader);
             }
+            catch (Exception e)
+            {
+                // As in the other file-load workers, a file that cannot be read is shown and
+                // traced; the worker then only clears the load (ShouldLoad false).
+                string localizedValue = LocalizationHelper.GetLocalizedValue(Resources2.StringTable.GetString(127242), Resources2.StringTable.GetString(127368));
+                Controls.DispatherMessageBox.Show(localizedValue + Resources2.StringTable.GetString(94622) + e.Message, Resources2.StringTable.GetString(127414), MessageBoxButton.OK, MessageBoxImage.Hand);
+                Trace.WriteLine(Resources2.StringTable.GetString(139122) + e.Message);
+                accessors.ShouldLoad = false;
+            }
+
+            Dispatcher.Invoke(new Action(accessors.LoadFile));
 
             if (!FileData.IsInitialized)
             {
@@ -411,6 +452,8 @@ namespace VALLEVEX
 
             Dispatcher.Invoke(new Action(() =>
             {
+                // Like the other file-load workers, a read record is announced to the viewers.
+                Nerves.NewFileLoadedTrigger();
                 if (!string.IsNullOrEmpty(DownloadedFirstName))
                     ReportData.CurrentPatient.FirstName = DownloadedFirstName;
                 if (!string.IsNullOrEmpty(DownloadedLastName))
@@ -419,6 +462,29 @@ namespace VALLEVEX
                     ReportData.CurrentPatient.ID = DownloadID;
             }));
             return true;
+        }
+
+        /// <summary>
+        /// The reader for a recording, by its extension as the import chooses it: Tordalin, NR,
+        /// a Datrix copy (the download's extension), otherwise a data file as LoadFileWork reads.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static DataReader CreateRecordReader(string fileName)
+        {
+            string extension = Path.GetExtension(fileName).ToLower();
+            if (FileHelper.IsFileExtension(extension, IO.Tordalin.TordalinDataReader.FileExtention))
+            {
+                return new IO.Tordalin.TordalinDataReader(fileName, true);
+            }
+            if (extension == IO.NR_Recorder.Record.NR_RecorderDataReader.FileExtention)
+            {
+                return new IO.NR_Recorder.Record.NR_RecorderDataReader(fileName, true, true);
+            }
+            if (FileHelper.IsFileExtension(extension, Resources2.StringTable.GetString(131112)))
+            {
+                return new DataFiles.DatrixReader(fileName, true);
+            }
+            return new DataFileReader(fileName, true);
         }
 
         /// <summary>

@@ -636,7 +636,7 @@ namespace VALLEVEX.Data.PatientManager
         /// </summary>
         /// <param name="element"></param>
         /// <returns></returns>
-        private static bool IsHl4File(string element)
+        internal static bool IsHl4File(string element)
         {
             return Path.GetExtension(element).Equals(".hl4", StringComparison.InvariantCultureIgnoreCase);
         }
