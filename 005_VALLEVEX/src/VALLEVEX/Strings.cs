@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.Resources;
 
 namespace VALLEVEX
@@ -10,7 +9,6 @@ namespace VALLEVEX
     internal class Strings
     {
         private static ResourceManager resourceMan;
-        private static CultureInfo resourceCulture;
 
         internal static ResourceManager ResourceManager
         {
@@ -22,91 +20,85 @@ namespace VALLEVEX
             }
         }
 
-        internal static CultureInfo Culture
-        {
-            get { return resourceCulture; }
-            set { resourceCulture = value; }
-        }
-
         internal static string StrECG
         {
-            get { return ResourceManager.GetString("StrECG", resourceCulture); }
+            get { return ResourceManager.GetString("StrECG"); }
         }
 
         internal static string printing_success
         {
-            get { return ResourceManager.GetString("printing_success", resourceCulture); }
+            get { return ResourceManager.GetString("printing_success"); }
         }
 
         internal static string printing_error
         {
-            get { return ResourceManager.GetString("printing_error", resourceCulture); }
+            get { return ResourceManager.GetString("printing_error"); }
         }
 
         internal static string StrCompleted
         {
-            get { return ResourceManager.GetString("StrCompleted", resourceCulture); }
+            get { return ResourceManager.GetString("StrCompleted"); }
         }
 
         internal static string StrWindowSize
         {
-            get { return ResourceManager.GetString("StrWindowSize", resourceCulture); }
+            get { return ResourceManager.GetString("StrWindowSize"); }
         }
 
         internal static string StrMarkFormat
         {
-            get { return ResourceManager.GetString("StrMarkFormat", resourceCulture); }
+            get { return ResourceManager.GetString("StrMarkFormat"); }
         }
 
         internal static string sec
         {
-            get { return ResourceManager.GetString("sec", resourceCulture); }
+            get { return ResourceManager.GetString("sec"); }
         }
 
         internal static string mm_sec
         {
-            get { return ResourceManager.GetString("mm_sec", resourceCulture); }
+            get { return ResourceManager.GetString("mm_sec"); }
         }
 
         internal static string OpenFile
         {
-            get { return ResourceManager.GetString("OpenFile", resourceCulture); }
+            get { return ResourceManager.GetString("OpenFile"); }
         }
 
         internal static string SaveFile
         {
-            get { return ResourceManager.GetString("SaveFile", resourceCulture); }
+            get { return ResourceManager.GetString("SaveFile"); }
         }
 
         internal static string FilesFilter
         {
-            get { return ResourceManager.GetString("FilesFilter", resourceCulture); }
+            get { return ResourceManager.GetString("FilesFilter"); }
         }
 
         internal static string SelectFileToDelete
         {
-            get { return ResourceManager.GetString("SelectFileToDelete", resourceCulture); }
+            get { return ResourceManager.GetString("SelectFileToDelete"); }
         }
 
         internal static string DeleteFile
         {
-            get { return ResourceManager.GetString("DeleteFile", resourceCulture); }
+            get { return ResourceManager.GetString("DeleteFile"); }
         }
 
         internal static string ConfirmFileDeletion
         {
-            get { return ResourceManager.GetString("ConfirmFileDeletion", resourceCulture); }
+            get { return ResourceManager.GetString("ConfirmFileDeletion"); }
         }
 
         internal static string ReportTemplateFileExtension
         {
-            get { return ResourceManager.GetString("ReportTemplateFileExtension", resourceCulture); }
+            get { return ResourceManager.GetString("ReportTemplateFileExtension"); }
         }
 
 
         internal static string PleaseSelectEventsMessage
         {
-            get { return ResourceManager.GetString("PleaseSelectEventsMessage", resourceCulture); }
+            get { return ResourceManager.GetString("PleaseSelectEventsMessage"); }
         }
 
 
@@ -115,18 +107,18 @@ namespace VALLEVEX
 
         internal static string LabelPrintDate
         {
-            get { return ResourceManager.GetString("LabelPrintDate", resourceCulture); }
+            get { return ResourceManager.GetString("LabelPrintDate"); }
         }
 
 
         internal static string LabelPage
         {
-            get { return ResourceManager.GetString("LabelPage", resourceCulture); }
+            get { return ResourceManager.GetString("LabelPage"); }
         }
 
         internal static string LabelOf
         {
-            get { return ResourceManager.GetString("LabelOf", resourceCulture); }
+            get { return ResourceManager.GetString("LabelOf"); }
         }
     }
 }

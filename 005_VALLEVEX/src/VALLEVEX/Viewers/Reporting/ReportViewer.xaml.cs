@@ -603,6 +603,10 @@ namespace VALLEVEX.Viewers.Reporting
 			xpsDocument = new XpsDocument(GeneratedReportPath, FileAccess.Read);
 			documentViewer.Document = xpsDocument.GetFixedDocumentSequence();
 
+			// The preview now shows the chosen sections again, so it may be saved (a changed
+			// section had marked it as edited and disabled the PDF button).
+			IsEditedFlag = false;
+
 			if (reportPreviewDoneHandler != null)
 				reportPreviewDoneHandler(this, EventArgs.Empty);
 		}
