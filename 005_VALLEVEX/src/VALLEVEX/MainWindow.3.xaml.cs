@@ -317,7 +317,7 @@ namespace VALLEVEX
                if (inRecordData == null)
                {
                   // For a new record the source name goes through the property initializer. For a
-                  // passed-in record it goes through SetSourceFileName.
+                  // passed-in record it is assigned to SourceFileName.
                   recordData = new VALLEVEX.Data.Report.RecordData() { SourceFileName = fi.FullName };
                }
                else

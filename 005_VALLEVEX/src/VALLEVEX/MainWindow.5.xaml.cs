@@ -131,8 +131,7 @@ namespace VALLEVEX
             FileInfo[] db, nh;
             if (dir.Exists)
             {
-                // The prefix pattern also matches the file that the second search finds. In that
-                // case the file is listed twice in packingFiles.
+                // The prefix pattern also matches the file that the second search finds.
                 db = dir.GetFiles
                 (
                     $"{Path.GetFileNameWithoutExtension(fileName)}*",
@@ -149,6 +148,10 @@ namespace VALLEVEX
             {
                 return;
             }
+
+            // The study file that the second search finds is dropped from the prefix matches, so
+            // it is packed or moved once.
+            db = Array.FindAll(db, f => Array.TrueForAll(nh, n => n.FullName != f.FullName));
 
             var packingFiles = new List<string>();
             for (int i = 0; i < db.Length; i++)
@@ -247,6 +250,10 @@ namespace VALLEVEX
                 $"{Path.GetFileNameWithoutExtension(fileName)}*",
                 SearchOption.TopDirectoryOnly
             );
+
+            // The study file (nh) also matches the prefix; it is left to the records folder, not
+            // moved to the doc folder as a report.
+            db = Array.FindAll(db, f => Array.TrueForAll(nh, n => n.FullName != f.FullName));
 
             // The case-insensitive path comparison is done with ToLower. This throws if
             // FileData.FileName has no directory or if RecordsPath is null.

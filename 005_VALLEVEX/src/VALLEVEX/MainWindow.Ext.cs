@@ -233,9 +233,9 @@ namespace VALLEVEX
             accessors.threadName = threadName;
             accessors.Owner = this;
 
-            // The extension check lowercases the extension, so unsupportedExtension must be given
-            // in lowercase with its leading dot to ever match.
-            if (Path.GetExtension(recordData.TargetFileName).ToLower() == unsupportedExtension)
+            // The downloaded copy must carry the reader's extension (given in lowercase with its
+            // leading dot); any other file is refused with the caller's message.
+            if (Path.GetExtension(recordData.TargetFileName).ToLower() != unsupportedExtension)
             {
                 throw new FileFormatException(unsupportedMessage);
             }

@@ -358,12 +358,14 @@ namespace VALLEVEX
 
         /// <summary>
         /// Where a saved study goes outside stand-alone mode: a package named after the record in
-        /// the external system's local folder.
+        /// the external system's local folder. Stand-alone mode reads no EMS settings, so there
+        /// the study goes to the records folder (ExportReportFiles).
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private string CreateEMSCOMTransferPath()
         {
-            return Path.Combine(EMSHelper.LocalPath, Path.GetFileNameWithoutExtension(FileData.FileName) + ".emscom");
+            string folder = App.Mode == App.ApplicationMode.StandAlone ? ProgramData.CurrentSetup.RecordsPath : EMSHelper.LocalPath;
+            return Path.Combine(folder, Path.GetFileNameWithoutExtension(FileData.FileName) + ".emscom");
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

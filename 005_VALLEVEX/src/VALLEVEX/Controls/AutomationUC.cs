@@ -42,10 +42,15 @@ namespace VALLEVEX.Controls
         }
 
         /// <summary>
-        /// Copies the choices into automationStatus.
+        /// Copies the choices into automationStatus. A download started without one (the
+        /// Download button, a GDT order, a dropped file) has nothing to fill.
         /// </summary>
         public void FillAutomationStatus(AutomationStatus automationStatus)
         {
+            if (automationStatus == null)
+            {
+                return;
+            }
             automationStatus.AutoLoadRecordAfterDownload = chkAutoLoadRecordAfterDownload.IsChecked == true;
             automationStatus.AnalyzeAfterOpen = chkAnalyzeAfterOpen.IsChecked == true;
             automationStatus.GenerateReport = chkGenerateReport.IsChecked == true;

@@ -290,13 +290,15 @@ namespace VALLEVEX.IO
                 var drive = drives[i];
                 if (drive.DriveType == driveType && drive.IsReady)
                 {
-                    // A drive is accepted as soon as its type matches and it is ready. Whether the
-                    // file exists is not checked, so the returned FileInfo may point to a missing
-                    // file.
+                    // A drive of the type that is ready is taken when the record file is in its
+                    // root, as for the NR search.
                     string filePath = Path.Combine(drive.RootDirectory.FullName, "DriveTordalinaInfo");
-                    recordFileInfo = new FileInfo(filePath);
-                    recordDriveInfo = drive;
-                    return true;
+                    if (File.Exists(filePath))
+                    {
+                        recordFileInfo = new FileInfo(filePath);
+                        recordDriveInfo = drive;
+                        return true;
+                    }
                 }
             }
             recordFileInfo = null;
