@@ -340,11 +340,12 @@ namespace VALLEVEX.Data.Report
         }
 
         /// <summary>
-        /// The folder of the analysed studies: the data folder.
+        /// The folder of the analysed studies: the data folder, without the trailing separator
+        /// SavePath keeps, as folder names are compared with it.
         /// </summary>
         public string RecordsPath
         {
-            get { return SavePath; }
+            get { return SavePath == null ? null : SavePath.TrimEnd('\\', '/'); }
         }
         #endregion
 
