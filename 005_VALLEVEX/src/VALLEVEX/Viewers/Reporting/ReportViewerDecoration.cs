@@ -4,7 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
 using EcgReport.Viewers.Reporting;
-using EcgStrip;
+using Graphics.BitmapExtensions;
 
 namespace VALLEVEX.Viewers.Reporting
 {
@@ -36,8 +36,8 @@ namespace VALLEVEX.Viewers.Reporting
 
         /// <summary>
         /// One page of full disclosure: the caption, the remark (if any) and sampleCount samples of
-        /// the channel from startSample, one minute to a row (printFormat rows), at the given gain
-        /// in mm/mV.
+        /// the channel from startSample, printFormat minutes to the page, at the given gain in
+        /// mm/mV.
         /// </summary>
         public void AddFullDisclosureBlock(BlockCollection blockToAddTo, Size pageSize, int channel, int startSample, int sampleCount,
             PrintFormats printFormat, string remark, string caption, double gain)
@@ -70,11 +70,16 @@ namespace VALLEVEX.Viewers.Reporting
                 page.Children.Add(remarkText);
             }
 
-            double width = pageSize.Width - vertical * 2;
-            // One minute to a row: the scale (mm/s) that puts 60 s across the strip width.
-            double scale = width * 0.26458333333333334 / 60d;
-            EcgStripControl strip = new EcgStripControl(channel, startSample, (int)printFormat, sampleCount,
-                pageSize.Height - (captionHeight + remarkHeight + vertical * 4), width, scale, gain);
+            // The full-disclosure control lays out the page by its format: 60 or 30 rows of a minute,
+            // or 30 rows of half a minute for 15-minute pages.
+            FullDisclosureWpfControl strip = new FullDisclosureWpfControl();
+            strip.Channel = channel;
+            strip.StartDrawSample = startSample;
+            strip.Length = sampleCount;
+            strip.FormatSec = (int)printFormat;
+            strip.Gain = gain;
+            strip.Width = pageSize.Width - vertical * 2;
+            strip.Height = pageSize.Height - (captionHeight + remarkHeight + vertical * 4);
             page.Children.Add(strip);
 
             blockToAddTo.Add(new BlockUIContainer(page));
