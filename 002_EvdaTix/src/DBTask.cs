@@ -91,7 +91,7 @@ namespace EvdaTix
             return command;
         }
 
-        private static SqlCommand PrepareCommand(SqlConnection connection, string commandText, object[] parameterValues)
+        internal static SqlCommand PrepareCommand(SqlConnection connection, string commandText, object[] parameterValues)
         {
             if (parameterValues == null)
                 parameterValues = new object[0];
@@ -106,15 +106,34 @@ namespace EvdaTix
                 {
                     if (parameter.Direction == ParameterDirection.ReturnValue)
                         continue;
-                    parameter.Value = i < parameterValues.Length ? (parameterValues[i] ?? DBNull.Value) : DBNull.Value;
+                    parameter.Value = i < parameterValues.Length ? ParameterValue(parameterValues[i]) : DBNull.Value;
                     i++;
                 }
                 return command;
             }
             command.CommandText = NameMarkers(commandText);
             for (int i = 0; i < parameterValues.Length; i++)
-                command.Parameters.AddWithValue("@p" + i, parameterValues[i] ?? DBNull.Value);
+                command.Parameters.AddWithValue("@p" + i, ParameterValue(parameterValues[i]));
             return command;
+        }
+
+        /// <summary>
+        /// A value as SQL Server takes it: null is DBNull, and the unsigned numbers the rows use
+        /// for their ids (which SqlClient refuses) become the signed type that holds them.
+        /// </summary>
+        internal static object ParameterValue(object value)
+        {
+            if (value == null)
+                return DBNull.Value;
+            if (value is uint)
+                return (long)(uint)value;
+            if (value is ushort)
+                return (int)(ushort)value;
+            if (value is ulong)
+                return (decimal)(ulong)value;
+            if (value is sbyte)
+                return (short)(sbyte)value;
+            return value;
         }
 
         /// <summary>

@@ -120,7 +120,7 @@ namespace EvdaTix
 
                 int Meas = 2;
 
-                String[] lines = t.Conclusion.Split('\n');
+                String[] lines = t.Description.Split('\n');
 
                 foreach (String line in lines)
                 {

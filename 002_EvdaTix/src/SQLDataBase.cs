@@ -432,7 +432,7 @@ namespace EvdaTix
                     test.Pause, test.Obliteration, test.Type, test.Minute, DataBase.antiGeresh(test.ExportDate), DataBase.antiGeresh(test.PrintDate), DataBase.antiGeresh(test.AlertDate),
                     DataBase.antiGeresh(test.Physician), test.ReportDate, test.PrintDate, test.ExportDate, test.AlertDate, test.Arterial, test.Mitral, test.Effects,
                     DataBase.antiGeresh(test.Physician), DataBase.antiGeresh(test.Other), refid, repid, kind, test.TestEndDateTime, test.DataArchivefileName, test.Tachycardia, test.Bradycardia,
-                    test.Pause, DataBase.antiGeresh(test.Conclusion), DataBase.antiGeresh(test.PICState), DataBase.antiGeresh(test.AnalysisCenter), DataBase.antiGeresh(test.Medications));
+                    test.Pause, DataBase.antiGeresh(test.Description), DataBase.antiGeresh(test.PICState), DataBase.antiGeresh(test.AnalysisCenter), DataBase.antiGeresh(test.Medications));
             }
             catch
             {

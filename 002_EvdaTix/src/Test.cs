@@ -722,7 +722,6 @@ return ret;
         public string Aritmiya { get; set; } = "";
         public string Cardiogramma { get; set; } = "";
         public string PICState { get; set; } = "";
-        public string Conclusion { get; set; } = "";
         public string Other { get; set; } = "";
         public string AccessionNumber { get; set; } = "";
         public DateTime OrderDateTime { get; set; } = new DateTime(1800, 1, 1);

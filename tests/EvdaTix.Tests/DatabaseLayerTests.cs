@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Data.SqlClient;
 using System.IO;
 using EMSDB_dll;
 using EvdaTix;
@@ -149,6 +150,20 @@ namespace EvdaTix.Tests
             ObjectDB first = new ObjectDB(ds, 0, "", "Return therapy");
             Assert.Equal("5", first.Name);
             Assert.Equal("5", first.getNum());
+        }
+
+        [Fact]
+        public void QuestionMarksTakeTheValuesInOrderAsServerTypes()
+        {
+            SqlCommand command = DBTask.PrepareCommand(new SqlConnection(), "SELECT * FROM Patient WHERE Patient_ID = ? AND Last_Name = ? AND Group_ID = ?", new object[] { 42u, "Doe", null });
+
+            Assert.Equal(CommandType.Text, command.CommandType);
+            Assert.Equal("SELECT * FROM Patient WHERE Patient_ID = @p0 AND Last_Name = @p1 AND Group_ID = @p2", command.CommandText);
+            // A row id (uint), which SqlClient refuses as it is, goes as a bigint.
+            Assert.Equal(SqlDbType.BigInt, command.Parameters["@p0"].SqlDbType);
+            Assert.Equal(42L, command.Parameters["@p0"].Value);
+            Assert.Equal("Doe", command.Parameters["@p1"].Value);
+            Assert.Equal(DBNull.Value, command.Parameters["@p2"].Value);
         }
 
         [Fact]
