@@ -463,6 +463,21 @@ namespace VALLEVEX.Data.PatientManager
             return result;
         }
         /// <summary>
+        /// The study properties of an HL4 file: from its head when it has one, else from the
+        /// whole file
+        /// </summary>
+        private static IOData ReadStudyHead(string fileName)
+        {
+            IOTestData hL4TestData = SerializationEngine.ReadIOTestData(fileName);
+            if (hL4TestData == null)
+            {
+                return SerializationEngine.ReadIOData(fileName);
+            }
+            IOData hL4Data = new IOData();
+            hL4Data.studyPropertiesDictionary = hL4TestData.studyPropertiesDictionary;
+            return hL4Data;
+        }
+        /// <summary>
         /// Finds the record whose HL4 file holds the given study ID
         /// </summary>
         /// <param name="studyId">Study ID to look for</param>
@@ -470,23 +485,13 @@ namespace VALLEVEX.Data.PatientManager
         /// <returns> Returns true if a matching record was found </returns>
         internal bool TryFindRecord(string studyId, out PatientRecord record)
         {
-            IOTestData hL4TestData;
             IOData hL4Data;
             record = null;
             // Each study file is read from disk for every record until a match is found, so the
             // cost grows with the number of records.
             foreach (KeyValuePair<string, PatientRecord> current in RecordsDictionary)
             {
-                hL4TestData = SerializationEngine.ReadIOTestData(current.Value.FileName);
-                if (hL4TestData != null)
-                {
-                    hL4Data = new IOData();
-                    hL4Data.studyPropertiesDictionary = hL4TestData.studyPropertiesDictionary;
-                }
-                else
-                {
-                    hL4Data = SerializationEngine.ReadIOData(current.Value.FileName);
-                }
+                hL4Data = ReadStudyHead(current.Value.FileName);
                 if (hL4Data == null)
                 {
                     continue;
@@ -511,22 +516,12 @@ namespace VALLEVEX.Data.PatientManager
         /// <returns> Returns true if a matching record was found </returns>
         public bool TryGetRecordBySourceFileMd5(string sourceFileMd5, out PatientRecord record)
         {
-            IOTestData hL4TestData;
             IOData hL4Data;
             object value;
             record = null;
             foreach (KeyValuePair<string, PatientRecord> current in RecordsDictionary)
             {
-                hL4TestData = SerializationEngine.ReadIOTestData(current.Value.FileName);
-                if (hL4TestData != null)
-                {
-                    hL4Data = new IOData();
-                    hL4Data.studyPropertiesDictionary = hL4TestData.studyPropertiesDictionary;
-                }
-                else
-                {
-                    hL4Data = SerializationEngine.ReadIOData(current.Value.FileName);
-                }
+                hL4Data = ReadStudyHead(current.Value.FileName);
                 if (hL4Data == null || hL4Data.studyPropertiesDictionary == null)
                 {
                     continue;
