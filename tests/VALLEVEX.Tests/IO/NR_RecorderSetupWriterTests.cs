@@ -1,12 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using VALLEVEX.Controls.PrepareRecorderWindow;
 using VALLEVEX.IO.NR_Recorder;
 using VALLEVEX.IO.NR_Recorder.Record.Password;
 using VALLEVEX.IO.NR_Recorder.Record.Section0.Descriptor;
 using VALLEVEX.IO.NR_Recorder.Record.Section2;
 using VALLEVEX.IO.NR_Recorder.Record.Section3;
 using VALLEVEX.IO.NR_Recorder.Setup;
+using VALLEVEX.IO.NVECGWrapper;
 using Xunit;
 
 namespace VALLEVEX.Tests.IO
@@ -29,11 +31,11 @@ namespace VALLEVEX.Tests.IO
         [Fact]
         public void SetupFile_ReadsBackThroughTheRecordSectionReaders()
         {
-            // As PatientInformationUC prepares an NR301.
+            // As PatientInformationUC prepares an NR301 with the recorder page's choices, for a GDT 6302 request (no order number).
             var writer = new NR_RecorderSetupWriter();
             writer.RecorderSettings.Add(new KeyValuePair<RecorderSettingsDescriptors, ushort>(RecorderSettingsDescriptors.RecordTimeHours, 48));
-            writer.RecorderSettings.Add(new KeyValuePair<RecorderSettingsDescriptors, ushort>(RecorderSettingsDescriptors.ECGRecordingSampleRate, 250));
-            writer.RecorderSettings.Add(new KeyValuePair<RecorderSettingsDescriptors, ushort>(RecorderSettingsDescriptors.BatteryType, 2));
+            writer.RecorderSettings.Add(new KeyValuePair<RecorderSettingsDescriptors, ushort>(RecorderSettingsDescriptors.ECGRecordingSampleRate, (ushort)(int)SampleRate.FiveHundred));
+            writer.RecorderSettings.Add(new KeyValuePair<RecorderSettingsDescriptors, ushort>(RecorderSettingsDescriptors.BatteryType, (ushort)RecorderInformationUC.TypeOfBattery.NiMH));
             writer.RecorderSettings.Add(new KeyValuePair<RecorderSettingsDescriptors, ushort>(RecorderSettingsDescriptors.PacemakerDetection, 1));
             byte[] file = writer.CreateConfigurationFile(
                 new List<KeyValuePair<Section2DescriptorType, string>>
@@ -42,14 +44,14 @@ namespace VALLEVEX.Tests.IO
                     new KeyValuePair<Section2DescriptorType, string>(Section2DescriptorType.FirstName, "Anna"),
                     new KeyValuePair<Section2DescriptorType, string>(Section2DescriptorType.ID, "P-0042-XYZ")
                 },
-                new List<UserData> { new UserData(DataType.OrderID, "A-17"), new UserData(DataType.Sex, "Female") });
+                new List<UserData> { new UserData(DataType.OrderID, string.Empty), new UserData(DataType.Sex, "Female") });
 
             byte[][] sections = Sections(file, 0, 2, 3);
 
             // A record's section 0 holds its settings 156 bytes in; the setup's right after its head.
             var settings = new SettingsDescriptors(new byte[136].Concat(sections[0]).ToArray());
             settings.ParseDescriptors();
-            Assert.Equal(new object[] { 48, 250, true }, new object[] { settings.RecordTimeHours, settings.ECGRecordingSampleRate, settings.PacemakerDetection });
+            Assert.Equal(new object[] { 48, 500, true }, new object[] { settings.RecordTimeHours, settings.ECGRecordingSampleRate, settings.PacemakerDetection });
 
             // A record's section 2 has no vector of its own: its key comes from the password; here the vector is the key.
             var key = new PasswordManager();
@@ -63,7 +65,7 @@ namespace VALLEVEX.Tests.IO
 
             var userData = new Section3Manager(sections[2]);
             userData.LoadUserData();
-            Assert.Equal(new[] { "OrderID:A-17", "Sex:Female" }, userData.UserDataArray.Select(u => u.Type + ":" + u.Value));
+            Assert.Equal(new[] { "OrderID:", "Sex:Female" }, userData.UserDataArray.Select(u => u.Type + ":" + u.Value));
         }
     }
 }

@@ -668,12 +668,12 @@ namespace VALLEVEX.Controls
             bool isRecorderPrepared;
             NR_RecorderSetupWriter setupWriter;
 
-            // Trim throws if any of these four fields is null, so they must be set before this
-            // point.
-            RecorderRecordData.Order = RecorderRecordData.Order.Trim();
-            RecorderRecordData.FirstName = RecorderRecordData.FirstName.Trim();
-            RecorderRecordData.LastName = RecorderRecordData.LastName.Trim();
-            RecorderRecordData.ID = RecorderRecordData.ID.Trim();
+            // A field the request left out (a GDT 6302 request has no order number) is null and
+            // becomes empty.
+            RecorderRecordData.Order = (RecorderRecordData.Order ?? string.Empty).Trim();
+            RecorderRecordData.FirstName = (RecorderRecordData.FirstName ?? string.Empty).Trim();
+            RecorderRecordData.LastName = (RecorderRecordData.LastName ?? string.Empty).Trim();
+            RecorderRecordData.ID = (RecorderRecordData.ID ?? string.Empty).Trim();
 
             isRecorderPrepared = false;
             setupWriter = new NR_RecorderSetupWriter();

@@ -150,13 +150,13 @@ namespace VALLEVEX.Controls.PrepareRecorderWindow {
         }
         
         /// <summary>
-        /// Safe to call more than once, because the timer is dropped after stopping and the device
-        /// is stopped only if one was set.
+        /// Safe to call more than once: the timer is kept for the next start, without the Tick
+        /// handler that start adds, and the device is stopped only if one was set.
         /// </summary>
         public void StopDevice() {
             if ((this.testLiveECGTimer != null)) {
                 this.testLiveECGTimer.Stop();
-                this.testLiveECGTimer = null;
+                this.testLiveECGTimer.Tick -= new EventHandler(this.testLiveECGTimer_Tick);
             }
             if ((this.device != null)) {
                 this.device.StopDevice();
@@ -212,8 +212,8 @@ namespace VALLEVEX.Controls.PrepareRecorderWindow {
         
         /// <summary>
         /// InitDevice must be called first, since this relies on device, leadsConnectivityUC and
-        /// notConnectedTimes. The Tick handler is added on every call, so calling this twice
-        /// attaches it twice. After StopDevice the timer is null and this call fails.
+        /// notConnectedTimes. The Tick handler added here is removed by StopDevice, so each start
+        /// after a stop attaches it once.
         /// </summary>
         public void StartTestLiveECG() {
             this.refreshLeadsStateView();

@@ -24,8 +24,8 @@ namespace VALLEVEX.Controls.PrepareRecorderWindow
 
         #region Properties
         /// <summary>
-        /// The private setters and the absence of a constructor here mean these lists are filled
-        /// elsewhere in the class.
+        /// The page's choices, filled by the constructor: every battery type, and record times
+        /// of whole days.
         /// </summary>
         public ObservableCollection<TypeOfBattery> BatteryType { get; private set; }
         public ObservableCollection<ushort> RecordTime { get; private set; }
@@ -75,6 +75,17 @@ namespace VALLEVEX.Controls.PrepareRecorderWindow
         public static readonly DependencyProperty IsCheckedPacemakerDetectionProperty
              = DependencyProperty.Register("IsCheckedPacemakerDetection", typeof(Boolean), typeof(RecorderInformationUC), new UIPropertyMetadata());
         #endregion
+
+        /// <summary>
+        /// The lists are filled before InitializeComponent so the page's bindings find them.
+        /// </summary>
+        public RecorderInformationUC()
+        {
+            BatteryType = new ObservableCollection<TypeOfBattery>((TypeOfBattery[])Enum.GetValues(typeof(TypeOfBattery)));
+            RecordTime = new ObservableCollection<ushort> { 24, 48, 72, 96, 120, 144, 168 };
+            InitializeComponent();
+            DataContext = this;
+        }
 
         #region EventHandler
 

@@ -98,6 +98,7 @@ namespace VALLEVEX.Controls.PrepareRecorderWindow
         public SelectConnectionUC()
         {
             InitializeComponent();
+            UpdateNextProceedButtons();
             DevicesToBeConnected = new ObservableCollection<DeviceToBeConnected>();
             FillDevicesList();
             UpdateDetailsVisibility();
