@@ -62,6 +62,9 @@ namespace VALLEVEX
                 }
                 else
                 {
+                    // The report's summary is filled from the template with the new results.
+                    reportViewer.IsSummaryReportTemplateShouldBeRefreshedAfterAnalysis = true;
+
                     if (Collections.GlobalBeatsList != null && Collections.GlobalBeatsList.Count > 1)
                     {
                         ReportData.CurrentStudy.TotalBeats = Collections.GlobalBeatsList.Count;

@@ -234,6 +234,11 @@ void ShowProgress(string text, bool openCancelWindow = false)
             GenerateReport(false, false);
         }
 
+        void OnPrintClick(object sender, RoutedEventArgs e)
+        {
+            DoPrintReport();
+        }
+
         internal void ExportOnStaThread(string inFileName, int settingsPasswordProtection)
         {
             ExportWorker worker = new ExportWorker();

@@ -343,29 +343,10 @@ namespace VALLEVEX.Viewers.Reporting
 
 			btnSaveXPS.Visibility = Visibility.Collapsed;
 
-			// Toggle-button uncheck prevention is suspended while the report is prepared and the
-			// buttons are first registered, and resumed before the group is reset.
-			toggleUncheckPreventer.DisableRestore();
-
-			PrepareReport();
-
-			// Toggle buttons are registered only once per instance, on the first generation after
-			// construction.
-			if (!isAnalysisLoaded)
-			{
-				RegisterToggleButtons();
-				isAnalysisLoaded = true;
-			}
-
-			toggleUncheckPreventer.EnableRestore();
-			ResetToggleGroup();
-
-			Trace.WriteLine("ReportViewer GenerateReport: elapsed " + s.Elapsed.ToString());
-
-			// Only one summary path runs per generation, in this priority: refresh after analysis,
-			// then first load, then an optional reload prompt. The refresh is deferred through a
-			// ContextIdle timer of 100 ms behind the wait shader, so the shader can show before
-			// the work starts.
+			// Only one summary path runs per generation, before the preview is built so that it
+			// holds the summary, in this priority: refresh after analysis, then first load, then
+			// an optional reload prompt. The refresh is deferred through a ContextIdle timer of
+			// 100 ms behind the wait shader, so the shader can show before the work starts.
 			if (IsSummaryReportTemplateShouldBeRefreshedAfterAnalysis)
 			{
 				MainWindow.PleaseWaitShader.Show = true;
@@ -397,6 +378,27 @@ namespace VALLEVEX.Viewers.Reporting
                 IsEditedFlag = false;
                 IsSummaryReportTemplateCanBeReloaded = false;
             }
+
+			// Toggle-button uncheck prevention is suspended while the report is prepared and the
+			// buttons are first registered, and resumed before the group is reset.
+			toggleUncheckPreventer.DisableRestore();
+
+			// After an analysis the refresh builds the preview, once the events and summary are new.
+			if (!IsSummaryReportTemplateShouldBeRefreshedAfterAnalysis)
+				PrepareReport();
+
+			// Toggle buttons are registered only once per instance, on the first generation after
+			// construction.
+			if (!isAnalysisLoaded)
+			{
+				RegisterToggleButtons();
+				isAnalysisLoaded = true;
+			}
+
+			toggleUncheckPreventer.EnableRestore();
+			ResetToggleGroup();
+
+			Trace.WriteLine("ReportViewer GenerateReport: elapsed " + s.Elapsed.ToString());
 
 			if (reportViewerLoadedCompleteHandler != null)
 			{
@@ -454,6 +456,22 @@ namespace VALLEVEX.Viewers.Reporting
 
 			ReportFileManger.TemplatesAmountReduced += ClearSummaryReportTemplate;
 			ReportFileManger.TemplatesAmountIncreased += LoadSummaryReportTemplate;
+
+			// A typed summary leaves the preview behind it, and is kept with the study when the
+			// editor loses the focus.
+			summaryReportTemplateEditor.TemplateViewer.TextChangedRichTextBox += OnSummaryTextChanged;
+			summaryReportTemplateEditor.TemplateViewer.LostFocusRichTextBox += OnSummaryLostFocus;
+		}
+
+		void OnSummaryTextChanged(object sender, EventArgs e)
+		{
+			IsEditedFlag = true;
+		}
+
+		void OnSummaryLostFocus(object sender, EventArgs e)
+		{
+			SaveSummaryDocument();
+			SaveSummaryTemplateText();
 		}
 
 		#endregion
@@ -497,6 +515,7 @@ namespace VALLEVEX.Viewers.Reporting
 		{
 			ClearMemory();
 			IsSummaryReportFirstTimeLoaded = true;
+			IsSummaryReportTemplateShouldBeRefreshedAfterAnalysis = false;
 		}
 
 		void ShowProgressIndeterminate()
@@ -517,6 +536,7 @@ namespace VALLEVEX.Viewers.Reporting
 
 				CalculateEventsReloadSummarySaveCurrentStudy();
 				IsSummaryReportTemplateShouldBeRefreshedAfterAnalysis = false;
+				PrepareReport();
 				IsEditedFlag = false;
 			}
 			finally
