@@ -12,6 +12,7 @@ namespace VALLEVEX.Controls
         public SummaryReportTemplateEditor()
         {
             TemplateViewer = new SummaryReportTemplateViewer();
+            TemplateViewer.TemplateRTB.ContextMenu = CreateFieldsMenu();
             Content = TemplateViewer;
         }
 
@@ -43,7 +44,10 @@ namespace VALLEVEX.Controls
             string fileName = TemplateViewer.FileManager.OpenedSummaryTemplateFileName;
             if (fileName == null)
             {
+                // A missing default template is first copied from the one the program holds.
                 DefaultReportTemplateManager defaultTemplate = new DefaultReportTemplateManager();
+                if (!defaultTemplate.IsDefaultSummaryTemplateExist())
+                    defaultTemplate.OverrideDefaultSummaryTemplate();
                 if (defaultTemplate.IsDefaultSummaryTemplateExist())
                     fileName = defaultTemplate.GetDefaultTemplateFullPath();
             }
@@ -52,6 +56,27 @@ namespace VALLEVEX.Controls
                 TemplateViewer.OpenExistingReportTemplate(fileName);
 
             TemplateViewer.ConvertCodesToValues();
+        }
+
+        /// <summary>
+        /// The field-insert menu: a submenu per group of TemplatedReportItemsIncoding, whose fields
+        /// put their code between the markers ConvertCodesToValues replaces at the caret.
+        /// </summary>
+        ContextMenu CreateFieldsMenu()
+        {
+            ContextMenu menu = new ContextMenu();
+            foreach (var group in TemplatedReportItemsIncoding.Instance.ReportItemsList)
+            {
+                MenuItem groupItem = new MenuItem { Header = group.Key };
+                foreach (TemplatedReportItemViewModel field in group.Value)
+                {
+                    MenuItem fieldItem = new MenuItem { Header = field.Code };
+                    fieldItem.Click += delegate { TemplateViewer.TemplateRTB.Selection.Text = TemplateViewer.Convertor.WrapWithMarkers(field.Code); };
+                    groupItem.Items.Add(fieldItem);
+                }
+                menu.Items.Add(groupItem);
+            }
+            return menu;
         }
     }
 }

@@ -71,18 +71,7 @@ namespace VALLEVEX.Controls
 			{
 				return;
 			}
-			string rtfContent = GetRTFContent();
-			foreach (var group in codesCollection)
-			{
-				foreach (var codedPair in group.Value)
-				{
-					string markedCode = Convertor.WrapWithMarkers(codedPair.Code);
-
-					// Replacement works on the raw RTF text, so a code only matches when its
-					// markers and text are not split by formatting control words.
-					rtfContent = rtfContent.Replace(markedCode, codedPair.Value);
-				}
-			}
+			string rtfContent = Convertor.ConvertCodesToValues(GetRTFContent(), codesCollection);
 			WriteOutValidRTFContentToRichTextBox(rtfContent);
 		}
 
