@@ -95,9 +95,9 @@ namespace VALLEVEX.Viewers.HRV
                 PrepareBitmapPalette();
             if (!FileData.IsInitialized)
                 return;
-            // On load, drawing happens only when the analysis flag is set. Resizes redraw
-            // unconditionally.
-            if (ReportData.CurrentAnalysisData.Qt) //Проверка: INT или QT
+            // On load the RR intervals are always drawn, QT and QTc only when the QT analysis is
+            // on. Resizes redraw unconditionally.
+            if (Mode == Modes.HRV || ReportData.CurrentAnalysisData.Qt) //Проверка: INT или QT
             {
                 DrawHistogram();
             }
