@@ -35,6 +35,7 @@ namespace Archiving
 			SerializationHelper.FillPropertyDictionary(out lIOData.analysisDataPropertiesDictionary, ReportData.CurrentAnalysisData, PropertyFilterOptions.SetValues | PropertyFilterOptions.Valid);
 			SerializationHelper.FillPropertyDictionary(out lIOData.patientPropertiesDictionary, ReportData.CurrentPatient, PropertyFilterOptions.SetValues | PropertyFilterOptions.Valid);
 			SerializationHelper.FillPropertyDictionary(out lIOData.studyPropertiesDictionary, ReportData.CurrentStudy, PropertyFilterOptions.SetValues | PropertyFilterOptions.Valid);
+			lIOData.BaseStartTime = FileData.BaseDateTime;
 			SerializationEngine.WriteIODataFile(lIOData, pFilePath);
 		}
 

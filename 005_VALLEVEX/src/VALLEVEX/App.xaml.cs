@@ -76,6 +76,10 @@ namespace VALLEVEX
             // The main window's load ends the indented startup block of the trace.
             Trace.Indent();
 
+            // The readers' sample cache and the filter's split files are written into the
+            // temporary folder, which each start makes anew.
+            VALLEVEX.IO.FileHelper.CleanTemporaryFiles();
+
             // Personal settings first; the shared file then overrides the settings it holds.
             IOSettingsSerializer.LoadPersonalSettings();
             IOSettingsSerializer.LoadCommonSettings();

@@ -91,6 +91,8 @@ namespace VALLEVEX
 
                     Nerves.FileAnalyzedTrigger(true);
 
+                    SetScreenSate(ScreenStates.Analyzed);
+
                     ReportData.CurrentAnalysisData.ApplyALGDefaultSetupParams(ProgramData.CurrentSetup);
 
                     // Takes the text from just after the first ':' of the algorithm version up to

@@ -300,6 +300,29 @@ namespace VALLEVEX
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
+        private void OnPatientBackClick(object sender, RoutedEventArgs e)
+        {
+            this.tabStart.IsSelected = true;
+        }
+
+        /// <summary>
+        /// The analysis tab follows once the patient is identified as the setup asks (by ID or by
+        /// last name); until then the missing field is named and focused.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void OnPatientNextClick(object sender, RoutedEventArgs e)
+        {
+            if (IsPatientIdentified())
+            {
+                this.tabAnalysis.IsSelected = true;
+            }
+            else
+            {
+                ReportMissingPatientData(ProgramData.CurrentSetup.SetFileNameByID);
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
         private void OnEnableEditClick(object sender, RoutedEventArgs e)
         {
             UpdateAnalysisControls(true);

@@ -237,6 +237,7 @@ namespace VALLEVEX {
                             // An already analysed session goes straight to the patient tab.
                             // Anything else is moved to the Analysis screen.
                             if (Data.Static.ReportData.CurrentAnalysisData.ScreenState == ScreenStates.Analyzed) {
+                                Window.Owner.SetScreenSate(ScreenStates.Analyzed);
                                 SetTabItemSelected(Window.Owner.tabPatient, true);
                             } else {
                                 Window.Owner.SetScreenSate(ScreenStates.Analysis);

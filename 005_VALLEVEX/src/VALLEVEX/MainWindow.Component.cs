@@ -2,6 +2,7 @@ using System;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows.Media;
@@ -98,7 +99,7 @@ namespace VALLEVEX
                 case 11: this.imageNext = (Image)target; return;
                 case 12:
                     this.OpenButton = (Button)target;
-                    this.OpenButton.Click += new RoutedEventHandler(this.OnOpenFileClicked);
+                    this.OpenButton.Click += new RoutedEventHandler(this.OnLoadEcgClicked);
                     return;
                 case 13:
                     this.setupBtn = (Button)target;
@@ -106,9 +107,18 @@ namespace VALLEVEX
                     return;
                 case 14: this.RecordsList = (VALLEVEX.Controls.RecordsListControl)target; return;
                 case 15: this.tabPatient = (TabItem)target; return;
-                case 16: this.patientInfoCtrl = (VALLEVEX.Controls.PatientInformationControl)target; return;
-                case 17: this.PatientBackButton = (Button)target; return;
-                case 18: this.PatientNextButton = (Button)target; return;
+                case 16:
+                    this.patientInfoCtrl = (VALLEVEX.Controls.PatientInformationControl)target;
+                    this.patientInfoCtrl.DataContext = VALLEVEX.Data.Static.ReportData.CurrentPatient;
+                    return;
+                case 17:
+                    this.PatientBackButton = (Button)target;
+                    this.PatientBackButton.Click += new RoutedEventHandler(this.OnPatientBackClick);
+                    return;
+                case 18:
+                    this.PatientNextButton = (Button)target;
+                    this.PatientNextButton.Click += new RoutedEventHandler(this.OnPatientNextClick);
+                    return;
                 case 19: this.tabAnalysis = (TabItem)target; return;
                 case 20:
                     this.btnCancel = (Button)target;
@@ -140,7 +150,11 @@ namespace VALLEVEX
                 case 32: this.EventViewer = (VALLEVEX.Viewers.EventViewer)target; return;
                 case 33: this.tabPage = (TabItem)target; return;
                 case 34: this.pagePageViewer = (VALLEVEX.Viewers.PageEcgViewer)target; return;
-                case 35: this.stripPageViewer = (VALLEVEX.Viewers.StripViewer.StripViewer)target; return;
+                case 35:
+                    // The strip shows where the page above it is paged to, and moves the page.
+                    this.stripPageViewer = (VALLEVEX.Viewers.StripViewer.StripViewer)target;
+                    this.stripPageViewer.SetBinding(VALLEVEX.Viewers.StripViewer.StripViewer.ActualSampleProperty, new Binding { Source = this.pagePageViewer, Path = new PropertyPath(VALLEVEX.Viewers.PageEcgViewer.CurrentBeatRefSampleProperty), Mode = BindingMode.TwoWay });
+                    return;
                 case 36: this.tabGraphs = (TabItem)target; return;
                 case 37: this.graphsHrvView = (VALLEVEX.Viewers.HRV.HrvViewer)target; return;
                 case 38: this.tabTabular = (TabItem)target; return;

@@ -299,11 +299,13 @@ namespace VALLEVEX
             App.dataToolIsUsing = false;
         }
 
-        /// <summary>The saved study leaves the window: its data are dropped and nothing is unsaved.</summary>
+        /// <summary>
+        /// The study is saved: nothing is left unsaved. It stays on screen; closing the record or
+        /// the window drops it (RunStartupSequence), and a File > Save keeps working on it.
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void ClearBase()
         {
-            Collections.ClearAll();
             Nerves.IsModified = false;
         }
 

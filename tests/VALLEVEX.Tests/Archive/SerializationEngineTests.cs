@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Archiving;
+using VALLEVEX.Data.PatientManager;
 using VALLEVEX.IO.Serialization;
 using Xunit;
 
@@ -17,7 +18,7 @@ namespace VALLEVEX.Tests.Archive
         }
 
         [Fact]
-        public void SavedStudyLoadsBackEqual()
+        public void SavedStudyLoadsBackEqualWithItsStartTimeAndAnalysedState()
         {
             Study.Analyse();
             SerializationEngine.WriteIODataFile(Study.Save(), file);
@@ -29,7 +30,9 @@ namespace VALLEVEX.Tests.Archive
             Study.AssertLoaded(data);
             IOTestData head = SerializationEngine.ReadIOTestData(file);
             Assert.Equal("P-17", head.patientPropertiesDictionary["ID"]);
+            // What the records list shows of it: its start time and its status.
             Assert.Equal(Study.Start, head.BaseStartTime);
+            Assert.Equal(StudyStatus.Analysed, head.studyPropertiesDictionary["Status"]);
         }
 
         [Fact]

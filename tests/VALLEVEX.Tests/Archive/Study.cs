@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using VALLEVEX.Data;
 using VALLEVEX.Data.Collections;
 using VALLEVEX.Data.Objects;
+using VALLEVEX.Data.PatientManager;
 using VALLEVEX.Data.Static;
 using VALLEVEX.IO.Serialization;
 using VALLEVEX.IO.Serialization.Events;
@@ -41,7 +42,7 @@ namespace VALLEVEX.Tests.Archive
             Collections.GlobalPreAnalysysNoisyRegionCollection.Add(new NoisyRegion(3000, 3300));
         }
 
-        /// <summary>The study as the archive engine saves it (SerializationEngine.ExportReportData; the properties are set by hand).</summary>
+        /// <summary>The study as the archive engine saves it once analysed (SerializationEngine.ExportReportData; the properties are set by hand).</summary>
         public static IOData Save()
         {
             var data = new IOData();
@@ -51,8 +52,8 @@ namespace VALLEVEX.Tests.Archive
             data.ec = new EventsSerializableCollection(Collections.GlobalEventCollectionList);
             data.dec = new EventsSerializableCollection(Collections.GlobalDeletedEventCollectionList);
             data.patientPropertiesDictionary = new Dictionary<string, object> { { "ID", "P-17" }, { "Gender", Genders.Female } };
-            data.studyPropertiesDictionary = new Dictionary<string, object> { { "RecordDuration", TimeSpan.FromHours(24) } };
-            data.analysisDataPropertiesDictionary = new Dictionary<string, object> { { "Channels", new List<bool> { true } } };
+            data.studyPropertiesDictionary = new Dictionary<string, object> { { "RecordDuration", TimeSpan.FromHours(24) }, { "Status", StudyStatus.Analysed } };
+            data.analysisDataPropertiesDictionary = new Dictionary<string, object> { { "Channels", new List<bool> { true } }, { "ScreenState", ScreenStates.Analyzed } };
             data.BaseStartTime = Start;
             return data;
         }
@@ -92,6 +93,7 @@ namespace VALLEVEX.Tests.Archive
             Assert.Equal(Genders.Female, data.patientPropertiesDictionary["Gender"]);
             Assert.Equal(TimeSpan.FromHours(24), data.studyPropertiesDictionary["RecordDuration"]);
             Assert.Equal(new List<bool> { true }, data.analysisDataPropertiesDictionary["Channels"]);
+            Assert.Equal(ScreenStates.Analyzed, data.analysisDataPropertiesDictionary["ScreenState"]);
         }
     }
 }

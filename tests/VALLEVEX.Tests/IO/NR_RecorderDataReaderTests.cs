@@ -28,5 +28,17 @@ namespace VALLEVEX.Tests.IO
                 Assert.Equal(Genders.Female, reader.Gender);
             }
         }
+
+        [Fact]
+        public void Record_LoadsWholeThroughTheDownloadsConstructorForm()
+        {
+            // ReaderAccessors.LoadRecord makes the downloaded record's reader with (fileName, addToPatientList).
+            var reader = (NR_RecorderDataReader)Activator.CreateInstance(typeof(NR_RecorderDataReader), RecordFiles.Nr(RecordFiles.NewFolder()), true);
+            using (reader.FBuffer)
+            {
+                Assert.Equal(8, reader.ChannelLength);
+                Assert.Equal(new uint[] { 3 }, reader.Symptom);
+            }
+        }
     }
 }

@@ -15,7 +15,7 @@ namespace VALLEVEX.Viewers.StripViewer
 
         private void OnViewerLoaded(object sender, EventArgs e)
         {
-            enumDisplayer = new EnumDisplayer(Type.GetTypeFromHandle(MetadataResolver.GetTypeHandleFromToken(33555106)));
+            enumDisplayer = new EnumDisplayer(typeof(PrintModes));
             // The items source is read again here because the displayer was only just created.
             printCombo.GetBindingExpression(ItemsControl.ItemsSourceProperty).UpdateTarget();
 

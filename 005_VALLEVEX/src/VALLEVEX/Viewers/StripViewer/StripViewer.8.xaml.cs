@@ -289,7 +289,7 @@ System.Windows.Markup.IComponentConnector, System.Windows.Markup.IStyleConnector
             GainProperty = DependencyProperty.Register(Resources2.StringTable.ubw(64292), typeof(double), typeof(StripViewer), new UIPropertyMetadata(10d, new PropertyChangedCallback(OnGainChanged)));
             ScaleProperty = DependencyProperty.Register(Resources2.StringTable.ubw(1144), typeof(double), typeof(StripViewer), new UIPropertyMetadata(25d, new PropertyChangedCallback(OnScaleChanged)));
             IsFiltersEnabledProperty = DependencyProperty.Register(Resources2.StringTable.ubw(125004), typeof(bool), typeof(StripViewer), new UIPropertyMetadata(true, new PropertyChangedCallback(OnIsFiltersEnabledChanged)));
-            enumDisplayer = new VALLEVEX.Data.Tools.EnumDisplayer(Type.GetTypeFromHandle(Lookups2.MetadataResolver.GetTypeHandleFromToken(33555106)));
+            enumDisplayer = new VALLEVEX.Data.Tools.EnumDisplayer(typeof(PrintModes));
         }
     }
 }

@@ -31,6 +31,14 @@ namespace VALLEVEX.IO.NR_Recorder.Record
         public const string VolumeLabel = "NR_RECORDER";
 
         /// <summary>
+        /// The whole record: the form ReaderAccessors.LoadRecord makes a downloaded record with.
+        /// </summary>
+        public NR_RecorderDataReader(string fileName, bool addToPatientList)
+            : this(fileName, addToPatientList, true)
+        {
+        }
+
+        /// <summary>
         /// Without isToReadRecordLength only the header sections are read: no length, samples
         /// or marks.
         /// </summary>
