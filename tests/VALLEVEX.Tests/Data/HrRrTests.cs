@@ -83,6 +83,29 @@ namespace VALLEVEX.Tests.Data
         }
 
         [Fact]
+        public void ExtremesFillTheirRowsAfterTheRecalculation()
+        {
+            Recording.Open(Beats);
+
+            // As the report recalculates: HR and RR, then the shown events.
+            Collections.GlobalHRCollection.Init();
+            Collections.GlobalRRCollection.Init();
+            Collections.InitializeEventCollections();
+
+            EventCollection Row(EventType type) => Collections.GlobalEventCollectionList.Find(c => c.eventType == type);
+            Assert.Equal(2750, Assert.Single(Row(EventType.Max_RR)).interesSample);
+            Assert.Equal(3125, Assert.Single(Row(EventType.Min_RR)).interesSample);
+            Assert.Single(Row(EventType.Max_HR));
+            Assert.Single(Row(EventType.Min_HR));
+
+            // Taken off the report, the maximum stays off when the RR is computed again.
+            Row(EventType.Max_RR)[0].print = false;
+            Nerves.KeepEvents();
+            Collections.GlobalRRCollection.Init();
+            Assert.False(Collections.GlobalKeptEventCollectionList[EventType.Max_RR][0].print);
+        }
+
+        [Fact]
         public void HeartRateIsOneValuePerStepAndItsExtremesAreTheEvents()
         {
             // First minute: a beat every second (60/min); second minute: every half second (120/min).

@@ -1,11 +1,14 @@
+using System.Collections.Generic;
 using VALLEVEX.Data;
 using VALLEVEX.Data.Objects;
 using VALLEVEX.Data.Static;
+using VALLEVEX.Viewers;
 using Xunit;
 
 namespace VALLEVEX.Tests.Data
 {
-    /// <summary>Rule: a template holds beats of its label in sample order; relabelled beats move to a hand-made template (id -2).</summary>
+    /// <summary>Rule: a template holds beats of its label in sample order; relabelled beats move to a hand-made template (id -2),
+    /// and a relabel makes the events stale.</summary>
     public class TemplateTests
     {
         [Fact]
@@ -63,6 +66,49 @@ namespace VALLEVEX.Tests.Data
             Assert.Equal(Annotation.S, beat.annotation);
             Assert.Equal(Annotation.N, told.OldAnnotation);
             Assert.Equal(Annotation.S, told.NewAnnotation);
+        }
+
+        [Fact]
+        public void NewTemplateLabelMakesTheEventsAndHrvStaleAndTheStudyModified()
+        {
+            var template = new Template(Annotation.N, 1, Template.TemplateStatus.Default);
+            template.AddBeat(new Beat(100));
+            Nerves.ReCalculateEventsFlag = Nerves.ReCalculateHRVFlag = Nerves.IsModified = false;
+
+            // A tile is built with its template's own label: nothing changes.
+            template.TemplateAnnotation = Annotation.N;
+            Assert.False(Nerves.ReCalculateEventsFlag || Nerves.IsModified);
+
+            template.TemplateAnnotation = Annotation.V;
+            Assert.True(Nerves.ReCalculateEventsFlag && Nerves.ReCalculateHRVFlag && Nerves.IsModified);
+        }
+
+        [Fact]
+        public void MergedTemplateRelabelsTheBeatsItTakes()
+        {
+            Recording.Open(Recording.Regular(250, 250, 4), new[] { Annotation.N, Annotation.V, Annotation.N, Annotation.V });
+            var merged = new Template(Annotation.N, 0, Template.TemplateStatus.Default);
+
+            merged.MergeWith(Collections.GlobalTemplatesList[0]);
+            merged.MergeWith(Collections.GlobalTemplatesList[1]);
+
+            Assert.Equal(new long[] { 250, 500, 750, 1000 }, merged.BEATsList.ConvertAll(b => b.refSample));
+            Assert.All(merged.BEATsList, b => Assert.Equal(Annotation.N, b.annotation));
+            Assert.All(merged.BEATsList, b => Assert.Same(merged, b.ParentTemplate));
+        }
+
+        [Fact]
+        public void SToNChangeMovesTheBeatsToTheHandMadeTemplateAndMakesTheEventsStale()
+        {
+            Recording.Open(Recording.Regular(250, 250, 4), new[] { Annotation.N, Annotation.S, Annotation.S, Annotation.N });
+
+            // The S>N button of the Events tab over an atrial fibrillation event from 400 to 800.
+            new AnnotationTransitionChanger().AnnotationsDoChange(new List<AnnotationTransition> { new AnnotationTransition(400, 800, Annotation.S, Annotation.N) }, false, true);
+
+            Template handMade = Collections.GlobalTemplatesList.Find(t => t.TemplateId == -2);
+            Assert.Equal(new long[] { 500, 750 }, handMade.BEATsList.ConvertAll(b => b.refSample));
+            Assert.All(handMade.BEATsList, b => Assert.Same(handMade, b.ParentTemplate));
+            Assert.True(Nerves.ReCalculateEventsFlag);
         }
 
         [Fact]

@@ -82,6 +82,49 @@ namespace VALLEVEX.Tests.Detection
         }
 
         [Fact]
+        public void AnalysisTemplatesAreListedWhenTheAnalysisIsAnnounced()
+        {
+            string file = OpenRecording();
+            AnalyseOfflineResultsContainer results = Results();
+            results.templateIDArray = new uint[] { 0, 0, 0, 0, 0, 1, 1 };
+            results.annotationArray[5] = results.annotationArray[6] = (byte)Annotation.V;
+            string[] listed = null;
+            EventHandler templatesViewer = (s, e) => listed = Collections.GlobalTemplatesList.Select(t => t.TemplateId + ":" + t.TemplateAnnotation + ":" + t.BeatsNumber).ToArray();
+            Nerves.FileAnalyzed += templatesViewer;
+
+            // The end of an analysis: OnDoWork takes the results, OnWorkerCompleted announces them.
+            Collections.UpdateCollectionsFromObject(results);
+            Nerves.FileAnalyzedTrigger(true);
+            Nerves.FileAnalyzed -= templatesViewer;
+
+            Assert.Equal(new[] { "0:N:5", "1:V:2" }, listed);
+            FileData.FBuffer.Dispose();
+            File.Delete(file);
+        }
+
+        [Fact]
+        public void EditedBeatsMakeTheEventsStaleAndTheNextRecalculationShowsTheirEvents()
+        {
+            string file = OpenRecording();
+            Collections.UpdateCollectionsFromObject(Results());
+            ALG.INIT_ALG(new[] { true }, 0, (uint)FileData.ChannelLength - 1, 50);
+            ALG.CalculateEvents(true, string.Empty);
+            Nerves.ReCalculateEventsFlag = false;
+
+            // One beat deleted: the slow run is then the last beat alone.
+            Collections.DeleteBeatsInRange(1700, 1700, false, false);
+            Assert.True(Nerves.ReCalculateEventsFlag);
+            // The Events tab's recalculation (EventViewer.ReloadEvents).
+            ALG.CalculateEvents(false, string.Empty);
+            Collections.InitializeEventCollections();
+
+            EventObj bradycardia = Assert.Single(Collections.GlobalEventCollectionList.Find(c => c.eventType == EventType.Bradycardia));
+            Assert.Equal(2400, bradycardia.startSample);
+            FileData.FBuffer.Dispose();
+            File.Delete(file);
+        }
+
+        [Fact]
         public void FailedAnnotationReadThrowsTheLibrarysError()
         {
             // The stand-in reads no annotation files: it answers ECGalg_ECG_READ_FAILURE.

@@ -29,20 +29,22 @@ namespace VALLEVEX.Data
         /// <summary>The user confirmed the report in this session.</summary>
         public static bool IsReportConfirmedInSession;
 
-        /// <summary>The HRV values must be computed again.</summary>
+        /// <summary>The HRV values must be computed again (set with ReCalculateEventsFlag).</summary>
         public static bool ReCalculateHRVFlag;
 
         public static event EventHandler NewFileLoading;
         public static event EventHandler NewFileLoaded;
         public static event EventHandler FileAnalyzed;
         public static event EventHandler BeatDeletedEventHandler;
+        public static event EventHandler UserEventAddedEventHandler;
         public static event EventHandler DownloadComplete;
         public static event EventHandler CultureChangeEventHandler;
         public static event EventHandler ReCalculateEventsFlagSetHandler;
         public static event EventHandler StripActualSampleselectedEventHandler;
 
         /// <summary>
-        /// The events must be computed again from the beats; setting it tells the listeners.
+        /// The events must be computed again from the beats, and so must the HRV values; setting it
+        /// tells the listeners.
         /// </summary>
         public static bool ReCalculateEventsFlag
         {
@@ -51,7 +53,10 @@ namespace VALLEVEX.Data
             {
                 reCalculateEventsFlag = value;
                 if (value)
+                {
+                    ReCalculateHRVFlag = true;
                     Raise(ReCalculateEventsFlagSetHandler, EventArgs.Empty);
+                }
             }
         }
 
@@ -82,10 +87,17 @@ namespace VALLEVEX.Data
             Raise(BeatDeletedEventHandler, EventArgs.Empty);
         }
 
-        /// <summary>An event was added or changed by the user (newEvent may be null).</summary>
+        /// <summary>
+        /// An event was added or changed by the user in the kept events (newEvent may be null): the
+        /// shown events are rebuilt from them, so the next KeepEvents keeps it, and the listeners
+        /// get it as the sender.
+        /// </summary>
         public static void UserEventAddedTrigger(EventObj newEvent = null)
         {
             IsModified = true;
+            Static.Collections.InitializeEventCollections();
+            if (UserEventAddedEventHandler != null)
+                UserEventAddedEventHandler(newEvent, EventArgs.Empty);
         }
 
         public static void DownloadCompleteTrigger()

@@ -66,7 +66,8 @@ namespace VALLEVEX.Detection
         /// <summary>
         /// Finds the events of the global beats in the range INIT_ALG took; parameters goes to
         /// ECGalg as it is. The events of the analysis are replaced by those found, the others
-        /// stay: with save in the kept events (the study's), without it only in those shown.
+        /// stay, in the kept events (the study's), from which the shown ones are rebuilt; without
+        /// save in those shown at once too.
         /// </summary>
         public static unsafe void CalculateEvents(bool save, string parameters)
         {
@@ -93,7 +94,9 @@ namespace VALLEVEX.Detection
             ECGalg_Dtor(handle);
             Check(result);
 
-            Collections.PutAnalysisEvents(events, save);
+            Collections.PutAnalysisEvents(events, true);
+            if (!save)
+                Collections.PutAnalysisEvents(events, false);
         }
 
         /// <summary>

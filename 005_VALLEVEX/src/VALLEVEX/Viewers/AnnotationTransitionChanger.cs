@@ -101,6 +101,7 @@ namespace VALLEVEX.Viewers
                 // Relabeling happens only after the beats have left their old templates, which are
                 // matched by the old annotation.
                 segmentBeats.ForEach(b => b.annotation = toAnnotation);
+                Nerves.ReCalculateEventsFlag = true;
 
                 Template allManualTempl = null;
 

@@ -81,6 +81,9 @@ namespace VALLEVEX.Viewers
             Nerves.NewFileLoading += OnResetRequested;
             Nerves.FileAnalyzed += ApplyViewMode;
             Nerves.BeatDeletedEventHandler += ReloadEventCollections;
+            Nerves.UserEventAddedEventHandler += LoadEventData;
+            // RefreshBit flips after a mark: the rows show the events' print marks again.
+            DependencyPropertyDescriptor.FromProperty(RefreshBitProperty, typeof(EventViewer)).AddValueChanged(this, delegate { previewListBoxV2.Items.Refresh(); });
             Nerves.CultureChangeEventHandler += UpdateViewState;
         }
 

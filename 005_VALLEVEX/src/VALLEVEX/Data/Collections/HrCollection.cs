@@ -21,7 +21,7 @@ namespace VALLEVEX.Data.Collections
         private bool maximumSetByUser, minimumSetByUser;
         private int current = -1;
 
-        /// <summary>Computes the values again from the global beats.</summary>
+        /// <summary>Computes the values again from the global beats, and the extremes' kept events.</summary>
         public void Init()
         {
             Clear();
@@ -37,6 +37,7 @@ namespace VALLEVEX.Data.Collections
                 maximumSample = sortedHRList[sortedHRList.Count - 1].sample;
             if (!minimumSetByUser)
                 minimumSample = sortedHRList[0].sample;
+            Static.Collections.KeepExtremes(maximumSetByUser ? null : GetMaximumHREvent(), minimumSetByUser ? null : GetMinimumHREvent());
         }
 
         public void SetMaximum(long sample)

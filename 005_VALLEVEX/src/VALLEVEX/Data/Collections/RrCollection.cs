@@ -29,7 +29,8 @@ namespace VALLEVEX.Data.Collections
 
         /// <summary>
         /// Takes the intervals of the beats before endSample; minRrInMs and maxRrInMs, when not 0,
-        /// leave out shorter and longer ones.
+        /// leave out shorter and longer ones. The extremes that follow the beats become their
+        /// kept events.
         /// </summary>
         public void Init(double endSample, int minRrInMs, int maxRrInMs)
         {
@@ -52,6 +53,7 @@ namespace VALLEVEX.Data.Collections
                 maximumSample = beats[this[Count - 1].beatIndex].refSample;
             if (!minimumSetByUser)
                 minimumSample = beats[this[0].beatIndex].refSample;
+            Static.Collections.KeepExtremes(maximumSetByUser ? null : GetMaximumRREvent(), minimumSetByUser ? null : GetMinimumRREvent());
         }
 
         public void SetMaximum(long sample)

@@ -23,5 +23,12 @@ namespace VALLEVEX.Data.Collections
             Add(beat);
             beat.ParentTemplate = parent;
         }
+
+        /// <summary>Appends the beats, each with this template as its parent (List.AddRange sets none).</summary>
+        public new void AddRange(IEnumerable<Beat> beats)
+        {
+            foreach (Beat beat in beats)
+                AddBeatNoSort(beat);
+        }
     }
 }

@@ -48,7 +48,10 @@ namespace VALLEVEX.Data.Objects
             Status = status;
         }
 
-        /// <summary>Relabels every beat of the template and tells the listeners.</summary>
+        /// <summary>
+        /// Relabels every beat of the template; a new label makes the events stale and the study
+        /// modified, and is told to the listeners.
+        /// </summary>
         public Annotation TemplateAnnotation
         {
             get { return templateAnnotation; }
@@ -58,7 +61,11 @@ namespace VALLEVEX.Data.Objects
                 templateAnnotation = value;
                 foreach (Beat beat in BEATsList)
                     beat.annotation = value;
-                if (old != value && AnnotattionChanged != null)
+                if (old == value)
+                    return;
+                Nerves.ReCalculateEventsFlag = true;
+                Nerves.IsModified = true;
+                if (AnnotattionChanged != null)
                     AnnotattionChanged(this, new AnnotattionChangedEventArgs(old, value));
             }
         }
@@ -81,11 +88,14 @@ namespace VALLEVEX.Data.Objects
             get { return BeatsNumber; }
         }
 
-        /// <summary>Takes every beat of the other template into this one.</summary>
+        /// <summary>Takes every beat of the other template into this one, under this one's label.</summary>
         public void MergeWith(Template other)
         {
             foreach (Beat beat in other.BEATsList.ToArray())
+            {
+                beat.annotation = templateAnnotation;
                 AddBeat(beat);
+            }
         }
 
         /// <summary>Drops the given beats from this template.</summary>

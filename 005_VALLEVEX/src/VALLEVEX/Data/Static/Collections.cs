@@ -54,7 +54,9 @@ namespace VALLEVEX.Data.Static
 
         /// <summary>
         /// Rebuilds the shown events from the kept ones: one collection per event type (All,
-        /// Not_Event and Selected too), sorted by start, in report order.
+        /// Not_Event and Selected too), sorted by start, in report order. All keeps none of its
+        /// own: it lists the events of the types it counts (all but Selected, UserDefined and
+        /// Not_Event).
         /// </summary>
         public static void InitializeEventCollections()
         {
@@ -73,8 +75,32 @@ namespace VALLEVEX.Data.Static
                 shown.ModifiedValue = kept.ModifiedValue;
                 list.Add(shown);
             }
+            EventCollection all = list.Find(c => c.eventType == EventType.All);
+            all.ClearUnselected();
+            foreach (EventCollection counted in list)
+                if (counted.eventType != EventType.All && counted.eventType != EventType.Selected && counted.eventType != EventType.UserDefined && counted.eventType != EventType.Not_Event)
+                    all.AddRange(counted);
+            all.Sort();
             list.Sort(new sortByEventCollectionByType());
             GlobalEventCollectionList = list;
+        }
+
+        /// <summary>
+        /// The HR or RR extremes that follow the beats become the only kept events of their type,
+        /// printed as the events they replace were (printed when there were none); a null extreme
+        /// (one the user set) leaves its events as they are.
+        /// </summary>
+        internal static void KeepExtremes(params EventObj[] extremes)
+        {
+            foreach (EventObj extreme in extremes)
+            {
+                if (extreme == null)
+                    continue;
+                EventCollection kept;
+                if (GlobalKeptEventCollectionList.TryGetValue(extreme.eventTypeValue, out kept) && kept.Count > 0)
+                    extreme.print = kept[0].print;
+                GlobalKeptEventCollectionList[extreme.eventTypeValue] = new EventCollection(extreme.eventTypeValue) { extreme };
+            }
         }
 
         /// <summary>Takes the events out of the shown and kept events and lists them as deleted.</summary>

@@ -660,6 +660,9 @@ namespace VALLEVEX.Viewers.Reporting
 
 			foreach (VALLEVEX.Data.Collections.EventCollection events in Collections.GlobalEventCollectionList)
 			{
+				// All lists the events of the other types again.
+				if (events.eventType == VALLEVEX.Data.EventType.All)
+					continue;
 				foreach (VALLEVEX.Data.Objects.EventObj eventObj in events)
 				{
 					if (!eventObj.print)

@@ -161,6 +161,8 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 			menuBeatAnnotationSelector.ButtonClicked += OnChangeAnnotationBeatMenuItemClicked;
 			TemplatesPanel.SelectionChanged += templates_list_SelectionChanged;
 			Nerves.FileAnalyzed += ImportFileAnalyzed;
+			// An analysed file's templates are shown, with every filter on.
+			Nerves.FileAnalyzed += delegate { Init(); };
 			Nerves.NewFileLoading += ImportFileAnalyzed;
 			SortTemplates();
 		}
