@@ -84,13 +84,11 @@ namespace ECGalgProc.Tests
             File.Delete(file);
         }
 
-        [Fact]
-        public void FilterJobFiltersTheChannelFile()
+        /// <summary>A filter job on one channel file of the samples, as 005 hands it over; gives the samples it leaves.</summary>
+        static ushort[] RunFilterJob(ushort[] samples, uint sampleRate, bool emg, int noise)
         {
-            // Mains-like hum of +-300 on a flat line; the EMG low-pass leaves the line.
-            ushort[] samples = Enumerable.Range(0, 1000).Select(i => (ushort)(2048 + (i % 2 == 0 ? 300 : -300))).ToArray();
             string file = WriteSignal(samples);
-            var container = new FilterOfflineResultsContainer(new SignalParameters(1, 1000L, 1, new[] { true }, DateTime.Now, new uint[0], 20.0, 12, new uint[0], 0), new FilterParameters(0, 1000, file, true, 0, false, 50), new AnalysisParameters(new bool[1], 0, 999, string.Empty, 50));
+            var container = new FilterOfflineResultsContainer(new SignalParameters(1, samples.Length, 1, new[] { true }, DateTime.Now, new uint[0], 20.0, 12, new uint[0], sampleRate), new FilterParameters(0, samples.Length, file, emg, noise, false, noise), new AnalysisParameters(new bool[1], 0, (uint)samples.Length - 1, string.Empty, noise));
 
             using (var map = MemoryMappedFile.CreateNew(f.ResourceTable.ne(2956) + 3, 1 << 16))
             {
@@ -100,9 +98,30 @@ namespace ECGalgProc.Tests
             }
 
             byte[] filtered = File.ReadAllBytes(file);
-            Assert.Equal(2000, filtered.Length);
-            Assert.All(Enumerable.Range(0, 1000), i => Assert.InRange(BitConverter.ToUInt16(filtered, 2 * i), 2038, 2058));
             File.Delete(file);
+            return Enumerable.Range(0, filtered.Length / 2).Select(i => BitConverter.ToUInt16(filtered, 2 * i)).ToArray();
+        }
+
+        [Fact]
+        public void FilterJobFiltersTheChannelFile()
+        {
+            // Hum of +-300 at half the sampling rate on a flat line; the EMG low-pass leaves the line.
+            ushort[] filtered = RunFilterJob(Enumerable.Range(0, 1000).Select(i => (ushort)(2048 + (i % 2 == 0 ? 300 : -300))).ToArray(), 0, true, 0);
+
+            Assert.Equal(1000, filtered.Length);
+            Assert.All(filtered, sample => Assert.InRange(sample, 2038, 2058));
+        }
+
+        [Fact]
+        public void MainsFilterTakesTheMainsOutOf4096Samples()
+        {
+            // 50 Hz mains of +-300 at 250 Hz on a slow wave; the mains filter, placed by the sampling
+            // rate, leaves the wave (checked beyond half the filter's 501 taps from the ends).
+            Func<int, double> wave = i => 2048 + 200 * Math.Sin(2 * Math.PI * i / 250);
+            ushort[] filtered = RunFilterJob(Enumerable.Range(0, 4096).Select(i => (ushort)Math.Round(wave(i) + 300 * Math.Sin(2 * Math.PI * 50 * i / 250))).ToArray(), 250, false, 50);
+
+            Assert.Equal(4096, filtered.Length);
+            Assert.All(Enumerable.Range(250, 4096 - 500), i => Assert.InRange(filtered[i], wave(i) - 5, wave(i) + 5));
         }
 
         // "2946" is the analysis mode ne(2946) as the stand-in table gives it.

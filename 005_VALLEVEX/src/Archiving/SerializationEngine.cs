@@ -292,7 +292,7 @@ namespace Archiving
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		static string ByteToStringWithPrecision(int precision)
+		internal static string ByteToStringWithPrecision(int precision)
 		{
 			decimal s = 0;
 			for (int i = 0; i <= precision; i++)

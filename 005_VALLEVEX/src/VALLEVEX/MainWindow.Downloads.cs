@@ -252,6 +252,9 @@ namespace VALLEVEX
                     SerializationEngine.ExportReportData(Path.Combine(Path.GetTempPath(),
                         Path.GetFileNameWithoutExtension(FileData.FileName) + Resources2.StringTable.GetString(40794)));
                     Nerves.IsModified = false;
+                    // The saved study's result goes back to the practice software (GDT auto export).
+                    if (ProgramData.CurrentSetup.GDTIsAutoExport)
+                        Data.Tools.GDTHelper.ExportCurrentStudy();
                 }
                 catch (Exception ex)
                 {

@@ -39,7 +39,7 @@ namespace VALLEVEX
                     workItem.State = state;
                     workItem.signalParameters = new SignalParameters(FileData.Channels, FileData.ChannelLength, (uint) FileData.Channels,
                         FileData.ChannelsSource, FileData.BaseDateTime, FileData.LeadOnOffTimestamps,
-                        FileData.Range_mV, (uint) FileData.Resolution, new uint[0], (uint) FileData.Subtype);
+                        FileData.Range_mV, (uint) FileData.Resolution, new uint[0], (uint) FileData.SampleRate);
 
                     // The analysis range runs from sample 0 to ChannelLength - 1, inclusive. All
                     // channel flags start false.
@@ -98,6 +98,18 @@ namespace VALLEVEX
         }
 
         /// <summary>
+        /// Draws the shown signal again from FileData once the filtered samples are in, or have
+        /// been dropped; a hidden viewer draws it when it is shown.
+        /// </summary>
+        internal void RedrawSignal()
+        {
+            foreach (var viewer in new[] { stripPageViewer, EventViewer.stripViewer, templatesViewer.stripViewer })
+                if (viewer.IsVisible) viewer.Refresh();
+            foreach (var viewer in new[] { analyzePageViewer, pagePageViewer, EventViewer.eventsPageViewer })
+                if (viewer.IsVisible) viewer.Refresh();
+        }
+
+        /// <summary>
         /// The helper process (analysis_process.exe) filters one channel when it gets this name as
         /// its mode; the name also begins the shared memory the channel is handed over in.
         /// </summary>
@@ -122,9 +134,9 @@ namespace VALLEVEX
                 var serialData = fileContainer.ToByteArray();
                 var mmfName = FilterMemoryMappedFileName + fileIndex;
 
-                // The mapping's capacity is serialData.Length, but the writer first writes a
-                // 4-byte length prefix. The helper process reads that prefix before the payload.
-                using (var mmf = MemoryMappedFile.CreateNew(mmfName, serialData.Length))
+                // The mapping holds the 4-byte length prefix, which the helper process reads
+                // before the payload, and the payload.
+                using (var mmf = MemoryMappedFile.CreateNew(mmfName, sizeof(int) + serialData.Length))
                 {
                     MemoryMappedViewStream accessor = mmf.CreateViewStream();
 

@@ -1,12 +1,11 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using VALLEVEX.IO.Serialization.DefaultSettings;
 using Xunit;
 
 namespace VALLEVEX.Tests.Archive
 {
-    /// <summary>Rule: without a settings file the shipped defaults (UserSetup.nhs) are used and the file is made; the saved settings load back; a damaged file gives empty settings.</summary>
+    /// <summary>Rule: without a settings file the shipped defaults (UserSetup.nhs) are used and written as the file, which loads them back; a damaged file gives empty settings.</summary>
     public class SettingsTests : IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
@@ -18,27 +17,26 @@ namespace VALLEVEX.Tests.Archive
         }
 
         [Fact]
-        public void FirstRunGivesDefaultsAndSavesTheSettingsThatLoadBack()
+        public void FirstRunWritesTheShippedDefaultsWhichLoadBack()
         {
             string file = Path.Combine(folder, "Settings.nhs");
-            SettingsObject saved = IOSettingsSerializer.ValidateSettingFile(Path.Combine(folder, "none.nhs"));
-            saved.setupPropertiesDictionary["Physician"] = "Dr. Who";
-            saved.EventsLayout["VPB"] = "1|0|120";
-            saved.PreDefinedMedications.Add("Bisoprolol");
-            saved.ReportsShowFullDisclosure = false;
-            IOSettingsSerializer.Settings = saved;
+            SettingsObject defaults = IOSettingsSerializer.ReadShippedDefaults();
 
-            SettingsObject defaults = IOSettingsSerializer.ValidateSettingFile(file);
+            SettingsObject first = IOSettingsSerializer.ValidateSettingFile(file);
             SettingsObject loaded = IOSettingsSerializer.ValidateSettingFile(file);
 
-            Assert.Empty(defaults.setupPropertiesDictionary);
-            Assert.Empty(defaults.PreDefinedMedications);
-            Assert.True(defaults.ReportsShowFullDisclosure);
-            Assert.Equal(60, defaults.ReportsFullDisclosureDuration);
-            Assert.Equal("Dr. Who", loaded.setupPropertiesDictionary["Physician"]);
-            Assert.Equal("1|0|120", loaded.EventsLayout["VPB"]);
-            Assert.Equal(new List<string> { "Bisoprolol" }, loaded.PreDefinedMedications);
-            Assert.False(loaded.ReportsShowFullDisclosure);
+            // Every setting at its registered default, the passwords left as they are.
+            Assert.Equal(74, defaults.setupPropertiesDictionary.Count);
+            Assert.False(defaults.setupPropertiesDictionary.ContainsKey("PhysicianEncryptedPassword"));
+            foreach (SettingsObject settings in new[] { first, loaded })
+            {
+                Assert.Equal(defaults.setupPropertiesDictionary, settings.setupPropertiesDictionary);
+                Assert.Equal(false, settings.setupPropertiesDictionary["GDTIsAutoImport"]);
+                Assert.Equal(437, settings.setupPropertiesDictionary["GDTCodePage"]);
+                Assert.Equal(22.0, settings.setupPropertiesDictionary["DisplaySize"]);
+                Assert.Equal(1, settings.Page_PageGain);
+                Assert.True(settings.ReportsShowFullDisclosure);
+            }
         }
 
         [Fact]

@@ -16,12 +16,12 @@ namespace App.Encryption2
     {
         /// <summary>
         /// Holds the password in encrypted form (EncryptedPassword), encrypted with the key in
-        /// ByteArray. Nothing in the program sets that key, so until it is set the encryption
-        /// throws and no password check passes.
+        /// ByteArray: the program's own key, which its study archive is encrypted with too.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public PasswordEncryptor(string plainPassword)
         {
+            ByteArray = Archiving.SerializationEngine.ByteToStringWithPrecision(8);
             Encrypt(plainPassword);
         }
 

@@ -13,6 +13,12 @@ namespace VALLEVEX.Controls
     /// </summary>
     public partial class CheckPasswordWindow : VALLEVEX.Data.ShaderWindow
     {
+        public CheckPasswordWindow()
+        {
+            InitializeComponent();
+            passBoxPassword.Focus();
+        }
+
         /// <summary>
         /// Drives the OK button's IsEnabled binding; starts false so OK stays disabled until
         /// something is typed.

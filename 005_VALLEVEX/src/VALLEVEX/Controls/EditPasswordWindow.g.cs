@@ -38,6 +38,16 @@ namespace VALLEVEX.Controls {
         
         private string _physName;
         
+        /// <summary>
+        /// For the stored encrypted password (empty when none is set, which the dialog knows as
+        /// the encrypted empty password) and the physician it belongs to.
+        /// </summary>
+        public EditPasswordWindow(string encryptedPassword, string physicianName) {
+            this.InitializeComponent();
+            this._encryptedPassword = string.IsNullOrEmpty(encryptedPassword) ? new global::App.Encryption2.PasswordEncryptor(string.Empty).EncryptedPassword : encryptedPassword;
+            this.PhysicianName = physicianName;
+        }
+        
         private string OldEncryptedPassword {
             [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {

@@ -46,9 +46,14 @@ namespace VALLEVEX.Setup
         {
             InitializeComponent();
 
-            // The pages that exist, under their tree items.
+            // The pages, under their tree items.
+            contentDictionary.Add(MainItem, new MainSetupItem());
             contentDictionary.Add(AlgorithmItem, new AlgorithmSetupItem());
+            contentDictionary.Add(ViewItem, new ViewSetupItem());
+            contentDictionary.Add(DataItem, new DataSetupItem());
             contentDictionary.Add(SaveItem, new SaveSetupItem());
+            contentDictionary.Add(GDTItem, new GDTSetupItem());
+            contentDictionary.Add(PrintReportGeneratorItem, new PrintReportGeneratorSetupItem());
 
             // The signal-processing settings as the window opens; Window_Closing compares against
             // them, with Noise encoded the same way.
@@ -277,8 +282,10 @@ namespace VALLEVEX.Setup
                     finally
                     {
                         // Runs whether or not filtering ran or threw, so the main window's wait
-                        // decoration is always cleared once a recording is loaded.
+                        // decoration is always cleared once a recording is loaded, and the
+                        // signal is drawn from the samples now in place.
                         MainWindow.Instance.DecorationPleaseWait(false);
+                        MainWindow.Instance.RedrawSignal();
                     }
                 }
             }
@@ -301,7 +308,7 @@ namespace VALLEVEX.Setup
             // Reloading the stored common settings before cancelling lets each page revert to the
             // saved values, after which the defaults overwrite the current setup.
             var settingsObject = IOSettingsSerializer.ValidateSettingFile(IOSettingsSerializer.CommonSettingsFileName, false);
-            var defaultSettingsObject = new SettingsObject();
+            var defaultSettingsObject = IOSettingsSerializer.ReadShippedDefaults();
             SerializationHelper.LoadPropertyDictionary(settingsObject.setupPropertiesDictionary, ProgramData.CurrentSetup);
             foreach (var element in this.contentDictionary.Keys)
             {

@@ -4,8 +4,9 @@ namespace ECGalgProc.Detection.Data
 {
     /// <summary>
     /// The recording a job works on, as 005 describes it: for an analysis chunk the signal file
-    /// and its scale (MainView.xaml.cs), for a filter job the lead layout (MainWindow.Ext.cs). Each
-    /// constructor sets what it is given; the other settings keep their defaults.
+    /// and its scale (MainView.xaml.cs), for a filter job the lead layout (MainWindow.Ext.cs); both
+    /// give the sampling rate. Each constructor sets what it is given; the other settings keep
+    /// their defaults.
     /// </summary>
     [Serializable]
     public class SignalParameters
@@ -25,7 +26,6 @@ namespace ECGalgProc.Detection.Data
         public bool[] LeadPresences { get; private set; }
         public DateTime RecordingDate { get; private set; }
         public uint[] LeadOnOffTimestamps { get; private set; }
-        public uint Subtype { get; private set; }
 
         public SignalParameters(double adu2mV, uint channelLength, uint bufferOffset, bool invData, string signalFileName, long bufferStartPosition, double range_mV, uint resolution, uint[] pacer, uint sampleRate)
         {
@@ -41,7 +41,7 @@ namespace ECGalgProc.Detection.Data
             SampleRate = sampleRate;
         }
 
-        public SignalParameters(int leadCount, long channelLength, uint channelCount, bool[] leadPresences, DateTime recordingDate, uint[] leadOnOffTimestamps, double range_mV, uint resolution, uint[] pacer, uint subtype)
+        public SignalParameters(int leadCount, long channelLength, uint channelCount, bool[] leadPresences, DateTime recordingDate, uint[] leadOnOffTimestamps, double range_mV, uint resolution, uint[] pacer, uint sampleRate)
         {
             LeadCount = leadCount;
             ChannelLength = channelLength;
@@ -52,7 +52,7 @@ namespace ECGalgProc.Detection.Data
             Range_mV = range_mV;
             Resolution = resolution;
             Pacer = pacer;
-            Subtype = subtype;
+            SampleRate = sampleRate;
         }
     }
 }

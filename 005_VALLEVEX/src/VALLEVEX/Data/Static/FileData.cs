@@ -34,9 +34,8 @@ namespace VALLEVEX.Data.Static
         public static double Range_mV;
         public static int Resolution;
 
-        /// <summary>Lead on/off times and the recorder subtype, where the record gives them.</summary>
+        /// <summary>Lead on/off times, where the record gives them.</summary>
         public static uint[] LeadOnOffTimestamps;
-        public static int Subtype;
 
         public static ushort[] Buffer;
         public static FileBuffer FBuffer;

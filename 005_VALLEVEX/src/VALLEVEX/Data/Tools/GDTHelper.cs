@@ -43,6 +43,7 @@ namespace VALLEVEX.Data.Tools
             // the setup has no effect on GDT until Initialize runs again.
             QUADEBEX.Settings.GDTDirectory = (string)GDTHelper.GetGdtDirectory(ProgramData.CurrentSetup);
             QUADEBEX.Settings.ImportScanPerioudInSeconds = (uint)GDTHelper.GetImportScanPeriod(ProgramData.CurrentSetup);
+            QUADEBEX.Settings.ExportScanPerioudInSeconds = (uint)ProgramData.CurrentSetup.GDTExportScanPerioudInSeconds;
             QUADEBEX.Settings.GDTEncoding = System.Text.Encoding.GetEncoding(ProgramData.CurrentSetup.GDTCodePage);
             QUADEBEX.Settings.DeviceToken = (string)ProgramData.CurrentSetup.GDTDeviceToken;
             QUADEBEX.Settings.EDPToken = ProgramData.CurrentSetup.GDTEDPToken;

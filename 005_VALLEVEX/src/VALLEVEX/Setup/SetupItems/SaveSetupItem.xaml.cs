@@ -64,6 +64,9 @@ namespace VALLEVEX.Setup.SetupItems
             this.reportFilesLocationView.VM = reportFilesLocationVM;
 
             this.validFileNameTextBox.Text = ProgramData.CurrentSetup.PatientFileINIFileName;
+
+            // The controls start with the current setup.
+            Cancel();
         }
 
         #endregion
@@ -145,6 +148,10 @@ namespace VALLEVEX.Setup.SetupItems
             this.exportFileNameView.Cancel();
 
             this.radioID.IsChecked = ProgramData.CurrentSetup.SetFileNameByID;
+            this.radioName.IsChecked = !ProgramData.CurrentSetup.SetFileNameByID;
+
+            this.radioPList.IsChecked = ProgramData.CurrentSetup.IsStandAlone;
+            this.radioDalledor.IsChecked = !ProgramData.CurrentSetup.IsStandAlone;
         }
 
         public void CheckSavePreconditions()

@@ -67,11 +67,7 @@ namespace VALLEVEX.IO.Serialization.DefaultSettings
                 // disk.
                 if (File.Exists(fileName) == false)
                 {
-                    // The resource name must match the embedded file's namespace path exactly;
-                    // otherwise stream is null and ReadObject throws into the catch below.
-                    var stream = Assembly.GetExecutingAssembly().GetManifestResourceStream("VALLEVEX.IO.Serialization.DefaultSettings.UserSetup.nhs");
-                    var serializer = new DataContractSerializer(typeof(SettingsObject));
-                    returnObject = (SettingsObject)serializer.ReadObject(stream);
+                    returnObject = ReadShippedDefaults();
 
                     string dir = Path.GetDirectoryName(fileName);
 
@@ -82,9 +78,9 @@ namespace VALLEVEX.IO.Serialization.DefaultSettings
                     // Create new and write some basic options
                     using (var sFile = new FileStream(fileName, FileMode.Create, FileAccess.Write))
                     {
-                        // What gets written is the static Settings, not returnObject.
+                        // The first file holds the defaults just read.
                         var sSerializer = new DataContractSerializer(typeof(SettingsObject));
-                        sSerializer.WriteObject(sFile, Settings);
+                        sSerializer.WriteObject(sFile, returnObject);
                     }
 
                     Trace.WriteLine("Successfuly wrote new settings file: " + fileName);
@@ -122,6 +118,21 @@ namespace VALLEVEX.IO.Serialization.DefaultSettings
             SerializationHelper.LoadPropertyDictionary(returnObject.setupPropertiesDictionary, ProgramData.CurrentSetup);
 
             return returnObject;
+        }
+
+        /// <summary>
+        /// The defaults shipped in the assembly (UserSetup.nhs): every setting at its registered
+        /// default, save the passwords, the network key check and the folders, which the machine's
+        /// data folders give.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static SettingsObject ReadShippedDefaults()
+        {
+            // The resource name must match the embedded file's namespace path exactly; otherwise
+            // stream is null and ReadObject throws.
+            var stream = Assembly.GetExecutingAssembly().GetManifestResourceStream("VALLEVEX.IO.Serialization.DefaultSettings.UserSetup.nhs");
+            var serializer = new DataContractSerializer(typeof(SettingsObject));
+            return (SettingsObject)serializer.ReadObject(stream);
         }
 
         /// <summary>

@@ -1,0 +1,20 @@
+using App.Encryption2;
+using Xunit;
+
+namespace VALLEVEX.Tests.Data
+{
+    /// <summary>Rule: a typed password is encrypted as the stored one was and the two are compared (CheckPasswordWindow, CheckAdminPasswordWindow, EditPasswordWindow).</summary>
+    public class PasswordEncryptorTests
+    {
+        [Fact]
+        public void PasswordSetThroughTheEncryptorIsAcceptedAndAWrongOneRefused()
+        {
+            string stored = new PasswordEncryptor("Dr.Who-1963").EncryptedPassword;
+
+            Assert.NotEqual("Dr.Who-1963", stored);
+            Assert.True(new PasswordEncryptor("Dr.Who-1963").EncryptedPassword.Equals(stored));
+            Assert.False(new PasswordEncryptor("Dr.Who-1964").EncryptedPassword.Equals(stored));
+            Assert.False(new PasswordEncryptor(string.Empty).EncryptedPassword.Equals(stored));
+        }
+    }
+}
