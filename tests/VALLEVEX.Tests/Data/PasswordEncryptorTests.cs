@@ -12,9 +12,9 @@ namespace VALLEVEX.Tests.Data
             string stored = new PasswordEncryptor("Dr.Who-1963").EncryptedPassword;
 
             Assert.NotEqual("Dr.Who-1963", stored);
-            Assert.True(new PasswordEncryptor("Dr.Who-1963").EncryptedPassword.Equals(stored));
-            Assert.False(new PasswordEncryptor("Dr.Who-1964").EncryptedPassword.Equals(stored));
-            Assert.False(new PasswordEncryptor(string.Empty).EncryptedPassword.Equals(stored));
+            Assert.Equal(stored, new PasswordEncryptor("Dr.Who-1963").EncryptedPassword);
+            Assert.NotEqual(stored, new PasswordEncryptor("Dr.Who-1964").EncryptedPassword);
+            Assert.NotEqual(stored, new PasswordEncryptor(string.Empty).EncryptedPassword);
         }
     }
 }
