@@ -47,6 +47,9 @@ namespace VALLEVEX
                     InitializeBeatList();
 
                     UpdateAnalysisControls(true);
+
+                    // No results: the study is no longer analysed.
+                    SetScreenSate(ScreenStates.Analysis);
                 }
                 else if (e.Cancelled || Collections.GlobalBeatsList == null || Collections.GlobalBeatsList.Count < 2)
                 {
@@ -59,6 +62,9 @@ namespace VALLEVEX
                     InitializeBeatList();
 
                     UpdateAnalysisControls(true);
+
+                    // No results: the study is no longer analysed.
+                    SetScreenSate(ScreenStates.Analysis);
                 }
                 else
                 {
@@ -86,7 +92,7 @@ namespace VALLEVEX
                         // Only the first EventsPrintAutoAmount beats of the kept atrial fibrillation events
                         // are flagged for printing; fewer are flagged if the collection holds
                         // fewer.
-                        for (int i = 0; i < k && i < ProgramData.CurrentSetup.EventsPrintAutoAmount; i++)
+                        for (int i = 0; i < k && i < pair.Value.Count && i < ProgramData.CurrentSetup.EventsPrintAutoAmount; i++)
                         {
                             pair.Value[i].print = true;
                         }
@@ -199,6 +205,9 @@ namespace VALLEVEX
 
                         // After the annotations change, the base hypnogram is rebuilt.
                         ALG.UpdateBaseHypnogramInVM();
+
+                        // The Templates tab shows the templates as relabelled.
+                        templatesViewer.Init();
                     }
                 }
 

@@ -130,6 +130,8 @@ namespace VALLEVEX {
                                     }
                                 }
                                 Nerves.KeepEvents();
+                                // All lists the events of the other rows, not the copies it was saved with.
+                                Data.Static.Collections.InitializeEventCollections();
                             } else {
                                 // For a new recording, the whole file is the analysis range.
                                 // Sample 0 to ChannelLength - 1 is used, with both markers off.

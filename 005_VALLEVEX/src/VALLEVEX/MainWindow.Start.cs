@@ -273,11 +273,16 @@ namespace VALLEVEX
 
         #region Record reset
 
-        /// <summary>The beats, templates, events and noise of the closed record are dropped.</summary>
+        /// <summary>
+        /// The beats, templates, events and noise of the closed record are dropped, with its
+        /// pending event and HRV recalculations.
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void RefreshAppObjects()
         {
             Collections.ClearAll();
+            Nerves.ReCalculateEventsFlag = false;
+            Nerves.ReCalculateHRVFlag = false;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -417,6 +417,14 @@ namespace VALLEVEX
             ResetChannelView();
             RefreshChannels();
             UpdateAnalysisControls(!FileData.IsAnalised);
+
+            // A record is shown filtered when the setup's filters are on, as Settings filters it.
+            var setup = ProgramData.CurrentSetup;
+            if (setup.IsFiltersEnabled())
+            {
+                RunAnalysis(setup.EMG, setup.Noise ? setup.Noise60 ? 60 : 50 : 0, setup.BLF, setup.Noise60 ? 60 : 50);
+                RedrawSignal();
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

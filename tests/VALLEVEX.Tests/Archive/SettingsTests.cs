@@ -26,7 +26,7 @@ namespace VALLEVEX.Tests.Archive
             SettingsObject loaded = IOSettingsSerializer.ValidateSettingFile(file);
 
             // Every setting at its registered default, the passwords left as they are.
-            Assert.Equal(74, defaults.setupPropertiesDictionary.Count);
+            Assert.Equal(73, defaults.setupPropertiesDictionary.Count);
             Assert.False(defaults.setupPropertiesDictionary.ContainsKey("PhysicianEncryptedPassword"));
             foreach (SettingsObject settings in new[] { first, loaded })
             {

@@ -125,6 +125,32 @@ namespace VALLEVEX.Tests.Detection
         }
 
         [Fact]
+        public void RecalculatedEventsKeepTheUsersPrintMarkAndDeletion()
+        {
+            string file = OpenRecording();
+            Collections.UpdateCollectionsFromObject(Results());
+            ALG.INIT_ALG(new[] { true }, 0, (uint)FileData.ChannelLength - 1, 50);
+            ALG.CalculateEvents(true, string.Empty);
+            Collections.InitializeEventCollections();
+            Func<EventCollection> bradycardias = () => Collections.GlobalEventCollectionList.Find(c => c.eventType == EventType.Bradycardia);
+
+            // Marked for the report, then found again by the Events tab's recalculation.
+            bradycardias()[0].print = true;
+            Nerves.KeepEvents();
+            ALG.CalculateEvents(false, string.Empty);
+            Collections.InitializeEventCollections();
+            Assert.True(Assert.Single(bradycardias()).print);
+
+            // Deleted by the user: the report's recalculation does not bring it back.
+            Collections.DeleteEvents(bradycardias().ToList(), false, false);
+            ALG.CalculateEvents(true, string.Empty);
+            Collections.InitializeEventCollections();
+            Assert.Empty(bradycardias());
+            FileData.FBuffer.Dispose();
+            File.Delete(file);
+        }
+
+        [Fact]
         public void FailedAnnotationReadThrowsTheLibrarysError()
         {
             // The stand-in reads no annotation files: it answers ECGalg_ECG_READ_FAILURE.

@@ -18,10 +18,13 @@ namespace VALLEVEX.Controls
 
         public SummaryReportTemplateViewer TemplateViewer { get; private set; }
 
-        /// <summary>Shows the given template file (a template that was just saved).</summary>
+        /// <summary>
+        /// Shows the given template file (a template that was just saved), its codes filled in.
+        /// </summary>
         public void LoadTemplate(FileInfo templateFile)
         {
             TemplateViewer.OpenExistingReportTemplate(templateFile.FullName);
+            TemplateViewer.ConvertCodesToValues();
         }
 
         /// <summary>

@@ -317,6 +317,11 @@ namespace VALLEVEX.Setup
             // Defaults go into the current setup only after every page has cancelled, so a page's
             // Cancel cannot restore old values over them.
             SerializationHelper.LoadPropertyDictionary(defaultSettingsObject.setupPropertiesDictionary, ProgramData.CurrentSetup);
+            // The pages then show the defaults, which OK or Apply keep.
+            foreach (var element in this.contentDictionary.Keys)
+            {
+                this.contentDictionary[element].Cancel();
+            }
         }
 
         private void CheckBox_Checked(object sender, RoutedEventArgs e)

@@ -50,8 +50,7 @@ namespace VALLEVEX.Controls.PrepareRecorderWindow
             set { SetValue(IsCheckedPacemakerDetectionProperty, value); }
         }
         /// <summary>
-        /// Stays at the default SampleRate value until a radio button is checked, since no button
-        /// starts checked and nothing else sets it.
+        /// Set by the checked radio button; the page starts with 250 Hz checked.
         /// </summary>
         public SampleRate SelectedSampleRate { get; private set; }
         #endregion
@@ -77,13 +76,16 @@ namespace VALLEVEX.Controls.PrepareRecorderWindow
         #endregion
 
         /// <summary>
-        /// The lists are filled before InitializeComponent so the page's bindings find them.
+        /// The lists are filled before InitializeComponent so the page's bindings find them; the
+        /// page starts with the shortest record time and 250 Hz, so a setup never gets 0 for them.
         /// </summary>
         public RecorderInformationUC()
         {
             BatteryType = new ObservableCollection<TypeOfBattery>((TypeOfBattery[])Enum.GetValues(typeof(TypeOfBattery)));
             RecordTime = new ObservableCollection<ushort> { 24, 48, 72, 96, 120, 144, 168 };
             InitializeComponent();
+            SelectedRecordTime = RecordTime[0];
+            sampleRate250.IsChecked = true;
             DataContext = this;
         }
 

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using ECGalgProc.Detection.Data.Analysis;
 using VALLEVEX.Data.Collections;
@@ -62,15 +63,30 @@ namespace VALLEVEX.Data.Static
 
         /// <summary>
         /// Replaces the analysis's events by these, in the kept events (kept) or in those shown;
-        /// events from other sources stay. Each collection stays sorted by start.
+        /// events from other sources stay. An event found again keeps the user's print mark and
+        /// label; one the user deleted or edited (the same type and span) is not added again.
+        /// Each collection stays sorted by start.
         /// </summary>
         internal static void PutAnalysisEvents(List<EventObj> events, bool kept)
         {
             List<EventCollection> collections = kept ? new List<EventCollection>(GlobalKeptEventCollectionList.Values) : GlobalEventCollectionList;
+            List<EventObj> replaced = new List<EventObj>();
             foreach (EventCollection collection in collections)
+            {
+                replaced.AddRange(collection.FindAll(e => e.eventSource == EventSources.Analysis));
                 collection.RemoveAll(e => e.eventSource == EventSources.Analysis);
+            }
             foreach (EventObj evt in events)
             {
+                Predicate<EventObj> same = o => o.eventTypeValue == evt.eventTypeValue && o.startSample == evt.startSample && o.endSample == evt.endSample;
+                if (collections.Exists(c => c.Exists(same)) || GlobalDeletedEventCollectionList.Exists(c => c.Exists(same)))
+                    continue;
+                EventObj old = replaced.Find(same);
+                if (old != null)
+                {
+                    evt.print = old.print;
+                    evt.label = old.label;
+                }
                 EventCollection collection = collections.Find(c => c.eventType == evt.eventTypeValue);
                 if (collection == null)
                 {

@@ -98,7 +98,10 @@ namespace VALLEVEX.Data.Static
                     continue;
                 EventCollection kept;
                 if (GlobalKeptEventCollectionList.TryGetValue(extreme.eventTypeValue, out kept) && kept.Count > 0)
+                {
                     extreme.print = kept[0].print;
+                    extreme.label = kept[0].label;
+                }
                 GlobalKeptEventCollectionList[extreme.eventTypeValue] = new EventCollection(extreme.eventTypeValue) { extreme };
             }
         }

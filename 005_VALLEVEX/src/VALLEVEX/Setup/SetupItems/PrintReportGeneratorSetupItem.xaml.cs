@@ -21,6 +21,8 @@ namespace VALLEVEX.Setup.SetupItems
             InitializeComponent();
             templatesDirectoryVM = new FolderPathSelectorVM(ProgramData.CurrentSetup.ReportSummaryTemplatesDirectoryPath);
             templatesDirectoryView.VM = templatesDirectoryVM;
+            // A deleted template is no longer the editor's, so an Apply does not create it again.
+            ReportFileManger.TemplatesAmountReduced += f => summaryTemplateEditor.UpdateFullDisclosure();
             // The controls start with the current setup.
             Cancel();
         }

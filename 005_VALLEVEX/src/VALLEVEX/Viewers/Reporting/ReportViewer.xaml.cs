@@ -383,9 +383,13 @@ namespace VALLEVEX.Viewers.Reporting
 			// buttons are first registered, and resumed before the group is reset.
 			toggleUncheckPreventer.DisableRestore();
 
-			// After an analysis the refresh builds the preview, once the events and summary are new.
+			// After an analysis the refresh builds the preview, once the events and summary are new;
+			// otherwise the events and HRV that edits left stale are calculated first.
 			if (!IsSummaryReportTemplateShouldBeRefreshedAfterAnalysis)
+			{
+				CalculateEvents();
 				PrepareReport();
+			}
 
 			// Toggle buttons are registered only once per instance, on the first generation after
 			// construction.
@@ -461,11 +465,21 @@ namespace VALLEVEX.Viewers.Reporting
 			// editor loses the focus.
 			summaryReportTemplateEditor.TemplateViewer.TextChangedRichTextBox += OnSummaryTextChanged;
 			summaryReportTemplateEditor.TemplateViewer.LostFocusRichTextBox += OnSummaryLostFocus;
+
+			// Applied settings reload the open template file; the study's own summary is shown again.
+			VALLEVEX.Data.Static.ProgramData.ApplyingChangesRequested += (s, e) => StudySummaryLoad();
 		}
 
 		void OnSummaryTextChanged(object sender, EventArgs e)
 		{
 			IsEditedFlag = true;
+			// What the user types (not a loaded summary) is the study's at once.
+			if (summaryReportTemplateEditor.TemplateViewer.TemplateRTB.IsKeyboardFocusWithin)
+			{
+				SaveSummaryDocument();
+				SaveSummaryTemplateText();
+				VALLEVEX.Data.Nerves.IsModified = true;
+			}
 		}
 
 		void OnSummaryLostFocus(object sender, EventArgs e)

@@ -122,8 +122,8 @@ namespace VALLEVEX.IO.Serialization.DefaultSettings
 
         /// <summary>
         /// The defaults shipped in the assembly (UserSetup.nhs): every setting at its registered
-        /// default, save the passwords, the network key check and the folders, which the machine's
-        /// data folders give.
+        /// default, save the passwords, the network key check, the installation mode and the
+        /// folders, which the machine gives.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static SettingsObject ReadShippedDefaults()
