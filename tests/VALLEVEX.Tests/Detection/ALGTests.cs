@@ -55,14 +55,20 @@ namespace VALLEVEX.Tests.Detection
             return results;
         }
 
+        /// <summary>The analysis as the program runs it: the helper's results taken in, then the events calculated and kept.</summary>
+        static void Analyse()
+        {
+            Collections.UpdateCollectionsFromObject(Results());
+            ALG.INIT_ALG(new[] { true }, 0, (uint)FileData.ChannelLength - 1, 50);
+            ALG.CalculateEvents(true, string.Empty);
+        }
+
         [Fact]
         public void AnalysisResultsAndCalculatedEventsFillTheCollections()
         {
             string file = OpenRecording();
 
-            Collections.UpdateCollectionsFromObject(Results());
-            ALG.INIT_ALG(new[] { true }, 0, (uint)FileData.ChannelLength - 1, 50);
-            ALG.CalculateEvents(true, string.Empty);
+            Analyse();
             Collections.InitializeEventCollections();
 
             Assert.Equal(BeatSamples.Select(s => (long)s), Collections.GlobalBeatsList.Select(b => b.refSample));
@@ -106,9 +112,7 @@ namespace VALLEVEX.Tests.Detection
         public void EditedBeatsMakeTheEventsStaleAndTheNextRecalculationShowsTheirEvents()
         {
             string file = OpenRecording();
-            Collections.UpdateCollectionsFromObject(Results());
-            ALG.INIT_ALG(new[] { true }, 0, (uint)FileData.ChannelLength - 1, 50);
-            ALG.CalculateEvents(true, string.Empty);
+            Analyse();
             Nerves.ReCalculateEventsFlag = false;
 
             // One beat deleted: the slow run is then the last beat alone.
@@ -128,9 +132,7 @@ namespace VALLEVEX.Tests.Detection
         public void RecalculatedEventsKeepTheUsersPrintMarkAndDeletion()
         {
             string file = OpenRecording();
-            Collections.UpdateCollectionsFromObject(Results());
-            ALG.INIT_ALG(new[] { true }, 0, (uint)FileData.ChannelLength - 1, 50);
-            ALG.CalculateEvents(true, string.Empty);
+            Analyse();
             Collections.InitializeEventCollections();
             Func<EventCollection> bradycardias = () => Collections.GlobalEventCollectionList.Find(c => c.eventType == EventType.Bradycardia);
 

@@ -461,8 +461,8 @@ namespace VALLEVEX.Viewers.Reporting
 			ReportFileManger.TemplatesAmountReduced += ClearSummaryReportTemplate;
 			ReportFileManger.TemplatesAmountIncreased += LoadSummaryReportTemplate;
 
-			// A typed summary leaves the preview behind it, and is kept with the study when the
-			// editor loses the focus.
+			// A typed summary leaves the preview behind it and is kept with the study as it is typed;
+			// a field inserted from the editor's menu is kept when the editor loses the focus.
 			summaryReportTemplateEditor.TemplateViewer.TextChangedRichTextBox += OnSummaryTextChanged;
 			summaryReportTemplateEditor.TemplateViewer.LostFocusRichTextBox += OnSummaryLostFocus;
 
