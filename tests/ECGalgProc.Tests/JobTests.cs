@@ -106,7 +106,8 @@ namespace ECGalgProc.Tests
         public void FilterJobFiltersTheChannelFile()
         {
             // Hum of +-300 at half the sampling rate on a flat line; the EMG low-pass leaves the line.
-            ushort[] filtered = RunFilterJob(Enumerable.Range(0, 1000).Select(i => (ushort)(2048 + (i % 2 == 0 ? 300 : -300))).ToArray(), 0, true, 0);
+            // At 100 Hz the 50 Hz mains band is out of reach, so the job skips it and still succeeds.
+            ushort[] filtered = RunFilterJob(Enumerable.Range(0, 1000).Select(i => (ushort)(2048 + (i % 2 == 0 ? 300 : -300))).ToArray(), 100, true, 50);
 
             Assert.Equal(1000, filtered.Length);
             Assert.All(filtered, sample => Assert.InRange(sample, 2038, 2058));

@@ -307,14 +307,16 @@ namespace VALLEVEX
 
         /// <summary>
         /// The analysis tab follows once the patient is identified as the setup asks (by ID or by
-        /// last name); until then the missing field is named and focused.
+        /// last name), and a record is loaded (the tab is enabled); until then the missing field is
+        /// named and focused.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void OnPatientNextClick(object sender, RoutedEventArgs e)
         {
             if (IsPatientIdentified())
             {
-                this.tabAnalysis.IsSelected = true;
+                if (this.tabAnalysis.IsEnabled)
+                    this.tabAnalysis.IsSelected = true;
             }
             else
             {

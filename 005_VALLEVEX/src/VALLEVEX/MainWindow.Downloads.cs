@@ -228,7 +228,7 @@ namespace VALLEVEX
         /// <summary>
         /// The end of HandleWindowClosing's save: the study (patient, study, analysis, beats,
         /// templates, events and noise) is written to the temp folder under the record's name,
-        /// where ExportReportFiles and ArchivePackageFiles take it from. A failure is shown and
+        /// where ExportReportFiles and ArchivePackageFiles take it from. A failed save is shown and
         /// cancels the close; the reset event releases the waiting HandleWindowClosing in every
         /// case.
         /// </summary>
@@ -252,9 +252,19 @@ namespace VALLEVEX
                     SerializationEngine.ExportReportData(Path.Combine(Path.GetTempPath(),
                         Path.GetFileNameWithoutExtension(FileData.FileName) + Resources2.StringTable.GetString(40794)));
                     Nerves.IsModified = false;
-                    // The saved study's result goes back to the practice software (GDT auto export).
+                    // The saved study's result goes back to the practice software (GDT auto export);
+                    // a failed export is traced, as the GDT code traces its own, and the save stands.
                     if (ProgramData.CurrentSetup.GDTIsAutoExport)
-                        Data.Tools.GDTHelper.ExportCurrentStudy();
+                    {
+                        try
+                        {
+                            Data.Tools.GDTHelper.ExportCurrentStudy();
+                        }
+                        catch (Exception exportError)
+                        {
+                            Data.Tools.GDTHelper.LogMessage("GDT export failed: " + exportError.Message);
+                        }
+                    }
                 }
                 catch (Exception ex)
                 {

@@ -418,11 +418,24 @@ namespace VALLEVEX
             RefreshChannels();
             UpdateAnalysisControls(!FileData.IsAnalised);
 
-            // A record is shown filtered when the setup's filters are on, as Settings filters it.
+            // A record is shown filtered when the setup's filters are on, as Settings filters it:
+            // under the wait shader, at the mains frequency in use (ProgressPercent), and a failed
+            // run is traced and leaves the record unfiltered.
             var setup = ProgramData.CurrentSetup;
-            if (setup.IsFiltersEnabled())
+            if (AccessorHolder.FieldAccessors.IsFiltersEnabled2(setup))
             {
-                RunAnalysis(setup.EMG, setup.Noise ? setup.Noise60 ? 60 : 50 : 0, setup.BLF, setup.Noise60 ? 60 : 50);
+                PleaseWaitShader.RunSynchronously(() =>
+                {
+                    try
+                    {
+                        RunAnalysis(AccessorHolder.FieldAccessors.IsEmgEnabled(setup), AccessorHolder.FieldAccessors.IsNoiseEnabled(setup) ? (int)ProgressPercent : 0, AccessorHolder.FieldAccessors.IsBlfEnabled(setup), ProgressPercent);
+                    }
+                    catch (Exception ex)
+                    {
+                        Trace.WriteLine(LocalizationHelper.GetLocalizedValue("ExceptionInfo") + ex.ToString());
+                        FileData.FilteredFBuffer = null;
+                    }
+                }, false);
                 RedrawSignal();
             }
         }

@@ -14,7 +14,8 @@ namespace ECGalgProc.Job
     /// ne(2956) + job id, and the channel's own file is filtered in place, since 005 merges those
     /// files afterwards. The EMG and baseline cut-offs are fractions of the sampling rate: the EMG
     /// filter passes below 0.1, the baseline filter above 0.002. The mains (noise) filter takes out
-    /// the band of 2 Hz either side of mainsFrequency, which the sampling rate places.
+    /// the band of 2 Hz either side of mainsFrequency, which the sampling rate places; a band that
+    /// reaches half the sampling rate (50 Hz mains at 100 Hz) is left in, and the other filters run.
     /// </summary>
     public class FilterOfflineJob
     {
@@ -38,7 +39,7 @@ namespace ECGalgProc.Job
 
             FilterParameters parameters = container.filterParameters;
             double sampleRate = container.signalParameters.SampleRate;
-            bool mains = parameters.noise != 0 && sampleRate > 0;
+            bool mains = parameters.noise != 0 && parameters.mainsFrequency + 2 < sampleRate / 2;
 
             if (!parameters.emg && !parameters.blf && !mains)
                 return ExitCodes.Success;

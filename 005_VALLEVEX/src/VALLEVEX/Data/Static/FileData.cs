@@ -39,7 +39,23 @@ namespace VALLEVEX.Data.Static
 
         public static ushort[] Buffer;
         public static FileBuffer FBuffer;
-        public static FileBuffer FilteredFBuffer;
+        private static FileBuffer filteredFBuffer;
+
+        /// <summary>
+        /// The filtered samples, when a filter ran; the buffer it replaces is disposed, which
+        /// deletes its record-sized temporary file.
+        /// </summary>
+        public static FileBuffer FilteredFBuffer
+        {
+            get { return filteredFBuffer; }
+            set
+            {
+                FileBuffer replaced = filteredFBuffer;
+                filteredFBuffer = value;
+                if (replaced != null && replaced != value)
+                    replaced.Dispose();
+            }
+        }
 
         /// <summary>
         /// Takes the range and channels an analysis ran on, so the event calculations that follow
