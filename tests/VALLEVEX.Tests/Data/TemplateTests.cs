@@ -112,6 +112,19 @@ namespace VALLEVEX.Tests.Data
         }
 
         [Fact]
+        public void RetypedSingleBeatEventMakesTheEventsStale()
+        {
+            Recording.Open(Recording.Regular(250, 250, 4), new[] { Annotation.N, Annotation.V, Annotation.N, Annotation.N });
+
+            // The Events tab's retype of a VPB (start = end) to N: ChangeBeatAnnotation relabels its one beat, then
+            // tells BeatDeletedTrigger (the class reads ProgramData, which needs WPF, so its two steps are taken here).
+            Collections.GlobalBeatsList[1].annotation = Annotation.N;
+            Nerves.BeatDeletedTrigger();
+
+            Assert.True(Nerves.ReCalculateEventsFlag);
+        }
+
+        [Fact]
         public void TemplateKeepsOnlyBeatsStillInTheBeatList()
         {
             Recording.Open(Recording.Regular(250, 250, 4));

@@ -153,6 +153,30 @@ namespace VALLEVEX.Tests.Detection
         }
 
         [Fact]
+        public void MarkedEventWhoseRunGrowsAfterABeatEditIsCountedOnce()
+        {
+            string file = OpenRecording();
+            Analyse();
+            Collections.InitializeEventCollections();
+            Func<EventCollection> bradycardias = () => Collections.GlobalEventCollectionList.Find(c => c.eventType == EventType.Bradycardia);
+
+            // Marked in the Events tab (ApplyMarkAction): the event is the user's.
+            EventObj marked = bradycardias()[0];
+            marked.print = true;
+            marked.eventSource = EventSources.Editor;
+            Nerves.KeepEvents();
+            // A beat added on the strip at 1350: the slow run now starts there.
+            Collections.GlobalBeatsList.AddBeat(new Beat(1350, 0L, Annotation.N, 1));
+            Nerves.BeatDeletedTrigger();
+            ALG.CalculateEvents(false, string.Empty);
+            Collections.InitializeEventCollections();
+
+            Assert.Same(marked, Assert.Single(bradycardias()));
+            FileData.FBuffer.Dispose();
+            File.Delete(file);
+        }
+
+        [Fact]
         public void FailedAnnotationReadThrowsTheLibrarysError()
         {
             // The stand-in reads no annotation files: it answers ECGalg_ECG_READ_FAILURE.

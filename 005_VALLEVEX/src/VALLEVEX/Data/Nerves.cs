@@ -80,10 +80,11 @@ namespace VALLEVEX.Data
             Raise(FileAnalyzed, EventArgs.Empty);
         }
 
-        /// <summary>Beats were deleted or relabelled.</summary>
+        /// <summary>Beats were deleted or relabelled: the events are stale.</summary>
         public static void BeatDeletedTrigger()
         {
             IsModified = true;
+            ReCalculateEventsFlag = true;
             Raise(BeatDeletedEventHandler, EventArgs.Empty);
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using ECGalgProc.Detection.Data.Analysis;
 using VALLEVEX.Data.Collections;
 using VALLEVEX.Data.Objects;
@@ -63,25 +64,24 @@ namespace VALLEVEX.Data.Static
 
         /// <summary>
         /// Replaces the analysis's events by these, in the kept events (kept) or in those shown;
-        /// events from other sources stay. An event found again keeps the user's print mark and
-        /// label; one the user deleted or edited (the same type and span) is not added again.
-        /// Each collection stays sorted by start.
+        /// events from other sources stay. An event found again (the same type and span) keeps the
+        /// user's print mark and label; one that overlaps an event of its type that the user kept
+        /// (marked, edited, added) or deleted is theirs and is not added. Each collection stays
+        /// sorted by start.
         /// </summary>
         internal static void PutAnalysisEvents(List<EventObj> events, bool kept)
         {
             List<EventCollection> collections = kept ? new List<EventCollection>(GlobalKeptEventCollectionList.Values) : GlobalEventCollectionList;
-            List<EventObj> replaced = new List<EventObj>();
+            ILookup<Tuple<EventType, long, long>, EventObj> replaced = collections.SelectMany(c => c).Where(e => e.eventSource == EventSources.Analysis).ToLookup(e => Tuple.Create(e.eventTypeValue, e.startSample, e.endSample));
             foreach (EventCollection collection in collections)
-            {
-                replaced.AddRange(collection.FindAll(e => e.eventSource == EventSources.Analysis));
                 collection.RemoveAll(e => e.eventSource == EventSources.Analysis);
-            }
+            // The user's and the deleted events, by type, looked up once for all the new events.
+            ILookup<EventType, EventObj> theirs = collections.Concat(GlobalDeletedEventCollectionList).SelectMany(c => c).ToLookup(e => e.eventTypeValue);
             foreach (EventObj evt in events)
             {
-                Predicate<EventObj> same = o => o.eventTypeValue == evt.eventTypeValue && o.startSample == evt.startSample && o.endSample == evt.endSample;
-                if (collections.Exists(c => c.Exists(same)) || GlobalDeletedEventCollectionList.Exists(c => c.Exists(same)))
+                if (theirs[evt.eventTypeValue].Any(o => o.startSample <= evt.endSample && evt.startSample <= o.endSample))
                     continue;
-                EventObj old = replaced.Find(same);
+                EventObj old = replaced[Tuple.Create(evt.eventTypeValue, evt.startSample, evt.endSample)].FirstOrDefault();
                 if (old != null)
                 {
                     evt.print = old.print;

@@ -132,12 +132,7 @@ namespace VALLEVEX.Viewers.StripViewer
         /// <summary>Heart rate over a sample range.</summary>
         private static double GetHeartRate(long start, long length) => HeartRateCalculator.GetHrForSampleRange(start, length);
 
-        /// <summary>A beat was added, deleted or relabelled on the strip: the events are stale too.</summary>
-        private static void TriggerBeatDeleted()
-        {
-            Nerves.ReCalculateEventsFlag = true;
-            Nerves.BeatDeletedTrigger();
-        }
+        private static void TriggerBeatDeleted() => Nerves.BeatDeletedTrigger();
 
         private static bool AddBeatToCollection(BeatCollection beats, Beat beat) => beats.AddBeat(beat);
 
