@@ -109,7 +109,7 @@ namespace VALLEVEX
         /// </summary>
         public MainWindow() : base()
         {
-            ProgressPercent = 50d;
+            ProgressPercent = Data.Static.ProgramData.CurrentSetup.Noise60 ? 60d : 50d;
             statusText = string.Empty;
             IsShutdownRequested = true;
             // Status messages are kept as a linked list so currentMessageNode can step from one
