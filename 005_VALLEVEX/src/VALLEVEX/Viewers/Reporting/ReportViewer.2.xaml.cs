@@ -7,6 +7,7 @@ namespace VALLEVEX.Viewers.Reporting
     using System.Windows.Controls;
     using System.IO;
     using System.Windows.Documents;
+    using System.Windows.Input;
     using System.Windows.Markup;
     using System.Windows.Media;
     using System.Xml;
@@ -234,9 +235,22 @@ void ShowProgress(string text, bool openCancelWindow = false)
             GenerateReport(false, false);
         }
 
-        void OnPrintClick(object sender, RoutedEventArgs e)
+        /// <summary>
+        /// The viewer's own Print (its toolbar button, Ctrl+P) is the program's print.
+        /// </summary>
+        void OnPrintExecuted(object sender, ExecutedRoutedEventArgs e)
         {
             DoPrintReport();
+        }
+
+        /// <summary>
+        /// As with the PDF button, an edited preview is generated again before it is printed (a
+        /// print of an edited preview would leave the window locked).
+        /// </summary>
+        void OnPrintCanExecute(object sender, CanExecuteRoutedEventArgs e)
+        {
+            e.CanExecute = !IsEditedFlag;
+            e.Handled = true;
         }
 
         internal void ExportOnStaThread(string inFileName, int settingsPasswordProtection)

@@ -17,6 +17,8 @@ using VALLEVEX.Data.Static;
 using System.Linq;
 using System.Windows.Markup;
 using EcgReport.Viewers.Reporting;
+using EcgReport.Viewers.HRV.Controls;
+using System.Windows.Input;
 
 
 namespace VALLEVEX.Viewers.Reporting
@@ -254,6 +256,7 @@ namespace VALLEVEX.Viewers.Reporting
 		void LoadSummaryReportTemplate(FileInfo obj)
 		{
 			summaryReportTemplateEditor.LoadTemplate(obj);
+			StoreSummary();
 		}
 
 		void OnClearMemoryClick(object sender, RoutedEventArgs e)
@@ -372,6 +375,7 @@ namespace VALLEVEX.Viewers.Reporting
                 if (result == MessageBoxResult.Yes)
                 {
                     RefreshSummaryReportTemplateEditor();
+                    StoreSummary();
                     documentViewer.Document = null;
                 }
 
@@ -452,6 +456,10 @@ namespace VALLEVEX.Viewers.Reporting
 
 		public ReportViewer()
 		{
+			// Before InitializeComponent, so that this runs ahead of GenerateReport, the XAML's handler.
+			Loaded += OnViewerLoaded;
+			Unloaded += OnViewerUnloaded;
+
 			InitializeComponent();
 
 			printDocument = new PrintDocumentXPS();
@@ -466,8 +474,32 @@ namespace VALLEVEX.Viewers.Reporting
 			summaryReportTemplateEditor.TemplateViewer.TextChangedRichTextBox += OnSummaryTextChanged;
 			summaryReportTemplateEditor.TemplateViewer.LostFocusRichTextBox += OnSummaryLostFocus;
 
-			// Applied settings reload the open template file; the study's own summary is shown again.
-			VALLEVEX.Data.Static.ProgramData.ApplyingChangesRequested += (s, e) => StudySummaryLoad();
+			// The viewer's own Print is the program's print.
+			CommandBinding printBinding = new CommandBinding(ApplicationCommands.Print);
+			AddPreviewExecutedHandler(printBinding, new ExecutedRoutedEventHandler(OnPrintExecuted));
+			AddCanExecuteHandler(printBinding, new CanExecuteRoutedEventHandler(OnPrintCanExecute));
+			documentViewer.CommandBindings.Add(printBinding);
+		}
+
+		/// <summary>
+		/// Applied settings reload the open template file; the study's own summary is shown again.
+		/// Only a shown viewer listens (the strip's quick print makes a viewer that is never shown),
+		/// and the summary it missed while hidden is shown when it is shown again.
+		/// </summary>
+		void OnViewerLoaded(object sender, RoutedEventArgs e)
+		{
+			StudySummaryLoad();
+			VALLEVEX.Data.Static.ProgramData.ApplyingChangesRequested += OnApplyingChangesRequested;
+		}
+
+		void OnViewerUnloaded(object sender, RoutedEventArgs e)
+		{
+			VALLEVEX.Data.Static.ProgramData.ApplyingChangesRequested -= OnApplyingChangesRequested;
+		}
+
+		void OnApplyingChangesRequested(object sender, EventArgs e)
+		{
+			StudySummaryLoad();
 		}
 
 		void OnSummaryTextChanged(object sender, EventArgs e)
@@ -475,17 +507,27 @@ namespace VALLEVEX.Viewers.Reporting
 			IsEditedFlag = true;
 			// What the user types (not a loaded summary) is the study's at once.
 			if (summaryReportTemplateEditor.TemplateViewer.TemplateRTB.IsKeyboardFocusWithin)
-			{
-				SaveSummaryDocument();
-				SaveSummaryTemplateText();
-				VALLEVEX.Data.Nerves.IsModified = true;
-			}
+				StoreSummary();
 		}
 
+		/// <summary>
+		/// A field inserted from the editor's menu is not typed: it is kept when the editor loses the
+		/// focus.
+		/// </summary>
 		void OnSummaryLostFocus(object sender, EventArgs e)
+		{
+			if (!StringEquals(SaveXaml(summaryReportTemplateEditor.TemplateViewer.TemplateRTB.Document), GetStudySummary(ReportData.CurrentStudy)))
+				StoreSummary();
+		}
+
+		/// <summary>
+		/// The summary in the editor is the study's: it is kept with the study, which is then modified.
+		/// </summary>
+		void StoreSummary()
 		{
 			SaveSummaryDocument();
 			SaveSummaryTemplateText();
+			VALLEVEX.Data.Nerves.IsModified = true;
 		}
 
 		#endregion
@@ -621,6 +663,23 @@ namespace VALLEVEX.Viewers.Reporting
 			if (ShowEvents)
 				AddEventsSection(document.Blocks, pageSize);
 
+			TimeAndFrequencyDomainTableVM variability = new TimeAndFrequencyDomainTableVM();
+			if (ShowHRV)
+			{
+				variability.InsertUpdatedHRVData();
+				AddVariabilitySection(document.Blocks, variability);
+			}
+			if (ShowQT)
+			{
+				variability.InsertUpdatedQTData();
+				AddVariabilitySection(document.Blocks, variability);
+			}
+			if (ShowQTc)
+			{
+				variability.InsertUpdatedQTCData();
+				AddVariabilitySection(document.Blocks, variability);
+			}
+
 			if (ShowFullDisclosure)
 				AddFullDisclosureSection(document.Blocks, pageSize);
 
@@ -673,15 +732,45 @@ namespace VALLEVEX.Viewers.Reporting
 			EnumDisplayer displayer = new EnumDisplayer(typeof(VALLEVEX.Data.EventType));
 			foreach (VALLEVEX.Data.Collections.EventCollection events in Collections.GlobalEventCollectionList)
 			{
-				TableRow row = new TableRow();
 				DisplayStringAttribute[] attributes = (DisplayStringAttribute[])typeof(VALLEVEX.Data.EventType).GetField(events.eventType.ToString()).GetCustomAttributes(typeof(DisplayStringAttribute), true);
-				row.Cells.Add(new TableCell(new Paragraph(new Run(displayer.GetDisplayString(attributes)))));
-				row.Cells.Add(new TableCell(new Paragraph(new Run(events.Count.ToString()))));
-				rows.Rows.Add(row);
+				AddTableRow(rows, displayer.GetDisplayString(attributes), events.Count.ToString());
 			}
 
 			table.RowGroups.Add(rows);
 			blocks.Add(table);
+		}
+
+		/// <summary>
+		/// The HRV, QT or QTc figures the table holds: its name, then one row per figure.
+		/// </summary>
+		void AddVariabilitySection(BlockCollection blocks, TimeAndFrequencyDomainTableVM variability)
+		{
+			Table table = new Table();
+			table.BreakPageBefore = blocks.Count > 0;
+			table.Columns.Add(new TableColumn());
+			table.Columns.Add(new TableColumn());
+
+			TableRowGroup rows = new TableRowGroup();
+			AddTableRow(rows, variability.TableName, "");
+			AddTableRow(rows, "SDNN", variability.SDNN.ToString());
+			AddTableRow(rows, "SDANN", variability.SDANN.ToString());
+			AddTableRow(rows, "RMSSD", variability.RMSSD.ToString());
+			AddTableRow(rows, "TI", variability.TI.ToString());
+			AddTableRow(rows, "ULF", variability.ULF.ToString());
+			AddTableRow(rows, "VLF", variability.VLF.ToString());
+			AddTableRow(rows, "LF", variability.LF.ToString());
+			AddTableRow(rows, "HF", variability.HF.ToString());
+
+			table.RowGroups.Add(rows);
+			blocks.Add(table);
+		}
+
+		static void AddTableRow(TableRowGroup rows, string name, string value)
+		{
+			TableRow row = new TableRow();
+			row.Cells.Add(new TableCell(new Paragraph(new Run(name))));
+			row.Cells.Add(new TableCell(new Paragraph(new Run(value))));
+			rows.Rows.Add(row);
 		}
 
 		/// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using VALLEVEX.Data.Static;
 
 namespace EcgReport.Viewers.HRV.Controls
 {
