@@ -49,6 +49,10 @@ namespace VALLEVEX
                 ((IComponentConnector)this).Connect(i, FindName(ComponentNames[i]));
             }
 
+            // The strip follows and moves the page; its property has a string-table name, so it is
+            // bound by property here, not by name in MainWindow.xaml.
+            this.stripPageViewer.SetBinding(VALLEVEX.Viewers.StripViewer.StripViewer.ActualSampleProperty, new Binding { Source = this.pagePageViewer, Path = new PropertyPath(VALLEVEX.Viewers.PageEcgViewer.CurrentBeatRefSampleProperty), Mode = BindingMode.TwoWay });
+
             ConnectMainMenu();
             CommandBindings.Add(new CommandBinding(ApplicationCommands.Undo, OnUndoExecuted));
 
@@ -107,10 +111,7 @@ namespace VALLEVEX
                     return;
                 case 14: this.RecordsList = (VALLEVEX.Controls.RecordsListControl)target; return;
                 case 15: this.tabPatient = (TabItem)target; return;
-                case 16:
-                    this.patientInfoCtrl = (VALLEVEX.Controls.PatientInformationControl)target;
-                    this.patientInfoCtrl.DataContext = VALLEVEX.Data.Static.ReportData.CurrentPatient;
-                    return;
+                case 16: this.patientInfoCtrl = (VALLEVEX.Controls.PatientInformationControl)target; return;
                 case 17:
                     this.PatientBackButton = (Button)target;
                     this.PatientBackButton.Click += new RoutedEventHandler(this.OnPatientBackClick);
@@ -150,11 +151,7 @@ namespace VALLEVEX
                 case 32: this.EventViewer = (VALLEVEX.Viewers.EventViewer)target; return;
                 case 33: this.tabPage = (TabItem)target; return;
                 case 34: this.pagePageViewer = (VALLEVEX.Viewers.PageEcgViewer)target; return;
-                case 35:
-                    // The strip shows where the page above it is paged to, and moves the page.
-                    this.stripPageViewer = (VALLEVEX.Viewers.StripViewer.StripViewer)target;
-                    this.stripPageViewer.SetBinding(VALLEVEX.Viewers.StripViewer.StripViewer.ActualSampleProperty, new Binding { Source = this.pagePageViewer, Path = new PropertyPath(VALLEVEX.Viewers.PageEcgViewer.CurrentBeatRefSampleProperty), Mode = BindingMode.TwoWay });
-                    return;
+                case 35: this.stripPageViewer = (VALLEVEX.Viewers.StripViewer.StripViewer)target; return;
                 case 36: this.tabGraphs = (TabItem)target; return;
                 case 37: this.graphsHrvView = (VALLEVEX.Viewers.HRV.HrvViewer)target; return;
                 case 38: this.tabTabular = (TabItem)target; return;

@@ -101,12 +101,23 @@ namespace VALLEVEX
         /// Draws the shown signal again from FileData once the filtered samples are in, or have
         /// been dropped; a hidden viewer draws it when it is shown.
         /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
         internal void RedrawSignal()
         {
             foreach (var viewer in new[] { stripPageViewer, EventViewer.stripViewer, templatesViewer.stripViewer })
-                if (viewer.IsVisible) viewer.Refresh();
+            {
+                if (viewer.IsVisible)
+                {
+                    viewer.Refresh();
+                }
+            }
             foreach (var viewer in new[] { analyzePageViewer, pagePageViewer, EventViewer.eventsPageViewer })
-                if (viewer.IsVisible) viewer.Refresh();
+            {
+                if (viewer.IsVisible)
+                {
+                    viewer.Refresh();
+                }
+            }
         }
 
         /// <summary>

@@ -1,5 +1,9 @@
 using System.IO;
+using System.Linq;
+using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Input;
 
 namespace VALLEVEX.Controls
 {
@@ -62,24 +66,26 @@ namespace VALLEVEX.Controls
         }
 
         /// <summary>
-        /// The field-insert menu: a submenu per group of TemplatedReportItemsIncoding, whose fields
-        /// put their code between the markers ConvertCodesToValues replaces at the caret.
+        /// The box's Cut, Copy and Paste, then a submenu per group of TemplatedReportItemsIncoding,
+        /// whose fields (this editor's own) put their code between ConvertCodesToValues' markers.
         /// </summary>
         ContextMenu CreateFieldsMenu()
         {
             ContextMenu menu = new ContextMenu();
+            foreach (RoutedUICommand command in new[] { ApplicationCommands.Cut, ApplicationCommands.Copy, ApplicationCommands.Paste })
+                menu.Items.Add(new MenuItem { Command = command });
+            menu.Items.Add(new Separator());
+            Style fieldStyle = new Style(typeof(MenuItem));
+            fieldStyle.Setters.Add(new Setter(MenuItem.HeaderProperty, new Binding("Code")));
+            fieldStyle.Setters.Add(new Setter(MenuItem.CommandProperty, new Binding("Command")));
             foreach (var group in TemplatedReportItemsIncoding.Instance.ReportItemsList)
-            {
-                MenuItem groupItem = new MenuItem { Header = group.Key };
-                foreach (TemplatedReportItemViewModel field in group.Value)
-                {
-                    MenuItem fieldItem = new MenuItem { Header = field.Code };
-                    fieldItem.Click += delegate { TemplateViewer.TemplateRTB.Selection.Text = TemplateViewer.Convertor.WrapWithMarkers(field.Code); };
-                    groupItem.Items.Add(fieldItem);
-                }
-                menu.Items.Add(groupItem);
-            }
+                menu.Items.Add(new MenuItem { Header = group.Key, ItemContainerStyle = fieldStyle, ItemsSource = group.Value.Select(field => new TemplatedReportItemViewModel(field.Code, field.ImagePath) { HandlerParameterized = InsertField }).ToList() });
             return menu;
+        }
+
+        void InsertField(TemplatedReportItemViewModel field)
+        {
+            TemplateViewer.TemplateRTB.Selection.Text = TemplateViewer.Convertor.WrapWithMarkers(field.Code);
         }
     }
 }

@@ -96,8 +96,7 @@ namespace VALLEVEX.Data
         {
             IsModified = true;
             Static.Collections.InitializeEventCollections();
-            if (UserEventAddedEventHandler != null)
-                UserEventAddedEventHandler(newEvent, EventArgs.Empty);
+            Raise(UserEventAddedEventHandler, EventArgs.Empty, newEvent);
         }
 
         public static void DownloadCompleteTrigger()
@@ -125,10 +124,10 @@ namespace VALLEVEX.Data
             }
         }
 
-        private static void Raise(EventHandler handler, EventArgs e)
+        private static void Raise(EventHandler handler, EventArgs e, object sender = null)
         {
             if (handler != null)
-                handler(null, e);
+                handler(sender, e);
         }
     }
 }

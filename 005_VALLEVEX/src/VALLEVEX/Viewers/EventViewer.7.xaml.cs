@@ -43,7 +43,7 @@ namespace VALLEVEX.Viewers
 			CurrentBeatRefSampleProperty = DependencyProperty.Register("CurrentBeatRefSample", typeof(long), typeof(EventViewer),
 				new UIPropertyMetadata(0L, OnCurrentBeatRefSampleChanged));
 			RefreshBitProperty = DependencyProperty.Register("RefreshBit", typeof(bool), typeof(EventViewer),
-				new UIPropertyMetadata(true));
+				new UIPropertyMetadata(true, OnRefreshBitChanged));
 			SelectedEventProperty = DependencyProperty.Register("SelectedEvent", typeof(EventType), typeof(EventViewer),
 				new UIPropertyMetadata(EventType.Not_Event, ApplyEventTypeChange));
 			VisibleChannelsListProperty = DependencyProperty.Register("VisibleChannelsList", typeof(List<bool>), typeof(EventViewer),

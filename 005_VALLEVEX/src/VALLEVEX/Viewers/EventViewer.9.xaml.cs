@@ -82,8 +82,6 @@ namespace VALLEVEX.Viewers
             Nerves.FileAnalyzed += ApplyViewMode;
             Nerves.BeatDeletedEventHandler += ReloadEventCollections;
             Nerves.UserEventAddedEventHandler += LoadEventData;
-            // RefreshBit flips after a mark: the rows show the events' print marks again.
-            DependencyPropertyDescriptor.FromProperty(RefreshBitProperty, typeof(EventViewer)).AddValueChanged(this, delegate { previewListBoxV2.Items.Refresh(); });
             Nerves.CultureChangeEventHandler += UpdateViewState;
         }
 
@@ -227,6 +225,12 @@ namespace VALLEVEX.Viewers
         }
 
         #region DependencyProperty callbacks
+
+        /// <summary>RefreshBit flips after a mark: the rows show the events' print marks again.</summary>
+        private static void OnRefreshBitChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((EventViewer)d).previewListBoxV2.Items.Refresh();
+        }
 
         private static void OnShowModeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {

@@ -60,7 +60,7 @@ namespace VALLEVEX.Controls.PrepareRecorderWindow
           = DependencyProperty.Register("RecorderInformationTitle", typeof(String), typeof(RecorderInformationUC), new UIPropertyMetadata());
 
         /// <summary>
-        /// No default is given, so this reads 0 until set; it is not checked against RecordTime.
+        /// Not checked against RecordTime.
         /// </summary>
         public static readonly DependencyProperty SelectedRecordTimeProperty
              = DependencyProperty.Register("SelectedRecordTime", typeof(ushort), typeof(RecorderInformationUC), new UIPropertyMetadata());

@@ -4,12 +4,13 @@ using VALLEVEX.Data.Static;
 namespace VALLEVEX.Setup.SetupItems
 {
     /// <summary>
-    /// The events the analysis gives: whether the events list hides the types found no time
-    /// (EventList), and how many beats of the atrial fibrillation events are marked for print after
-    /// an analysis (MainView). The tree's Data item has no type of its own; it shows the events.
+    /// Whether the events list hides empty types (EventList), and how many atrial fibrillation
+    /// beats are marked for print after an analysis (MainView); the tree's Data item shows it.
     /// </summary>
     public partial class DataSetupItem : UserControl, ISetupItem
     {
+        bool isRestartRequierd;
+
         public DataSetupItem()
         {
             InitializeComponent();
@@ -17,20 +18,27 @@ namespace VALLEVEX.Setup.SetupItems
             Cancel();
         }
 
-        public SetupItemType Type => SetupItemType.Events;
+        public SetupItemType Type
+        {
+            get { return SetupItemType.Events; }
+        }
 
-        public bool IsRestartRequierd { get; set; }
+        public bool IsRestartRequierd
+        {
+            get { return this.isRestartRequierd; }
+            set { this.isRestartRequierd = value; }
+        }
 
         public void Cancel()
         {
-            hideEmptyEventsCheckBox.IsChecked = ProgramData.CurrentSetup.HideEmptyEvents;
-            printAutoAmountUpDown.Value = ProgramData.CurrentSetup.EventsPrintAutoAmount;
+            this.hideEmptyEventsCheckBox.IsChecked = ProgramData.CurrentSetup.HideEmptyEvents;
+            this.printAutoAmountUpDown.Value = ProgramData.CurrentSetup.EventsPrintAutoAmount;
         }
 
         public void Apply()
         {
-            ProgramData.CurrentSetup.HideEmptyEvents = hideEmptyEventsCheckBox.IsChecked.Value;
-            ProgramData.CurrentSetup.EventsPrintAutoAmount = (int)printAutoAmountUpDown.Value;
+            ProgramData.CurrentSetup.HideEmptyEvents = this.hideEmptyEventsCheckBox.IsChecked.Value;
+            ProgramData.CurrentSetup.EventsPrintAutoAmount = (int)this.printAutoAmountUpDown.Value;
         }
 
         /// <summary>Nothing on this page blocks saving.</summary>

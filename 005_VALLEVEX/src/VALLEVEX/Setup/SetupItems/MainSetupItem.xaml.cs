@@ -6,14 +6,15 @@ using VALLEVEX.Data.Static;
 namespace VALLEVEX.Setup.SetupItems
 {
     /// <summary>
-    /// The department the reports name, and the physician: the name and stamp in
-    /// PhysicianPropertiesEditor (which sets the name itself), and the password the report asks for
-    /// before it is printed, changed in EditPasswordWindow and applied with the page.
+    /// The department and address the reports name, and the physician's password the report asks
+    /// for before printing (EditPasswordWindow); PhysicianPropertiesEditor sets name and stamp itself.
     /// </summary>
     public partial class MainSetupItem : UserControl, ISetupItem
     {
         /// <summary>The physician's encrypted password to apply; empty for none.</summary>
         string physicianEncryptedPassword;
+
+        bool isRestartRequierd;
 
         public MainSetupItem()
         {
@@ -22,22 +23,29 @@ namespace VALLEVEX.Setup.SetupItems
             Cancel();
         }
 
-        public SetupItemType Type => SetupItemType.Main;
+        public SetupItemType Type
+        {
+            get { return SetupItemType.Main; }
+        }
 
-        public bool IsRestartRequierd { get; set; }
+        public bool IsRestartRequierd
+        {
+            get { return this.isRestartRequierd; }
+            set { this.isRestartRequierd = value; }
+        }
 
         public void Cancel()
         {
-            departmentTextBox.Text = ProgramData.CurrentSetup.Department;
-            addressTextBox.Text = ProgramData.CurrentSetup.Address;
-            physicianEncryptedPassword = ProgramData.CurrentSetup.PhysicianEncryptedPassword;
+            this.departmentTextBox.Text = ProgramData.CurrentSetup.Department;
+            this.addressTextBox.Text = ProgramData.CurrentSetup.Address;
+            this.physicianEncryptedPassword = ProgramData.CurrentSetup.PhysicianEncryptedPassword;
         }
 
         public void Apply()
         {
-            ProgramData.CurrentSetup.Department = departmentTextBox.Text;
-            ProgramData.CurrentSetup.Address = addressTextBox.Text;
-            ProgramData.CurrentSetup.PhysicianEncryptedPassword = physicianEncryptedPassword;
+            ProgramData.CurrentSetup.Department = this.departmentTextBox.Text;
+            ProgramData.CurrentSetup.Address = this.addressTextBox.Text;
+            ProgramData.CurrentSetup.PhysicianEncryptedPassword = this.physicianEncryptedPassword;
         }
 
         /// <summary>Nothing on this page blocks saving.</summary>
@@ -50,10 +58,10 @@ namespace VALLEVEX.Setup.SetupItems
 
         void PasswordButton_Click(object sender, RoutedEventArgs e)
         {
-            var dialog = new EditPasswordWindow(physicianEncryptedPassword, ProgramData.CurrentSetup.Physician) { Owner = Window.GetWindow(this) };
+            var dialog = new EditPasswordWindow(this.physicianEncryptedPassword, ProgramData.CurrentSetup.Physician) { Owner = Window.GetWindow(this) };
             // A cleared password comes back as the encrypted empty password, which is kept as none.
             if (dialog.ShowDialog() == true)
-                physicianEncryptedPassword = EditPasswordWindow.IsEmptyPassword(dialog.NewEncryptedPassword) ? string.Empty : dialog.NewEncryptedPassword;
+                this.physicianEncryptedPassword = EditPasswordWindow.IsEmptyPassword(dialog.NewEncryptedPassword) ? string.Empty : dialog.NewEncryptedPassword;
         }
     }
 }

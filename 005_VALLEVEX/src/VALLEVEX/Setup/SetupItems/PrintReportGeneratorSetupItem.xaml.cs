@@ -1,3 +1,4 @@
+using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using VALLEVEX.Controls;
@@ -6,62 +7,86 @@ using VALLEVEX.Data.Static;
 namespace VALLEVEX.Setup.SetupItems
 {
     /// <summary>
-    /// The report's print settings: the quality the report's PDF is exported in (ReportViewer),
-    /// and whether the full disclosure is printed in black only (FullDisclosureWpfControl); the
-    /// summary templates: their folder, and the templates themselves, opened, edited (with the
-    /// field-insert menu), saved, deleted or the default one restored, through ReportFileManger.
-    /// A saved template is then the one the Report tab's summary opens.
+    /// The report's PDF quality (ReportViewer), black-only full disclosure (FullDisclosureWpfControl),
+    /// and the summary templates: their folder, and the templates opened, edited, saved, deleted or
+    /// restored through ReportFileManger; a saved one is what the Report tab's summary opens.
     /// </summary>
     public partial class PrintReportGeneratorSetupItem : UserControl, ISetupItem
     {
         private FolderPathSelectorVM templatesDirectoryVM;
 
+        private bool isRestartRequierd;
+
         public PrintReportGeneratorSetupItem()
         {
             InitializeComponent();
-            templatesDirectoryVM = new FolderPathSelectorVM(ProgramData.CurrentSetup.ReportSummaryTemplatesDirectoryPath);
-            templatesDirectoryView.VM = templatesDirectoryVM;
-            // A deleted template is no longer the editor's, so an Apply does not create it again.
-            ReportFileManger.TemplatesAmountReduced += f => summaryTemplateEditor.UpdateFullDisclosure();
+            this.templatesDirectoryVM = new FolderPathSelectorVM(ProgramData.CurrentSetup.ReportSummaryTemplatesDirectoryPath);
+            this.templatesDirectoryView.VM = this.templatesDirectoryVM;
+            this.IsVisibleChanged += new DependencyPropertyChangedEventHandler(OnVisibleChanged);
             // The controls start with the current setup.
             Cancel();
         }
 
-        public SetupItemType Type => SetupItemType.PrintGenerator;
+        public SetupItemType Type
+        {
+            get { return SetupItemType.PrintGenerator; }
+        }
 
-        public bool IsRestartRequierd { get; set; }
+        public bool IsRestartRequierd
+        {
+            get { return this.isRestartRequierd; }
+            set { this.isRestartRequierd = value; }
+        }
 
         public void Cancel()
         {
-            pdfQualitySlider.Value = ProgramData.CurrentSetup.PDFQuality;
-            printInBlackCheckBox.IsChecked = ProgramData.CurrentSetup.PrintFDInBlack;
-            templatesDirectoryVM.Cancel();
+            this.pdfQualitySlider.Value = ProgramData.CurrentSetup.PDFQuality;
+            this.printInBlackCheckBox.IsChecked = ProgramData.CurrentSetup.PrintFDInBlack;
+            this.templatesDirectoryVM.Cancel();
         }
 
         public void Apply()
         {
-            ProgramData.CurrentSetup.PDFQuality = (int)pdfQualitySlider.Value;
-            ProgramData.CurrentSetup.PrintFDInBlack = printInBlackCheckBox.IsChecked.Value;
-            ProgramData.CurrentSetup.ReportSummaryTemplatesDirectoryPath = templatesDirectoryVM.DirtecoryPath;
+            ProgramData.CurrentSetup.PDFQuality = (int)this.pdfQualitySlider.Value;
+            ProgramData.CurrentSetup.PrintFDInBlack = this.printInBlackCheckBox.IsChecked.Value;
+            ProgramData.CurrentSetup.ReportSummaryTemplatesDirectoryPath = this.templatesDirectoryVM.DirtecoryPath;
         }
 
         /// <summary>Nothing on this page blocks saving.</summary>
         public void CheckSavePreconditions() { }
 
+        /// <summary>
+        /// Only a shown page's editor lets go of a deleted template (so Apply does not create it
+        /// again); a closed window's page no longer listens.
+        /// </summary>
+        void OnVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            ReportFileManger.TemplatesAmountReduced -= OnTemplatesAmountReduced;
+            if ((bool)e.NewValue)
+            {
+                ReportFileManger.TemplatesAmountReduced += OnTemplatesAmountReduced;
+            }
+        }
+
+        void OnTemplatesAmountReduced(FileInfo f)
+        {
+            this.summaryTemplateEditor.UpdateFullDisclosure();
+        }
+
         void OpenTemplate_Click(object sender, RoutedEventArgs e)
         {
-            summaryTemplateEditor.TemplateViewer.FileManager.ShowOpenTemplateDialog();
+            this.summaryTemplateEditor.TemplateViewer.FileManager.ShowOpenTemplateDialog();
         }
 
         void SaveTemplate_Click(object sender, RoutedEventArgs e)
         {
-            summaryTemplateEditor.TemplateViewer.FileManager.ShowSaveTemplateDialog();
+            this.summaryTemplateEditor.TemplateViewer.FileManager.ShowSaveTemplateDialog();
         }
 
         /// <summary>PromptAndSaveTemplate asks for a template file and deletes it.</summary>
         void DeleteTemplate_Click(object sender, RoutedEventArgs e)
         {
-            summaryTemplateEditor.TemplateViewer.FileManager.PromptAndSaveTemplate();
+            this.summaryTemplateEditor.TemplateViewer.FileManager.PromptAndSaveTemplate();
         }
 
         void RestoreDefaultTemplate_Click(object sender, RoutedEventArgs e)

@@ -4,13 +4,13 @@ using VALLEVEX.Data.Static;
 namespace VALLEVEX.Setup.SetupItems
 {
     /// <summary>
-    /// The screen's diagonal, which sizes the ECG grid in millimetres (ScreenMetrics), and the
-    /// filters of the signal: EMG, mains at 50 or 60 Hz (the mains frequency the analysis takes
-    /// too) and baseline. The recording is filtered again when the setup closes with a changed
-    /// filter (Setup.Window_Closing).
+    /// The screen's diagonal (the millimetre grid of ScreenMetrics) and the signal filters: EMG,
+    /// mains at 50 or 60 Hz, baseline; Setup.Window_Closing filters the recording again on a change.
     /// </summary>
     public partial class ViewSetupItem : UserControl, ISetupItem
     {
+        bool isRestartRequierd;
+
         public ViewSetupItem()
         {
             InitializeComponent();
@@ -18,27 +18,34 @@ namespace VALLEVEX.Setup.SetupItems
             Cancel();
         }
 
-        public SetupItemType Type => SetupItemType.View;
+        public SetupItemType Type
+        {
+            get { return SetupItemType.View; }
+        }
 
-        public bool IsRestartRequierd { get; set; }
+        public bool IsRestartRequierd
+        {
+            get { return this.isRestartRequierd; }
+            set { this.isRestartRequierd = value; }
+        }
 
         public void Cancel()
         {
-            displaySizeUpDown.Value = (decimal)ProgramData.CurrentSetup.DisplaySize;
-            emgCheckBox.IsChecked = ProgramData.CurrentSetup.EMG;
-            mainsCheckBox.IsChecked = ProgramData.CurrentSetup.Noise;
-            mains60Radio.IsChecked = ProgramData.CurrentSetup.Noise60;
-            mains50Radio.IsChecked = !ProgramData.CurrentSetup.Noise60;
-            baseLineCheckBox.IsChecked = ProgramData.CurrentSetup.BLF;
+            this.displaySizeUpDown.Value = (decimal)ProgramData.CurrentSetup.DisplaySize;
+            this.emgCheckBox.IsChecked = ProgramData.CurrentSetup.EMG;
+            this.mainsCheckBox.IsChecked = ProgramData.CurrentSetup.Noise;
+            this.mains60Radio.IsChecked = ProgramData.CurrentSetup.Noise60;
+            this.mains50Radio.IsChecked = !ProgramData.CurrentSetup.Noise60;
+            this.baseLineCheckBox.IsChecked = ProgramData.CurrentSetup.BLF;
         }
 
         public void Apply()
         {
-            ProgramData.CurrentSetup.DisplaySize = (double)displaySizeUpDown.Value;
-            ProgramData.CurrentSetup.EMG = emgCheckBox.IsChecked.Value;
-            ProgramData.CurrentSetup.Noise = mainsCheckBox.IsChecked.Value;
-            ProgramData.CurrentSetup.Noise60 = mains60Radio.IsChecked.Value;
-            ProgramData.CurrentSetup.BLF = baseLineCheckBox.IsChecked.Value;
+            ProgramData.CurrentSetup.DisplaySize = (double)this.displaySizeUpDown.Value;
+            ProgramData.CurrentSetup.EMG = this.emgCheckBox.IsChecked.Value;
+            ProgramData.CurrentSetup.Noise = this.mainsCheckBox.IsChecked.Value;
+            ProgramData.CurrentSetup.Noise60 = this.mains60Radio.IsChecked.Value;
+            ProgramData.CurrentSetup.BLF = this.baseLineCheckBox.IsChecked.Value;
         }
 
         /// <summary>Nothing on this page blocks saving.</summary>

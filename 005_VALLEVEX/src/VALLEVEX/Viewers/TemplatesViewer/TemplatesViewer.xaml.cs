@@ -161,9 +161,7 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 			menuBeatAnnotationSelector.ButtonClicked += OnChangeAnnotationBeatMenuItemClicked;
 			TemplatesPanel.SelectionChanged += templates_list_SelectionChanged;
 			Nerves.FileAnalyzed += ImportFileAnalyzed;
-			// An analysed file's templates are shown, with every filter on.
-			Nerves.FileAnalyzed += delegate { Init(); };
-			Nerves.NewFileLoading += ImportFileAnalyzed;
+			Nerves.NewFileLoading += OnNewFileLoading;
 			SortTemplates();
 		}
 
@@ -404,11 +402,15 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 			SelectItemBySample(currSample);
 		}
 
-		/// <summary>
-		/// Any new or analysed file leaves the editor and returns to the tiles layout.
-		/// </summary>
+		/// <summary>A new file leaves the editor for the tiles layout.</summary>
+		private void OnNewFileLoading(object sender, EventArgs e) {
+			ViewMode = ViewModes.Templates;
+		}
+
+		/// <summary>An analysed file's templates are shown as tiles, with every filter on.</summary>
 		private void ImportFileAnalyzed(object sender, EventArgs e) {
 			ViewMode = ViewModes.Templates;
+			Init();
 		}
 		private void Annotation_Selector_ButtonClicked(object sender, RoutedEventArgs e) {
 			var annotation = ((AnnotationSelector.AnnotationSelectorEventArgs)e).Annotation;
