@@ -49,9 +49,8 @@ namespace VALLEVEX
                 ((IComponentConnector)this).Connect(i, FindName(ComponentNames[i]));
             }
 
-            // The strip follows and moves the page; its property has a string-table name, so it is
-            // bound by property here, not by name in MainWindow.xaml.
-            this.stripPageViewer.SetBinding(VALLEVEX.Viewers.StripViewer.StripViewer.ActualSampleProperty, new Binding { Source = this.pagePageViewer, Path = new PropertyPath(VALLEVEX.Viewers.PageEcgViewer.CurrentBeatRefSampleProperty), Mode = BindingMode.TwoWay });
+            // The strip follows and moves the page: bound by property, as XAML can't name it.
+            this.stripPageViewer.SetBinding(Viewers.StripViewer.StripViewer.ActualSampleProperty, new Binding { Source = this.pagePageViewer, Path = new PropertyPath(Viewers.PageEcgViewer.CurrentBeatRefSampleProperty), Mode = BindingMode.TwoWay });
 
             ConnectMainMenu();
             CommandBindings.Add(new CommandBinding(ApplicationCommands.Undo, OnUndoExecuted));
@@ -60,9 +59,7 @@ namespace VALLEVEX
             // which RunStartupSequence closed, and shows the record's channels.
             Nerves.NewFileLoaded += new EventHandler(this.OnWindowLoaded3);
 
-            // The constructor goes on to look up the template's parts and to adorn the content
-            // through Instance, before the window is shown: the one main window is published now,
-            // and its template and content presenter are built at once.
+            // The constructor goes on to use Instance and the template's parts: both are ready now.
             Instance = this;
             ApplyTemplate();
             ContentPresenter presenter = FindContentPresenter(this);

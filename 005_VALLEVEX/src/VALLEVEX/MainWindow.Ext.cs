@@ -98,8 +98,8 @@ namespace VALLEVEX
         }
 
         /// <summary>
-        /// Draws the shown signal again from FileData once the filtered samples are in, or have
-        /// been dropped; a hidden viewer draws it when it is shown.
+        /// Draws the shown signal again once the filtered samples are in or dropped; a hidden viewer
+        /// draws it when shown.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void RedrawSignal()

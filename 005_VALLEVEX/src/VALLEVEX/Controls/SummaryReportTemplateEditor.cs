@@ -66,13 +66,13 @@ namespace VALLEVEX.Controls
         }
 
         /// <summary>
-        /// The box's Cut, Copy and Paste, then a submenu per group of TemplatedReportItemsIncoding,
-        /// whose fields (this editor's own) put their code between ConvertCodesToValues' markers.
+        /// The box's Cut, Copy and Paste, then a submenu per group of fields, whose own copies put
+        /// their code between ConvertCodesToValues' markers.
         /// </summary>
         ContextMenu CreateFieldsMenu()
         {
             ContextMenu menu = new ContextMenu();
-            foreach (RoutedUICommand command in new[] { ApplicationCommands.Cut, ApplicationCommands.Copy, ApplicationCommands.Paste })
+            foreach (var command in new[] { ApplicationCommands.Cut, ApplicationCommands.Copy, ApplicationCommands.Paste })
                 menu.Items.Add(new MenuItem { Command = command });
             menu.Items.Add(new Separator());
             Style fieldStyle = new Style(typeof(MenuItem));

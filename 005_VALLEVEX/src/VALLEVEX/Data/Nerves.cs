@@ -89,9 +89,8 @@ namespace VALLEVEX.Data
         }
 
         /// <summary>
-        /// An event was added or changed by the user in the kept events (newEvent may be null): the
-        /// shown events are rebuilt from them, so the next KeepEvents keeps it, and the listeners
-        /// get it as the sender.
+        /// The user added or changed an event (or none) in the kept events: the shown events are
+        /// rebuilt from them, and the listeners get it as the sender.
         /// </summary>
         public static void UserEventAddedTrigger(EventObj newEvent = null)
         {

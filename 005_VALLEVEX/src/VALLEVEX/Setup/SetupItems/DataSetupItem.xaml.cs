@@ -4,8 +4,8 @@ using VALLEVEX.Data.Static;
 namespace VALLEVEX.Setup.SetupItems
 {
     /// <summary>
-    /// Whether the events list hides empty types (EventList), and how many atrial fibrillation
-    /// beats are marked for print after an analysis (MainView); the tree's Data item shows it.
+    /// Whether the events list hides empty types, and how many atrial fibrillation beats are
+    /// marked for print after an analysis; the tree's Data item shows it.
     /// </summary>
     public partial class DataSetupItem : UserControl, ISetupItem
     {
@@ -14,7 +14,6 @@ namespace VALLEVEX.Setup.SetupItems
         public DataSetupItem()
         {
             InitializeComponent();
-            // The controls start with the current setup.
             Cancel();
         }
 
@@ -41,7 +40,6 @@ namespace VALLEVEX.Setup.SetupItems
             ProgramData.CurrentSetup.EventsPrintAutoAmount = (int)this.printAutoAmountUpDown.Value;
         }
 
-        /// <summary>Nothing on this page blocks saving.</summary>
         public void CheckSavePreconditions() { }
     }
 }

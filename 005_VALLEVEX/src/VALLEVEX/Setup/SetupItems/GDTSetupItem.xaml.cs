@@ -5,8 +5,8 @@ using VALLEVEX.Data.Static;
 namespace VALLEVEX.Setup.SetupItems
 {
     /// <summary>
-    /// The GDT exchange with the practice software: folder, file name tokens, static extension,
-    /// checked ids, code page, automatic import and export; GDTHelper.Initialize hands them on.
+    /// The GDT exchange with the practice software (GDTHelper.Initialize hands it on): folder, file
+    /// name tokens, extension, checked ids, code page, automatic import and export.
     /// </summary>
     public partial class GDTSetupItem : UserControl, ISetupItem
     {
@@ -20,7 +20,6 @@ namespace VALLEVEX.Setup.SetupItems
             // A GDT file is read and written in a single-byte code page.
             this.codePageComboBox.ItemsSource = QUADEBEX.Settings.SupportedEncodings;
             this.gdtDirectoryView.VM = this.gdtDirectoryVM = new FolderPathSelectorVM(ProgramData.CurrentSetup.GDTDirectory);
-            // The controls start with the current setup.
             Cancel();
         }
 
@@ -71,7 +70,6 @@ namespace VALLEVEX.Setup.SetupItems
             setup.GDTCodePage = (int)this.codePageComboBox.SelectedValue;
         }
 
-        /// <summary>Nothing on this page blocks saving; GDTHelper.Initialize checks the settings.</summary>
         public void CheckSavePreconditions() { }
     }
 }

@@ -6,8 +6,8 @@ using VALLEVEX.Data.Static;
 namespace VALLEVEX.Setup.SetupItems
 {
     /// <summary>
-    /// The department and address the reports name, and the physician's password the report asks
-    /// for before printing (EditPasswordWindow); PhysicianPropertiesEditor sets name and stamp itself.
+    /// The department and address the reports name, and the physician's password asked for before
+    /// printing; PhysicianPropertiesEditor sets name and stamp itself.
     /// </summary>
     public partial class MainSetupItem : UserControl, ISetupItem
     {
@@ -19,7 +19,6 @@ namespace VALLEVEX.Setup.SetupItems
         public MainSetupItem()
         {
             InitializeComponent();
-            // The controls start with the current setup.
             Cancel();
         }
 
@@ -48,7 +47,6 @@ namespace VALLEVEX.Setup.SetupItems
             ProgramData.CurrentSetup.PhysicianEncryptedPassword = this.physicianEncryptedPassword;
         }
 
-        /// <summary>Nothing on this page blocks saving.</summary>
         public void CheckSavePreconditions() { }
 
         void PhysicianPropertiesButton_Click(object sender, RoutedEventArgs e)

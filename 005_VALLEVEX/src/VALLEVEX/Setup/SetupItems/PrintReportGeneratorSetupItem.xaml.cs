@@ -1,4 +1,3 @@
-using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using VALLEVEX.Controls;
@@ -7,9 +6,8 @@ using VALLEVEX.Data.Static;
 namespace VALLEVEX.Setup.SetupItems
 {
     /// <summary>
-    /// The report's PDF quality (ReportViewer), black-only full disclosure (FullDisclosureWpfControl),
-    /// and the summary templates: their folder, and the templates opened, edited, saved, deleted or
-    /// restored through ReportFileManger; a saved one is what the Report tab's summary opens.
+    /// The report's PDF quality, black-only full disclosure, and the summary templates: their folder,
+    /// and the templates opened, edited, saved, deleted or restored through ReportFileManger.
     /// </summary>
     public partial class PrintReportGeneratorSetupItem : UserControl, ISetupItem
     {
@@ -22,8 +20,6 @@ namespace VALLEVEX.Setup.SetupItems
             InitializeComponent();
             this.templatesDirectoryVM = new FolderPathSelectorVM(ProgramData.CurrentSetup.ReportSummaryTemplatesDirectoryPath);
             this.templatesDirectoryView.VM = this.templatesDirectoryVM;
-            this.IsVisibleChanged += new DependencyPropertyChangedEventHandler(OnVisibleChanged);
-            // The controls start with the current setup.
             Cancel();
         }
 
@@ -52,26 +48,7 @@ namespace VALLEVEX.Setup.SetupItems
             ProgramData.CurrentSetup.ReportSummaryTemplatesDirectoryPath = this.templatesDirectoryVM.DirtecoryPath;
         }
 
-        /// <summary>Nothing on this page blocks saving.</summary>
         public void CheckSavePreconditions() { }
-
-        /// <summary>
-        /// Only a shown page's editor lets go of a deleted template (so Apply does not create it
-        /// again); a closed window's page no longer listens.
-        /// </summary>
-        void OnVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
-        {
-            ReportFileManger.TemplatesAmountReduced -= OnTemplatesAmountReduced;
-            if ((bool)e.NewValue)
-            {
-                ReportFileManger.TemplatesAmountReduced += OnTemplatesAmountReduced;
-            }
-        }
-
-        void OnTemplatesAmountReduced(FileInfo f)
-        {
-            this.summaryTemplateEditor.UpdateFullDisclosure();
-        }
 
         void OpenTemplate_Click(object sender, RoutedEventArgs e)
         {
@@ -83,10 +60,11 @@ namespace VALLEVEX.Setup.SetupItems
             this.summaryTemplateEditor.TemplateViewer.FileManager.ShowSaveTemplateDialog();
         }
 
-        /// <summary>PromptAndSaveTemplate asks for a template file and deletes it.</summary>
+        /// <summary>Deletes a chosen template; the editor lets go of it, so Apply won't write it again.</summary>
         void DeleteTemplate_Click(object sender, RoutedEventArgs e)
         {
             this.summaryTemplateEditor.TemplateViewer.FileManager.PromptAndSaveTemplate();
+            this.summaryTemplateEditor.UpdateFullDisclosure();
         }
 
         void RestoreDefaultTemplate_Click(object sender, RoutedEventArgs e)

@@ -14,7 +14,6 @@ namespace VALLEVEX.Setup.SetupItems
         public ViewSetupItem()
         {
             InitializeComponent();
-            // The controls start with the current setup.
             Cancel();
         }
 
@@ -31,24 +30,25 @@ namespace VALLEVEX.Setup.SetupItems
 
         public void Cancel()
         {
-            this.displaySizeUpDown.Value = (decimal)ProgramData.CurrentSetup.DisplaySize;
-            this.emgCheckBox.IsChecked = ProgramData.CurrentSetup.EMG;
-            this.mainsCheckBox.IsChecked = ProgramData.CurrentSetup.Noise;
-            this.mains60Radio.IsChecked = ProgramData.CurrentSetup.Noise60;
-            this.mains50Radio.IsChecked = !ProgramData.CurrentSetup.Noise60;
-            this.baseLineCheckBox.IsChecked = ProgramData.CurrentSetup.BLF;
+            var setup = ProgramData.CurrentSetup;
+            this.displaySizeUpDown.Value = (decimal)setup.DisplaySize;
+            this.emgCheckBox.IsChecked = setup.EMG;
+            this.mainsCheckBox.IsChecked = setup.Noise;
+            this.mains60Radio.IsChecked = setup.Noise60;
+            this.mains50Radio.IsChecked = !setup.Noise60;
+            this.baseLineCheckBox.IsChecked = setup.BLF;
         }
 
         public void Apply()
         {
-            ProgramData.CurrentSetup.DisplaySize = (double)this.displaySizeUpDown.Value;
-            ProgramData.CurrentSetup.EMG = this.emgCheckBox.IsChecked.Value;
-            ProgramData.CurrentSetup.Noise = this.mainsCheckBox.IsChecked.Value;
-            ProgramData.CurrentSetup.Noise60 = this.mains60Radio.IsChecked.Value;
-            ProgramData.CurrentSetup.BLF = this.baseLineCheckBox.IsChecked.Value;
+            var setup = ProgramData.CurrentSetup;
+            setup.DisplaySize = (double)this.displaySizeUpDown.Value;
+            setup.EMG = this.emgCheckBox.IsChecked.Value;
+            setup.Noise = this.mainsCheckBox.IsChecked.Value;
+            setup.Noise60 = this.mains60Radio.IsChecked.Value;
+            setup.BLF = this.baseLineCheckBox.IsChecked.Value;
         }
 
-        /// <summary>Nothing on this page blocks saving.</summary>
         public void CheckSavePreconditions() { }
     }
 }
