@@ -143,6 +143,12 @@ namespace VALLEVEX.Tests.Detection
             Collections.InitializeEventCollections();
             Assert.True(Assert.Single(bradycardias()).print);
 
+            // A bradycardia the user added over it and deleted again does not hide it.
+            Collections.DeleteEvents(new[] { new EventObj(1500, 3000, false, string.Empty, EventType.Bradycardia, EventSources.User) }.ToList(), false, false);
+            ALG.CalculateEvents(false, string.Empty);
+            Collections.InitializeEventCollections();
+            Assert.Single(bradycardias());
+
             // Deleted by the user: the report's recalculation does not bring it back.
             Collections.DeleteEvents(bradycardias().ToList(), false, false);
             ALG.CalculateEvents(true, string.Empty);

@@ -75,8 +75,9 @@ namespace VALLEVEX.Data.Static
             ILookup<Tuple<EventType, long, long>, EventObj> replaced = collections.SelectMany(c => c).Where(e => e.eventSource == EventSources.Analysis).ToLookup(e => Tuple.Create(e.eventTypeValue, e.startSample, e.endSample));
             foreach (EventCollection collection in collections)
                 collection.RemoveAll(e => e.eventSource == EventSources.Analysis);
-            // The user's and the deleted events, by type, looked up once for all the new events.
-            ILookup<EventType, EventObj> theirs = collections.Concat(GlobalDeletedEventCollectionList).SelectMany(c => c).ToLookup(e => e.eventTypeValue);
+            // The user's and the deleted events (but the user's own deleted ones), by type, looked up
+            // once for all the new events.
+            ILookup<EventType, EventObj> theirs = collections.SelectMany(c => c).Concat(GlobalDeletedEventCollectionList.SelectMany(c => c).Where(e => e.eventSource != EventSources.User)).ToLookup(e => e.eventTypeValue);
             foreach (EventObj evt in events)
             {
                 if (theirs[evt.eventTypeValue].Any(o => o.startSample <= evt.endSample && evt.startSample <= o.endSample))

@@ -256,7 +256,8 @@ namespace VALLEVEX.Viewers.Reporting
 		void LoadSummaryReportTemplate(FileInfo obj)
 		{
 			summaryReportTemplateEditor.LoadTemplate(obj);
-			StoreSummary();
+			if (FileData.IsInitialized)
+				StoreSummary();
 		}
 
 		void OnClearMemoryClick(object sender, RoutedEventArgs e)
