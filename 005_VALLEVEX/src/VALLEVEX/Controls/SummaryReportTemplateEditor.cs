@@ -22,19 +22,14 @@ namespace VALLEVEX.Controls
 
         public SummaryReportTemplateViewer TemplateViewer { get; private set; }
 
-        /// <summary>
-        /// Shows the given template file (a template that was just saved), its codes filled in.
-        /// </summary>
+        /// <summary>Shows a template file that was just saved, its codes filled in.</summary>
         public void LoadTemplate(FileInfo templateFile)
         {
             TemplateViewer.OpenExistingReportTemplate(templateFile.FullName);
             TemplateViewer.ConvertCodesToValues();
         }
 
-        /// <summary>
-        /// Template files were removed: a shown template whose file is gone is no longer saved
-        /// back to that file.
-        /// </summary>
+        /// <summary>A shown template whose file was deleted is no longer saved back to it.</summary>
         public void UpdateFullDisclosure()
         {
             string fileName = TemplateViewer.FileManager.OpenedSummaryTemplateFileName;
@@ -42,10 +37,7 @@ namespace VALLEVEX.Controls
                 TemplateViewer.FileManager.ClearSummaryTemplateFileName();
         }
 
-        /// <summary>
-        /// Loads the template again (the open one, else the default one) and fills in its codes
-        /// with the current values.
-        /// </summary>
+        /// <summary>Loads the open template again, else the default one, and fills in its codes.</summary>
         public void ReloadTemplate()
         {
             string fileName = TemplateViewer.FileManager.OpenedSummaryTemplateFileName;

@@ -42,10 +42,7 @@ namespace VALLEVEX.Data
         public static event EventHandler ReCalculateEventsFlagSetHandler;
         public static event EventHandler StripActualSampleselectedEventHandler;
 
-        /// <summary>
-        /// The events must be computed again from the beats, and so must the HRV values; setting it
-        /// tells the listeners.
-        /// </summary>
+        /// <summary>The events and HRV values must be computed again; setting it tells the listeners.</summary>
         public static bool ReCalculateEventsFlag
         {
             get { return reCalculateEventsFlag; }

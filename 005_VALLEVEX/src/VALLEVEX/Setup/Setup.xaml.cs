@@ -300,6 +300,8 @@ namespace VALLEVEX.Setup
             // Clearing the static flag lets the dialog be opened again.
             Setup.IsOpen = false;
             GDTHelper.Initialize();
+            // The closed page's editor no longer reopens its template on later applies.
+            ((PrintReportGeneratorSetupItem)contentDictionary[PrintReportGeneratorItem]).summaryTemplateEditor.TemplateViewer.FileManager.ClearSummaryTemplateFileName();
         }
         #endregion
 

@@ -85,9 +85,7 @@ namespace VALLEVEX.Viewers
             Nerves.CultureChangeEventHandler += UpdateViewState;
         }
 
-        /// <summary>
-        /// Loads EventViewer.xaml onto this instance and connects its named elements.
-        /// </summary>
+        /// <summary>Loads EventViewer.xaml onto this instance and connects its named elements.</summary>
         public void InitializeComponent()
         {
             if (contentLoaded)
