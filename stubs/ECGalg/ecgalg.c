@@ -12,10 +12,18 @@
  *  - per beat: RR interval (samples since the previous beat), heart rate 60 * fs / RR (0 for the
  *    first beat), label 'N' (the one beat class it knows), quality 0 clean / 1 noisy (peak height
  *    over the mean outside half to twice the beats' average), rhythm class 0 none /
- *    10 bradycardia (HR < 60) / 11 tachycardia (HR > 100), J point (end of the run above the
- *    threshold) and T peak (largest sample between J and halfway to the next beat);
+ *    10 bradycardia (HR < 60) / 11 tachycardia (HR > 100), onset (where the run above the threshold
+ *    begins, handed as the Q point) and T peak (largest sample from where the fall after that run
+ *    ends to halfway to the next beat), so that T less Q is the beat's QT in samples;
  *  - marks: runs of beats of one non-zero rhythm class as uint triples (class, first beat, last
  *    beat), followed by a (0, 0, 0) triple that ends the list.
+ *  - variability, when its list is asked for: eight doubles from the values given per beat (RR,
+ *    QT or QTc in samples) at the beats' positions: SDNN (standard deviation of the values), SDANN
+ *    (standard deviation of the means of each 5-minute segment) and RMSSD (root mean square of
+ *    successive differences) in ms, the triangular index (number of values over the count of the
+ *    fullest histogram bin of 1/128 s), and the power in ms^2 below 0.003 Hz (ULF), 0.003-0.04
+ *    (VLF), 0.04-0.15 (LF) and 0.15-0.4 Hz (HF) of a Lomb periodogram of the values over time on
+ *    a grid of 1/2000 Hz.
  * Labels and rhythm classes are the codes of 005's model (Annotation and EventType in
  * 005_VALLEVEX/src/VALLEVEX/Data/Enums.cs), which 005 takes as they come.
  * Filters are Hamming-windowed sinc FIR filters, cut-offs given as fractions of the sampling
@@ -118,7 +126,8 @@ static int read_lead(alg *a, uint16_t **lead, double share)
     return rc;
 }
 
-static uint32_t find_beats(const alg *a, const uint16_t *x, uint32_t *r, uint32_t *j)
+/* Per beat: peak r, onset q and end j of its run above the threshold. */
+static uint32_t find_beats(const alg *a, const uint16_t *x, uint32_t *r, uint32_t *q, uint32_t *j)
 {
     uint32_t i, k, n = 0, gap = (uint32_t)a->sfreq / 5;
     uint16_t top = 0;
@@ -139,6 +148,7 @@ static uint32_t find_beats(const alg *a, const uint16_t *x, uint32_t *r, uint32_
                 peak = k;
         if (n == 0 || peak - r[n - 1] >= gap) {
             r[n] = peak;
+            q[n] = i;
             j[n] = k;
             n++;
         }
@@ -272,7 +282,7 @@ EXPORT int ECGalg_analyse_offline(alg *a, const char *annotation_file_name, uint
                                   uint32_t **tj_points)
 {
     uint16_t *x;
-    uint32_t *r, *j, n, i, s = 0;
+    uint32_t *r, *q, *j, n, i, s = 0;
     beat_info b;
     char line[64];
     int rc, l, leads = a->leads_count;
@@ -281,16 +291,18 @@ EXPORT int ECGalg_analyse_offline(alg *a, const char *annotation_file_name, uint
     if ((rc = read_lead(a, &x, 100)) != NO_ERROR)
         return rc;
     r = array(a->length / (a->sfreq / 5 ? a->sfreq / 5 : 1) + 1, sizeof *r);
+    q = array(a->length / (a->sfreq / 5 ? a->sfreq / 5 : 1) + 1, sizeof *q);
     j = array(a->length / (a->sfreq / 5 ? a->sfreq / 5 : 1) + 1, sizeof *j);
-    if (!r || !j)
+    if (!r || !q || !j)
         rc = OUT_OF_MEMORY;
     else {
-        n = find_beats(a, x, r, j);
+        n = find_beats(a, x, r, q, j);
         rc = describe(a, x, r, n, &b);
     }
     if (rc != NO_ERROR) {
         free(x);
         free(r);
+        free(q);
         free(j);
         return rc;
     }
@@ -310,14 +322,16 @@ EXPORT int ECGalg_analyse_offline(alg *a, const char *annotation_file_name, uint
             (*lead_fiducials_class)[(size_t)i * leads + l] = 1;
         }
         (*tj_points)[i] = j[i] < a->length ? j[i] : a->length - 1;
-        for (uint32_t k = j[i]; k < end; k++)
+        while ((*tj_points)[i] + 1 < end && x[(*tj_points)[i] + 1] < x[(*tj_points)[i]])
+            (*tj_points)[i]++;
+        for (uint32_t k = (*tj_points)[i]; k < end; k++)
             if (x[k] > x[(*tj_points)[i]])
                 (*tj_points)[i] = k;
     }
     *sinus_count = s;
     *qrs_positions = r;
     *qrs_count = n;
-    *qj_points = j;
+    *qj_points = q;
     *signal_quality_classification = b.quality;
     *signal_quality_vector_cposp_level = copy(b.quality, n, 1);
     *signal_quality_vector_cposp_features = b.ratio;
@@ -329,6 +343,7 @@ EXPORT int ECGalg_analyse_offline(alg *a, const char *annotation_file_name, uint
     *fiducials_leads_count_for_ecg_selection_actual = leads;
     *fiducials_leads_for_ecg_selection = copy(a->leads, leads, sizeof *a->leads);
     free(x);
+    free(j);
     snprintf(line, sizeof line, "beats %u, marks %u", n, b.mark_count);
     say(line);
     return NO_ERROR;
@@ -446,6 +461,101 @@ static void windows(const alg *a, uint32_t n, const uint32_t *r, const uint8_t *
     *spread = *top - low;
 }
 
+/* Adds to power[0..3] the ms^2 of the bands below 0.003, 0.04, 0.15 and 0.4 Hz of a Lomb periodogram of y (ms, mean
+   removed) at times t (s), on the frequencies k / 2000 Hz, k = 1..800; each beat's cosine and sine go from k to k + 1 by
+   one rotation. */
+static int band_powers(uint32_t n, const double *t, const double *y, double *power)
+{
+    static const int edge[3] = { 6, 80, 300 };
+    double (*sum)[5] = array(800, sizeof *sum), step = n > 1 ? (t[n - 1] - t[0]) / n / 2000 : 0;
+    int band = 0;
+
+    if (!sum)
+        return OUT_OF_MEMORY;
+    for (uint32_t i = 0; i < n; i++) {
+        double c1 = cos(2 * M_PI * t[i] / 2000), s1 = sin(2 * M_PI * t[i] / 2000), c = c1, s = s1, next;
+        for (int k = 0; k < 800; k++) {
+            sum[k][0] += y[i] * c;
+            sum[k][1] += y[i] * s;
+            sum[k][2] += c * c;
+            sum[k][3] += s * s;
+            sum[k][4] += c * s;
+            next = c * c1 - s * s1;
+            s = s * c1 + c * s1;
+            c = next;
+        }
+    }
+    for (int k = 0; k < 800; k++) {
+        double *m = sum[k], wt = atan2(2 * m[4], m[2] - m[3]) / 2, ct = cos(wt), st = sin(wt);
+        double cy = ct * m[0] + st * m[1], sy = ct * m[1] - st * m[0];
+        double cc = ct * ct * m[2] + 2 * ct * st * m[4] + st * st * m[3], ss = n - cc;
+        /* Twice the periodogram, times the mean spacing, is the one-sided density; times 1/2000 Hz, its share. */
+        double p = (cc > 0 ? cy * cy / cc : 0) + (ss > 0 ? sy * sy / ss : 0);
+        while (band < 3 && k + 1 >= edge[band])
+            band++;
+        power[band] += p * step;
+    }
+    free(sum);
+    return NO_ERROR;
+}
+
+/* The histogram bin of 1/128 s that a value (samples) falls in. */
+static uint32_t bin_of(const alg *a, int32_t v)
+{
+    return v > 0 ? (uint32_t)(v * 128.0 / a->sfreq) : 0;
+}
+
+/* The eight figures of the header from the values v (samples) at the positions r, as one array. */
+static int figures(const alg *a, uint32_t n, const uint32_t *r, const int32_t *v, double **out)
+{
+    double *f = array(8, sizeof *f), *t = array(n, sizeof *t), *y = array(n, sizeof *y), ms = 1000.0 / a->sfreq;
+    double mean = 0, segment = 0, means = 0, squares = 0, m;
+    uint32_t i, count = 0, segments = 0, top = 0, last = 0, *bins = NULL, five = 300 * (uint32_t)a->sfreq;
+    int rc = OUT_OF_MEMORY;
+
+    if (f && t && y) {
+        for (i = 0; i < n; i++) {
+            mean += v[i] * ms / n;
+            if (bin_of(a, v[i]) > last)
+                last = bin_of(a, v[i]);
+        }
+        bins = array((size_t)last + 1, sizeof *bins);
+    }
+    if (bins) {
+        for (i = 0; i < n; i++) {
+            t[i] = (double)r[i] / a->sfreq;
+            y[i] = v[i] * ms - mean;
+            f[0] += y[i] * y[i] / n;
+            if (i)
+                f[2] += (y[i] - y[i - 1]) * (y[i] - y[i - 1]) / (n - 1);
+            segment += v[i] * ms;
+            count++;
+            if (i + 1 == n || r[i + 1] / five != r[i] / five) {
+                m = segment / count;
+                means += m;
+                squares += m * m;
+                segments++;
+                segment = count = 0;
+            }
+            if (++bins[bin_of(a, v[i])] > top)
+                top = bins[bin_of(a, v[i])];
+        }
+        f[0] = sqrt(f[0]);
+        f[1] = segments ? sqrt(fmax(0, squares / segments - means / segments * (means / segments))) : 0;
+        f[2] = sqrt(f[2]);
+        f[3] = top ? (double)n / top : 0;
+        rc = band_powers(n, t, y, f + 4);
+    }
+    free(t);
+    free(y);
+    free(bins);
+    if (rc == NO_ERROR)
+        *out = f;
+    else
+        free(f);
+    return rc;
+}
+
 EXPORT int ECGalg_variability(alg *a, uint32_t qrs_count, const uint32_t *qrs_positions, const uint8_t *qrs_class,
                               const int32_t *qrs_amplitudes, uint8_t is_construct_parameters_list,
                               const char *str_addon_info, uint32_t **num_of_found_sections,
@@ -465,7 +575,7 @@ EXPORT int ECGalg_variability(alg *a, uint32_t qrs_count, const uint32_t *qrs_po
     for (uint32_t i = 0; i < sections; i++)
         (*symvol_of_period)[i] = 'S';
     *prop_varia_guideline = NULL;
-    return NO_ERROR;
+    return is_construct_parameters_list ? figures(a, qrs_count, qrs_positions, qrs_amplitudes, (double **)prop_varia_guideline) : NO_ERROR;
 }
 
 static void low_pass(double *h, int taps, double f)

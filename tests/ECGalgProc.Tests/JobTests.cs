@@ -53,12 +53,16 @@ namespace ECGalgProc.Tests
         [Fact]
         public void AnalysisJobFindsTheBeatsOfTheSignal()
         {
-            // Two channels of 10 s at 250 Hz; the beats are in channel 1, channel 0 is flat.
+            // Two channels of 10 s at 250 Hz; the beats are in channel 1, channel 0 is flat. Each
+            // beat rises above the threshold 1 sample before its peak, and its T wave peaks 60 after.
             uint[] beats = { 200, 400, 600, 800, 1500, 2200 };
             ushort[] samples = Enumerable.Repeat((ushort)2048, 5000).ToArray();
             foreach (uint beat in beats)
                 for (int i = -4; i <= 4; i++)
+                {
                     samples[2500 + beat + i] = (ushort)(2848 - 200 * Math.Abs(i));
+                    samples[2560 + beat + i] = (ushort)(2248 - 20 * Math.Abs(i));
+                }
             string file = WriteSignal(samples);
             var collection = new AnalyseOfflineResultsCollection(new SignalParameters(0.005, 2500, 0, false, file, 0, 20.0, 12, new uint[0], 250), new AnalysisParameters(new[] { false, true }, 100, 2400, string.Empty, 50), 0);
             AnalyseOfflineResultsContainer result;
@@ -77,6 +81,7 @@ namespace ECGalgProc.Tests
             }
 
             Assert.Equal(beats.Select(beat => (int)beat), result.refSampleArray);
+            Assert.Equal(beats.Select(beat => 61), result.qtArray);
             // 75 bpm, then 21 bpm twice: one bradycardia event (code 10) over beats 4 and 5.
             Assert.Equal(new byte[] { 10 }, result.eventTypeArray);
             Assert.Equal(new uint[] { 4 }, result.eventStartBeatIndexArray);

@@ -101,7 +101,7 @@ namespace ECGalgProc.Job
                     result = NativeMethods.ECGalg_analyse_offline(handle, parameters.AnalysysParametersString, ref sinus, ref qrs, ref labels, ref quality, ref hrByBeats, ref fiducials, ref fiducialsClass, ref events, ref marks, ref sinusCount, ref qrsCount, ref markCount, ref hr, ref level, ref features, ref fiducialsLeadsCount, ref fiducialsLeads, ref qj, ref tj);
 
                 if (result == (int)ECGalgErrors.ECGalg_NO_ERROR)
-                    SetResults(PointerArrays.PointerToUInt32Array((uint*)qrs, 0, (int)qrsCount), PointerArrays.PointerToByteArray((byte*)labels, 0, (int)qrsCount), PointerArrays.PointerToUInt32Array((uint*)marks, 0, 3 * (int)markCount));
+                    SetResults(PointerArrays.PointerToUInt32Array((uint*)qrs, 0, (int)qrsCount), PointerArrays.PointerToByteArray((byte*)labels, 0, (int)qrsCount), PointerArrays.PointerToUInt32Array((uint*)marks, 0, 3 * (int)markCount), PointerArrays.PointerToUInt32Array((uint*)qj, 0, (int)qrsCount), PointerArrays.PointerToUInt32Array((uint*)tj, 0, (int)qrsCount));
 
                 foreach (IntPtr array in new[] { sinus, qrs, labels, quality, hrByBeats, fiducials, fiducialsClass, events, marks, hr, level, features, fiducialsLeads, qj, tj })
                     NativeMethods.ECGalg_delete_array(array);
@@ -119,9 +119,9 @@ namespace ECGalgProc.Job
         /// <summary>
         /// Beats are ECGalg's positions from the chunk start; a beat starts halfway from the beat
         /// before, and beats of one ECGalg class share a template. Marks are (type, first beat,
-        /// last beat) triples.
+        /// last beat) triples. A beat's QT, in samples, runs from its Q point to its T point.
         /// </summary>
-        void SetResults(uint[] beats, byte[] labels, uint[] marks)
+        void SetResults(uint[] beats, byte[] labels, uint[] marks, uint[] qPoints, uint[] tPoints)
         {
             uint start = container.analysysContainerParameters.ContainerAnalysysStartSample;
             int count = beats.Length;
@@ -135,7 +135,7 @@ namespace ECGalgProc.Job
             container.vShiftInTemplateArray = new double[count];
             container.stArray = new double[count];
             container.stSlopeArray = new double[count];
-            container.qtArray = new int[count];
+            container.qtArray = tPoints.Select((t, i) => (int)(t - qPoints[i])).ToArray();
             container.eventTypeArray = Enumerable.Range(0, marks.Length / 3).Select(e => (byte)marks[3 * e]).ToArray();
             container.eventStartBeatIndexArray = Enumerable.Range(0, marks.Length / 3).Select(e => marks[3 * e + 1]).ToArray();
             container.eventEndBeatIndexArray = Enumerable.Range(0, marks.Length / 3).Select(e => marks[3 * e + 2]).ToArray();
