@@ -490,7 +490,7 @@ static int band_powers(uint32_t n, const double *t, const double *y, double *pow
         double cy = ct * m[0] + st * m[1], sy = ct * m[1] - st * m[0];
         double cc = ct * ct * m[2] + 2 * ct * st * m[4] + st * st * m[3], ss = n - cc;
         /* Twice the periodogram, times the mean spacing, is the one-sided density; times 1/2000 Hz, its share. */
-        double p = (cc > 0 ? cy * cy / cc : 0) + (ss > 0 ? sy * sy / ss : 0);
+        double p = (cc > 1e-9 * n ? cy * cy / cc : 0) + (ss > 1e-9 * n ? sy * sy / ss : 0);
         while (band < 3 && k + 1 >= edge[band])
             band++;
         power[band] += p * step;
