@@ -282,7 +282,7 @@ EXPORT int ECGalg_analyse_offline(alg *a, const char *annotation_file_name, uint
                                   uint32_t **tj_points)
 {
     uint16_t *x;
-    uint32_t *r, *q, *j, n, i, s = 0;
+    uint32_t *r, *q, *j, n, i, s = 0, most;
     beat_info b;
     char line[64];
     int rc, l, leads = a->leads_count;
@@ -290,9 +290,10 @@ EXPORT int ECGalg_analyse_offline(alg *a, const char *annotation_file_name, uint
     cancelled = 0;
     if ((rc = read_lead(a, &x, 100)) != NO_ERROR)
         return rc;
-    r = array(a->length / (a->sfreq / 5 ? a->sfreq / 5 : 1) + 1, sizeof *r);
-    q = array(a->length / (a->sfreq / 5 ? a->sfreq / 5 : 1) + 1, sizeof *q);
-    j = array(a->length / (a->sfreq / 5 ? a->sfreq / 5 : 1) + 1, sizeof *j);
+    most = a->length / (a->sfreq / 5 ? a->sfreq / 5 : 1) + 1;
+    r = array(most, sizeof *r);
+    q = array(most, sizeof *q);
+    j = array(most, sizeof *j);
     if (!r || !q || !j)
         rc = OUT_OF_MEMORY;
     else {
@@ -463,11 +464,11 @@ static void windows(const alg *a, uint32_t n, const uint32_t *r, const uint8_t *
 
 /* Adds to power[0..3] the ms^2 of the bands below 0.003, 0.04, 0.15 and 0.4 Hz of a Lomb periodogram of y (ms, mean
    removed) at times t (s), on the frequencies k / 2000 Hz, k = 1..800; each beat's cosine and sine go from k to k + 1 by
-   one rotation. */
+   one rotation. The sines' squares add up to n less the cosines'. */
 static int band_powers(uint32_t n, const double *t, const double *y, double *power)
 {
     static const int edge[3] = { 6, 80, 300 };
-    double (*sum)[5] = array(800, sizeof *sum), step = n > 1 ? (t[n - 1] - t[0]) / n / 2000 : 0;
+    double (*sum)[4] = array(800, sizeof *sum), step = n > 1 ? (t[n - 1] - t[0]) / n / 2000 : 0;
     int band = 0;
 
     if (!sum)
@@ -478,17 +479,16 @@ static int band_powers(uint32_t n, const double *t, const double *y, double *pow
             sum[k][0] += y[i] * c;
             sum[k][1] += y[i] * s;
             sum[k][2] += c * c;
-            sum[k][3] += s * s;
-            sum[k][4] += c * s;
+            sum[k][3] += c * s;
             next = c * c1 - s * s1;
             s = s * c1 + c * s1;
             c = next;
         }
     }
     for (int k = 0; k < 800; k++) {
-        double *m = sum[k], wt = atan2(2 * m[4], m[2] - m[3]) / 2, ct = cos(wt), st = sin(wt);
+        double *m = sum[k], wt = atan2(2 * m[3], 2 * m[2] - n) / 2, ct = cos(wt), st = sin(wt);
         double cy = ct * m[0] + st * m[1], sy = ct * m[1] - st * m[0];
-        double cc = ct * ct * m[2] + 2 * ct * st * m[4] + st * st * m[3], ss = n - cc;
+        double cc = ct * ct * m[2] + 2 * ct * st * m[3] + st * st * (n - m[2]), ss = n - cc;
         /* Twice the periodogram, times the mean spacing, is the one-sided density; times 1/2000 Hz, its share. */
         double p = (cc > 1e-9 * n ? cy * cy / cc : 0) + (ss > 1e-9 * n ? sy * sy / ss : 0);
         while (band < 3 && k + 1 >= edge[band])
@@ -538,7 +538,7 @@ static int figures(const alg *a, uint32_t n, const uint32_t *r, const int32_t *v
                 segment = count = 0;
             }
             if (++bins[bin_of(a, v[i])] > top)
-                top = bins[bin_of(a, v[i])];
+                top++;
         }
         f[0] = sqrt(f[0]);
         f[1] = segments ? sqrt(fmax(0, squares / segments - means / segments * (means / segments))) : 0;
