@@ -28,7 +28,8 @@
  * 005_VALLEVEX/src/VALLEVEX/Data/Enums.cs), which 005 takes as they come.
  * Filters are Hamming-windowed sinc FIR filters, cut-offs given as fractions of the sampling
  * rate. Arrays handed out are freed by ECGalg_delete_array, filters by ECGalg_delete_filter.
- * It reads no annotation files.
+ * An annotation file (ECGalg_rdannot) holds one code byte per sample of the channel, 0 for none
+ * and any other value for a pacer spike, and nothing else; it is handed back whole.
  */
 #include <math.h>
 #include <stdint.h>
@@ -391,9 +392,23 @@ EXPORT int ECGalg_rdannot(const char *file_name, uint8_t **byte_array, uint32_t 
                           const char *additional_info, void **pAuxNotes, void **pSubtype, void **pChan, void **pNum,
                           int use_annot_files)
 {
+    FILE *f = fopen(file_name, "rb");
+    long size;
+    int result = ECG_READ_FAILURE;
+
     *byte_array = NULL;
     *used_ids = *pAuxNotes = *pSubtype = *pChan = *pNum = NULL;
-    return ECG_READ_FAILURE;
+    if (f == NULL)
+        return ECG_READ_FAILURE;
+    if (fseek(f, 0, SEEK_END) == 0 && (size = ftell(f)) >= 0 && fseek(f, 0, SEEK_SET) == 0 &&
+        (*byte_array = array((size_t)size, 1)) != NULL && fread(*byte_array, 1, (size_t)size, f) == (size_t)size)
+        result = NO_ERROR;
+    else {
+        free(*byte_array);
+        *byte_array = NULL;
+    }
+    fclose(f);
+    return result;
 }
 
 /* Per beat: class, QJ and TJ times passed through, RR in ms; avr_hr from the RR intervals; no P waves. */

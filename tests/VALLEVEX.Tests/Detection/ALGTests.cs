@@ -183,11 +183,19 @@ namespace VALLEVEX.Tests.Detection
         }
 
         [Fact]
-        public void FailedAnnotationReadThrowsTheLibrarysError()
+        public void AnnotationReadGivesThePacerSpikesSamples()
         {
-            // The stand-in reads no annotation files: it answers ECGalg_ECG_READ_FAILURE.
-            Exception error = Assert.ThrowsAny<Exception>(() => ALG.ReadAnnotation(Path.Combine(Path.GetTempPath(), "pacer.ann"), 1000));
+            // One code byte per sample; the load passes the channel's length.
+            byte[] codes = new byte[1000];
+            codes[120] = 1;
+            codes[873] = 7;
+            string file = Path.GetTempFileName();
+            File.WriteAllBytes(file, codes);
 
+            Assert.Equal(new uint[] { 120, 873 }, ALG.ReadAnnotation(file, codes.Length));
+
+            File.Delete(file);
+            Exception error = Assert.ThrowsAny<Exception>(() => ALG.ReadAnnotation(file, codes.Length));
             Assert.Equal("ECGalg_ECG_READ_FAILURE", error.Message);
         }
     }
