@@ -141,7 +141,7 @@ namespace ECGalgProc.Detection.Data.Analysis
             refSampleArray = refSampleArray.Concat(mergeWithResults.refSampleArray).ToArray();
 
             // Get the max template ID of the template array which currently exists
-            uint maxTemplateID = templateIDArray.Max();
+            uint maxTemplateID = templateIDArray.DefaultIfEmpty().Max();
 
             // Increment all the indexes of the beat templates by the max template ID
             for (int i = 0; i < mergeWithResults.templateIDArray.Length; i++)
@@ -227,8 +227,8 @@ namespace ECGalgProc.Detection.Data.Analysis
         public void ResetFields()
         {
             // Arrays are set to empty rather than null, so a later Concat works on them.
-            // templateIDArray is left empty, though, and MergeWith calls Max on it, which throws
-            // on an empty sequence. A reset container needs beats before it can be a merge target.
+            // templateIDArray is left empty too, and MergeWith takes its max ID as 0 when it is
+            // empty. A reset container can be a merge target without beats.
             templateLength = 0;
             numberOfTemplates = 0;
             templateIDArray = new uint[0];
