@@ -248,9 +248,12 @@ namespace ECGalgProc.Detection.Data
                 int readBytes;
                 while (remainingBytes > 0)
                 {
-                    readBytes = stream.Read(bufferBytes, 0, bufferSize);
+                    readBytes = stream.Read(bufferBytes, 0, Math.Min(bufferSize, remainingBytes));
 
-                    Buffer.BlockCopy(bufferBytes, 0, targetArray, targetIndex, bufferBytes.Length);
+                    if (readBytes == 0)
+                        break;
+
+                    Buffer.BlockCopy(bufferBytes, 0, targetArray, targetIndex, readBytes);
 
                     targetIndex += readBytes;
 
@@ -262,8 +265,8 @@ namespace ECGalgProc.Detection.Data
                         continue;
 
                     // The tail, smaller than bufferSize, is read once and ends the copy.
-                    stream.Read(bufferBytes, 0, remainingBytes);
-                    Buffer.BlockCopy(bufferBytes, 0, targetArray, targetIndex, remainingBytes);
+                    readBytes = stream.Read(bufferBytes, 0, remainingBytes);
+                    Buffer.BlockCopy(bufferBytes, 0, targetArray, targetIndex, readBytes);
 
                     break;
                 }
@@ -291,14 +294,17 @@ namespace ECGalgProc.Detection.Data
             }
             set
             {
-                if (stream.Position != index * 2)
+                lock (Locker)
                 {
-                    stream.Seek(index * 2, SeekOrigin.Begin);
-                    stream.Flush();
-                }
+                    if (stream.Position != index * 2)
+                    {
+                        stream.Seek(index * 2, SeekOrigin.Begin);
+                        stream.Flush();
+                    }
 
-                stream.WriteByte((byte)(value & 0xFF));
-                stream.WriteByte((byte)((value & 0xFF00) >> 8));
+                    stream.WriteByte((byte)(value & 0xFF));
+                    stream.WriteByte((byte)((value & 0xFF00) >> 8));
+                }
             }
         }
 
