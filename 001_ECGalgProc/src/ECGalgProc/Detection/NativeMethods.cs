@@ -29,7 +29,7 @@ namespace ECGalgProc.Detection
 		/// failure; read Marshal.GetLastWin32Error then.
 		/// </summary>
 		[DllImport("kernel32.dll", EntryPoint = "GetShortPathName", CharSet = CharSet.Ansi, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = true)]
-		internal static extern int GetShortPathName([MarshalAs(UnmanagedType.LPTStr)] string longPath, [MarshalAs(UnmanagedType.LPTStr)] StringBuilder shortPath, int bufferSize);
+		internal static extern int GetShortPathName([MarshalAs(UnmanagedType.LPStr)] string longPath, [MarshalAs(UnmanagedType.LPStr)] StringBuilder shortPath, int bufferSize);
 
 		/// <summary>
 		/// The library path is relative, so ECGalg.dll must be deployed under Dependences\AlgLib
