@@ -204,6 +204,8 @@ namespace EvdaTix
                 {
                     // bufferSize is a byte count, and each pass reads at most that many bytes.
                     readCount = stream.Read(readBuffer, 0, Math.Min(bufferSize, toRead));
+                    if (readCount == 0)
+                        break;
                     Buffer.BlockCopy(readBuffer, 0, targetArray, targetPos, readCount);
                     targetPos += readCount;
                     toRead -= readCount;
@@ -211,8 +213,8 @@ namespace EvdaTix
                         break;
                     if (toRead < bufferSize)
                     {
-                        stream.Read(readBuffer, 0, toRead);
-                        Buffer.BlockCopy(readBuffer, 0, targetArray, targetPos, toRead);
+                        readCount = stream.Read(readBuffer, 0, toRead);
+                        Buffer.BlockCopy(readBuffer, 0, targetArray, targetPos, readCount);
                         break;
                     }
                 }
@@ -238,6 +240,8 @@ namespace EvdaTix
           [MethodImpl(MethodImplOptions.NoInlining)]
           set
           {
+            lock (stream)
+            {
             if (stream.Position != index * 2)
             {
               stream.Seek(index * 2, SeekOrigin.Begin);
@@ -247,6 +251,7 @@ namespace EvdaTix
             stream.WriteByte((byte)(value & 0xFF));
 
             stream.WriteByte((byte)((value & 0xFF00) >> 8));
+            }
           }
         }
 
