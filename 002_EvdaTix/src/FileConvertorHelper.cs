@@ -52,6 +52,7 @@ namespace EvdaTix
                     // from an earlier run.
                     timeCreated = DateTime.Now;
                     process.Start();
+                    process.BeginOutputReadLine();
                     // WaitForExit can return on timeout while the process still runs; reading
                     // ExitCode then throws, and the catch turns that into a false result.
                     process.WaitForExit(processTimeout);
