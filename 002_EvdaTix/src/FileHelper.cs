@@ -201,8 +201,8 @@ namespace EvdaTix
         /// <returns></returns>
         public static bool HasWriteAccessToFolder(string folderPath)
         {
-            // Success means the ACL could be read and the folder listed; no write is actually
-            // attempted.
+            // Success means the ACL could be read, the folder listed and a temporary file created
+            // and removed in it.
             try
             {
                 // Attempt to get a list of security permissions from the folder. 
@@ -210,7 +210,9 @@ namespace EvdaTix
                 System.IO.Directory.GetAccessControl(folderPath);
                 // In the case permission is ReadOnly, it gets an exception here.
                 Directory.GetFiles(folderPath);
-                // Reaching here means both calls succeeded without throwing.
+                // Creating a file throws when the folder cannot be written; it is removed on close.
+                using (File.Create(Path.Combine(folderPath, Path.GetRandomFileName()), 1, FileOptions.DeleteOnClose)) { }
+                // Reaching here means all calls succeeded without throwing.
                 return true;
             }
             catch (UnauthorizedAccessException ex)
