@@ -126,8 +126,8 @@ namespace EvdaTix
 		    return iSettingObject;
         }
         /// <summary>
-        /// Section, Key and Setting go to the store chosen by the constructor's section, not by the
-        /// Section argument. Every call writes the whole settings file.
+        /// Section, Key and Setting go to the store chosen by the constructor's section; only when
+        /// none was bound does the Section argument pick it. Every call writes the whole settings file.
         /// </summary>
         public void SaveSetting(string Section, string Key, string Setting)
         {
@@ -157,7 +157,12 @@ namespace EvdaTix
                     break;
             }
 
-            // An unknown or empty section name leaves no store: the value is dropped, but the file
+            if (m_childSettingObject == null)
+            {
+                m_childSettingObject = getSettingObject(Section);
+            }
+
+            // A section name that maps to no store leaves none: the value is dropped, but the file
             // is still saved.
             if (m_childSettingObject != null)
             {
