@@ -51,9 +51,9 @@ namespace EvdaTix
         {
             try
             {
-                this.Name = ds.Tables[ 0 ].Rows[ 0 ][ "Name" ].ToString();
+                this.Name = ds.Tables[ 0 ].Rows[ row ][ "Name" ].ToString();
 
-                dataDir = ds.Tables[ 0 ].Rows[ 0 ][ "DataDir" ].ToString();
+                dataDir = ds.Tables[ 0 ].Rows[ row ][ "DataDir" ].ToString();
                 // ID must parse as an unsigned 32-bit number; a negative or empty value throws.
                 this.ID = Convert.ToUInt32( ds.Tables[ 0 ].Rows[ row ][ "ID" ].ToString() );
                 // Alert and SelAlert are optional: a missing column or a blank value leaves the
