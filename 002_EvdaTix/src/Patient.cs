@@ -115,7 +115,7 @@ namespace EvdaTix
 
             m_ID = ds.Tables[0].Rows[row]["Patient_ID"].ToString();
 
-            birthDate = DateTime.Now;
+            birthDate = new DateTime(1800, 1, 1);
 		  m_BirthDate = new DateTime(1800, 1, 1);
 
             m_LastName = ds.Tables[0].Rows[row]["Last_Name"].ToString();
@@ -156,11 +156,11 @@ namespace EvdaTix
             if (sex != m_Sex)
                 m_Sex = sex;
 
-	    if(ds.Tables[0].Columns.Contains("BirthDate"))
+	    if(ds.Tables[0].Columns.Contains("BirthDate") && ds.Tables[0].Rows[row]["BirthDate"].ToString() != "")
 		birthDate = (DateTime)ds.Tables[0].Rows[row]["BirthDate"];
             // The 1800-01-01 sentinel is never copied in, so a stored "unknown" birth date does
-            // not replace the value already set above; without the column, birthDate stays at
-            // DateTime.Now and is taken as the birth date.
+            // not replace the value already set above; without the column or with an empty cell,
+            // birthDate stays at the sentinel and the birth date stays unknown.
             if (birthDate != m_BirthDate && birthDate.Year != 1800)
                 m_BirthDate = birthDate;
 
@@ -251,7 +251,7 @@ namespace EvdaTix
 	    else
 		m_Sex = (uint)Gender.Undefined;
 
-	    if (ds.Tables[0].Columns.Contains("birth_dt"))
+	    if (ds.Tables[0].Columns.Contains("birth_dt") && ds.Tables[0].Rows[row]["birth_dt"].ToString() != "")
                 m_BirthDate = (DateTime)ds.Tables[0].Rows[row]["birth_dt"];
 	    if (ds.Tables[0].Columns.Contains("attend_phone"))
                 Phone1 = ds.Tables[0].Rows[row]["attend_phone"].ToString();
