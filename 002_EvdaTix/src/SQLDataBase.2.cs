@@ -303,7 +303,7 @@ namespace EvdaTix
                     sqlstr = "DELETE from Ключи WHERE id=?";
                     break;
                 case 8:
-                    sqlstr = "DELETE from ОБЛРаботники WHERE id=?";
+                    sqlstr = "DELETE from Организации WHERE id=?";
                     break;
                 case 9:
                 case 18:
@@ -402,7 +402,7 @@ namespace EvdaTix
             try
             {
                 return back.executeReq(ConnectionString, "", "update `Архив` set fld`Название`=?,fld`Описание`=?\r\nwhere id=?",
-                    getKey(back), back.Remark);
+                    getKey(back), back.Remark, back.ID);
             }
             catch { return false; }
         }
@@ -431,7 +431,7 @@ namespace EvdaTix
         {
             try
             {
-                return ch.isExist(ConnectionString, "", "SELECT * from Обновления WHERE fldDBGUI=?");
+                return ch.isExist(ConnectionString, "", "SELECT * from Обновления WHERE fldDBGUI=?", ch.GUIDStr);
             }
             catch { return false; }
         }
@@ -451,7 +451,7 @@ namespace EvdaTix
             try
             {
                 return ch.executeReq(ConnectionString, "", "update `Обновления` set fld`DBGUI`=?,fld`Обновления`=?\r\nwhere id=?",
-                ch.ID, ch.GUIDStr, getChangesSt(ch));
+                ch.GUIDStr, getChangesSt(ch), ch.ID);
             }
             catch { return false; }
         }
@@ -468,6 +468,7 @@ namespace EvdaTix
             {
                 m_sqlstr = "SELECT * FROM t_Tables ORDER BY id";
                 m_ldb = new ListsObjectDB(ConnectionString, "t_Tables", m_sqlstr, "", "*", "");
+                m_ldb.initObjectList();
                 if (m_ldb.objectCount() == 0) { return true; } else { return false; }
             }
             catch { res = false; }
