@@ -54,7 +54,7 @@ namespace EvdaTix
                 if (m_db.executeReq(ConnectionString, query, new Object[0]) == false)
                     return false;
 
-                query = String.Format("select ID from PATIENT_CARD where LASTNAME = '{0}' and FIRSTNAME = '{1}'", DataBase.antiGeresh(ch.LastName), DataBase.antiGeresh(ch.FirstName));
+                query = String.Format("select ID from PATIENT_CARD where ID = {2} and LASTNAME = '{0}' and FIRSTNAME = '{1}'", DataBase.antiGeresh(ch.LastName), DataBase.antiGeresh(ch.FirstName), Chart);
                 m_ldb = new ListsObjectDB(ConnectionString, "PATIENT_CARD", query, "", "Return patient ID", "");
                 m_ldb.initObjectList();
 
@@ -166,7 +166,7 @@ namespace EvdaTix
                         Unit = "deg";
 
                     if (name.ToUpper().Contains("ST"))
-                        Flag = "mV";
+                        Unit = "mV";
 
                     if (value.Equals(""))
                         continue;
