@@ -125,7 +125,7 @@ namespace EvdaTix
                                                 }
                                         }
 
-                                        strSQL = string.Format(strQuery, xsetDB.Name, segNames[i], iMessageItemCount + 1, messID);
+                                        strSQL = string.Format(strQuery, xsetDB.Name, iMessageItemCount + 1, segNames[i], messID);
                                         ldbMessage = new ListsObjectDB(this.ConnectionString, strTemp, strSQL, string.Empty, strTimeUnit, string.Empty);
                                         ldbMessage.Initialize();
                                         if (ldbMessage.m_List.Count() == 0)
@@ -146,7 +146,7 @@ namespace EvdaTix
                                                 iIndex++;
                                                 arrStr[iIndex] = msgDB.Name;
                                                 // 해당 xset에 해당 되는 모든 string을 검색
-                                                strSQL = string.Format("select * from message where position={0} and message_id={3} and Xsetname=\"{1}\" and name=\"{2}\" order by message", segNames[i], iMessageItemCount + 1, strTemp, strTimeUnit);
+                                                strSQL = string.Format("select * from message where position={0} and message_id={3} and Xsetname=\"{1}\" and name=\"{2}\" order by message", iMessageItemCount + 1, strTimeUnit, strTemp, messID);
                                                 ldbItem = new ListsObjectDB(this.ConnectionString, "Table", strSQL, string.Empty, "message", string.Empty);
                                                 ldbItem.Initialize();
                                                 if (ldbItem.m_List.Count() <= 0)
@@ -177,7 +177,7 @@ namespace EvdaTix
 
                                                 // message base
                                                 // index parsing
-                                                iItemID = Convert.ToInt32(strItem.Substring(setIndex + 1, strItem.Length - setIndex - 1));
+                                                iItemID = Convert.ToInt32(strItem.Substring(setIndex + 1).Split(']')[0]);
                                                 if (iItemID <= 0)
                                                 {
                                                     continue;
@@ -196,6 +196,11 @@ namespace EvdaTix
                                                     {
                                                         arrsetStr[j] = new string[iItemID];
                                                     }
+                                                }
+
+                                                if (arrsetStr[iIndex].Length < iItemID)
+                                                {
+                                                    Array.Resize(ref arrsetStr[iIndex], iItemID);
                                                 }
 
                                                 arrsetStr[iIndex][iItemID - 1] = arrStr[iIndex].TrimEnd(new char[0]);
