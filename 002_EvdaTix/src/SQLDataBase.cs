@@ -19,6 +19,7 @@ namespace EvdaTix
                 {
                     int i = 0;
                     cmdText = parameterValues[0].ToString();
+                    cmdParameters = new object[0];
                     if (1 < parameterValues.Length)
                     {
                         cmdParameters = new object[parameterValues.Length - 1];
@@ -187,7 +188,7 @@ namespace EvdaTix
             string dateFormat = "dd/MM/yyyy HH:mm";
             try
             {
-                sqlstr = string.Format("SELECT * FROM Test WHERE '{0}' <= [Protocol].[RoundTime] AND [Protocol].[RoundTime] <= '{1}' ORDER BY [Protocol].[RoundTime]", dt_from.ToString(dateFormat), dt_to.ToString(dateFormat));
+                sqlstr = string.Format("SELECT * FROM [Protocol] WHERE '{0}' <= [Protocol].[RoundTime] AND [Protocol].[RoundTime] <= '{1}' ORDER BY [Protocol].[RoundTime]", dt_from.ToString(dateFormat), dt_to.ToString(dateFormat));
             }
             catch
             {
