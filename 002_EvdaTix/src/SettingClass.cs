@@ -107,8 +107,8 @@ namespace EvdaTix
 
         /// <summary>
         /// Parses the string value as unsigned and then casts it to int, so "4294967295" comes back
-        /// as -1. "TRUE" in any case gives 1. Text that is not a number, or is negative, throws
-        /// inside the try and leaves the Default.
+        /// as -1. "TRUE" in any case gives 1 and "FALSE" gives 0. Other text that is not a number,
+        /// or is negative, throws inside the try and leaves the Default.
         /// </summary>
         public int GetSetting(String Section, String Key, int Default)
         {
@@ -128,7 +128,7 @@ namespace EvdaTix
                             returnvalue = (uint)(1);
                             break;
                         }
-                    case "false":
+                    case "FALSE":
                         {
                             returnvalue = (uint)(0);
                             break;
@@ -211,6 +211,8 @@ namespace EvdaTix
 				    break;
 
 			    case "TARGETWORKATIONPROGRAMNAME":	this.NSpiro=Setting;
+				    break;
+			    case "GDTWORKSPACEOUTPUT":	this.NSpiro_GDT=Setting;
 				    break;
 			    case "EDGARTERMIBUFILE":	this.Export_XMLFile=Setting;
 				    break;
