@@ -204,7 +204,7 @@ namespace EvdaTix
                     this.Randomization = ds.Tables[0].Rows[row]["Randomization"].ToString();
                 if (ds.Tables[0].Columns.Contains("VisitNumber"))
                     this.VisitNumber = ds.Tables[0].Rows[row]["VisitNumber"].ToString();
-                if (ds.Tables[0].Columns.Contains("Birth_Date"))
+                if (ds.Tables[0].Columns.Contains("Birth_Date") && ds.Tables[0].Rows[row]["Birth_Date"] != DBNull.Value)
                     this.BirthDate = (DateTime)ds.Tables[0].Rows[row]["Birth_Date"];
                 if (ds.Tables[0].Columns.Contains("Sex"))
                 {
