@@ -236,13 +236,12 @@ namespace EvdaTix
                 if (ds.Tables[0].Columns.Contains("Protocol")) {
                     m_Protocol = ds.Tables[0].Rows[row]["Protocol"].ToString();
                 }
-                if (ds.Tables[0].Columns.Contains("Completion_Date")) {
-                    // A direct cast, so a NULL date in the row (DBNull) throws
-                    // InvalidCastException instead of keeping the default.
+                if (ds.Tables[0].Columns.Contains("Completion_Date") && !(ds.Tables[0].Rows[row]["Completion_Date"] is DBNull)) {
+                    // A NULL date in the row (DBNull) is skipped, so the current value is kept.
                     m_CompletionDate = (DateTime)ds.Tables[0].Rows[row]["Completion_Date"];
                 }
-                if (ds.Tables[0].Columns.Contains("Start_Date")) {
-                    // Same as Completion_Date: a NULL start date throws.
+                if (ds.Tables[0].Columns.Contains("Start_Date") && !(ds.Tables[0].Rows[row]["Start_Date"] is DBNull)) {
+                    // Same as Completion_Date: a NULL start date is skipped.
                     m_StartDate = (DateTime)ds.Tables[0].Rows[row]["Start_Date"];
                 }
                 if (ds.Tables[0].Columns.Contains("Purpose")) {
