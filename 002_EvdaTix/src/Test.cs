@@ -123,6 +123,7 @@ public EvdaTix.Test clone()
 {
 EvdaTix.Test ret	= new EvdaTix.Test();
 ret.ID	= this.ID;
+ret.m_PatientID	= this.m_PatientID;
 ret.m_FileName	= this.m_FileName;
 ret.m_BackupID	= this.m_BackupID;
 ret.m_TestDate	= this.m_TestDate;
@@ -142,17 +143,26 @@ ret.m_SupervisingPhys	= this.m_SupervisingPhys;
 ret.m_RefPhys	= this.m_RefPhys;
 ret.m_RefDepart	= this.m_RefDepart;
 ret.m_ReportPhys	= this.m_ReportPhys;
+ret.m_Category	= this.m_Category;
+ret.m_PDFReportName	= this.m_PDFReportName;
 ret.m_Order	= this.m_Order;
 ret.m_EmergStatus	= this.m_EmergStatus;
 ret.m_ReportedDate	= this.m_ReportedDate;
 ret.m_PrintedDate	= this.m_PrintedDate;
 ret.m_ExportedDate	= this.m_ExportedDate;
+ret.m_UploadedDate	= this.m_UploadedDate;
 ret.m_AlertDate	= this.m_AlertDate;
 ret.m_Archive	= this.m_Archive;
+ret.m_ReportNum	= this.m_ReportNum;
+ret.m_uploadStatus	= this.m_uploadStatus;
+ret.m_CustomerID	= this.m_CustomerID;
 ret.m_Tachycardia	= this.m_Tachycardia;
 ret.m_Bradycardia	= this.m_Bradycardia;
 ret.m_Pause	= this.m_Pause;
 ret.m_AnalysisCenter	= this.m_AnalysisCenter;
+ret.m_AnalyzingTechnician	= this.m_AnalyzingTechnician;
+ret.m_Indications	= this.m_Indications;
+ret.m_Medications	= this.m_Medications;
 return ret;
 }
         #region Property Test
@@ -544,9 +554,8 @@ return ret;
                     PatientProp.LastName = ds.Tables[0].Rows[row]["GEMU_LASTNAME"].ToString();
                 if (ds.Tables[0].Columns.Contains("GEMU_FIRSTNAME"))
                     PatientProp.FirstName = ds.Tables[0].Rows[row]["GEMU_FIRSTNAME"].ToString();
-                // Unlike the other optional columns, this one is cast with no empty check. When
-                // the column is present, a null cell makes the cast throw.
-                if (ds.Tables[0].Columns.Contains("GEMU_DateOfBirth")) {PatientProp.BirthDate = (DateTime)ds.Tables[0].Rows[row]["GEMU_DateOfBirth"];  }
+                // An empty cell leaves the new Patient's default birth date.
+                if (ds.Tables[0].Columns.Contains("GEMU_DateOfBirth") && !ds.Tables[0].Rows[row]["GEMU_DateOfBirth"].ToString().Equals("")) {PatientProp.BirthDate = (DateTime)ds.Tables[0].Rows[row]["GEMU_DateOfBirth"];  }
                 // The text is only collected here. It is turned into a code after all the columns
                 // in this block are read.
                 if (ds.Tables[0].Columns.Contains("GEMU_SEX"))
