@@ -86,6 +86,7 @@ namespace EvdaTix
             // rejects, is swallowed. The field keeps its earlier value and the caller is not told.
             try
             {
+                if (!(Section == "UploaderTransferCaller" && this.TransferCaller != null))
                 switch (Key)
                 {
                     // An empty string leaves the current retry interval unchanged instead of
@@ -158,8 +159,8 @@ namespace EvdaTix
                     case "Time":
                         Time = sSet;                        
                         break;
-                    // These three keys are stored only on the patient check object, whatever the
-                    // section.
+                    // These three keys are stored only on the patient check object, in any section
+                    // but the transfer caller's.
                     case "enabled":
                     case "CheckID":
                     case "CheckOrderID":
@@ -170,9 +171,9 @@ namespace EvdaTix
                         break;
                 }
 
-                // This runs after the switch, so a key that also exists at the top level is
-                // written to both objects. For example, "ServerURL" saved under
-                // "UploaderTransferCaller" updates ServerURL here and in TransferCaller.
+                // This runs after the switch, which is skipped for this section, so a key that
+                // also exists at the top level is written only here. For example, "ServerURL" saved under
+                // "UploaderTransferCaller" updates ServerURL in TransferCaller alone.
                 if (Section.Equals("UploaderTransferCaller") && this.TransferCaller != null)
                 {
                     this.TransferCaller.SaveSetting(Key, Setting);
