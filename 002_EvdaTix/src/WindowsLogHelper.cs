@@ -56,9 +56,8 @@ namespace EvdaTix
             }
             catch (Exception)
             {
-                // Rethrows the logged exception rather than the logging failure, resetting its
-                // stack trace.
-                throw ex;
+                // Rethrows the logging failure with its original stack trace.
+                throw;
             }
         }//WriteToWindowsLog
 
