@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Threading;
 using VALLEVEX.IO;
@@ -74,15 +75,16 @@ namespace Biosignal
                             }
                             scTime = scTime.Replace(',', '.');
                             double scale;
-                            double.TryParse(scTime, out scale);
+                            double.TryParse(scTime, NumberStyles.Float, CultureInfo.InvariantCulture, out scale);
                             adc2muV = scale == 0.0 ? 200.0 : scale;
                             int i;
                             int.TryParse(fieldInfos[3], out i);
                             Resolution = i;
                             Range_mV = (Math.Pow(2.0, Resolution) - 1.0) / adc2muV;
                             ADU2mV = 1.0 / adc2muV;
-                            double mintemp;
-                            double.TryParse(fieldInfos[4], out mintemp);
+                            double mintemp = 0.0;
+                            if (fieldInfos.Length > 4)
+                                double.TryParse(fieldInfos[4], out mintemp);
                             string ctempstr = ContainerType;
                             if (ctempstr == Resources2.StringTable.ubw(95542))
                             {
@@ -206,6 +208,10 @@ namespace Biosignal
                         }
                         else if (ContainerType == Resources2.StringTable.ubw(95558))
                         {
+                            if (ChannelLength == 0)
+                            {
+                                l = ChannelLength = length / (Channels + (Channels + 1) / 2);
+                            }
                             using (ChunkedMemoryStream ms4 = new ChunkedMemoryStream(checked((int)(Channels * ChannelLength * 2))))
                             {
                                 using (BinaryWriter outms2 = new BinaryWriter(ms4))
