@@ -57,6 +57,7 @@ namespace Ecg.Rendering
                 {
                     index--;
                     line.Points.Add(new Point((-1 + xOffset + firstSample) * pixelsPerSample, SampleToY(index, baseline)));
+                    index++;
                 }
 
                 // At most maxSamples points are drawn even when the beat is longer.
@@ -96,12 +97,11 @@ namespace Ecg.Rendering
             {
                 index--;
 
-                // This lead-in point is read from the decremented index, and the main loop starts
-                // from that same index, so the preceding sample is emitted twice: once at x = -1
-                // and again at x = 0.
+                // This lead-in point is read from the decremented index, which is then restored so
+                // the main loop starts from the first window sample at x = 0.
                 points.AddFirst(new Point((-1 + xOffset) * pixelsPerSample, SampleToY(index, baseline)));
 
-                count++;
+                index++;
             }
 
             count += (int)(maxSamples < beat.lenght ? maxSamples : beat.lenght) - (int)offset;
