@@ -39,9 +39,9 @@ namespace VALLEVEX.Controls.PrepareRecorderWindow.BluetoothNetworking
             foreach (BluetoothDeviceInfo deviceInfo in bluetoothNames)
             {
                 string deviceName = deviceInfo.DeviceName;
-                // The first model in array order whose name is a prefix wins. "NR-1207-3" also
-                // starts with "NR-1207", so the order of the models array decides which one is
-                // tried first.
+                // A name is kept when a model's name is followed by digits only. "NR-1207-3" also
+                // starts with "NR-1207", but what that shorter prefix leaves is not all digits, so
+                // the longer model is tried next.
                 foreach (DeviceModelsFirmware deviceModelFirmware in allowableDeviceModels)
                 {
                     if (!deviceName.StartsWith(deviceModelFirmware.DeviceModel()))
@@ -49,7 +49,7 @@ namespace VALLEVEX.Controls.PrepareRecorderWindow.BluetoothNetworking
                         continue;
                     }
                     string bluetoothDeviceName = deviceName.Replace(deviceModelFirmware.DeviceModel(), "");
-                    Regex regex = new Regex(@"[^0-9]");
+                    Regex regex = new Regex(@"^[0-9]+$");
                     Match match = regex.Match(bluetoothDeviceName); 
                     if (match.Success)
                     {
