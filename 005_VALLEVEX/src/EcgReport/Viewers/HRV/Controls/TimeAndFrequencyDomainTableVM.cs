@@ -32,7 +32,7 @@ namespace EcgReport.Viewers.HRV.Controls
             set
             {
                 tableName = value;
-                NotifyPropertyChanged("DataTableName");
+                NotifyPropertyChanged("TableName");
             }
         }
         public double SDNN
@@ -41,7 +41,7 @@ namespace EcgReport.Viewers.HRV.Controls
             set
             {
                 sdnn = value;
-                NotifyPropertyChanged("Sdnn");
+                NotifyPropertyChanged("SDNN");
             }
         }
 
@@ -51,7 +51,7 @@ namespace EcgReport.Viewers.HRV.Controls
             set
             {
                 sdann = value;
-                NotifyPropertyChanged("Sdann");
+                NotifyPropertyChanged("SDANN");
             }
         }
 
@@ -64,7 +64,7 @@ namespace EcgReport.Viewers.HRV.Controls
             set
             {
                 rmssd = value;
-                NotifyPropertyChanged("Rmssd");
+                NotifyPropertyChanged("RMSSD");
             }
         }
 
@@ -74,7 +74,7 @@ namespace EcgReport.Viewers.HRV.Controls
             set
             {
                 ti = value;
-                NotifyPropertyChanged("Ti");
+                NotifyPropertyChanged("TI");
             }
         }
 
@@ -87,7 +87,7 @@ namespace EcgReport.Viewers.HRV.Controls
             set
             {
                 ulf = value;
-                NotifyPropertyChanged("Ulf");
+                NotifyPropertyChanged("ULF");
             }
         }
 
@@ -100,7 +100,7 @@ namespace EcgReport.Viewers.HRV.Controls
             set
             {
                 vlf = value;
-                NotifyPropertyChanged("Vlf");
+                NotifyPropertyChanged("VLF");
             }
         }
 
@@ -110,7 +110,7 @@ namespace EcgReport.Viewers.HRV.Controls
             set
             {
                 lf = value;
-                NotifyPropertyChanged("Lf");
+                NotifyPropertyChanged("LF");
             }
         }
 
@@ -120,7 +120,7 @@ namespace EcgReport.Viewers.HRV.Controls
             set
             {
                 hf = value;
-                NotifyPropertyChanged("Hf");
+                NotifyPropertyChanged("HF");
             }
         }
         #endregion
