@@ -21,7 +21,7 @@ namespace EcgViewer
 
 		private static uint[] pixels = new uint[0];
 
-		private static int stride;
+		private int stride;
 
 		private int samplesPerLine;
 
@@ -173,19 +173,19 @@ namespace EcgViewer
 
 		protected override Size ArrangeOverride(Size finalSize)
 		{
-			// Layout is recomputed only when both width and height differ from the current plot
-			// size; a change in one dimension alone keeps the old layout.
-			if (finalSize.Height > 0.0 && finalSize.Width > 0.0 && finalSize.Height != plotHeight && finalSize.Width != plotWidth)
+			// Layout is recomputed when either width or height differs from the current plot
+			// size.
+			if (finalSize.Height > 0.0 && finalSize.Width > 0.0 && (finalSize.Height != plotHeight || finalSize.Width != plotWidth))
 			{
-				plotWidth = (int)finalSize.Width - leftLabelWidth - leftMargin;
 				plotHeight = (int)finalSize.Height - topMargin - bottomMargin;
-				lineHeight = (double)plotHeight / (double)Lines;
-				fontSize = ChartRenderer.FitFontSize(typeface, glyphTypeface, StringTable.GetString(63992), baseFontSize, lineHeight);
+				lineHeight = (double)plotHeight * pixelScale / (double)Lines;
+				fontSize = ChartRenderer.FitFontSize(typeface, glyphTypeface, StringTable.GetString(63992), baseFontSize, (double)plotHeight / (double)Lines);
 				timeLabelSize = ChartRenderer.MeasureGlyphAdvances(typeface, glyphTypeface, timeLabelSample, fontSize);
 				heartRateLabelSize = ChartRenderer.MeasureGlyphAdvances(typeface, glyphTypeface, heartRateLabelSample, fontSize);
-				// leftLabelWidth is updated after plotWidth was computed from its previous value,
-				// so on the first arrange plotWidth does not yet subtract the time label width.
+				// leftLabelWidth is updated before plotWidth is computed, so plotWidth subtracts
+				// the time label width.
 				leftLabelWidth = (int)timeLabelSize.Width;
+				plotWidth = (int)finalSize.Width - leftLabelWidth - leftMargin;
 				imageRect = new Int32Rect(0, 0, plotWidth, plotHeight);
 				// Bytes per row, rounded up to whole bytes: e.g. plotWidth 800, pixelScale 2, 32
 				// bits per pixel gives (1600*32+7)/8 = 6400.
@@ -257,7 +257,7 @@ namespace EcgViewer
 					int index = column + samplesPerLine * line;
 					// Columns past the channel end or past SampleCount are marked with
 					// int.MaxValue so DrawColumns stops drawing there.
-					if (column + lineStart >= FileData.ChannelLength * (channel + 1) || (SampleCount > 0 && index > SampleCount))
+					if (column + lineStart >= FileData.ChannelLength || (SampleCount > 0 && index > SampleCount))
 					{
 						segmentColors.AddLast(0u);
 						columns[column] = int.MaxValue;
@@ -353,7 +353,7 @@ namespace EcgViewer
 			int lineStart = StartDrawSample;
 			for (int line = 0; line < Lines; line++)
 			{
-				if (lineStart < FileData.ChannelLength && lineStart < StartDrawSample + SampleCount)
+				if (lineStart < FileData.ChannelLength && (SampleCount == 0 || lineStart < StartDrawSample + SampleCount))
 				{
 					DateTime baseTime = FileData.BaseDateTime;
 					// The label shows the time at the end of the line, not its start; integer
@@ -364,7 +364,7 @@ namespace EcgViewer
 					int lineLength = samplesPerLine;
 					// The last line may be only partly filled, so heart rate uses just the
 					// remaining samples.
-					if ((line + 1) * samplesPerLine > SampleCount)
+					if (SampleCount > 0 && (line + 1) * samplesPerLine > SampleCount)
 					{
 						lineLength = samplesPerLine - ((line + 1) * samplesPerLine - SampleCount);
 					}
