@@ -31,7 +31,7 @@ namespace Graphics.BitmapExtensions
             pointIndexsToKeep.Add(lastPoint);
 
             //The first and the last point cannot be the same
-            while (Points[firstPoint].Equals(Points[lastPoint]))
+            while (lastPoint > firstPoint && Points[firstPoint].Equals(Points[lastPoint]))
             {
                 // Equal ends would give PerpendicularDistance a zero base, so the search range is
                 // shortened instead.
