@@ -59,6 +59,7 @@ namespace Graphics.BitmapExtensions
         private string _gainMM;
         private int _thickness;
         private bool _printing;
+        private int _drawnStartSample;
 
         public FullDisclosureWpfControl()
         {
@@ -107,6 +108,7 @@ namespace Graphics.BitmapExtensions
             // Set before drawing so any later render pass returns at once and the page keeps its
             // first layout.
             _printing = true;
+            _drawnStartSample = StartDrawSample;
             DrawECG(dc);
             DrawScale(dc, 0, _topMargin);//Draw time and HR scale. 
             DrawHint(dc, 2, 0);
@@ -215,6 +217,7 @@ namespace Graphics.BitmapExtensions
                 sample = (int)ChartRenderer.ClampWindowStart(firstBeat.refSample, samplesPerLine);
             if (sample < 0)
                 sample = 0;
+            _drawnStartSample = sample;
 
             double aduToMv = FileData.ADU2mV;
             double minMv = FileData.Min_mV;
@@ -348,7 +351,7 @@ namespace Graphics.BitmapExtensions
         private void DrawScale(DrawingContext dc, int x, int y)
         {
             double lineHeight = _unitHeight;
-            int sample = StartDrawSample;
+            int sample = _drawnStartSample;
             DateTime baseTime = FileData.BaseDateTime;
             // Integer division: sample / SampleRate truncates to whole seconds before conversion.
             // Captions therefore show the time a row starts, to the minute.
