@@ -35,8 +35,11 @@ namespace Graphics
             // Drawing waits for Loaded because ActualWidth and ActualHeight are only known once
             // layout has run, and the bitmap is sized from them.
             RedrawGDIImage();
-            this.AddVisualChild(visual);
-            this.AddLogicalChild(visual);
+            if (visual == null || VisualTreeHelper.GetParent(visual) != this)
+            {
+                this.AddVisualChild(visual);
+                this.AddLogicalChild(visual);
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -62,7 +65,10 @@ namespace Graphics
                 linePoints[i] = new System.Drawing.PointF((float)Points[i].X, (float)Points[i].Y);
             }
             // GDI+ DrawLines needs at least two points.
-            graphics.DrawLines(new System.Drawing.Pen(color), linePoints);
+            if (linePoints.Length >= 2)
+            {
+                graphics.DrawLines(new System.Drawing.Pen(color), linePoints);
+            }
             BitmapSource source = (BitmapSource)Rendering.ChartRenderer.ConvertBitmapToSource(bitmap);
             // A frozen source is immutable and can be handed to the render thread.
             source.Freeze();
@@ -72,6 +78,8 @@ namespace Graphics
             // per unit.
             context.DrawImage(source, new System.Windows.Rect(0, 0, bitmap.Width, bitmap.Height));
             context.Close();
+            graphics.Dispose();
+            bitmap.Dispose();
         }
 
         /// <summary>
