@@ -139,8 +139,8 @@ namespace Rendering
         {
             // Built to run on a BackgroundWorker thread. Every object it returns is frozen so the
             // UI thread can read it.
-            Bitmap bitmap = new Bitmap(ActualWidth, ActualHeight);
-            Graphics g = Graphics.FromImage(bitmap);
+            using Bitmap bitmap = new Bitmap(ActualWidth, ActualHeight);
+            using Graphics g = Graphics.FromImage(bitmap);
             g.SmoothingMode = SmoothingMode.HighSpeed;
 
             System.Drawing.Color penColor = System.Drawing.Color.FromArgb(
@@ -227,7 +227,10 @@ namespace Rendering
                 enc.Frames.Add(BitmapFrame.Create(source));
                 enc.Save(stream);
 
-                return new Bitmap(stream);
+                using (Bitmap decoded = new Bitmap(stream))
+                {
+                    return new Bitmap(decoded);
+                }
             }
 
             finally
@@ -387,9 +390,9 @@ namespace Rendering
                 result = FileData.ChannelLength - windowLength;
             }
 
-            // Only positions strictly inside the two half-window margins are shifted to be the
-            // window's centre. Clamped results are already window starts.
-            if (position > windowLength / 2 && position < FileData.ChannelLength - windowLength / 2)
+            // Only positions inside the two half-window margins, bounds included, are shifted to
+            // be the window's centre. Clamped results are already window starts.
+            if (position >= windowLength / 2 && position <= FileData.ChannelLength - windowLength / 2)
             {
                 result -= windowLength / 2;
             }
@@ -465,6 +468,7 @@ namespace Rendering
             catch (IOException ex)
             {
                 System.Diagnostics.Trace.WriteLine($"{StringTable.ubw(92908)}{ex.Message}");
+                bitmap = null;
             }
 
             return bitmap;
@@ -623,9 +627,9 @@ namespace Rendering
             double hourWidth = canvas.ActualWidth / hoursCount;
             double dayWidth = hourWidth * 24;
             // This is the x of the first 6 o'clock mark relative to the recording start. For
-            // example, a start at 14:xx with hourWidth 50 gives −400. Later marks follow every 6
+            // example, a start at 14:30 with hourWidth 50 gives −425. Later marks follow every 6
             // hours.
-            double firstPosition = hourWidth * (6 - FileData.BaseDateTime.Hour);
+            double firstPosition = hourWidth * (6 - FileData.BaseDateTime.Hour - FileData.BaseDateTime.Minute / 60d);
 
             // Hourly marks are used only when one time label per hour fits across the canvas.
             // Otherwise the ruler falls back to 6-hour marks.
