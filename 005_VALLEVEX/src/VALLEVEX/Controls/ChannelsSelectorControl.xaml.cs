@@ -151,10 +151,10 @@ namespace VALLEVEX.Controls
             }
 
             // Analysis rule, only when no NR record is loaded, outside single mode, and with more
-            // than three channels. With nine source channels, fewer than two of channels 0-2
-            // clears channels 3-5. Otherwise, unless both 1 and 2 are ticked, channels 0, 3, 4 and
-            // 5 are cleared.
-            if (!FileData.IsNRRecordLoaded && !SingleMode && Channels > 3 && IsAnalizeSelectionMode)
+            // than five channels. With nine source channels, fewer than two of channels 0-2
+            // clears channels 3-5. Otherwise, unless both 1 and 2 are ticked, channels 3, 4 and
+            // 5 are cleared, and channel 0 too unless it would be the only one left.
+            if (!FileData.IsNRRecordLoaded && !SingleMode && Channels > 5 && IsAnalizeSelectionMode)
             {
                 bool[] Ch = FileData.ChannelsSource;
                 var countPluginLoadCh = Ch.Count(a => a == true);
@@ -173,7 +173,9 @@ namespace VALLEVEX.Controls
                 }
                 else if (!(selectedChannels[1] && selectedChannels[2]))
                 {
-                    selectedChannels[0] = selectedChannels[3] = selectedChannels[4] = selectedChannels[5] = false;
+                    selectedChannels[3] = selectedChannels[4] = selectedChannels[5] = false;
+                    if (selectedChannels.Skip(1).Any(a => a))
+                        selectedChannels[0] = false;
                 }
             }
             // A new list instance is assigned so the dependency property sees a changed value and
