@@ -550,10 +550,9 @@ namespace VALLEVEX.Controls
             DeviceException deviceException;
             CableException cableException;
 
-            // SelectedRecordTime is hours. It is divided by the integer 24 before being widened to
-            // double, so the result is rounded down to whole days: 48 h gives 2, but 36 h gives 1,
-            // not 1.5.
-            recordingDays = _recorderInformationUC.SelectedRecordTime / 24;
+            // SelectedRecordTime is hours. It is divided by 24 as a double, so partial days are
+            // kept: 48 h gives 2 and 36 h gives 1.5.
+            recordingDays = _recorderInformationUC.SelectedRecordTime / 24d;
             ECGSampleRate = (int)_recorderInformationUC.SelectedSampleRate;
             isFlashSizeComatibleWithSetupFileInformation = false;
             continueWait = true;
@@ -666,6 +665,7 @@ namespace VALLEVEX.Controls
         private void SaveRecorderInformation(object sender)
         {
             bool isRecorderPrepared;
+            bool isSendFailed = false;
             NR_RecorderSetupWriter setupWriter;
 
             // A field the request left out (a GDT 6302 request has no order number) is null and
@@ -744,6 +744,7 @@ namespace VALLEVEX.Controls
                             {
                                 DispatherMessageBox.Show((Window)_hostingWindowForUserControls._hostingWindowForUserControls,
                                     new TranslatedDeviceException(deviceException, _selectConnectionUC.SelectedDevice.Name).Message);
+                                isSendFailed = true;
                             }
                         }
                         finally
@@ -757,9 +758,9 @@ namespace VALLEVEX.Controls
                         MainWindow.Instance.Yield(1000000L);
                 }
 
-                // On NR301 this is set true even when the Bluetooth send failed and only showed a
-                // message, so the success popup can still appear.
-                isRecorderPrepared = true;
+                // On NR301 this is false when the Bluetooth send failed, so the success popup does
+                // not appear.
+                isRecorderPrepared = !isSendFailed;
             }
             else
             {
