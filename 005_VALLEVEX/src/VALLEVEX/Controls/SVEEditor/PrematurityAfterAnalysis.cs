@@ -115,7 +115,7 @@ namespace VALLEVEX.Controls.SVEEditor
             if (actualPrematurityValue <= percentageFrom && actualPrematurityValue >= percentageTo)
                 return;
 
-            Collections.GlobalBeatsList[lastIndex - 1].annotation = Annotation.N;
+            Collections.GlobalBeatsList[lastIndex].annotation = Annotation.N;
         }
 
         private void sve_A_Condition_IsFirstBeat(int percentageFrom, int percentageTo)
@@ -171,7 +171,7 @@ namespace VALLEVEX.Controls.SVEEditor
             if (preMatValue <= percentageFrom && preMatValue >= percentageTo)
                 return;
 
-            Collections.GlobalBeatsList[1].annotation = Annotation.N;
+            Collections.GlobalBeatsList[2].annotation = Annotation.N;
         }
     }
 }
