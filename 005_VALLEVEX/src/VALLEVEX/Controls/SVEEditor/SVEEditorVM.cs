@@ -108,9 +108,9 @@ namespace VALLEVEX.Controls.SVEEditor
 
             CalculateOriginalIsolatedSve();
 
-            // Until a range is chosen, every original beat counts as remaining and
-            // ConvertedIsolatedSVEToN keeps its default of zero.
-            RemainsIsolatedSVE = OriginalIsolatedSVE;
+            // The converted and remaining totals start from the range loaded in
+            // GetDefaultValues.
+            CalculateConvertedIsolatedSVEValue();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
