@@ -209,16 +209,18 @@ namespace VALLEVEX.Controls
         /// </summary>
         private void InitGrid()
         {
-            // Only the children are cleared. The row and column definitions added below are kept,
-            // so they accumulate each time the expander opens.
+            // The children and the row and column definitions are cleared, so the grid is rebuilt
+            // from scratch each time the expander opens.
             SelectionGrid.Children.Clear();//清楚原有元素
+            SelectionGrid.RowDefinitions.Clear();
+            SelectionGrid.ColumnDefinitions.Clear();
             //逐行绘制
             for (int row = 0; row < Rows; row++)
             {
                 //添加行定义
                 SelectionGrid.RowDefinitions.Add(new RowDefinition()
                 {
-                    Height = new GridLength(DropDownWidth / Columns, GridUnitType.Pixel)
+                    Height = new GridLength(DropDownHeight / Rows, GridUnitType.Pixel)
                 });
                 //逐列绘制
                 for (int column = 0; column < Columns; column++)
@@ -230,7 +232,7 @@ namespace VALLEVEX.Controls
                         // is one definition per column.
                         SelectionGrid.ColumnDefinitions.Add(new ColumnDefinition()
                         {
-                            Width = new GridLength(DropDownHeight / Rows, GridUnitType.Pixel)
+                            Width = new GridLength(DropDownWidth / Columns, GridUnitType.Pixel)
                         });
                     }
                     //创建并设置边框
