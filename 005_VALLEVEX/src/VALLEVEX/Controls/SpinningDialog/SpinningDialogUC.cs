@@ -112,9 +112,13 @@ namespace VALLEVEX.Controls.SpinningDialog
 
         public void UpdateMessage(string messageToShow)
         {
-            // Changes only what the next ShowDialog shows; an overlay already on screen keeps its
-            // old text.
+            // Changes what the next ShowDialog shows and the text of an overlay already on screen.
             message = messageToShow;
+            if (dialogGrid != null)
+            {
+                Border border = (Border)dialogGrid.Children[0];
+                ((TextBlock)((WrapPanel)border.Child).Children[1]).Text = messageToShow;
+            }
         }
     }
 }
