@@ -67,10 +67,9 @@ namespace VALLEVEX.Controls
             myStudyCodePairs.Add(new CodedPair(ReportItem.PacerDetection.GetDescription(),
                     ReportData.CurrentStudy.PacerDetectionString));
 
-            // The hh field prints only the hours part of the span, from 0 to 23, and days are left
-            // out. A 27 h 05 m recording prints here as 03:05:00. The total hour count is added
-            // separately below.
-            myStudyCodePairs.Add(new CodedPair(ReportItem.TotalDuration.GetDescription(), ReportData.CurrentStudy.RecordDuration.ToString(@"hh\:mm\:ss")));
+            // Whole days are folded into the hour field, so a 27 h 05 m recording prints here as
+            // 27:05:00. The total hour count is also added separately below.
+            myStudyCodePairs.Add(new CodedPair(ReportItem.TotalDuration.GetDescription(), String.Format(@"{0:00}:{1:mm\:ss}", (int)ReportData.CurrentStudy.RecordDuration.TotalHours, ReportData.CurrentStudy.RecordDuration)));
 
             myStudyCodePairs.Add(new CodedPair(ReportItem.RecorderModel.GetDescription(), ReportData.CurrentStudy.RecorderModel));
             myStudyCodePairs.Add(new CodedPair(ReportItem.RecorderSerial.GetDescription(), ReportData.CurrentStudy.RecorderSerial));
