@@ -111,7 +111,7 @@ namespace VALLEVEX.Data.PatientManager
                     break;
                 }
                 // If any record points to a missing file, the index is emptied before saving.
-                if (!ValidateRecords(true))
+                if (!RecordsDictionary.Keys.All(File.Exists))
                 {
                     RecordsDictionary.Clear();
                 }
@@ -310,9 +310,9 @@ namespace VALLEVEX.Data.PatientManager
             List<string> notUsedKeys;
             string key;
             files = Directory.GetFiles(DirectoryName, Localization.LocalizationDictionary.Instance.PatientsRecordSearchFilter, SearchOption.TopDirectoryOnly);
-            // Only the leading run of files with the HL4 extension is kept; scanning stops at the
-            // first file whose extension differs, even if later ones match.
-            files = files.TakeWhile(IsHl4File).ToArray<string>();
+            // Only files with the HL4 extension are kept; files whose extension differs are
+            // skipped.
+            files = files.Where(IsHl4File).ToArray<string>();
             continueSearch = false;
             notUsedKeys = new List<string>();
             // Keys are compared with the folder listing ignoring case, so a key that differs from
