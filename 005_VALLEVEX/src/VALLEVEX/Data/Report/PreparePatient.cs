@@ -54,7 +54,7 @@ namespace VALLEVEX.Data.Report
 
                 if (columnName == "DOB")
                 {
-                    if (this.DOB == DateTime.Now)
+                    if (this.DOB >= DateTime.Today && this.DOB < DateTime.Today.AddDays(1))
                         result = Properties.Resources.VALIDATE_DOB;
                 }
 
