@@ -137,8 +137,8 @@ namespace VALLEVEX.Data.Report
         {
             get
             {
-                // A non-null BindingDOB overrides the stored date, so after the binding side sets
-                // a value DOB keeps returning it even if _DOB is later assigned directly.
+                // A non-null BindingDOB overrides the stored date; a direct assignment to DOB
+                // keeps it in step with _DOB.
                 if (_BindingDOB != null)
                     return (DateTime)_BindingDOB;
 
@@ -149,6 +149,7 @@ namespace VALLEVEX.Data.Report
                 if (value != _DOB)
                 {
                     _DOB = value;
+                    _BindingDOB = value;
                     NotifyPropertyChanged("DOB");
                 }
             }
@@ -225,8 +226,8 @@ namespace VALLEVEX.Data.Report
 
         private bool IsLegalName(string str)
         {
-            // Throws on a null string, so ID must be set before it is validated.
-            return str.IndexOfAny(Path.GetInvalidFileNameChars()) == -1;
+            // A null string, like an empty one, contains no invalid characters.
+            return str == null || str.IndexOfAny(Path.GetInvalidFileNameChars()) == -1;
         }
 
         private bool IsLegalNameIncludeSlash(string str)
@@ -238,7 +239,7 @@ namespace VALLEVEX.Data.Report
                     .Where(p => !p.Equals('/'))
                     .ToArray();
 
-            return str.IndexOfAny(invalids) == -1;
+            return str == null || str.IndexOfAny(invalids) == -1;
         }
 
         public string this[string columnName]
