@@ -203,7 +203,8 @@ namespace VALLEVEX.Data.Tools.Undo
             // This replaces the whole stack rather than resizing it, so anything still on the old
             // stack is dropped without CleanCollections; Clear empties it first for that reason.
             UndoManager.stack = new LimitedStack<UndoSnapshot>(maxItemCount);
-            Instance.Steps = 0;
+            if (instance != null)
+                instance.Steps = 0;
         }
 
         #endregion
