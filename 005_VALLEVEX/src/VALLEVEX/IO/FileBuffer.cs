@@ -257,16 +257,20 @@ namespace VALLEVEX.IO
                     // is written past the end of targetArray.
                     if (remainIndex < bufferSize)
                     {
-                        fileStream.Read(buffer, 0, (int)remainIndex);
-                        Buffer.BlockCopy(buffer, 0, targetArray, tempStart, (int)remainIndex);
+                        readCount = fileStream.Read(buffer, 0, (int)remainIndex);
+                        Buffer.BlockCopy(buffer, 0, targetArray, tempStart, readCount);
                         remainIndex = 0;
                     }
                     else
                     {
 
                         readCount = fileStream.Read(buffer, 0, bufferSize);
+                        if (readCount <= 0)
+                        {
+                            break;
+                        }
 
-                        Buffer.BlockCopy(buffer, 0, targetArray, tempStart, buffer.Length);
+                        Buffer.BlockCopy(buffer, 0, targetArray, tempStart, readCount);
                         tempStart += readCount;
                         remainIndex -= readCount;
                     }
