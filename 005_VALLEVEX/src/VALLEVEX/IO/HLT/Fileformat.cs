@@ -518,8 +518,11 @@ namespace VALLEVEX.IO.HLT
                     fileins.Close();
                 }
 
-                System.IO.File.Delete(this.FileName);
-                System.IO.File.Move(tmpfilename, this.FileName);
+                if (err == 0)
+                {
+                    System.IO.File.Delete(this.FileName);
+                    System.IO.File.Move(tmpfilename, this.FileName);
+                }
             }
             catch
             {
@@ -888,7 +891,7 @@ namespace VALLEVEX.IO.HLT
 			}
 
 			count = data[index + 2];
-			if (data[index + 2] > 0 && data[index + 3] < 255)
+			if (data[index + 3] > 0 && data[index + 3] < 255)
 			{
 				count |= data[index + 3] << 8;
 			}
