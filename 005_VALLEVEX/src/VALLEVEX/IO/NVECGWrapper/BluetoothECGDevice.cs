@@ -11,7 +11,7 @@ namespace VALLEVEX.IO.NVECGWrapper
 
         /// <summary>
         /// Up to four tries with a five-second pause after each failure; a failure on the fourth
-        /// try is not rethrown and Init returns as if it had succeeded.
+        /// try is rethrown with the same code.
         /// </summary>
         protected override void Init()
         {
@@ -32,7 +32,7 @@ namespace VALLEVEX.IO.NVECGWrapper
                     Thread.Sleep(5000);
                     // Device not found (0xC0001002) is final: the remaining tries are skipped and
                     // the error is rethrown with the same code.
-                    if (e.HWResultCode == 3221229570)
+                    if (e.HWResultCode == 3221229570 || attempt == 3)
                     {
                         throw new DeviceException(e.HWResultCode);
                     }
