@@ -119,7 +119,7 @@ namespace VALLEVEX.IO.Tordalin
 
 		[DllImport("Dependences\\ECGLIB\\ECGLib.dll", CallingConvention = CallingConvention.Cdecl)]
 		public static extern uint ECGLIB_SignalStreamGetStartTimeLocal(IntPtr SignalStream);
-		[System.Runtime.InteropServices.DllImport("Dependences\\ECGLIB\\ECGLib.dll")]
+		[System.Runtime.InteropServices.DllImport("Dependences\\ECGLIB\\ECGLib.dll", CallingConvention = CallingConvention.Cdecl)]
 		public static extern uint ECGLIB_SignalStreamGetStartTimeUTC(IntPtr SignalStream);
 
 		[DllImport("Dependences\\ECGLIB\\ECGLib.dll", CallingConvention = CallingConvention.Cdecl)]
