@@ -48,6 +48,7 @@ namespace VALLEVEX
                     for (int i = 0; i < Owner.inputResultsCollection.Count; i++)
                     {
                         progress[i] = reader.ReadByte();
+                        stream.Seek(-1, SeekOrigin.Current);
                         // Writing a bool takes one byte, which moves the stream to the next
                         // chunk's slot.
                         writer.Write(cancel);
