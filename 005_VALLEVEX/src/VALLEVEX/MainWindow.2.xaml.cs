@@ -481,24 +481,37 @@ namespace VALLEVEX
                 try
                 {
                     ManualResetEvent _SubLoadFileSyncManualResetEvent = new ManualResetEvent(false);
+                    Exception loadError = null;
 
                     // The load runs on its own thread while this thread keeps pumping via Yield,
                     // so the wait overlay and window stay responsive; success is written by the
                     // worker and read here only after the event is set.
                     Thread loadThread = new Thread(() =>
                     {
-                        success = LoadFileCore(fileName, DownloadedFirstName, DownloadedLastName, DownloadID);
-                        _SubLoadFileSyncManualResetEvent.Set();
+                        try
+                        {
+                            success = LoadFileCore(fileName, DownloadedFirstName, DownloadedLastName, DownloadID);
+                        }
+                        catch (Exception ex)
+                        {
+                            loadError = ex;
+                        }
+                        finally
+                        {
+                            _SubLoadFileSyncManualResetEvent.Set();
+                        }
                     });
                     loadThread.Start();
 
                     // Polls every 41 ms instead of blocking; an exception thrown inside the worker
-                    // thread is not caught by the surrounding try, and the event would then never
-                    // be set, so this loop would not end.
+                    // thread is captured there and rethrown here once the event is set.
                     while (!_SubLoadFileSyncManualResetEvent.WaitOne(41))
                     {
                         Yield(100L);
                     }
+
+                    if (loadError != null)
+                        throw loadError;
 
                     // Returns the view to single-page layout only after a successful load.
                     if (success)
