@@ -39,7 +39,7 @@ namespace VALLEVEX
                 var unsaved = HasUnsavedChanges();
 
                 // With checkChanges set, save starts false. It becomes true only on auto-save, a
-                // report confirmed in this session, or a Yes answer.
+                // report confirmed in this session, or a Yes or OK answer.
                 save = false;
                 if (hasReports)
                 {
@@ -53,12 +53,16 @@ namespace VALLEVEX
                         var message = Data.Tools.LocalizationHelper.GetLocalizedValue("STR_MAIN_STUDY_REANALYZED", "Study re analyzed");
                         var caption = Data.Tools.LocalizationHelper.GetLocalizedValue(Resources2.StringTable.GetString(9646), Resources2.StringTable.GetString(9772));
 
-                        // With reports present but not confirmed, OK does not set save. The dialog
-                        // can only veto the action, so nothing is saved in that case.
+                        // With reports present but not confirmed, OK sets save and Cancel vetoes
+                        // the action.
                         if (unsaved &&
                             Controls.DispatherMessageBox.Show(question + Resources2.StringTable.GetString(94622) + message, caption, MessageBoxButton.OKCancel, MessageBoxImage.Question) == MessageBoxResult.Cancel)
                         {
                             resultAllowed = false;
+                        }
+                        else if (unsaved)
+                        {
+                            save = true;
                         }
                     }
                 }
