@@ -63,9 +63,10 @@ namespace VALLEVEX
                         if (cancel != null)
                             cancel.Cancel = true;
                     }
-                    // Cleared even after a failed save, so the report is no longer marked as
-                    // modified once a save has been attempted.
-                    VALLEVEX.Data.Nerves.IsModified = false;
+                    // Cleared only after a successful save, so a failed save leaves the report
+                    // marked as modified.
+                    if (args.Cancelled == false && args.Error == null)
+                        VALLEVEX.Data.Nerves.IsModified = false;
                     System.Diagnostics.Trace.WriteLine(LocalizationHelper.GetLocalizedValue(@"Report_s1", "Save_On_"));
                 }
                 catch (Exception ex)
@@ -123,9 +124,9 @@ namespace VALLEVEX
                     System.Diagnostics.Trace.WriteLine("Get SourceFileMD5: " + VALLEVEX.Data.Static.ReportData.CurrentStudy.SourceFileMD5);
                 }
 
-                // The relative name is wrapped as a file URI so PathTransform can map it; the
-                // returned value is that URI's LocalPath.
-                Uri uri = new Uri("file://" + fileName);
+                // The name is made absolute and wrapped as a file URI so PathTransform can map it;
+                // the returned value is that URI's LocalPath.
+                Uri uri = new Uri(Path.GetFullPath(fileName));
                 uri = VALLEVEX.Data.Nerves.PathTransform(uri);
 
                 fileName = uri.LocalPath;
@@ -221,7 +222,7 @@ namespace VALLEVEX
                             }
                         };
 
-                    worker.RunWorkerAsync();
+                    this.Dispatcher.BeginInvoke((Action)(() => worker.RunWorkerAsync()));
                 }
                 catch (Exception ex)
                 {
