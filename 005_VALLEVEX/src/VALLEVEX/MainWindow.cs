@@ -97,15 +97,14 @@ namespace VALLEVEX
             // Each candidate name takes the template's placeholder token, found by
             // StringTable.GetString(6626), and puts the current tick count in its place. Ticks
             // change every 100 ns, so the loop below usually leaves after one or two tries. If the
-            // template holds no placeholder, every retry gives the same name and the loop never
-            // ends while that file exists.
+            // template holds no placeholder, a retry adds one at the end.
             download.uniqueValidFileName = targetName.Replace(StringTable.GetString(6626), DateTime.Now.Ticks.ToString());
             // The existence check uses the same extension that is added to the final path on the
             // line after the loop. Keep the two in step, or the check guards a different file from
             // the one written.
             while (File.Exists(Path.Combine(savePath, download.uniqueValidFileName + StringTable.GetString(130882))))
             {
-                download.uniqueValidFileName = targetName.Replace(StringTable.GetString(6626), DateTime.Now.Ticks.ToString());
+                download.uniqueValidFileName = (targetName.Contains(StringTable.GetString(6626)) ? targetName : targetName + StringTable.GetString(6626)).Replace(StringTable.GetString(6626), DateTime.Now.Ticks.ToString());
             }
             // From here on uniqueValidFileName holds the full target path, not just the name. Only
             // this full path is returned to the caller.
@@ -195,7 +194,7 @@ namespace VALLEVEX
             download.uniqueValidFileName = baseName.Replace(StringTable.GetString(6626), DateTime.Now.Ticks.ToString());
             while (File.Exists(Path.Combine(savePath, download.uniqueValidFileName + StringTable.GetString(131100))))
             {
-                download.uniqueValidFileName = baseName.Replace(StringTable.GetString(6626), DateTime.Now.Ticks.ToString());
+                download.uniqueValidFileName = (baseName.Contains(StringTable.GetString(6626)) ? baseName : baseName + StringTable.GetString(6626)).Replace(StringTable.GetString(6626), DateTime.Now.Ticks.ToString());
             }
             download.uniqueValidFileName = Path.Combine(savePath, download.uniqueValidFileName + StringTable.GetString(131100));
 
@@ -283,7 +282,7 @@ namespace VALLEVEX
                 download.uniqueExt = DateTime.Now.Ticks.ToString();
                 // Retries build the name from record.TargetFileName, replacing the placeholder with the
                 // new ticks. That gives a different pattern from the first candidate.
-                targetName = record.TargetFileName.Replace(StringTable.GetString(6626), download.uniqueExt);
+                targetName = (record.TargetFileName.Contains(StringTable.GetString(6626)) ? record.TargetFileName : record.TargetFileName + StringTable.GetString(6626)).Replace(StringTable.GetString(6626), download.uniqueExt);
             }
 
             // The name the user picked is kept before record.TargetFileName is overwritten with the full
