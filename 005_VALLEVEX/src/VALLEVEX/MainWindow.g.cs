@@ -150,7 +150,8 @@ namespace VALLEVEX
 				try
 				{
 					Thread currentThread = (Thread)GetCurrentThread();
-					currentThread.Name = (string)GetLocalizedText(139204);
+					if (currentThread.Name == null)
+						currentThread.Name = (string)GetLocalizedText(139204);
 					FileData.IsHeaderFile = false;
 					DataReader dataReader = this.Owner.dataReader = new DataFileReader(fileName, true);
 					ProgramData.LocalizedChnnelNames.BuildNames(dataReader.Channels);
@@ -632,7 +633,8 @@ namespace VALLEVEX
 				try
 				{
 					Thread currentThread = (Thread)GetCurrentThread();
-					currentThread.Name = (string)GetLocalizedText(139400);
+					if (currentThread.Name == null)
+						currentThread.Name = (string)GetLocalizedText(139400);
 					FileData.IsHeaderFile = false;
 					DataReader dataReader = this.Owner.dataReader = new DataFiles.DatrixReader(this._FileName, true);
 					FileData.IniTialize(dataReader);
