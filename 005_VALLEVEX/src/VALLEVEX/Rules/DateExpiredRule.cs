@@ -12,7 +12,9 @@ namespace VALLEVEX.Rules
     {
         public override ValidationResult Validate(object value, CultureInfo cultureInfo)
         {
-            // The value must be a non-null DateTime; any other value throws on the cast.
+            // A null value is invalid; any other non-DateTime value throws on the cast.
+            if (value == null)
+                return new ValidationResult(false, Resources2.StringTable.ubw(137218));
             var date = (DateTime)value;
             // Only dates strictly before the current local time pass.
             return new ValidationResult(date < DateTime.Now, Resources2.StringTable.ubw(137218));
