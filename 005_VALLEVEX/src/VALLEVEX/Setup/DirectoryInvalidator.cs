@@ -24,9 +24,9 @@ namespace VALLEVEX.Setup
 			// Ticks are formatted into the name so repeated probes do not collide; CreateNew
 			// throws instead of overwriting an existing file.
 			string text = string.Format(StringTable.ubw(53214), DateTime.Now.Ticks);
-			// Plain concatenation, so the name lands inside the folder only if the path ends with
-			// a separator.
-			text = directoryPath + text;
+			// Combined as a path, so the name lands inside the folder whether or not the path ends
+			// with a separator.
+			text = Path.Combine(directoryPath, text);
 			try
 			{
 				using (FileStream stream = new FileStream(text, FileMode.CreateNew, FileAccess.Write))
