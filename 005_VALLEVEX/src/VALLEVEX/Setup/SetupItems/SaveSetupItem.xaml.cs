@@ -148,6 +148,8 @@ namespace VALLEVEX.Setup.SetupItems
             this.exportFileNameView.Cancel();
 
             this.radioID.IsChecked = ProgramData.CurrentSetup.SetFileNameByID;
+
+            this.validFileNameTextBox.Text = ProgramData.CurrentSetup.PatientFileINIFileName;
             this.radioName.IsChecked = !ProgramData.CurrentSetup.SetFileNameByID;
 
             this.radioPList.IsChecked = ProgramData.CurrentSetup.IsStandAlone;
