@@ -33,7 +33,7 @@ namespace VALLEVEX.Viewers
 
             if (selectedEvents.Count != 0)
             {
-                DoChangeBeatAnnotation(selectedEvents, null, shallChangeEventType, isEventNewlyCreated);
+                DoChangeBeatAnnotation(selectedEvents, null, false, true, shallChangeEventType, isEventNewlyCreated);
                 VALLEVEX.Data.Nerves.BeatDeletedTrigger();
             }
         }
