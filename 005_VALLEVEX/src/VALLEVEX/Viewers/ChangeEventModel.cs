@@ -36,8 +36,8 @@ namespace VALLEVEX.Viewers
             UpdatePanelToShowCoherentTypes(allowableEvent.EventType);
             UndoManager.Instance.RecordSnapshot();
             // Uses the list stored by the last UpdateSelection call; if no selection has been set
-            // yet, selectedEvents is null here.
-            allowableEvent.ChangeHandler.DoChange(selectedEvents, false, false);
+            // yet, an empty list is passed instead.
+            allowableEvent.ChangeHandler.DoChange(selectedEvents ?? new List<EventObj>(), false, false);
         }
 
         //build appropriate panel of classifications
