@@ -347,18 +347,18 @@ namespace VALLEVEX.Viewers.Controls
             if (newExtent != m_extent)
             {
                 // Because the offset is stored as a fraction, VerticalOffset already rescales with
-                // the new extent. Multiplying by the old/new height ratio then keeps the same
-                // pixel-to-extent proportion. On the first measure m_extent is empty, so the ratio
-                // is zero; VerticalOffset is also zero then, so this is skipped.
-                double ratio = m_extent.Height / newExtent.Height;
+                // the new extent. The pixel offset is therefore read before the extent changes and
+                // set again afterwards. On the first measure m_extent is empty and VerticalOffset
+                // is zero, so this is skipped.
+                double oldOffset = VerticalOffset;
                 m_extent = newExtent;
 
                 // Tell the owner to update scroll information
                 if (m_owner != null)
                     m_owner.InvalidateScrollInfo();
 
-                if (VerticalOffset != 0)
-                    SetVerticalOffset(VerticalOffset * ratio);
+                if (oldOffset != 0)
+                    SetVerticalOffset(oldOffset);
             }
 
             // (Re)calculate the viewport
