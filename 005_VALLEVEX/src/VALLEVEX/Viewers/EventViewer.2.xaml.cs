@@ -118,10 +118,10 @@ namespace VALLEVEX.Viewers
             string averageCaption = LocalizationHelper.GetLocalizedValue("averageHR", "Average HR:");
             string dateCaption = LocalizationHelper.GetLocalizedValue("dateOccurred", "Date Occurred:");
             TimeSpan dur = EVHelpers.GetSampleIntervalTimeSpan(startSample, endSample);
-            // The format string uses only four placeholders, so the rounded tenths-of-a-second
-            // value passed fifth is ignored; a 1 h 2 min 5.46 s span prints as "0:1:2:5".
-            string durations = string.Format("{0}:{1}:{2}.{3}", dur.Days, dur.Hours, dur.Minutes, dur.Seconds,
-                                             (int) Math.Round(dur.Milliseconds/100.0));
+            // The duration is shown as days:hours:minutes:seconds.tenths; a 1 h 2 min 5.46 s span
+            // prints as "0:1:2:5.4".
+            string durations = string.Format("{0}:{1}:{2}:{3}.{4}", dur.Days, dur.Hours, dur.Minutes, dur.Seconds,
+                                             dur.Milliseconds/100);
 
             string[] pars2 = new string[7];
             pars2[0] = dateCaption;
