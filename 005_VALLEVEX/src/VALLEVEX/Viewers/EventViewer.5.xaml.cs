@@ -220,7 +220,7 @@ namespace VALLEVEX.Viewers
 
             if (!GlobalKeptEventCollectionList.ContainsKey(GetCheckedType(eve)))
             {
-                GlobalKeptEventCollectionList.Add(eve.eventTypeValue, new EventCollection(eve.eventTypeValue));
+                GlobalKeptEventCollectionList.Add(GetCheckedType(eve), new EventCollection(GetCheckedType(eve)));
             }
             // BinarySearch needs the kept collection to stay sorted. A negative result is the
             // complement of the insertion point, so -3 inserts at index 2 and keeps the order.
@@ -229,7 +229,7 @@ namespace VALLEVEX.Viewers
             {
                 // If the event is already kept, the note is copied onto the stored instance rather
                 // than adding a duplicate.
-                AddNote(GlobalKeptEventCollectionList[eve.eventTypeValue][index], eve.label);
+                AddNote(GlobalKeptEventCollectionList[GetCheckedType(eve)][index], eve.label);
             }
             else
             {
