@@ -500,8 +500,8 @@ namespace VALLEVEX.Viewers.Graphs
                     g.DrawLine(new System.Drawing.Pen(System.Drawing.Color.Pink, 3), minREvent / rateWidth, 0f, minREvent / rateWidth, (float)(b.Height));
 
                     // DrawLines needs at least two points. Refresh returns early when
-                    // GlobalBeatsList has one beat or fewer, but the size of this collection is
-                    // not checked against that.
+                    // GlobalBeatsList has one beat or fewer, and the lines are drawn only when
+                    // this collection gives at least two points.
                     points = new System.Drawing.Point[GlobalHRCollection.Count];
 
                     for (i = 0; i < GlobalHRCollection.Count; i++)
@@ -512,7 +512,7 @@ namespace VALLEVEX.Viewers.Graphs
                         locX += StepInPixel;
                     }
 
-                    g.DrawLines(bluePen, points);
+                    if (points.Length > 1) { g.DrawLines(bluePen, points); }
 
                     // The bitmap is frozen so it no longer depends on the GDI+ bitmap, which is
                     // disposed when the using block ends.
@@ -575,7 +575,7 @@ namespace VALLEVEX.Viewers.Graphs
             // Hours from the recording start to the next 6 o'clock. This is negative when the
             // start is after 06:00, so the six-hour loop begins left of the canvas.
             int endHour = 6 - FileData.BaseDateTime.Hour; // First six hours line at 6h
-            double sixHoursStart = step * endHour;
+            double sixHoursStart = step * (endHour - FileData.BaseDateTime.Minute / 60d);
 
             FormattedText hourText = CreateFormattedText(StringTable.ubw(92958), 10, new Typeface(StringTable.ubw(63874)));
 
