@@ -93,7 +93,7 @@ namespace VALLEVEX.Viewers.PageView
 			if (this.IsMovingCanBeDone)
 			{
 				int num = Collections.GlobalBeatsList.IndexOf(this._wic.CurrentBeatRefSample);
-				int index = (num <= 1) ? num : (num - 1);
+				int index = (num <= 0) ? 0 : (num - 1);
 				this._wic.CurrentBeatRefSample = Collections.GlobalBeatsList[index].refSample;
 			}
 		}
