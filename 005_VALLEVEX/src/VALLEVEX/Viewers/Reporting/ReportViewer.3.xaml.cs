@@ -205,9 +205,9 @@ namespace VALLEVEX.Viewers.Reporting
 
         void GenerateReport()
         {
-            // These controls stay disabled until the dispatcher block in the worker's finally
-            // turns them back on. Any control added to this list must also be added to both
-            // re-enable lists below.
+            // These controls stay disabled until the dispatcher block in the worker's finally,
+            // or an early exit, turns them back on. Any control added to this list must also be
+            // added to both re-enable lists below and to EnableGenerationControls.
             tray.IsEnabled = false;
             btnSavePDF.IsEnabled = false;
             btnSendPdf.IsEnabled = false;
@@ -249,6 +249,7 @@ namespace VALLEVEX.Viewers.Reporting
             if (VALLEVEX.Data.Static.LoadedDatesArrays.EnsureStudyIsProperWorkedOut() == false)
             {
                 IsSummaryReportTemplateCanBeReloaded = true;
+                EnableGenerationControls();
                 return;
             }
 
@@ -258,7 +259,7 @@ namespace VALLEVEX.Viewers.Reporting
 
 
             // Settings are taken from the controls only once per confirmed session; if the session
-            // is already confirmed, this call does nothing beyond the clearing above.
+            // is already confirmed, this call only does the clearing above and re-enables the controls.
             if (VALLEVEX.Data.Nerves.IsReportConfirmedInSession == false)
             {
                 // Adds the offset of BaseDateTime from 1899-12-31 to the picked time. A
@@ -370,9 +371,12 @@ namespace VALLEVEX.Viewers.Reporting
 
 
                         }
-                        reportContainer.Width = DEFAULT_WIDTH;
-                        reportContainer.Height = DEFAULT_HEIGHT;
-                        reportContainer.UpdateLayout();
+                        Dispatcher.Invoke(new Action(() =>
+                        {
+                            reportContainer.Width = DEFAULT_WIDTH;
+                            reportContainer.Height = DEFAULT_HEIGHT;
+                            reportContainer.UpdateLayout();
+                        }));
 
                         // The page size chosen above is passed to generation. The resulting
                         // service is stored in Nerves.Report, which SaveAsPDF and
@@ -402,16 +406,14 @@ namespace VALLEVEX.Viewers.Reporting
                             {
                                 VALLEVEX.Controls.SummaryReportConfigurationPane sumPanel = summaryReportTemplateEditor.GetFilledSummary();
 
-                                if (sumPanel == null)
+                                if (sumPanel != null)
                                 {
-                                    return;
+                                    sumPanel.UpdatePrintLayout();
+
+                                    // Resetting the flag to null means this extra layout pass runs
+                                    // only once per successful check.
+                                    VALLEVEX.Data.Report.ECGReportGenerationService.CHECK_FILE_DATA_RESULT = null;
                                 }
-
-                                sumPanel.UpdatePrintLayout();
-
-                                // Resetting the flag to null means this extra layout pass runs
-                                // only once per successful check.
-                                VALLEVEX.Data.Report.ECGReportGenerationService.CHECK_FILE_DATA_RESULT = null;
 
                             }
                             stWatch.Stop();
@@ -513,9 +515,28 @@ namespace VALLEVEX.Viewers.Reporting
                     }
                 });
             }
+            else
+            {
+                EnableGenerationControls();
+            }
         }
 
         Stopwatch stWatch;
+
+        void EnableGenerationControls()
+        {
+            tray.IsEnabled = true;
+            btnSavePDF.IsEnabled = true;
+            btnSendPdf.IsEnabled = true;
+            chkEvents.IsEnabled = true;
+            chkHRV.IsEnabled = true;
+            chkQT.IsEnabled = true;
+            chkQTC.IsEnabled = true;
+            chkST.IsEnabled = true;
+            chkSummary.IsEnabled = true;
+            chkTabular.IsEnabled = true;
+            fullDisclosureCheck.IsEnabled = true;
+        }
 
 
 
@@ -696,8 +717,8 @@ namespace VALLEVEX.Viewers.Reporting
                 else
                 {
                     // With a custom result folder, the drive of the expanded path must have at
-                    // least 5E10 bytes free.
-                    if (new DriveInfo(System.IO.Path.GetPathRoot((VALLEVEX.Data.Static.AppSettings.ResultFolder.AppFileSavingLocation != null) ? Environment.ExpandEnvironmentVariables(VALLEVEX.Data.Static.AppSettings.ResultFolder.AppFileSavingLocation) : VALLEVEX.Globals.Globals.AppPaths.GetBinFolderPath()).Trim('\\')).AvailableFreeSpace < (1E+10 * 5))
+                    // least 5 GB free.
+                    if (new DriveInfo(System.IO.Path.GetPathRoot((VALLEVEX.Data.Static.AppSettings.ResultFolder.AppFileSavingLocation != null) ? Environment.ExpandEnvironmentVariables(VALLEVEX.Data.Static.AppSettings.ResultFolder.AppFileSavingLocation) : VALLEVEX.Globals.Globals.AppPaths.GetBinFolderPath()).Trim('\\')).AvailableFreeSpace < (5.0 * 1024 * 1024 * 1024))
                     {
                         VALLEVEX.Controls.MessageBoxCustom.Show(Properties.Language.Title_Capture, string.Format(Properties.Language.MSG_FreeDiskSpaceIsLessThanXGB, "5", String.Empty, "PDF"), System.Windows.Media.Imaging.BitmapFrame.Create(new Uri("/Images/warning_window.png", UriKind.RelativeOrAbsolute)), false, 4000, VALLEVEX.Controls.MessageBoxCustom.MessageBox2);
                         return;
@@ -708,7 +729,7 @@ namespace VALLEVEX.Viewers.Reporting
 
                 string pdfName = VALLEVEX.IO.FileHelper.GetStringWithReplaceOfForbiddenFileCharacters(VALLEVEX.Data.Static.LoadedDatesArrays.GetTabsCountFormatted()) + ".pdf";
                 string pdfFolder = VALLEVEX.Data.Static.AppSettings.ResultFolder.AppFileSavingLocation;
-                pdfFolder = Path.Combine(VALLEVEX.Globals.Globals.AppPaths.GetTempFolder(), pdfFolder);
+                pdfFolder = Path.Combine(VALLEVEX.Globals.Globals.AppPaths.GetTempFolder(), pdfFolder ?? string.Empty);
 
                 pdfName = VALLEVEX.Globals.Globals.AppPaths.AppendDatetimeToSingleFileName(pdfName);
                 pdfName = pdfName + ".pdf";
