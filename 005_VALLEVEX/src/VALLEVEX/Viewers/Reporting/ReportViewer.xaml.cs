@@ -419,8 +419,8 @@ namespace VALLEVEX.Viewers.Reporting
 			IsSummaryReportTemplateCanBeReloaded = false;
 			IsSummaryReportFirstTimeLoaded = false;
 
-			// For recordings longer than a week, HRV, QT and QTc are disabled. Otherwise only HRV
-			// is re-enabled, so QT and QTc stay in whatever enabled state they already had.
+			// For recordings longer than a week, HRV, QT and QTc are disabled. Otherwise HRV, QT
+			// and QTc are re-enabled.
 			if (VALLEVEX.Data.Static.ReportData.CurrentAnalysisData.IsRecordTimeMoreThanWeek())
 			{
 				chkHRV.IsEnabled = false;
@@ -430,6 +430,8 @@ namespace VALLEVEX.Viewers.Reporting
 			else
 			{
 				chkHRV.IsEnabled = true;
+				chkQT.IsEnabled = true;
+				chkQTC.IsEnabled = true;
 			}
         }
 
