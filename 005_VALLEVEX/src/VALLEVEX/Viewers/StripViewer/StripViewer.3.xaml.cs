@@ -119,9 +119,9 @@ namespace VALLEVEX.Viewers.StripViewer
 
             #region Drawing current beat
 
-            // The current beat is the one containing p. Its line is drawn at the beat's reference
-            // sample, not at p itself.
-            Beat currentBeat = Collections.GlobalBeatsList[BeatsListSearch.GetBeatIndexFromSample(Collections.GlobalBeatsList, p)];
+            // The current beat is the one containing p, or the first beat when p precedes it. Its
+            // line is drawn at the beat's reference sample, not at p itself.
+            Beat currentBeat = Collections.GlobalBeatsList[Math.Max(0, BeatsListSearch.GetBeatIndexFromSample(Collections.GlobalBeatsList, p))];
 
             Line beatLine = new Line();
             beatLine.Opacity = 0.2;
