@@ -162,11 +162,11 @@ namespace VALLEVEX.Viewers.StripViewer
             Annotation annotation = args.Annotation;
             Beat newBeat = new Beat(sample, 0L, annotation, FileData.Channels);
 
-            // A snapshot is recorded only when the collection accepts the new beat. A rejected
-            // beat shows a warning and changes nothing.
+            // The snapshot is recorded before the beat is added, so undo removes it. A rejected
+            // beat shows a warning and changes nothing but that undo step.
+            UndoManager.Instance.RecordSnapshot();
             if (AddBeatToCollection(Collections.GlobalBeatsList, newBeat))
             {
-                UndoManager.Instance.RecordSnapshot();
 
                 bool added = false;
                 foreach (Template template in Collections.GlobalTemplatesList)
@@ -262,7 +262,7 @@ namespace VALLEVEX.Viewers.StripViewer
 
             // A beat that is alone in its template relabels the whole template instead of moving
             // to another one.
-            if (beatTemplate.BEATsList.Count <= 1)
+            if (beatTemplate != null && beatTemplate.BEATsList.Count <= 1)
             {
                 SetTemplateAnnotation(beatTemplate, annotation);
             }
@@ -270,7 +270,8 @@ namespace VALLEVEX.Viewers.StripViewer
             {
                 // Otherwise the beat leaves its current template and joins an id -2 template with
                 // the new annotation, which is created if none exists.
-                RemoveBeatFromTemplate(beatTemplate, beat);
+                if (beatTemplate != null)
+                    RemoveBeatFromTemplate(beatTemplate, beat);
 
                 bool added = false;
                 foreach (Template template in Collections.GlobalTemplatesList)
