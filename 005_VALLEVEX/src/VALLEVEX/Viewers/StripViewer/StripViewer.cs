@@ -83,17 +83,21 @@ namespace VALLEVEX.Viewers.StripViewer
 
             // A wide, faint vertical band in the colour of the beat at the current position marks
             // where that beat is.
-            Beat startBeat = beats[beats.FindBeatIndex(startSample)];
-            Line filterBox = new Line();
-            filterBox.Opacity = 0.2;
-            filterBox.Stroke = (Brush)AnnotationConverter.AnnotatonToBrush(startBeat.annotation);
-            filterBox.StrokeThickness = ScreenMetrics.WidthMillimetersToPixels(0.55) * Scale;
-            filterBox.X1 = 0;
-            filterBox.X2 = 0;
-            filterBox.Y1 = stripCanvas.ActualHeight;
-            filterBox.Y2 = 0;
-            Canvas.SetLeft(filterBox, (startBeat.refSample - sampleBase) * xResolution);
-            stripCanvas.Children.Add(filterBox);
+            int startBeatIndex = beats.FindBeatIndex(startSample);
+            if (startBeatIndex >= 0)
+            {
+                Beat startBeat = beats[startBeatIndex];
+                Line filterBox = new Line();
+                filterBox.Opacity = 0.2;
+                filterBox.Stroke = (Brush)AnnotationConverter.AnnotatonToBrush(startBeat.annotation);
+                filterBox.StrokeThickness = ScreenMetrics.WidthMillimetersToPixels(0.55) * Scale;
+                filterBox.X1 = 0;
+                filterBox.X2 = 0;
+                filterBox.Y1 = stripCanvas.ActualHeight;
+                filterBox.Y2 = 0;
+                Canvas.SetLeft(filterBox, (startBeat.refSample - sampleBase) * xResolution);
+                stripCanvas.Children.Add(filterBox);
+            }
 
             if (FileData.Pacer != null)
             {
