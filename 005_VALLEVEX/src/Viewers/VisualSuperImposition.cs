@@ -48,8 +48,11 @@ namespace Viewers
             this.UpdateVisualState();
 
             // _poly must be set before Loaded fires, or a null child is added.
-            this.AddVisualChild(_poly);
-            this.AddLogicalChild(_poly);
+            if (_poly == null || VisualTreeHelper.GetParent(_poly) != this)
+            {
+                this.AddVisualChild(_poly);
+                this.AddLogicalChild(_poly);
+            }
         }
 
         private void UpdateVisualState()
