@@ -13,6 +13,7 @@ namespace EcgStrip
     internal partial class EcgStripControl : FrameworkElement
     {
         private int samplesPerLine;
+        private int drawnStartSample;
         private double plotWidth;
         private double plotHeight;
         private double lineSpacing;
@@ -150,6 +151,7 @@ namespace EcgStrip
                 return;
             }
             Trace.WriteLine((string)LookupText(84190));
+            drawnStartSample = StartDrawSample;
             DrawEcgTrace(drawingContext);
             // The labels and pulses share the trace's vertical origin, the top margin plus the
             // calibration offset, so they line up with each row.
@@ -196,6 +198,7 @@ namespace EcgStrip
                 lineStart = Rendering.ChartRenderer.ClampWindowStart(firstBeat.refSample, samplesPerLine);
             }
             lineStart = lineStart < 0L ? 0L : lineStart;
+            drawnStartSample = (int)lineStart;
 
             // Drawing outside the control's set size is clipped.
             drawingContext.PushClip(new RectangleGeometry(new Rect(0.0, 0.0, GetWidth(this), Height)));
@@ -397,7 +400,7 @@ namespace EcgStrip
         /// </summary>
         private void DrawTimeLabels(DrawingContext drawingContext, double x, double y)
         {
-            int sample = StartDrawSample;
+            int sample = drawnStartSample;
             for (int line = 0; line < Lines; line++)
             {
                 if (sample < VALLEVEX.Data.Static.FileData.ChannelLength && sample < StartDrawSample + Length)
