@@ -36,6 +36,7 @@ namespace EcgReport.Data.Converters
           {
               // Only IOException is caught here. Other exceptions reach the caller.
               Trace.WriteLine("Could not initialize image cache:" + ex.Message);
+              picture = null;
           }
 
           return picture;
