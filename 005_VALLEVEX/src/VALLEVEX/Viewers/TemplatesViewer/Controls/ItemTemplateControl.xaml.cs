@@ -841,6 +841,7 @@ annotationCombo.IsEnabled = false;
 
                     System.Windows.Media.Imaging.BitmapSource image =
                         (System.Windows.Media.Imaging.BitmapSource)global::Rendering.ChartRenderer.ConvertBitmapToSource(bitmap);
+                    bitmap.Dispose();
                     // Freezing makes the bitmap source usable on the UI thread, which is where it
                     // is consumed.
                     image.Freeze();
