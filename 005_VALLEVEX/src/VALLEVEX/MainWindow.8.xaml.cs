@@ -462,7 +462,8 @@ object chunkId)
             {
                 try
                 {
-                    SetThreadName(
+                    if (Thread.CurrentThread.Name == null)
+                        SetThreadName(
 Thread.CurrentThread, threadName);
                     // The flag is cleared before a new reader is constructed, so the reader starts
                     // from the non-header state.
