@@ -210,8 +210,10 @@ namespace VALLEVEX.IO
                 // Attempt to get a list of security permissions from the folder. 
                 // This will raise an exception if the path is read only or do not have access to view the permissions. 
                 System.IO.Directory.GetAccessControl(folderPath);
-                // Listing the files checks that the folder can be read. It does not try a write.
+                // Listing the files checks that the folder can be read.
                 System.IO.Directory.GetFiles(folderPath);
+                // Creating a file throws when the folder cannot be written; it is removed on close.
+                using (File.Create(Path.Combine(folderPath, Path.GetRandomFileName()), 1, FileOptions.DeleteOnClose)) { }
                 return true;
             }
             catch (UnauthorizedAccessException ex)
