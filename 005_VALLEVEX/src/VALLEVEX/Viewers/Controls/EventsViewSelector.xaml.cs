@@ -134,7 +134,7 @@ namespace VALLEVEX.Viewers.Controls
 
             for (int i = 0; i < Rows; i++)
             {
-                var rowDef = new RowDefinition { Height = new GridLength(DropDownWidth / Columns, GridUnitType.Pixel) };
+                var rowDef = new RowDefinition { Height = new GridLength(DropDownHeight / Rows, GridUnitType.Pixel) };
                 SelectionGrid.RowDefinitions.Add(rowDef);
             }
 
@@ -143,7 +143,7 @@ namespace VALLEVEX.Viewers.Controls
                     SelectionGrid.Children.Add(CreateBorder(row, col));
 
             for (int i = 0; i < Columns; i++)
-                SelectionGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(DropDownHeight / Rows, GridUnitType.Pixel) });
+                SelectionGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(DropDownWidth / Columns, GridUnitType.Pixel) });
 
             SetSelected(SelectedColumns, SelectedRows);
         }
