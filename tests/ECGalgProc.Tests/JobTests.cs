@@ -146,5 +146,32 @@ namespace ECGalgProc.Tests
         {
             Assert.Equal(ExitCodes.NothingSucceeded, RunHelper(f.ResourceTable.ne(2946), "404"));
         }
+
+        [Fact]
+        public void AFirstChunkWithoutBeatsMergesWithTheNext()
+        {
+            // Two forced chunks of a 10 s channel; the first found no beats, the second one beat of template 1.
+            var collection = new AnalyseOfflineResultsCollection(new SignalParameters(0.005, 2500, 0, false, "signal.dat", 0, 20.0, 12, new uint[0], 250), new AnalysisParameters(new[] { true }, 0, 2500, string.Empty, 50), 2);
+            collection[1].refSampleArray = new[] { 1500 };
+            collection[1].templateIDArray = new uint[] { 1 };
+
+            AnalyseOfflineResultsContainer result = collection.GetFinalResultsContainer();
+
+            Assert.Equal(new[] { 1500 }, result.refSampleArray);
+            Assert.Equal(new uint[] { 1 }, result.templateIDArray);
+        }
+
+        [Fact]
+        public void SignalCopyToInChunksFillsATargetShorterThanAChunk()
+        {
+            string file = WriteSignal(Enumerable.Range(0, 10).Select(i => (ushort)(100 + i)).ToArray());
+            ushort[] target = new ushort[4];
+
+            using (var signal = new Signal(file))
+                signal.CopyTo(target, 2, 4096);
+
+            Assert.Equal(new ushort[] { 102, 103, 104, 105 }, target);
+            File.Delete(file);
+        }
     }
 }

@@ -110,6 +110,67 @@ namespace EvdaTix.Tests
         }
 
         [Fact]
+        public void APatientRowWithoutABirthDateLeavesItUnknown()
+        {
+            DataTable t = new DataTable("RegularPatient");
+            foreach (string c in new[] { "Patient_ID", "Last_Name", "First_Name" })
+                t.Columns.Add(c);
+            t.Rows.Add("42", "Doe", "Jane");
+            DataSet ds = new DataSet();
+            ds.Tables.Add(t);
+
+            Patient p = new Patient(ds, 0, "RegularPatient");
+            Assert.Equal(new DateTime(1800, 1, 1), p.BirthDate);
+            Assert.Equal(-1, p.getAge());
+
+            t.Columns.Add("BirthDate", typeof(DateTime));
+            Assert.Equal(new DateTime(1800, 1, 1), new Patient(ds, 0, "RegularPatient").BirthDate);
+        }
+
+        [Fact]
+        public void RowsWithAnEmptyDateAreRead()
+        {
+            DataTable st = new DataTable("Study");
+            st.Columns.Add("ID");
+            st.Columns.Add("Start_Date", typeof(DateTime));
+            st.Columns.Add("Completion_Date", typeof(DateTime));
+            st.Rows.Add("3", new DateTime(2020, 1, 2), DBNull.Value);
+            DataSet sds = new DataSet();
+            sds.Tables.Add(st);
+            Study study = new Study(sds, 0, "Study");
+            Assert.Equal(3u, study.ID);
+            Assert.Equal(new DateTime(2020, 1, 2), study.StartDate);
+            Assert.Equal(new DateTime(1800, 1, 1), study.CompletionDate);
+
+            DataTable su = new DataTable("Site_Subject");
+            su.Columns.Add("Subject_ID");
+            su.Columns.Add("Last_Name");
+            su.Columns.Add("Birth_Date", typeof(DateTime));
+            su.Rows.Add("5", "Doe", DBNull.Value);
+            DataSet uds = new DataSet();
+            uds.Tables.Add(su);
+            Site_Subject subject = new Site_Subject(uds, 0);
+            Assert.Equal(5u, subject.ID);
+            Assert.Equal("Doe", subject.LastName);
+            Assert.Equal(new DateTime(1800, 1, 1), subject.BirthDate);
+
+            DataTable te = new DataTable("Test");
+            foreach (string c in new[] { "GEMU_ID", "GEMU_PATIENTID", "GEMU_BACKUPID", "SEX", "GEMU_RECORD_TYPE", "GEMU_INACTIVE", "GEMU_FILENAME", "GEMU_IMPRESSION", "GEMU_TECHNAME", "GEMU_LASTNAME" })
+                te.Columns.Add(c);
+            foreach (string c in new[] { "GEMU_BEGINTIME", "GEMU_FILEDATE", "GEMU_DateOfBirth" })
+                te.Columns.Add(c, typeof(DateTime));
+            DataRow r = te.NewRow();
+            r["GEMU_ID"] = "7"; r["GEMU_LASTNAME"] = "Doe";
+            te.Rows.Add(r);
+            DataSet tds = new DataSet();
+            tds.Tables.Add(te);
+            Test test = new Test(tds, 0, false, "Test");
+            Assert.Equal(7u, test.ID);
+            Assert.Equal("Doe", test.PatientProp.LastName);
+            Assert.Equal(new DateTime(1800, 1, 1), test.PatientProp.BirthDate);
+        }
+
+        [Fact]
         public void ATestRowBecomesATest()
         {
             DataTable t = new DataTable("Test");
@@ -179,6 +240,33 @@ namespace EvdaTix.Tests
             ListsObjectDB list = new ListsObjectDB(NoServer, "RegularPatient", "select * from Patient where ID=42", "", "", "Patient", false);
             Assert.False(list.initObjectList());
             Assert.Empty(list.m_List);
+        }
+
+        [Fact]
+        public void ATransferCallerSettingLeavesTheUploadersOwn()
+        {
+            UploaderSettings settings = new UploaderSettings();
+            settings.SaveSetting("UploaderSettings", "ServerURL", "http://main");
+            settings.SaveSetting("UploaderSettings", "enabled", "yes");
+
+            settings.SaveSetting("UploaderTransferCaller", "ServerURL", "ftp://transfer");
+            settings.SaveSetting("UploaderTransferCaller", "enabled", "no");
+
+            Assert.Equal("http://main", settings.GetSetting("UploaderSettings", "ServerURL", ""));
+            Assert.Equal("yes", settings.GetSetting("UploaderSettings", "enabled", ""));
+            Assert.Equal("ftp://transfer", settings.GetSetting("UploaderTransferCaller", "ServerURL", ""));
+            Assert.Equal("no", settings.GetSetting("UploaderTransferCaller", "enabled", ""));
+        }
+
+        [Fact]
+        public void ASettingSavedWithoutABoundSectionGoesToTheNamedSection()
+        {
+            string path = WriteFile("<Settings><UploaderSettings><DatabaseName>ems</DatabaseName></UploaderSettings></Settings>");
+            SettingsManager.setSettingsFileName(UploaderSettings.XML_ELEM, path);
+            new FromXmlFile().SaveSetting(FromXmlFile.UPLOADER_SETTINGS_SECTION, "SQL_ACCESS", "1");
+
+            FromXmlFile again = new FromXmlFile(FromXmlFile.UPLOADER_SETTINGS_SECTION, UploaderSettings.XML_ELEM, path);
+            Assert.Equal("1", again.GetSetting("", "SQL_ACCESS", ""));
         }
     }
 }

@@ -59,5 +59,15 @@ namespace VALLEVEX.Tests.IO
                 Assert.Equal(new uint[] { 1 }, reader.Pacer);
             }
         }
+
+        [Fact]
+        public void ChunkedCopyPastTheEndStopsAtTheLastSample()
+        {
+            var target = new ushort[4];
+            using (var buffer = new VALLEVEX.IO.FileBuffer(new ushort[] { 1, 2, 3, 4 }))
+                Assert.True(System.Threading.Tasks.Task.Run(() => buffer.CopyTo(target, 2, 4)).Wait(5000));
+
+            Assert.Equal(new ushort[] { 3, 4, 0, 0 }, target);
+        }
     }
 }

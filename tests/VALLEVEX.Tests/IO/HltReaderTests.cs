@@ -30,5 +30,17 @@ namespace VALLEVEX.Tests.IO
 
             Assert.Throws<NotSupportedException>(() => new DataFileReader(file, true));
         }
+
+        [Fact]
+        public void Hlt_LongCountTakesEachOfItsBytes()
+        {
+            var bytes = new byte[22];
+            bytes[2] = bytes[3] = 0xFF;
+            bytes[5] = bytes[6] = 1;
+
+            int count = new VALLEVEX.IO.HLT.FileFormatHolter("").getCount(18, 2, new System.IO.BinaryReader(new System.IO.MemoryStream(bytes)));
+
+            Assert.Equal(0x010100, count);
+        }
     }
 }
