@@ -3,9 +3,9 @@
 // once with a fixed clean status, i.e. a recorder with a ten-wire cable, AHA colour coding, all
 // leads on, no samples yet and no limit on free memory. The real wrapper throws DeviceException
 // on a nonzero driver status; this one's status is always 0, so it never throws.
-// Only the members 005 calls: the readable ones from IO/NVECGWrapper/*ECGDevice.cs, the obfuscated
-// ones (eqa, eqd, eqe, eqf, epx, epy) from Controls/PatientInformationUC.xaml.cs.
-// It is compiled into VALLEVEX.dll (VALLEVEX.csproj links this file), not built as a project of its
+// Only the members 005 calls, from IO/NVECGWrapper/*ECGDevice.cs and
+// Controls/PatientInformationUC.xaml.cs.
+// It is compiled into VALLEVEX.exe (VALLEVEX.csproj links this file), not built as a project of its
 // own: its members take 005's own types (CableWiresAmount, ChannelsAmount, SampleRate,
 // LeadColorCoding, ConfigurationFileMode), so a separate assembly would have to reference 005.
 
@@ -38,7 +38,7 @@ namespace VALLEVEX.IO.NVECGWrapper
         /// <summary>
         /// Clears the driver's ECG state for the mode. The stand-in holds no state.
         /// </summary>
-        public void СleanECGState(int mode)
+        public void CleanECGState(int mode)
         {
         }
 
@@ -90,36 +90,36 @@ namespace VALLEVEX.IO.NVECGWrapper
         /// <summary>
         /// Releases the connection to the recorder.
         /// </summary>
-        public void eqa()
+        public void ReleaseConnection()
         {
         }
 
         /// <summary>
         /// Opens the connection to the recorder on the COM port.
         /// </summary>
-        public void eqd(int comPort)
+        public void OpenConnection(int comPort)
         {
         }
 
         /// <summary>
         /// The cable's wire count read over the COM port: always ten, as GetCableWiresAmount.
         /// </summary>
-        public void eqf(int comPort, out CableWiresAmount cableWiresAmount)
+        public void ReadCableWiresAmount(int comPort, out CableWiresAmount cableWiresAmount)
         {
             cableWiresAmount = CableWiresAmount.Ten;
         }
 
         /// <summary>
-        /// Closes the connection opened by eqd.
+        /// Closes the connection opened by OpenConnection.
         /// </summary>
-        public void eqe()
+        public void CloseConnection()
         {
         }
 
         /// <summary>
         /// Free memory on the recorder in bytes: long.MaxValue, so no recording is too large.
         /// </summary>
-        public long epy(int comPort)
+        public long GetFreeMemory(int comPort)
         {
             return long.MaxValue;
         }
@@ -127,7 +127,7 @@ namespace VALLEVEX.IO.NVECGWrapper
         /// <summary>
         /// Uploads a configuration file to the recorder on the COM port; the stand-in keeps nothing.
         /// </summary>
-        public void epx(string fileName, int comPort, ConfigurationFileMode configurationFileMode)
+        public void UploadConfigurationFile(string fileName, int comPort, ConfigurationFileMode configurationFileMode)
         {
         }
     }

@@ -45,7 +45,7 @@ namespace EventGroups
 			    // Reads the DisplayString attributes declared on the enum field named after the
 			    // current event type.
 			    DisplayStringAttribute[] attrs = (DisplayStringAttribute[])typeof(EventType).GetField(eventTypeValue.ToString()).GetCustomAttributes(typeof(DisplayStringAttribute), true);
-			    return enDisplayer.hmv(attrs);
+			    return enDisplayer.GetDisplayString(attrs);
 		    }
 	    }
 

@@ -10,7 +10,7 @@ namespace PanInteraction
     {
         private bool isMouseDown;
         private FrameworkElement element;
-        private bi.ViewTransform transform;
+        private ViewTransform transform;
         private bool isDragging;
         private Border border;
         private Point startMousePosition;
@@ -21,7 +21,7 @@ namespace PanInteraction
         /// The element must sit directly inside a Border, because the mouse handlers are attached
         /// to that parent.
         /// </summary>
-        public ContentPanner(FrameworkElement element, bi.ViewTransform transform)
+        public ContentPanner(FrameworkElement element, ViewTransform transform)
         {
             RegisterInstance(this);
             this.element = element;

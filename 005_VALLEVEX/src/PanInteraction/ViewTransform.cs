@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Media;
 
-namespace bi
+namespace PanInteraction
 {
     /// <summary>
     /// The zoom and pan of an element's content, applied as the element's render transform. The
@@ -54,7 +54,7 @@ namespace bi
         }
 
         /// <summary>Resets the pan, so the content starts at the element's top left corner.</summary>
-        public void rrb()
+        public void ResetOffset()
         {
             offset = new Point();
         }

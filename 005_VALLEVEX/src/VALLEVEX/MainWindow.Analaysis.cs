@@ -31,12 +31,12 @@ namespace VALLEVEX
                 // each of these.
                 mainDock.Opacity = 0.3;
                 mainDock.IsHitTestVisible = false;
-                Cursor = (System.Windows.Input.Cursor)tad();
+                Cursor = GetWaitCursor();
                 decorationGrid = new Grid();
 
                 Border overlayBorder = new Border();
                 overlayBorder.BorderThickness = new Thickness(2d);
-                overlayBorder.BorderBrush = (Brush)tae();
+                overlayBorder.BorderBrush = GetGrayBrush();
                 overlayBorder.CornerRadius = new CornerRadius(10d);
                 overlayBorder.VerticalAlignment = VerticalAlignment.Center;
                 overlayBorder.HorizontalAlignment = HorizontalAlignment.Center;
@@ -88,7 +88,7 @@ namespace VALLEVEX
                 text = VALLEVEX.Data.Tools.LocalizationHelper.GetLocalizedValue(Resources2.StringTable.ubw(132166), Resources2.StringTable.ubw(132268));
                 Button cancelButton = new Button();
                 cancelButton.Content = text;
-                cancelButton.Cursor = (System.Windows.Input.Cursor)tas();
+                cancelButton.Cursor = GetHandCursor();
                 cancelButton.MinWidth = 60d;
                 cancelButton.Margin = new Thickness(10d, 0d, 0d, 0d);
                 DockPanel.SetDock(cancelButton, Dock.Right);
@@ -108,7 +108,7 @@ namespace VALLEVEX
                 Border warningBorder = new Border();
                 TextBlock warningText = new TextBlock();
                 warningText.Text = text;
-                warningText.FontWeight = (FontWeight)tbe();
+                warningText.FontWeight = GetBoldFontWeight();
                 warningText.FontSize = 18d;
                 warningText.TextAlignment = TextAlignment.Center;
                 warningText.Margin = new Thickness(2d);
@@ -117,7 +117,7 @@ namespace VALLEVEX
                 warningBorder.HorizontalAlignment = HorizontalAlignment.Center;
                 warningBorder.VerticalAlignment = VerticalAlignment.Center;
                 warningBorder.Margin = new Thickness(2d, 4d, 2d, 4d);
-                warningBorder.BorderBrush = (Brush)tbh();
+                warningBorder.BorderBrush = GetRedBrush();
                 warningBorder.BorderThickness = new Thickness(2d);
                 warningBorder.CornerRadius = new CornerRadius(4d);
                 contentPanel.Children.Add(warningBorder);
@@ -278,18 +278,18 @@ namespace VALLEVEX
             // uint.MaxValue.
             analysisEnd = (uint)FileData.ChannelLength - 1;
             // Every channel is marked for detection, one flag per channel.
-            bool[] channels = new bool[svc()];
+            bool[] channels = new bool[GetFileChannels()];
             for (int c = 0; c < channels.Length; c++)
             {
                 channels[c] = true;
             }
             string eventsType = Resources2.StringTable.ubw(132474);
             stopwatch.Start();
-            tbj(channels, analysisStart, analysisEnd, eventsType, ProgressPercent);
+            InitAlgorithmAndCalculateEvents(channels, analysisStart, analysisEnd, eventsType, ProgressPercent);
             // Elapsed time is reported once detection returns. The detection call runs
             // synchronously on the calling thread.
-            suy(stopwatch);
-            suc(Resources2.StringTable.ubw(132698) + suj(stopwatch).ToString());
+            StopStopwatch(stopwatch);
+            TraceLine(Resources2.StringTable.ubw(132698) + GetElapsedMilliseconds(stopwatch).ToString());
         }
 
         #endregion
@@ -308,7 +308,7 @@ namespace VALLEVEX
         {
             // The analysis stopwatch is handled again just before the worker starts. This keeps
             // the setup and the one second wait below out of the measured time.
-            tbk(analysisStopwatch);
+            RestartStopwatch(analysisStopwatch);
             // Without loaded file data, the analysis stops here with a warning, before any state
             // or viewer is touched.
             if (!FileData.IsInitialized)
@@ -332,7 +332,7 @@ namespace VALLEVEX
             if (fullAnalyze)
             {
                 // To be sure we'll analyzing full file
-                analysisMask = new bool[svc()];
+                analysisMask = new bool[GetFileChannels()];
                 for (int c = 0; c < analysisMask.Length; c++)
                 {
                     analysisMask[c] = true;
@@ -357,20 +357,20 @@ namespace VALLEVEX
 
             // Get Global noisy
             VALLEVEX.Data.Collections.NoisyRegionCollection gn = new VALLEVEX.Data.Collections.NoisyRegionCollection(VALLEVEX.Data.Static.Collections.GlobalPreAnalysysNoisyRegionCollection);
-            tbq(VALLEVEX.Data.Tools.Undo.UndoManager.Instance);
-            szn();
+            ClearUndoHistory(VALLEVEX.Data.Tools.Undo.UndoManager.Instance);
+            ClearCollections();
             VALLEVEX.Data.Static.Collections.GlobalNoisyRegionCollection = gn;
             // The event list and every viewer are cleared so no results from an earlier analysis
             // stay on screen next to the new run.
             EventViewer.Clear(false);
 
             // Clear viewers
-            tbr(templatesViewer);
-            szo(graphsHrvView);
-            szr(reportViewer);
-            szt();
-            szs(2);
-            tbs(100);
+            ClearTemplatesViewer(templatesViewer);
+            ClearHrvViewer(graphsHrvView);
+            ClearReportViewer(reportViewer);
+            WaitForPendingFinalizers();
+            CollectGeneration(2);
+            SleepMilliseconds(100);
 
             // Create new background worker
             analysisWorker = new BackgroundWorker();
@@ -393,7 +393,7 @@ namespace VALLEVEX
                 // background work begins.
                 ShowDecorationOverlay(true);
                 Yield(1000);
-                tbk(analysisStopwatch);
+                RestartStopwatch(analysisStopwatch);
                 // Disposing the worker right after RunWorkerAsync leaves the job running on its
                 // thread, because BackgroundWorker keeps no resources that Dispose would stop. The
                 // worker stays in analysisWorker, so the cancel button can still reach it.
@@ -409,7 +409,7 @@ namespace VALLEVEX
                 try
                 {
                     string _title5 = VALLEVEX.Data.Tools.LocalizationHelper.GetLocalizedValue("err_mess_Connection", "VALLEVEX");
-                    Trace.WriteLine(string.Concat(Resources2.StringTable.ubw(133144), sua(f)));
+                    Trace.WriteLine(string.Concat(Resources2.StringTable.ubw(133144), ExceptionText(f)));
                     DispatherMessageBox.Show(this, f.Message, _title5, System.Windows.MessageBoxButton.OK,
                         System.Windows.MessageBoxImage.Error);
                 }
@@ -430,68 +430,68 @@ namespace VALLEVEX
         // One-line forwarders to framework and model members, as the calls above use them.
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private static object tad() { return System.Windows.Input.Cursors.Wait; }
+        private static System.Windows.Input.Cursor GetWaitCursor() { return System.Windows.Input.Cursors.Wait; }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private static object tae() { return Brushes.Gray; }
+        private static Brush GetGrayBrush() { return Brushes.Gray; }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private static object tas() { return System.Windows.Input.Cursors.Hand; }
+        private static System.Windows.Input.Cursor GetHandCursor() { return System.Windows.Input.Cursors.Hand; }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private static object tbe() { return FontWeights.Bold; }
+        private static FontWeight GetBoldFontWeight() { return FontWeights.Bold; }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private static object tbh() { return Brushes.Red; }
+        private static Brush GetRedBrush() { return Brushes.Red; }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private static int svc() { return FileData.Channels; }
+        private static int GetFileChannels() { return FileData.Channels; }
 
         /// <summary>
         /// Detection of the range on the channels: the library is started on them with the mains
         /// frequency, then the events are calculated and kept.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private static void tbj(bool[] channels, uint first, uint last, string eventsType, double mainsFrequency) { VALLEVEX.Detection.ALG.INIT_ALG(channels, first, last, mainsFrequency); VALLEVEX.Detection.ALG.CalculateEvents(true, eventsType); }
+        private static void InitAlgorithmAndCalculateEvents(bool[] channels, uint first, uint last, string eventsType, double mainsFrequency) { VALLEVEX.Detection.ALG.INIT_ALG(channels, first, last, mainsFrequency); VALLEVEX.Detection.ALG.CalculateEvents(true, eventsType); }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private static void suy(Stopwatch stopwatch) { stopwatch.Stop(); }
+        private static void StopStopwatch(Stopwatch stopwatch) { stopwatch.Stop(); }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private static void suc(string message) { Trace.WriteLine(message); }
+        private static void TraceLine(string message) { Trace.WriteLine(message); }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private static long suj(Stopwatch stopwatch) { return stopwatch.ElapsedMilliseconds; }
+        private static long GetElapsedMilliseconds(Stopwatch stopwatch) { return stopwatch.ElapsedMilliseconds; }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private static void tbk(Stopwatch stopwatch) { stopwatch.Restart(); }
+        private static void RestartStopwatch(Stopwatch stopwatch) { stopwatch.Restart(); }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private static void tbq(VALLEVEX.Data.Tools.Undo.UndoManager undoManager) { undoManager.Clear(); }
+        private static void ClearUndoHistory(VALLEVEX.Data.Tools.Undo.UndoManager undoManager) { undoManager.Clear(); }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private static void szn() { VALLEVEX.Data.Static.Collections.ClearAll(); }
+        private static void ClearCollections() { VALLEVEX.Data.Static.Collections.ClearAll(); }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private static void tbr(VALLEVEX.Viewers.TemplatesViewer.TemplatesViewer viewer) { viewer.Clear(); }
+        private static void ClearTemplatesViewer(VALLEVEX.Viewers.TemplatesViewer.TemplatesViewer viewer) { viewer.Clear(); }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private static void szo(VALLEVEX.Viewers.HRV.HrvViewer viewer) { viewer.Clear(); }
+        private static void ClearHrvViewer(VALLEVEX.Viewers.HRV.HrvViewer viewer) { viewer.Clear(); }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private static void szr(VALLEVEX.Viewers.Reporting.ReportViewer viewer) { viewer.Clear(); }
+        private static void ClearReportViewer(VALLEVEX.Viewers.Reporting.ReportViewer viewer) { viewer.Clear(); }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private static void szt() { GC.WaitForPendingFinalizers(); }
+        private static void WaitForPendingFinalizers() { GC.WaitForPendingFinalizers(); }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private static void szs(int generation) { GC.Collect(generation); }
+        private static void CollectGeneration(int generation) { GC.Collect(generation); }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private static void tbs(int milliseconds) { System.Threading.Thread.Sleep(milliseconds); }
+        private static void SleepMilliseconds(int milliseconds) { System.Threading.Thread.Sleep(milliseconds); }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private static string sua(Exception exception) { return exception.ToString(); }
+        private static string ExceptionText(Exception exception) { return exception.ToString(); }
 
         #endregion
     }

@@ -475,7 +475,7 @@ namespace VALLEVEX.Controls
             {
                 try
                 {
-                    NativeMethodsWrapper.Instance.eqa();
+                    NativeMethodsWrapper.Instance.ReleaseConnection();
                 }
                 catch (DeviceException e)
                 {
@@ -610,9 +610,9 @@ namespace VALLEVEX.Controls
 
             // The connection is opened, the cable wire count is read and the connection is closed
             // before the size calculation. The wire count sets the channel count used below.
-            NativeMethodsWrapper.Instance.eqd(bluetoothDeviceFound.COMPort);
-            NativeMethodsWrapper.Instance.eqf(bluetoothDeviceFound.COMPort, out cableWiresAmount);
-            NativeMethodsWrapper.Instance.eqe();
+            NativeMethodsWrapper.Instance.OpenConnection(bluetoothDeviceFound.COMPort);
+            NativeMethodsWrapper.Instance.ReadCableWiresAmount(bluetoothDeviceFound.COMPort, out cableWiresAmount);
+            NativeMethodsWrapper.Instance.CloseConnection();
 
             ChannelsAmountConverter channelsAmountConverter = new ChannelsAmountConverter();
             ChannelsAmount channelsAmount = channelsAmountConverter.Convert(cableWiresAmount);
@@ -643,7 +643,7 @@ namespace VALLEVEX.Controls
 
             try
             {
-                result = NativeMethodsWrapper.Instance.epy(bluetoothDeviceToBeConnected.COMPort);
+                result = NativeMethodsWrapper.Instance.GetFreeMemory(bluetoothDeviceToBeConnected.COMPort);
             }
             catch (DeviceException deviceException)
             {
@@ -708,7 +708,7 @@ namespace VALLEVEX.Controls
                 if (_selectConnectionUC.SelectedDevice.Connection == DeviceConnection.USB)
                 {
                     DriveInfo drive = (_selectConnectionUC.SelectedDevice as USBDeviceToBeConnected).Drive;
-                    setupWriter.fvd(section2Descriptors, userData, drive);
+                    setupWriter.WriteConfigurationFile(section2Descriptors, userData, drive);
                 }
                 else if (_selectConnectionUC.SelectedDevice.Connection == DeviceConnection.BT)
                 {
@@ -738,7 +738,7 @@ namespace VALLEVEX.Controls
                                 // Override mode replaces any configuration already on the
                                 // recorder. The finally block releases the native connection even
                                 // if sending fails.
-                                NativeMethodsWrapper.Instance.epx(userdataFileName, bluetoothDeviceToBeConnected.COMPort, ConfigurationFileMode.Override);
+                                NativeMethodsWrapper.Instance.UploadConfigurationFile(userdataFileName, bluetoothDeviceToBeConnected.COMPort, ConfigurationFileMode.Override);
                             }
                             catch (DeviceException deviceException)
                             {
@@ -749,7 +749,7 @@ namespace VALLEVEX.Controls
                         }
                         finally
                         {
-                            NativeMethodsWrapper.Instance.eqa();
+                            NativeMethodsWrapper.Instance.ReleaseConnection();
                         }
                         return true;
                     }, (isSucceded) => { continueWait = false; });

@@ -180,7 +180,7 @@ namespace VALLEVEX.Detection
         /// Sets again each beat's segment and RR from its neighbours, after beats were added or
         /// removed; the list is in sample order.
         /// </summary>
-        public static void hqt(BeatCollection beats)
+        public static void InitBeats(BeatCollection beats)
         {
             for (int i = 0; i < beats.Count; i++)
                 beats.InitBeat(i);

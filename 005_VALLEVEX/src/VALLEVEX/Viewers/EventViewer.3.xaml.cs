@@ -442,7 +442,7 @@ namespace VALLEVEX.Viewers
             }
         }
 
-        private void svt_MouseDown(object sender, MouseButtonEventArgs e)
+        private void OnPreviewListPreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
             if (e.LeftButton != MouseButtonState.Pressed)
                 return;

@@ -173,7 +173,7 @@ namespace VALLEVEX.Viewers
                 case 46:
                     previewListBoxV2 = (ListBox)target;
                     previewListBoxV2.SelectionChanged += UpdateCurrentSample;
-                    previewListBoxV2.PreviewMouseDown += svt_MouseDown;
+                    previewListBoxV2.PreviewMouseDown += OnPreviewListPreviewMouseDown;
                     // Handled clicks too: SimulatePreviewItemMouseDown raises an already handled one.
                     previewListBoxV2.AddHandler(MouseDownEvent, new MouseButtonEventHandler(OnMouseDownPreview), true);
                     previewListBoxV2.AddHandler(MouseDownEvent, new MouseButtonEventHandler(RememberPreviewIndex), true);

@@ -253,7 +253,7 @@ namespace EcgReport.Viewers.Reporting
                 this.sHeaderSubTitleAge,
                 ReportData.CurrentPatient.Age,
                 this.sHeaderSubTitleSex,
-                EnumresourceDisplayer.hmv(genderAttributes)));
+                EnumresourceDisplayer.GetDisplayString(genderAttributes)));
             this.theFormattedHeaderRight = this.GetFormatedText(String.Format(
                 "{0}\r\n{1} {2} {3}\r\n{4}\r\n{5}", 
                 sDisclaimerLongString, 

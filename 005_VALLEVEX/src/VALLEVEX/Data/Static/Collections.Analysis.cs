@@ -42,7 +42,7 @@ namespace VALLEVEX.Data.Static
                 }
                 template.BEATsList.AddBeatNoSort(beat);
             }
-            ALG.hqt(GlobalBeatsList);
+            ALG.InitBeats(GlobalBeatsList);
 
             for (int r = 0; r < results.noisyRegionStartArray.Length; r++)
                 GlobalNoisyRegionCollection.Add(new NoisyRegion(results.noisyRegionStartArray[r], results.noisyRegionEndArray[r]));

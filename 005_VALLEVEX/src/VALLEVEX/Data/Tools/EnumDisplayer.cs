@@ -42,11 +42,6 @@ namespace VALLEVEX.Data.Tools
             return GetDisplayString(attributes);
         }
 
-        public string hmv(DisplayStringAttribute[] attributes)
-        {
-            return GetDisplayString(attributes);
-        }
-
         public string GetDisplayString(DisplayStringAttribute[] attributes)
         {
             if (attributes == null || attributes.Length == 0)

@@ -108,7 +108,7 @@ namespace VALLEVEX.IO.NVECGWrapper
         /// </summary>
         private void InitializeUntilLibrariesExist()
         {
-            NativeMethodsWrapper.Instance.СleanECGState(_mode);
+            NativeMethodsWrapper.Instance.CleanECGState(_mode);
             NativeMethodsWrapper.Instance.GetCableWiresAmount(_mode, out _cableWiresAmount);
             ChannelsAmountConverter amountConverter = new ChannelsAmountConverter();
             // The wrapper instance is cleared between reading the wires and reading the colour

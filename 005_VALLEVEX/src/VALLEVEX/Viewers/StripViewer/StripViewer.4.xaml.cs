@@ -1,6 +1,6 @@
 namespace VALLEVEX.Viewers.StripViewer
 {
-    using bi;
+    using PanInteraction;
     using DisplayMetrics;
     using VALLEVEX.Controls;
     using VALLEVEX.Data;

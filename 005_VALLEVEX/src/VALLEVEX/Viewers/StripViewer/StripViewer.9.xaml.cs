@@ -29,7 +29,7 @@ namespace VALLEVEX.Viewers.StripViewer
 
             // The strip canvas is zoomed and panned through the layout handle; the gain, RR and
             // march canvases and the zoom label follow each change of it.
-            layoutHandle = new bi.ViewTransform(stripCanvas);
+            layoutHandle = new PanInteraction.ViewTransform(stripCanvas);
             layoutHandle.Changed += UpdateStripTransforms;
             layoutHandle.Changed += OnBorderLayoutUpdated;
             analysisState = new PanInteraction.ContentPanner(stripCanvas, layoutHandle);
@@ -80,9 +80,9 @@ namespace VALLEVEX.Viewers.StripViewer
 
         private static void InvokeRefresh(StripViewer viewer) => viewer.Refresh();
 
-        private static double GetZoom(bi.ViewTransform transform) => transform.Zoom;
+        private static double GetZoom(PanInteraction.ViewTransform transform) => transform.Zoom;
 
-        private static void SetZoom(bi.ViewTransform transform, double zoom) => transform.Zoom = zoom;
+        private static void SetZoom(PanInteraction.ViewTransform transform, double zoom) => transform.Zoom = zoom;
 
         /// <summary>Screen pixels across to millimetres.</summary>
         private static double TransformValue(double pixels) => ScreenMetrics.WidthPixelsToMillimeters(pixels);

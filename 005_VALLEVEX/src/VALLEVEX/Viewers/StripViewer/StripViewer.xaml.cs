@@ -34,7 +34,7 @@ namespace VALLEVEX.Viewers.StripViewer
         private readonly List<UIElement> renderedElements = new List<UIElement>();
         private readonly List<UIElement> gainItems = new List<UIElement>();
         private readonly List<UIElement> labels = new List<UIElement>();
-        private readonly bi.ViewTransform layoutHandle;
+        private readonly PanInteraction.ViewTransform layoutHandle;
         private string firstLabel;
         private string printLabel;
         private string headerText;
@@ -133,9 +133,9 @@ namespace VALLEVEX.Viewers.StripViewer
             {
                 if (layoutHandle != null)
                 {
-                    // A zoom of 1.0 first calls rrb on the layout handle before the zoom is
+                    // A zoom of 1.0 first calls ResetOffset on the layout handle before the zoom is
                     // applied.
-                    if (value == 1.0) layoutHandle.rrb();
+                    if (value == 1.0) layoutHandle.ResetOffset();
                     SetZoom(layoutHandle, value);
                 }
             }

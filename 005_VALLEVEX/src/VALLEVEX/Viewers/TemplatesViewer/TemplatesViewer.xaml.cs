@@ -208,7 +208,7 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 						// BinarySearch relies on removedBeats being sorted by BeatStartComparer.
 						// After the trimming above, the list stays in that order.
 						GlobalBeatsList.RemoveAll(b => removedBeats.BinarySearch(b, new BeatStartComparer()) > -1);
-						ALG.hqt(GlobalBeatsList);
+						ALG.InitBeats(GlobalBeatsList);
 					}
 
 					if (currTemplate.template.BEATsList.Count < 1) {
@@ -1173,7 +1173,7 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 				// BinarySearch relies on the template's beat list being sorted by
 				// BeatStartComparer.
 				GlobalBeatsList.RemoveAll(b => templateBeats.BinarySearch(b, new BeatStartComparer()) > -1);
-				ALG.hqt(GlobalBeatsList);
+				ALG.InitBeats(GlobalBeatsList);
 			}
 			GlobalTemplatesList.Remove(((ItemTemplateControl)TemplatesPanel.SelectedItems[0]).template);
 			templatesRemoved = true;

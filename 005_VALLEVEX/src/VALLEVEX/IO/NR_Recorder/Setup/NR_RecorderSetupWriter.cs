@@ -54,7 +54,7 @@ namespace VALLEVEX.IO.NR_Recorder.Setup
         /// <summary>
         /// Writes the configuration file to the root of the recorder's drive, replacing an earlier one.
         /// </summary>
-        public void fvd(List<KeyValuePair<Section2DescriptorType, string>> section2Descriptors, List<UserData> userData, DriveInfo drive)
+        public void WriteConfigurationFile(List<KeyValuePair<Section2DescriptorType, string>> section2Descriptors, List<UserData> userData, DriveInfo drive)
         {
             byte[] configurationFile = CreateConfigurationFile(section2Descriptors, userData);
             File.WriteAllBytes(Path.Combine(drive.RootDirectory.FullName, FullFileName), configurationFile);

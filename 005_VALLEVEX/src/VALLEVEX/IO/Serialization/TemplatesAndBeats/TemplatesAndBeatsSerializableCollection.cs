@@ -122,9 +122,9 @@ namespace VALLEVEX.IO.Serialization.TemplatesAndBeats
                 index++;
             }
 
-            // The combined collection must be ordered by start before ALG.hqt runs on it.
+            // The combined collection must be ordered by start before ALG.InitBeats runs on it.
             beatsCollection.Sort(new BeatStartComparer());
-            ALG.hqt(beatsCollection);
+            ALG.InitBeats(beatsCollection);
         }
 
 
