@@ -471,7 +471,7 @@ namespace VALLEVEX
                     int processResult = process.ExitCode;
 
                     // Exit codes 0 and 1 both count as success; anything else aborts this chunk.
-                    if (processResult != 0 && processResult != 1)
+                    if (processResult != ECGalgProc.ExitCodes.Success && processResult != ECGalgProc.ExitCodes.PartialSuccess)
                     {
                         throw new Exception(@"Analysis process " + threadNumber.ToString() + @" failed.");
                     }

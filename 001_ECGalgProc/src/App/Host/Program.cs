@@ -35,12 +35,12 @@ namespace App.Host
             {
                 if (a == null || a.Length <= 0)
                 {
-                    Environment.ExitCode = 2;
+                    Environment.ExitCode = ECGalgProc.ExitCodes.UnrecognizedCommand;
                     WriteLine(LoadResourceString(3532));
                 }
                 else if (a.Length <= 1)
                 {
-                    Environment.ExitCode = 2;
+                    Environment.ExitCode = ECGalgProc.ExitCodes.UnrecognizedCommand;
                     Console.WriteLine((string)LoadResourceString(3420));
                 }
                 else
@@ -61,7 +61,7 @@ namespace App.Host
                         }
                         else
                         {
-                            SetExitCode(2);
+                            SetExitCode(ECGalgProc.ExitCodes.UnrecognizedCommand);
                         }
                     }
                     else if (mode != null && mode == (string)LoadResourceString(2956))
@@ -78,19 +78,19 @@ namespace App.Host
                         }
                         else
                         {
-                            SetExitCode(2);
+                            SetExitCode(ECGalgProc.ExitCodes.UnrecognizedCommand);
                         }
                     }
                     else
                     {
-                        Environment.ExitCode = 2;
+                        Environment.ExitCode = ECGalgProc.ExitCodes.UnrecognizedCommand;
                         Console.WriteLine((string)LoadResourceString(3302));
                     }
                 }
             }
             catch (Exception ex_Catch2)
             {
-                Environment.ExitCode = 100;
+                Environment.ExitCode = ECGalgProc.ExitCodes.NothingSucceeded;
 
                 WriteLine(string.Format((string)LoadResourceString(3634), (object)JobId, GetExceptionMessage(ex_Catch2)));
             }
@@ -103,7 +103,7 @@ namespace App.Host
         {
             Console.WriteLine((string)ConcatStrings(LoadResourceString(3752), GetUnhandledExceptionObject(e).ToString()));
 
-            ExitProcess(100);
+            ExitProcess(ECGalgProc.ExitCodes.NothingSucceeded);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

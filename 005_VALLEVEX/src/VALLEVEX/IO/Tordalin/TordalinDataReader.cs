@@ -130,7 +130,7 @@ namespace VALLEVEX.IO.Tordalin
             BaseDateTime = DateTime.Parse("0001-01-01 00:00:00.0000000");
             BaseDateTime = BaseDateTime.Add(signalOffset);
 
-            annotationStream = NativeMethods.ECGLIB_AnnotationStreamOpen(signalStream, "signal.time", 1);
+            annotationStream = NativeMethods.ECGLIB_AnnotationStreamOpen(signalStream, "signal.time", NativeConstants.ECGLIB_READ);
             if (annotationStream != IntPtr.Zero)
             {
                 // AnnotationStreamReadProfiles closes this stream itself, so no finally block is
@@ -138,7 +138,7 @@ namespace VALLEVEX.IO.Tordalin
                 AnnotationStreamReadProfiles(ref annotationStream);
             }
 
-            annotationStream = NativeMethods.ECGLIB_AnnotationStreamOpen(signalStream, "DTversion.1.0", 1);
+            annotationStream = NativeMethods.ECGLIB_AnnotationStreamOpen(signalStream, "DTversion.1.0", NativeConstants.ECGLIB_READ);
             if (annotationStream != IntPtr.Zero)
             {
                 try
@@ -155,8 +155,8 @@ namespace VALLEVEX.IO.Tordalin
 
                         type = NativeMethods.ECGLIB_AnnotationGetType(nextAnn);
 
-                        // Only type 52 annotations are kept as pacemaker marks, in stream order.
-                        if (type == 52)
+                        // Only pacer spike annotations are kept as pacemaker marks, in stream order.
+                        if (type == NativeConstants.ECGLIB_PACER_SPIKE)
                         {
                             PacerLL.AddLast(sample);
                         }
@@ -171,7 +171,7 @@ namespace VALLEVEX.IO.Tordalin
                     NativeMethods.ECGLIB_AnnotationStreamClose(annotationStream);
                 }
             }
-            annotationStream = NativeMethods.ECGLIB_AnnotationStreamOpen(signalStream, "ED_Diagnosis.1.0", 1);
+            annotationStream = NativeMethods.ECGLIB_AnnotationStreamOpen(signalStream, "ED_Diagnosis.1.0", NativeConstants.ECGLIB_READ);
             if (annotationStream != IntPtr.Zero)
             {
                 try
@@ -184,8 +184,8 @@ namespace VALLEVEX.IO.Tordalin
                     {
                         sample = NativeMethods.ECGLIB_AnnotationGetSample(nextAnn);
                         type = NativeMethods.ECGLIB_AnnotationGetType(nextAnn);
-                        // Only type 50 annotations are kept as event marks, in stream order.
-                        if (type == 50)
+                        // Only patient event annotations are kept as event marks, in stream order.
+                        if (type == NativeConstants.ECGLIB_PATIENT_EVENT)
                         {
                             diag.AddLast(sample);
                         }
