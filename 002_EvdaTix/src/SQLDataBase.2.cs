@@ -176,7 +176,7 @@ namespace EvdaTix
                 else if (param == 8)
                 {
                     res = pr.executeReq(ConnectionString, "", sqlstr, getKey(pr), pr.Name,
-                        getPatNumber(pr), getDT(pr), pr.Nick, ((ContactInfo)getM(pr)).FirstName, getGndr(getM(pr)), getRes(pr.Contact), getResid(getM(pr)), getResUF(getM(pr)), getResExtra(getM(pr)));
+                        getPatNumber(pr), getDT(pr), pr.Nick, ((ContactInfo)getContact(pr)).FirstName, getContactLastName(getContact(pr)), getContactMiddleName(pr.Contact), getContactDegree(getContact(pr)), getContactPhone(getContact(pr)), getContactEmail(getContact(pr)));
                 }
                 else
                 {
@@ -262,7 +262,7 @@ namespace EvdaTix
                 else if (param == 8)
                 {
                     res = pr.executeReq(ConnectionString, "", sqlstr, getKey(pr), pr.Name,
-                        getPatNumber(pr), getDT(pr), getNumber(pr), ((ContactInfo)getM(pr)).FirstName, getGndr(pr.Contact), getRes(getM(pr)), ((ContactInfo)getM(pr)).Degree, getResUF(getM(pr)), ((ContactInfo)getM(pr)).Email);
+                        getPatNumber(pr), getDT(pr), getNumber(pr), ((ContactInfo)getContact(pr)).FirstName, getContactLastName(pr.Contact), getContactMiddleName(getContact(pr)), ((ContactInfo)getContact(pr)).Degree, getContactPhone(getContact(pr)), ((ContactInfo)getContact(pr)).Email);
                 }
                 else
                 {

@@ -29,7 +29,7 @@ namespace EvdaTix
             {
                 investigatorId = property.ID;
             }
-            property = new Property(this.lastName(studyobj), 7);
+            property = new Property(this.studySponsor(studyobj), 7);
             if (this.isPropertyExist(property, 7))
             {
                 lastNameId = property.ID;
@@ -39,7 +39,7 @@ namespace EvdaTix
             {
                 protocolId = property.ID;
             }
-            property = new Property(this.firstLastName(studyobj), 12);
+            property = new Property(this.studyClassification(studyobj), 12);
             if (this.isPropertyExist(property, 12))
             {
                 firstLastNameId = property.ID;
@@ -59,7 +59,7 @@ namespace EvdaTix
             {
                 listPurposeId = property.ID;
             }
-            property = new Property(this.middleName(studyobj), 16);
+            property = new Property(this.studyPhase(studyobj), 16);
             if (this.isPropertyExist(property, 16))
             {
                 middleNameId = property.ID;
@@ -69,7 +69,7 @@ namespace EvdaTix
             {
                 relatedInfoId = property.ID;
             }
-            property = new Property(this.studyKeywords(studyobj), 19);
+            property = new Property(this.studyId(studyobj), 19);
             if (this.isPropertyExist(property, 19))
             {
                 keywordsId = property.ID;
@@ -191,21 +191,21 @@ namespace EvdaTix
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override bool insertPlanTest(PlanTest obj_p, int St_ID)
         {
-            // The status code stays 0 unless optionalType is exactly "Warning" (1) or "Error" (2).
+            // The status code stays 0 unless planOptionalValue is exactly "Warning" (1) or "Error" (2).
             // The comparison is case-sensitive, and any other text stays 0.
             int b = 0;
-            if (this.optionalType(obj_p).Equals("Warning"))
+            if (this.planOptionalValue(obj_p).Equals("Warning"))
             {
                 b = 1;
             }
-            if (this.optionalType(obj_p).Equals("Error"))
+            if (this.planOptionalValue(obj_p).Equals("Error"))
             {
                 b = 2;
             }
             // Both dates are sent as text with a four-digit year, a two-digit month and a
-            // two-digit day joined by dashes. The end date comes from EndDateFromOthers, not from
+            // two-digit day joined by dashes. The end date comes from planEndDate, not from
             // a field of obj_p.
-            return obj_p.executeReq(base.ConnectionString, "", new object[] { "dbo.p_add_PlanTest", (object) obj_p.ID, (object) St_ID, this.mergedFields(obj_p), obj_p.StartDate.ToString("yyyy-MM-dd"), this.EndDateFromOthers(obj_p).ToString("yyyy-MM-dd"), (object) 0, (object) b, (object) obj_p.StageNumber, this.UploadStatus(obj_p), obj_p.Message });
+            return obj_p.executeReq(base.ConnectionString, "", new object[] { "dbo.p_add_PlanTest", (object) obj_p.ID, (object) St_ID, this.planName(obj_p), obj_p.StartDate.ToString("yyyy-MM-dd"), this.planEndDate(obj_p).ToString("yyyy-MM-dd"), (object) 0, (object) b, (object) obj_p.StageNumber, this.planUpload(obj_p), obj_p.Message });
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -213,10 +213,10 @@ namespace EvdaTix
         {
             // The flag is true only for the exact lowercase text "true". "True" or "TRUE" give
             // false.
-            bool flag = this.optionalType(obj_p).Equals("true");
+            bool flag = this.planOptionalValue(obj_p).Equals("true");
             // The answer date is always today's local date, not a date held on obj_p. The
             // empty-string slot is a fixed value.
-            return obj_p.executeReq(base.ConnectionString, "", new object[] { "dbo.p_add_PlanTestAnswer", (object) obj_p.ID, (object) St_ID, (object) SubjectID, (object) SiteID, this.appliedText(obj_p), (object) flag, this.UploadStatus(obj_p), DateTime.Now.ToString("yyyy-MM-dd"), this.insertedValue(obj_p), "", obj_p.VisitNumber, (object) obj_p.TestID, this.appliedValues(obj_p) });
+            return obj_p.executeReq(base.ConnectionString, "", new object[] { "dbo.p_add_PlanTestAnswer", (object) obj_p.ID, (object) St_ID, (object) SubjectID, (object) SiteID, this.testTypeDesc(obj_p), (object) flag, this.planUpload(obj_p), DateTime.Now.ToString("yyyy-MM-dd"), this.uploadFileName(obj_p), "", obj_p.VisitNumber, (object) obj_p.TestID, this.uploadAddress(obj_p) });
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -242,7 +242,7 @@ namespace EvdaTix
             num = this.answerStatus(obj.CombinedField);
             // Unlike insertQuestAnswers, this call always sends DBNull in the eighth slot and then
             // Files as it is, with no empty check.
-            return obj.executeReq(base.ConnectionString, "", new object[] { "dbo.p_AddPlanPrereqAnswer", obj.ID, St_ID, SiteID, SubjectID, this.mergedQsStatment(obj), obj.CombinedField2, num, DBNull.Value, obj.Files });
+            return obj.executeReq(base.ConnectionString, "", new object[] { "dbo.p_AddPlanPrereqAnswer", obj.ID, St_ID, SiteID, SubjectID, this.propertyValue(obj), obj.CombinedField2, num, DBNull.Value, obj.Files });
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -253,7 +253,7 @@ namespace EvdaTix
             // Each flag is 1 only for "N". The isChecked result is compared case-sensitively,
             // while CombinedField2 is upper-cased first, so "n" also counts there. A null
             // CombinedField2 throws on ToUpper.
-            if (this.isChecked(obj.CombinedField).Equals("N"))
+            if (this.emptyIfNull(obj.CombinedField).Equals("N"))
             {
                 num = 1;
             }
@@ -385,7 +385,7 @@ namespace EvdaTix
             {
                 // The upload date uses the same dash-separated year-month-day text as
                 // insertPlanTest.
-                obj_p.executeReq(base.ConnectionString, "", new object[] { "dbo.p_Update_PlanTestAnswer", obj_p.ID, this.appliedValues(obj_p), obj_p.UploadDate.ToString("yyyy-MM-dd"), obj_p.UploadMechanism, this.UploadStatus(obj_p), obj_p.UploadValidation });
+                obj_p.executeReq(base.ConnectionString, "", new object[] { "dbo.p_Update_PlanTestAnswer", obj_p.ID, this.uploadAddress(obj_p), obj_p.UploadDate.ToString("yyyy-MM-dd"), obj_p.UploadMechanism, this.planUpload(obj_p), obj_p.UploadValidation });
             }
             catch (Exception exception)
             {
@@ -449,7 +449,7 @@ namespace EvdaTix
             {
                 // Any exception gives false, the same result as a failed request, so the caller
                 // cannot tell the two apart. Both start-date helpers are sent.
-                return diary.executeReq(base.ConnectionString, "", new object[] { "dbo.p_AddDiary", diary.TID, this.aEStartDate(diary), this.aEStartDateDate(diary), diary.Symptom, diary.Activity });
+                return diary.executeReq(base.ConnectionString, "", new object[] { "dbo.p_AddDiary", diary.TID, this.diaryTimeText(diary), this.diaryTimeStamp(diary), diary.Symptom, diary.Activity });
             }
             catch
             {
@@ -463,7 +463,7 @@ namespace EvdaTix
             try
             {
                 // An update identifies the diary by ID and sends only the second start-date form.
-                return diary.executeReq(base.ConnectionString, "", new object[] { "dbo.p_UpdateDiary", diary.ID, this.aEStartDateDate(diary), diary.Symptom, diary.Activity });
+                return diary.executeReq(base.ConnectionString, "", new object[] { "dbo.p_UpdateDiary", diary.ID, this.diaryTimeStamp(diary), diary.Symptom, diary.Activity });
             }
             catch
             {
@@ -478,7 +478,7 @@ namespace EvdaTix
             {
                 // Any exception reports that the diary does not exist, which can lead a caller to
                 // insert it instead of updating it.
-                return diary.isExist(base.ConnectionString, "", new object[] { "dbo.p_getIfDiaryExist", this.StartDateDateRow(diary), diary.RowID });
+                return diary.isExist(base.ConnectionString, "", new object[] { "dbo.p_getIfDiaryExist", this.diaryDateText(diary), diary.RowID });
             }
             catch
             {

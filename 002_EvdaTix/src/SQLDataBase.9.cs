@@ -123,13 +123,13 @@ namespace EvdaTix
         private string getNumber(Property pr) { return pr.Number; }
         private string getPatNumber(Property pr) { return pr.PatNumber; }
         private DateTime getDT(Property pr) { return pr.Date; }
-        private object getM(Property pr) { return pr.Contact; }
+        private object getContact(Property pr) { return pr.Contact; }
         // The contact's fields, in the order ContactInfo holds them.
-        private string getGndr(object contact) { return ((ContactInfo)contact).LastName; }
-        private string getRes(object contact) { return ((ContactInfo)contact).MiddleName; }
-        private string getResid(object contact) { return ((ContactInfo)contact).Degree; }
-        private string getResUF(object contact) { return ((ContactInfo)contact).Phone; }
-        private string getResExtra(object contact) { return ((ContactInfo)contact).Email; }
+        private string getContactLastName(object contact) { return ((ContactInfo)contact).LastName; }
+        private string getContactMiddleName(object contact) { return ((ContactInfo)contact).MiddleName; }
+        private string getContactDegree(object contact) { return ((ContactInfo)contact).Degree; }
+        private string getContactPhone(object contact) { return ((ContactInfo)contact).Phone; }
+        private string getContactEmail(object contact) { return ((ContactInfo)contact).Email; }
 
         private void addProff(Property prop, string name)
         {
@@ -148,19 +148,19 @@ namespace EvdaTix
         #endregion
 
         #region clinical-trial values
-        private string lastName(Study st) { return st.Sponsor; }
-        private string firstLastName(Study st) { return st.Classification; }
-        private string middleName(Study st) { return st.Phase; }
-        private string studyKeywords(Study st) { return st.StudyID; }
-        private string optionalType(PlanTest p) { return p.OptionalValue ?? ""; }
-        private string mergedFields(PlanTest p) { return p.PlanName; }
-        private DateTime EndDateFromOthers(PlanTest p) { return p.EndDate; }
-        private bool UploadStatus(PlanTest p) { return p.Upload; }
-        private string appliedText(PlanTest p) { return p.TestTypeDesc; }
-        private string insertedValue(PlanTest p) { return p.FileName; }
-        private string appliedValues(PlanTest p) { return p.UploadAddress; }
-        private string mergedQsStatment(Property p) { return p.Value; }
-        private string isChecked(string s) { return s ?? ""; }
+        private string studySponsor(Study st) { return st.Sponsor; }
+        private string studyClassification(Study st) { return st.Classification; }
+        private string studyPhase(Study st) { return st.Phase; }
+        private string studyId(Study st) { return st.StudyID; }
+        private string planOptionalValue(PlanTest p) { return p.OptionalValue ?? ""; }
+        private string planName(PlanTest p) { return p.PlanName; }
+        private DateTime planEndDate(PlanTest p) { return p.EndDate; }
+        private bool planUpload(PlanTest p) { return p.Upload; }
+        private string testTypeDesc(PlanTest p) { return p.TestTypeDesc; }
+        private string uploadFileName(PlanTest p) { return p.FileName; }
+        private string uploadAddress(PlanTest p) { return p.UploadAddress; }
+        private string propertyValue(Property p) { return p.Value; }
+        private string emptyIfNull(string s) { return s ?? ""; }
 
         /// <summary>
         /// An answer's status: its number, 0 when it holds none.
@@ -171,9 +171,9 @@ namespace EvdaTix
             return int.TryParse(s, out status) ? status : 0;
         }
 
-        private string aEStartDate(DiaryObject d) { return d.TimeStamp.ToString("HH:mm:ss"); }
-        private DateTime aEStartDateDate(DiaryObject d) { return d.TimeStamp; }
-        private string StartDateDateRow(DiaryObject d) { return d.TimeStamp.ToString("yyyy-MM-dd"); }
+        private string diaryTimeText(DiaryObject d) { return d.TimeStamp.ToString("HH:mm:ss"); }
+        private DateTime diaryTimeStamp(DiaryObject d) { return d.TimeStamp; }
+        private string diaryDateText(DiaryObject d) { return d.TimeStamp.ToString("yyyy-MM-dd"); }
         #endregion
     }
 }
