@@ -114,8 +114,7 @@ namespace EvdaTix
             try
             {
                 initParamValues("FROM Patient WHERE ProtocolID = ? AND LastName LIKE ? ", PID, 0, 0, 0, "", "", "");
-                DataSet ds = (DataSet)getDataSet(table);
-                return ds;
+                return getDataSet(table);
             }
             catch (Exception exc)
             {

@@ -88,7 +88,6 @@ namespace VALLEVEX.Data.Collections
             List<NoisyRegion> regionToRemove = new List<NoisyRegion>(), 
                               regionToAdd = new List<NoisyRegion>();
 
-            // Mended: the comparers are the nested NoisyRegion.NoisyRegionComparerBy* (were named bare).
             int firstIndex = this.BinarySearch(cutRegion,
                                                new NoisyRegion.NoisyRegionComparerByStart());
 

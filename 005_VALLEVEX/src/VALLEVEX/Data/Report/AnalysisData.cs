@@ -200,8 +200,6 @@ namespace VALLEVEX.Data.Report
             _PropertyChanged = new SmartWeakEvent.FastSmartWeakEvent<PropertyChangedEventHandler>();
 
             //Attach to culture change callback
-            // Mended: the culture-change event is Nerves.CultureChangeEventHandler (was named through
-            // a CultureResources.ResourceLoader.StaticCultureLoader that exists nowhere).
             Nerves.CultureChangeEventHandler += new EventHandler(this.Nerves_CultureChangeEventHandler);
 
             //Culture attachment for event handlers

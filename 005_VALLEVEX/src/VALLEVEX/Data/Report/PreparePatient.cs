@@ -74,7 +74,7 @@ namespace VALLEVEX.Data.Report
                 {
                     // An undefined sex is reported as an error, so the default value on a new
                     // patient fails this check until a sex is chosen.
-                    if (this.Gender == Data.Genders.Undefined) // mended: Genders is in VALLEVEX.Data
+                    if (this.Gender == Data.Genders.Undefined)
                         result = Properties.Resources.VALIDATE_GENDER;
                 }
                 

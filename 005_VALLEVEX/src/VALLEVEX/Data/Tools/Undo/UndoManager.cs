@@ -60,8 +60,7 @@ namespace VALLEVEX.Data.Tools.Undo
                         Nerves.NewFileLoaded += NewFileLoaded;
                         Nerves.FileAnalyzed += FileAnalyzed;
                     }
-                    UndoManager undoManager = instance;
-                    return undoManager;
+                    return instance;
                 }
             }
         }
