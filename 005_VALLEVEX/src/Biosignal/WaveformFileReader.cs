@@ -42,7 +42,7 @@ namespace Biosignal
                             int num = 0;
                             int.TryParse(header[1], out num);
                             Channels = num;
-                            VALLEVEX.App.axc = num == 12;
+                            VALLEVEX.App.IsTwelveChannelRecord = num == 12;
                             int.TryParse(header[2], out num);
                             SampleRate = num;
                             int.TryParse(header[3], out num);

@@ -35,7 +35,7 @@ namespace VALLEVEX
         internal static int AppMode;
 
         /// <summary>The record being read has 12 channels.</summary>
-        internal static bool axc;
+        internal static bool IsTwelveChannelRecord;
 
         /// <summary>Quick prints put one strip on a page whatever the channel count.</summary>
         internal static bool SingleStripReport;

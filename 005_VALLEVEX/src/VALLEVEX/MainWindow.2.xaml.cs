@@ -292,7 +292,7 @@ namespace VALLEVEX
         #region Other Handlers Events
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        void OnWindowLoaded2(object sender, EventArgs e)
+        void OnWindowLoaded(object sender, EventArgs e)
         {
             try
             {

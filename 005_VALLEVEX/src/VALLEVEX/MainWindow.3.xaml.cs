@@ -38,13 +38,13 @@ namespace VALLEVEX
          closeRequest.cancel = a;
          closeRequest.Owner = this;
 
-         // IsClosing2 is reset to false right after this check, so a close request that set it
+         // IsCloseRequested is reset to false right after this check, so a close request that set it
          // skips the focus move only once. Every other close moves focus to the start tab.
-         if (IsClosing2 == false)
+         if (IsCloseRequested == false)
          {
             tabStart.Focus();
          }
-         IsClosing2 = false;
+         IsCloseRequested = false;
 
          // Stays false when no file is loaded. The close is then refused below, the same as for an
          // unknown extension.

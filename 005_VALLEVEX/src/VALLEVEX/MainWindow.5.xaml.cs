@@ -407,7 +407,7 @@ namespace VALLEVEX
         {
             // The flag is set before PrepareAnalysis asks to save, so that the confirm path sees the
             // window as closing.
-            IsClosing2 = true;
+            IsCloseRequested = true;
             PrepareAnalysis(false);
         }
 

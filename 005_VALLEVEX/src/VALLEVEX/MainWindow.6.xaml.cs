@@ -294,7 +294,7 @@ namespace VALLEVEX
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void OnPatientTabClick2(object sender, RoutedEventArgs e)
+        private void OnStartNextClick(object sender, RoutedEventArgs e)
         {
             this.tabPatient.IsSelected = true;
         }

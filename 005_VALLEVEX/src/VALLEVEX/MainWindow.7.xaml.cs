@@ -304,7 +304,7 @@ namespace VALLEVEX {
                         if (!IsRefresh) {
                             Window.Owner.DecorationLoading(false);
                         } else {
-                            Window.Owner.ShowDecorationOverlay2(false);
+                            Window.Owner.ShowProgressOverlay(false);
                             Window.Owner.SetScreenSate(ScreenStates.Analyzed);
                         }
                     }
@@ -334,7 +334,7 @@ namespace VALLEVEX {
                 }
 
                 [MethodImpl(MethodImplOptions.NoInlining)]
-                internal static bool IsFiltersEnabled2(object setup) {
+                internal static bool IsFiltersEnabled(object setup) {
                     return ((Data.Report.Setup)setup).IsFiltersEnabled();
                 }
 

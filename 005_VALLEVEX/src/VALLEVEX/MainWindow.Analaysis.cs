@@ -19,7 +19,7 @@ namespace VALLEVEX
         /// </summary>
         /// <param name="Add">Enable decoration</param>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void ShowDecorationOverlay2(bool Add)
+        private void ShowProgressOverlay(bool Add)
         {
             // IsRecordLocked guards against stacking a second overlay. A repeated call with true
             // while locked is ignored, and a call with false while unlocked does nothing.

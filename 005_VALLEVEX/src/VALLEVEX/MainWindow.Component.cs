@@ -57,7 +57,7 @@ namespace VALLEVEX
 
             // A record read in (Nerves.NewFileLoaded) opens the start tab's Next button again,
             // which RunStartupSequence closed, and shows the record's channels.
-            Nerves.NewFileLoaded += new EventHandler(this.OnWindowLoaded3);
+            Nerves.NewFileLoaded += new EventHandler(this.OnNewFileLoaded);
 
             // The constructor goes on to use Instance and the template's parts: both are ready now.
             Instance = this;
@@ -95,7 +95,7 @@ namespace VALLEVEX
                     return;
                 case 10:
                     this.StartNextButton = (Button)target;
-                    this.StartNextButton.Click += new RoutedEventHandler(this.OnPatientTabClick2);
+                    this.StartNextButton.Click += new RoutedEventHandler(this.OnStartNextClick);
                     return;
                 case 11: this.imageNext = (Image)target; return;
                 case 12:

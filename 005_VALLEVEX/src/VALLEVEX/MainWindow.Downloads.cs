@@ -59,7 +59,7 @@ namespace VALLEVEX
         }
 
         /// <summary>ResolveDataFile's copy of the record into the save folder.</summary>
-        private sealed class DownloadContext2
+        private sealed class RecordFileCopy
         {
             public FileNameHolder Owner;
 

@@ -77,7 +77,7 @@ namespace VALLEVEX
                 }
             }
 
-            DownloadContext2 download = new DownloadContext2();
+            RecordFileCopy download = new RecordFileCopy();
             download.Owner = source;
             firstName = dialog.FirstName;
             lastName = dialog.LastName;
@@ -409,7 +409,7 @@ namespace VALLEVEX
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void OnWindowLoaded3(object sender, EventArgs e)
+        private void OnNewFileLoaded(object sender, EventArgs e)
         {
             hasStartedNext = true;
             StartNextButton.IsEnabled = true;
@@ -421,7 +421,7 @@ namespace VALLEVEX
             // under the wait shader, at the mains frequency in use (ProgressPercent), and a failed
             // run is traced and leaves the record unfiltered.
             var setup = ProgramData.CurrentSetup;
-            if (AccessorHolder.FieldAccessors.IsFiltersEnabled2(setup))
+            if (AccessorHolder.FieldAccessors.IsFiltersEnabled(setup))
             {
                 PleaseWaitShader.RunSynchronously(() =>
                 {

@@ -52,7 +52,7 @@ namespace VALLEVEX
         internal volatile bool IsClosing;
         private bool IsRecordLocked;
         private bool IsSessionActive;
-        private bool IsClosing2;
+        private bool IsCloseRequested;
         private int analysisMode;
         private bool[] analysisMask;
         private uint analysisStart;
@@ -129,7 +129,7 @@ namespace VALLEVEX
             this.Loaded += new RoutedEventHandler(OnRoutedEventReceived);
             // Initialized was raised inside InitializeComponent already; the startup work runs once the
             // window is shown (it needs the window's presentation source).
-            this.Loaded += delegate(object sender, RoutedEventArgs e) { OnWindowLoaded2(sender, e); };
+            this.Loaded += delegate(object sender, RoutedEventArgs e) { OnWindowLoaded(sender, e); };
 
             // Any change in the analysis setup's channel selector is mirrored to every strip view
             // through RefreshChannels.
