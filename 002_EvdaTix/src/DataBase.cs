@@ -179,7 +179,7 @@ namespace EvdaTix
         #region members the front (DataBaseClass), FromDatabase and LanriviaDB call
         // Requests not in the sources whose results are SQL fragments (a fragment cannot carry
         // its values as parameters) or HL7 messages (their SQL is hidden like that of
-        // SQLDataBase.5) are not offered: they throw NotSupportedException.
+        // SQLDataBase.OrdersAndTrialLookups.cs) are not offered: they throw NotSupportedException.
         private static NotSupportedException NotInSources(string member)
         {
             return new NotSupportedException(member + ": the request is not in the sources");

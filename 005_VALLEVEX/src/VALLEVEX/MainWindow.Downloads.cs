@@ -13,7 +13,7 @@ namespace VALLEVEX
 {
     /// <summary>
     /// The state the download, import and save methods hand to their background work
-    /// (MainWindow.cs ResolveDataFile, ImportDataFile, ShowRecordDownloadDialog; MainWindow.3
+    /// (MainWindow.cs ResolveDataFile, ImportDataFile, ShowRecordDownloadDialog; MainWindow.DownloadImport.xaml.cs
     /// DownloadRecord and HandleWindowClosing).
     /// </summary>
     public sealed partial class MainWindow

@@ -22,7 +22,7 @@ namespace VALLEVEX.Viewers.StripViewer
         #region Dependency properties and properties for binding
 
         // This and the other six dependency properties of the control are registered once, in the
-        // static constructor (StripViewer.8.xaml.cs), with their defaults.
+        // static constructor (StripViewer.Component.xaml.cs), with their defaults.
         public static readonly DependencyProperty CanEditProperty;
 
         public bool CanEdit
