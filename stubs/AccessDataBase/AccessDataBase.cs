@@ -1,4 +1,4 @@
-// Stand-in for the Access (Jet/ACE, OLE DB and ADOX) back end of 002_EvdaTix, compiled into
+// Stand-in for the Access (Jet/ACE, OLE DB and ADOX) back end of EvdaTix, compiled into
 // EvdaTix.dll. Jet and ADOX are Windows COM components that do not exist here: this back end
 // creates no database file (createAccessDatabaseFile and createTables answer false, so
 // DataBaseClass keeps its previous connection string) and every request throws

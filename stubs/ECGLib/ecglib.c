@@ -1,6 +1,6 @@
 /*
  * Stand-in for ECGLib.dll, the Tordalin recorder maker's native record library, which
- * 005_VALLEVEX imports as "Dependences\ECGLIB\ECGLib.dll" (cdecl; IO/Tordalin/NativeMethods.cs).
+ * VALLEVEX imports as "Dependences\ECGLIB\ECGLib.dll" (cdecl; IO/Tordalin/NativeMethods.cs).
  * That library is outside code and not to be had; this plain one has only the functions
  * TordalinDataReader calls, with the same signatures. It is built into libECGLib.so and Mono
  * maps the import onto it through the dllmap in VALLEVEX.dll.config.

@@ -1,4 +1,4 @@
-// Stand-in for the obfuscator's run-time start-up call of 001_ECGalgProc (Bootstrap.Bootstrapper):
+// Stand-in for the obfuscator's run-time start-up call of ECGalgProc (Bootstrap.Bootstrapper):
 // the calls it left in the code have nothing to prepare.
 namespace Bootstrap
 {

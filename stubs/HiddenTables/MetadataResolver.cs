@@ -1,4 +1,4 @@
-// Stand-in for the obfuscator's run-time type lookup of 005_VALLEVEX (Lookups2.MetadataResolver):
+// Stand-in for the obfuscator's run-time type lookup of VALLEVEX (Lookups2.MetadataResolver):
 // a metadata token is resolved in the module of the assembly that asks.
 using System;
 using System.Reflection;

@@ -1,4 +1,4 @@
-// Stand-in for the obfuscator's run-time type lookup of 001_ECGalgProc
+// Stand-in for the obfuscator's run-time type lookup of ECGalgProc
 // (MetadataHelpers.MetadataTokenResolver): a metadata token is resolved in the module of the
 // assembly that asks.
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for the obfuscator's hidden string table of 001_ECGalgProc (f.ResourceTable.ne).
+// Stand-in for the obfuscator's hidden string table of ECGalgProc (f.ResourceTable.ne).
 // It decodes nothing and holds no text: each id gives its own decimal digits.
 namespace f
 {

@@ -1,4 +1,4 @@
-// Stand-in for the obfuscator's hidden string table of 005_VALLEVEX (Resources2.StringTable).
+// Stand-in for the obfuscator's hidden string table of VALLEVEX (Resources2.StringTable).
 // It decodes nothing and holds no text: each id gives its own decimal digits; ubw and GetString
 // share one id space.
 namespace Resources2

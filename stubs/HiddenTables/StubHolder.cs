@@ -1,4 +1,4 @@
-// Stand-in for the obfuscator's run-time placeholder call of 005_VALLEVEX (Platform.StubHolder):
+// Stand-in for the obfuscator's run-time placeholder call of VALLEVEX (Platform.StubHolder):
 // the calls it left in the code do nothing.
 namespace Platform
 {

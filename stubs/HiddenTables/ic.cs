@@ -1,4 +1,4 @@
-// Stand-in for the obfuscator's hidden string table of 007_QUADEBEX (c.ic.Value[id]).
+// Stand-in for the obfuscator's hidden string table of QUADEBEX (c.ic.Value[id]).
 // It decodes nothing and holds no text: each id gives its own decimal digits.
 namespace c
 {

@@ -1,4 +1,4 @@
-// Stand-in for the obfuscator's hidden string table of 002_EvdaTix (e.r.avu).
+// Stand-in for the obfuscator's hidden string table of EvdaTix (e.r.avu).
 // It decodes nothing and holds no text: each id gives its own decimal digits.
 namespace e
 {

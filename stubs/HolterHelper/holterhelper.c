@@ -1,6 +1,6 @@
 /*
  * Stand-in for HolterHelper.dll, the native helper that uncompresses the samples of a Holter
- * data file, which 005_VALLEVEX imports as "Dependences\ECGFormat\HolterHelper.dll"
+ * data file, which VALLEVEX imports as "Dependences\ECGFormat\HolterHelper.dll"
  * (IO/HLT/FileFormatHolter.cs, GetUncompressedData). That library is outside code and not to be
  * had; this plain one has only that function, with the same signature. It is built into
  * libHolterHelper.so and Mono maps the import onto it through the dllmap in VALLEVEX.dll.config.

@@ -1,5 +1,5 @@
 /*
- * Stand-in for kernel32's GetShortPathName, which 005_VALLEVEX imports (IO/FileHelper.cs) to
+ * Stand-in for kernel32's GetShortPathName, which VALLEVEX imports (IO/FileHelper.cs) to
  * turn paths into their 8.3 form before handing them to native code. Outside Windows a path
  * has no short form: the path is its own short path. As on Windows, the result is 0 for a
  * path that does not exist, and the needed buffer length when the buffer is too small.
