@@ -1,6 +1,6 @@
 /*
  * Stand-in for ECGalg.dll, the native ECG algorithm library that ECGalgProc imports as
- * "Dependences\AlgLib\ECGalg.dll" (cdecl; 005 will import it too). That library is outside code
+ * "Dependences\AlgLib\ECGalg.dll" (cdecl; VALLEVEX will import it too). That library is outside code
  * and not to be had; this plain one has the same exports and signatures. It is built by
  * ECGalgProc/ECGalgProc.csproj into libECGalg.so, and Mono maps the import onto it through
  * the dllmap in analysis_process.exe.config.
@@ -24,8 +24,8 @@
  *    fullest histogram bin of 1/128 s), and the power in ms^2 below 0.003 Hz (ULF), 0.003-0.04
  *    (VLF), 0.04-0.15 (LF) and 0.15-0.4 Hz (HF) of a Lomb periodogram of the values over time on
  *    a grid of 1/2000 Hz.
- * Labels and rhythm classes are the codes of 005's model (Annotation and EventType in
- * VALLEVEX/src/VALLEVEX/Data/Enums.cs), which 005 takes as they come.
+ * Labels and rhythm classes are the codes of VALLEVEX's model (Annotation and EventType in
+ * VALLEVEX/src/VALLEVEX/Data/Enums.cs), which VALLEVEX takes as they come.
  * Filters are Hamming-windowed sinc FIR filters, cut-offs given as fractions of the sampling
  * rate. Arrays handed out are freed by ECGalg_delete_array, filters by ECGalg_delete_filter.
  * An annotation file (ECGalg_rdannot) holds one code byte per sample of the channel, 0 for none

@@ -1,4 +1,4 @@
-// Stand-in for the InTheHand Bluetooth library (InTheHand.Net.Personal): only the members 005
+// Stand-in for the InTheHand Bluetooth library (InTheHand.Net.Personal): only the members VALLEVEX
 // calls (BluetoothClient.DiscoverDevices, BluetoothDeviceInfo.DeviceName/DeviceAddress). It
 // reaches no Bluetooth stack: creating a BluetoothClient throws PlatformNotSupportedException,
 // as the library does on a machine without a supported stack, so callers list no Bluetooth

@@ -3,11 +3,11 @@
 // once with a fixed clean status, i.e. a recorder with a ten-wire cable, AHA colour coding, all
 // leads on, no samples yet and no limit on free memory. The real wrapper throws DeviceException
 // on a nonzero driver status; this one's status is always 0, so it never throws.
-// Only the members 005 calls, from IO/NVECGWrapper/*ECGDevice.cs and
+// Only the members VALLEVEX calls, from IO/NVECGWrapper/*ECGDevice.cs and
 // Controls/PatientInformationUC.xaml.cs.
 // It is compiled into VALLEVEX.exe (VALLEVEX.csproj links this file), not built as a project of its
-// own: its members take 005's own types (CableWiresAmount, ChannelsAmount, SampleRate,
-// LeadColorCoding, ConfigurationFileMode), so a separate assembly would have to reference 005.
+// own: its members take VALLEVEX's own types (CableWiresAmount, ChannelsAmount, SampleRate,
+// LeadColorCoding, ConfigurationFileMode), so a separate assembly would have to reference VALLEVEX.
 
 namespace VALLEVEX.IO.NVECGWrapper
 {

@@ -2,7 +2,7 @@
 // (not in the repository). It holds no text: a string is looked up by its own name in the
 // application's localization dictionary (WPFLocalizeExtension), and the name itself is returned
 // when the dictionary has no such key, as the lex: markup does.
-// Only the members 005 calls (Controls/ScanSpeedSelector.xaml.cs). It is compiled into VALLEVEX.dll
+// Only the members VALLEVEX calls (Controls/ScanSpeedSelector.xaml.cs). It is compiled into VALLEVEX.exe
 // (VALLEVEX.csproj links this file).
 using WPFLocalizeExtension.Engine;
 

@@ -13,7 +13,7 @@ using Xunit;
 namespace ECGalgProc.Tests
 {
     /// <summary>
-    /// Each test plays 005's part in this process (Mono shares a named map only inside the process
+    /// Each test plays VALLEVEX's part in this process (Mono shares a named map only inside the process
     /// that made it): it makes the job's map, runs the helper's own entry with the mode and job id,
     /// and reads what the job left.
     /// </summary>
@@ -89,7 +89,7 @@ namespace ECGalgProc.Tests
             File.Delete(file);
         }
 
-        /// <summary>A filter job on one channel file of the samples, as 005 hands it over; gives the samples it leaves.</summary>
+        /// <summary>A filter job on one channel file of the samples, as VALLEVEX hands it over; gives the samples it leaves.</summary>
         static ushort[] RunFilterJob(ushort[] samples, uint sampleRate, bool emg, int noise)
         {
             string file = WriteSignal(samples);

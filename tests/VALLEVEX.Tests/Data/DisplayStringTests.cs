@@ -5,7 +5,7 @@ using Xunit;
 
 namespace VALLEVEX.Tests.Data
 {
-    /// <summary>Rule: an enum member is shown under the text its DisplayString resource key names in 006's resources.</summary>
+    /// <summary>Rule: an enum member is shown under the text its DisplayString resource key names in SeldaNor.Resources's resources.</summary>
     public class DisplayStringTests
     {
         [Fact]

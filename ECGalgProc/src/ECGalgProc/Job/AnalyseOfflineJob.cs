@@ -11,11 +11,11 @@ using Interop;
 namespace ECGalgProc.Job
 {
     /// <summary>
-    /// Analyses one chunk for 005 (MainView.xaml.cs, RunExternalAnalysis). The chunk's container
+    /// Analyses one chunk for VALLEVEX (MainView.xaml.cs, RunExternalAnalysis). The chunk's container
     /// comes as [int32 length][serialized container] in the map named ubw(133308) + job id. ECGalg
     /// pulls the chunk's samples from the signal file through GetData, and the container, filled
     /// with the beats and events found, goes back into the same map in the same framing. Progress
-    /// goes into this job's byte of the "analysis_progress" map, where 005 puts back its cancel flag.
+    /// goes into this job's byte of the "analysis_progress" map, where VALLEVEX puts back its cancel flag.
     /// </summary>
     public class AnalyseOfflineJob
     {
@@ -79,7 +79,7 @@ namespace ECGalgProc.Job
             reportProgress = ReportProgress;
             log = Log;
 
-            // 005 holds this mutex until the progress map exists and is cleared.
+            // VALLEVEX holds this mutex until the progress map exists and is cleared.
             MemoryMappedFile progressMap;
             using (Mutex ready = new Mutex(false, "from_process_data"))
             {
@@ -168,7 +168,7 @@ namespace ECGalgProc.Job
         }
 
         /// <summary>
-        /// 005 reads this byte every second and writes its cancel flag over it, so a byte that is
+        /// VALLEVEX reads this byte every second and writes its cancel flag over it, so a byte that is
         /// no longer the last percentage written is that flag.
         /// </summary>
         void ReportProgress(IntPtr info, double percentage)

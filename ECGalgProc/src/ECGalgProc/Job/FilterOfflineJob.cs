@@ -9,9 +9,9 @@ using ECGalgProc.Detection.Data.Filter;
 namespace ECGalgProc.Job
 {
     /// <summary>
-    /// Filters one channel for 005 (MainWindow.Ext.cs, RunExternalFilterProcess). The container
+    /// Filters one channel for VALLEVEX (MainWindow.Ext.cs, RunExternalFilterProcess). The container
     /// comes as [int32 length][serialized container] in the map named by the mode argument
-    /// ne(2956) + job id, and the channel's own file is filtered in place, since 005 merges those
+    /// ne(2956) + job id, and the channel's own file is filtered in place, since VALLEVEX merges those
     /// files afterwards. The EMG and baseline cut-offs are fractions of the sampling rate: the EMG
     /// filter passes below 0.1, the baseline filter above 0.002. The mains (noise) filter takes out
     /// the band of 2 Hz either side of mainsFrequency, which the sampling rate places; a band that

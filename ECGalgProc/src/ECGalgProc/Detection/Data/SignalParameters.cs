@@ -3,7 +3,7 @@ using System;
 namespace ECGalgProc.Detection.Data
 {
     /// <summary>
-    /// The recording a job works on, as 005 describes it: for an analysis chunk the signal file
+    /// The recording a job works on, as VALLEVEX describes it: for an analysis chunk the signal file
     /// and its scale (MainView.xaml.cs), for a filter job the lead layout (MainWindow.Ext.cs); both
     /// give the sampling rate. Each constructor sets what it is given; the other settings keep
     /// their defaults.
