@@ -3,7 +3,7 @@
  * VALLEVEX imports as "Dependences\ECGLIB\ECGLib.dll" (cdecl; IO/Tordalin/NativeMethods.cs).
  * That library is outside code and not to be had; this plain one has only the functions
  * TordalinDataReader calls, with the same signatures. It is built into libECGLib.so and Mono
- * maps the import onto it through the dllmap in VALLEVEX.dll.config.
+ * maps the import onto it through the dllmap in VALLEVEX.exe.config.
  *
  * It serves records in its own plain layout (little-endian), not the maker's format:
  *   0  char[8]  "ECGLIBSI"

@@ -3,7 +3,7 @@
  * data file, which VALLEVEX imports as "Dependences\ECGFormat\HolterHelper.dll"
  * (IO/HLT/FileFormatHolter.cs, GetUncompressedData). That library is outside code and not to be
  * had; this plain one has only that function, with the same signature. It is built into
- * libHolterHelper.so and Mono maps the import onto it through the dllmap in VALLEVEX.dll.config.
+ * libHolterHelper.so and Mono maps the import onto it through the dllmap in VALLEVEX.exe.config.
  *
  * It reads the samples file FileFormatHolter writes (little-endian), with the samples in its
  * own plain layout, not the maker's compression:

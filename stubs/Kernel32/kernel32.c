@@ -3,7 +3,7 @@
  * turn paths into their 8.3 form before handing them to native code. Outside Windows a path
  * has no short form: the path is its own short path. As on Windows, the result is 0 for a
  * path that does not exist, and the needed buffer length when the buffer is too small.
- * Built into libkernel32.so; Mono maps only this entry onto it (dllentry in VALLEVEX.dll.config).
+ * Built into libkernel32.so; Mono maps only this entry onto it (dllentry in VALLEVEX.exe.config).
  */
 #include <string.h>
 #include <unistd.h>
