@@ -1,4 +1,4 @@
-using App.Encryption2;
+using App.Encryption;
 using Xunit;
 
 namespace VALLEVEX.Tests.Data

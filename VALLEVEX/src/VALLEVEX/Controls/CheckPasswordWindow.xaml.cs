@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using App.Encryption2;
+using App.Encryption;
 using VALLEVEX.Data.Tools;
 using VALLEVEX.Data.Static;
 

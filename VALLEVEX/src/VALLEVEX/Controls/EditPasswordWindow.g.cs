@@ -44,7 +44,7 @@ namespace VALLEVEX.Controls {
         /// </summary>
         public EditPasswordWindow(string encryptedPassword, string physicianName) {
             this.InitializeComponent();
-            this._encryptedPassword = string.IsNullOrEmpty(encryptedPassword) ? new global::App.Encryption2.PasswordEncryptor(string.Empty).EncryptedPassword : encryptedPassword;
+            this._encryptedPassword = string.IsNullOrEmpty(encryptedPassword) ? new global::App.Encryption.PasswordEncryptor(string.Empty).EncryptedPassword : encryptedPassword;
             this.PhysicianName = physicianName;
         }
         
@@ -145,7 +145,7 @@ namespace VALLEVEX.Controls {
             {
                 Data.Static.ProgramData.CurrentSetup.Physician = this.PhysicianName;
             }
-            this.NewEncryptedPassword = new global::App.Encryption2.PasswordEncryptor(this.passBoxBlNewPassword.Password).EncryptedPassword;
+            this.NewEncryptedPassword = new global::App.Encryption.PasswordEncryptor(this.passBoxBlNewPassword.Password).EncryptedPassword;
             this.DialogResult = true;
         }
         
@@ -190,10 +190,10 @@ namespace VALLEVEX.Controls {
         
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private bool IsValidOldPasswordBox() {
-            global::App.Encryption2.PasswordEncryptor secureString;
+            global::App.Encryption.PasswordEncryptor secureString;
             if ((Mode == PassworMode.Change))
             {
-                secureString = new global::App.Encryption2.PasswordEncryptor(this.passBoxBlOldPassword.Password);
+                secureString = new global::App.Encryption.PasswordEncryptor(this.passBoxBlOldPassword.Password);
                 if ((secureString.EncryptedPassword.Equals(this.OldEncryptedPassword) == false))
                 {
                     this.ErrorMessage = Data.Tools.LocalizationHelper.GetLocalizedValue("ch.belvovex.emssetup.interfacesmemory.str776", "The entered password is incorrect");
@@ -206,8 +206,8 @@ namespace VALLEVEX.Controls {
         
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool IsEmptyPassword(string encodedPassword) {
-            global::App.Encryption2.PasswordEncryptor secureString;
-            secureString = new global::App.Encryption2.PasswordEncryptor(string.Empty);
+            global::App.Encryption.PasswordEncryptor secureString;
+            secureString = new global::App.Encryption.PasswordEncryptor(string.Empty);
             return secureString.EncryptedPassword.Equals(encodedPassword);
         }
         

@@ -1,6 +1,6 @@
 using System;
 using System.Windows;
-using App.Encryption2;
+using App.Encryption;
 using VALLEVEX.Data.Static;
 using VALLEVEX.Data.Tools;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Data;
 
-namespace Converters2
+namespace Converters
 {
     class PercentageConverter : IValueConverter
     {

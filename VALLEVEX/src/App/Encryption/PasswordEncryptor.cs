@@ -5,7 +5,7 @@ using System.Security.Cryptography;
 using System.IO;
 using System.Runtime.CompilerServices;
 
-namespace App.Encryption2
+namespace App.Encryption
 {
     /// <summary>
     /// Этот класс предназначен для безопасной работы с паролями. Пароли шифруются при помощи симметричного
