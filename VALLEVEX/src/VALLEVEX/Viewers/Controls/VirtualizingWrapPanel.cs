@@ -343,7 +343,7 @@ namespace VALLEVEX.Viewers.Controls
             int itemsCount = itemsControl.HasItems ? itemsControl.Items.Count : 0;
             Size newExtent = CalculateExtent(availableSize, itemsCount);
 
-            // If it differs from the current size, use the new size and keep the relative scroll position
+            // If it differs from the current size, use the new size and keep the scroll position
             if (newExtent != m_extent)
             {
                 // Because the offset is stored as a fraction, VerticalOffset already rescales with

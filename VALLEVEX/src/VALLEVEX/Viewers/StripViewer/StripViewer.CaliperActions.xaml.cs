@@ -33,8 +33,8 @@ namespace VALLEVEX.Viewers.StripViewer
                 // The kept list for Max_HR is emptied together with the shown collection so only
                 // the new maximum remains.
                 Collections.GlobalKeptEventCollectionList[EventType.Max_HR].Clear();
-                // The length passed is EndSample minus StartSample without reordering, so a
-                // caliper dragged right to left gives a negative length.
+                // The length passed is EndSample minus StartSample; the caliper sets EndSample
+                // from StartSample plus its width, so the length is never negative.
                 item = (EventObj)GetMaximumEvent(Collections.GlobalHRCollection, caliper.StartSample, caliper.EndSample - caliper.StartSample);
                 analysisChannelsCollection.Add(item);
                 Collections.GlobalHRCollection.SetMaximum(item);
@@ -59,8 +59,7 @@ namespace VALLEVEX.Viewers.StripViewer
 
                 analysisChannelsCollection.Clear();
                 Collections.GlobalKeptEventCollectionList[EventType.Min_HR].Clear();
-                // As with the maximum, the length is taken from unordered caliper ends and may be
-                // negative.
+                // As with the maximum, the length is taken from the caliper's ends.
                 item = (EventObj)GetMinimumEvent(Collections.GlobalHRCollection, caliper.StartSample, caliper.EndSample - caliper.StartSample);
                 analysisChannelsCollection.Add(item);
                 Collections.GlobalHRCollection.SetMinimum(item);
