@@ -104,7 +104,7 @@ namespace VALLEVEX
             // the one written.
             while (File.Exists(Path.Combine(savePath, download.uniqueValidFileName + StringTable.GetString(130882))))
             {
-                download.uniqueValidFileName = (targetName.Contains(StringTable.GetString(6626)) ? targetName : targetName + StringTable.GetString(6626)).Replace(StringTable.GetString(6626), DateTime.Now.Ticks.ToString());
+                download.uniqueValidFileName = ReplacePlaceholder(targetName, DateTime.Now.Ticks.ToString());
             }
             // From here on uniqueValidFileName holds the full target path, not just the name. Only
             // this full path is returned to the caller.
@@ -130,6 +130,16 @@ namespace VALLEVEX
                 return download.uniqueValidFileName;
             }
             return null;
+        }
+
+        /// <summary>
+        /// A retry's name: the name with ticks in place of the placeholder token. A name without the
+        /// token gets one at its end first, so each retry gives a new name.
+        /// </summary>
+        private static string ReplacePlaceholder(string name, string ticks)
+        {
+            string placeholder = StringTable.GetString(6626);
+            return (name.Contains(placeholder) ? name : name + placeholder).Replace(placeholder, ticks);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -194,7 +204,7 @@ namespace VALLEVEX
             download.uniqueValidFileName = baseName.Replace(StringTable.GetString(6626), DateTime.Now.Ticks.ToString());
             while (File.Exists(Path.Combine(savePath, download.uniqueValidFileName + StringTable.GetString(131100))))
             {
-                download.uniqueValidFileName = (baseName.Contains(StringTable.GetString(6626)) ? baseName : baseName + StringTable.GetString(6626)).Replace(StringTable.GetString(6626), DateTime.Now.Ticks.ToString());
+                download.uniqueValidFileName = ReplacePlaceholder(baseName, DateTime.Now.Ticks.ToString());
             }
             download.uniqueValidFileName = Path.Combine(savePath, download.uniqueValidFileName + StringTable.GetString(131100));
 
@@ -282,7 +292,7 @@ namespace VALLEVEX
                 download.uniqueExt = DateTime.Now.Ticks.ToString();
                 // Retries build the name from record.TargetFileName, replacing the placeholder with the
                 // new ticks. That gives a different pattern from the first candidate.
-                targetName = (record.TargetFileName.Contains(StringTable.GetString(6626)) ? record.TargetFileName : record.TargetFileName + StringTable.GetString(6626)).Replace(StringTable.GetString(6626), download.uniqueExt);
+                targetName = ReplacePlaceholder(record.TargetFileName, download.uniqueExt);
             }
 
             // The name the user picked is kept before record.TargetFileName is overwritten with the full
