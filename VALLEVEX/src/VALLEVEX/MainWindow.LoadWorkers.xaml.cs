@@ -526,6 +526,7 @@ Owner.backgroundWorker);
             [MethodImpl(MethodImplOptions.NoInlining)]
             public void OnLoadCompleted(object s, RunWorkerCompletedEventArgs args)
             {
+                bool loaded = false;
                 try
                 {
                     // A failure inside LoadRecord reaches this handler as args.Error. It is
@@ -620,8 +621,9 @@ Owner.backgroundWorker);
                         ReportData.CurrentStudy.ReportingDepartment = (string)ReadDepartment(ProgramData.CurrentSetup);
                         ReportData.CurrentStudy.ReportingDepartmentAddress = (string)ReadAddress(ProgramData.CurrentSetup);
                         Nerves.NewFileLoadedTrigger();
-                        // Returning here still runs the finally block, so the cleanup and
-                        // UnloadRecord happen on success as well.
+                        // Returning here still runs the finally block, so the cleanup happens on
+                        // success as well; only UnloadRecord is left to the other paths.
+                        loaded = true;
                         return;
                     }
                     // On cancellation the worker's Result may carry an exception. If so, it is
@@ -655,7 +657,10 @@ Owner.backgroundWorker);
                     Owner.DecorationLoading(false);
                     DisposeComponent(Owner.backgroundWorker);
                     Owner.PrepareAnalysis(false);
-                    Owner.UnloadRecord();
+                    if (!loaded)
+                    {
+                        Owner.UnloadRecord();
+                    }
                 }
             }
 
