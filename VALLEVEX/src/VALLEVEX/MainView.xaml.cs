@@ -274,8 +274,9 @@ namespace VALLEVEX
             bool created;
 
             // The mutex is created already owned, so helpers that open the same name wait until
-            // the progress block exists and is cleared; it is released right after the zeroing.
-            Mutex mutex = new Mutex(true, name, out created);
+            // the progress block exists and is cleared; it is released right after the zeroing,
+            // and the handle is closed when this run ends, so the next run creates it again.
+            using Mutex mutex = new Mutex(true, name, out created);
 
             // The shared progress block holds one byte per chunk and is zeroed before any helper
             // starts, so stale progress from an earlier run is never read.
@@ -465,6 +466,9 @@ namespace VALLEVEX
                     process.PriorityBoostEnabled = true;
 
                     process.BeginOutputReadLine();
+
+                    // Standard error is drained too, so a helper that fills it cannot block.
+                    process.BeginErrorReadLine();
 
                     process.WaitForExit();
 

@@ -177,12 +177,13 @@ namespace VALLEVEX
                     var process = new Process();
                     process.StartInfo = startInfo;
                     // Output lines go to OnProcessOutputReceived through BeginOutputReadLine.
-                    // Standard error and input are redirected but never read here.
+                    // Standard error is drained unread, and input is redirected but never written.
                     process.OutputDataReceived += OnProcessOutputReceived;
                     process.Start();
                     process.PriorityClass = ProcessPriorityClass.High;
                     process.EnableRaisingEvents = true;
                     process.BeginOutputReadLine();
+                    process.BeginErrorReadLine();
                     process.WaitForExit();
 
                     int exitCode = process.ExitCode;
