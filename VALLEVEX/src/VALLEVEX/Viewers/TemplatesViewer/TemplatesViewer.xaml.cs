@@ -263,11 +263,12 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 					}
 
 				} catch (Exception ex) {
+					// Only traced: an exception left on this thread would end the application.
+					// The tiles are then rebuilt from the lists as they stand.
 					Trace.WriteLine(Resources2.StringTable.ubw(137858) + ex.Message);
-					throw;
 				} finally {
 					// Set in finally so the pumping loop below always ends, even when the worker
-					// throws.
+					// fails.
 					done = true;
 				}
 			}));
@@ -574,7 +575,7 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 			// The selection is restored by position only when no template was removed; otherwise
 			// positions would point at different templates.
 			if (!templatesRemoved && selectedTemplateIndex != -1) {
-				if (selectedTemplateIndex < TemplatesPanel.Items.Count && TemplatesPanel.SelectedItems.Count > 0) {
+				if (selectedTemplateIndex < TemplatesPanel.Items.Count) {
 					// The restored beat index is limited to the range 1 through Count - 1. For
 					// example, a saved index of 7 with 5 beats becomes 4, and 0 becomes 1.
 					TemplatesPanel.SelectedIndex = selectedTemplateIndex;
@@ -672,6 +673,10 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 			int itemsNumberPerRow = 150;
 			var panelWidth = TemplatesPanel.ActualWidth;
 			var lastItemsInRow = panelWidth / itemsNumberPerRow;
+			// A panel narrower than one tile keeps the tiles' last size.
+			if (lastItemsInRow < 1) {
+				return;
+			}
 			var itemWidth = itemsNumberPerRow + (panelWidth % itemsNumberPerRow) / (int)lastItemsInRow - 0.67;
 			double templatesBorderHeight;
 			if (templatesBorder.ActualHeight > 0 && templatesBorder.ActualHeight != double.NaN) {
