@@ -104,10 +104,10 @@ namespace EventGroups
         [MethodImpl(MethodImplOptions.NoInlining)]
         public EventListView(EventType eventType, int eventNum)
         {
-            // EventsNumber is set before EventTypeValue, so its change callback looks up the
-            // collection while the type still holds its default value.
-            EventsNumber = eventNum;
+            // EventTypeValue is set before EventsNumber, so its change callback looks up this
+            // type's collection.
             EventTypeValue = eventType;
+            EventsNumber = eventNum;
             // UserDefined, All and Selected are set up as subgroups, and every other type is not.
             if (eventType != EventType.UserDefined && eventType != EventType.All && eventType != EventType.Selected)
             {
