@@ -376,7 +376,7 @@ namespace VALLEVEX.Viewers
              text = string.Format(Application.Current.TryFindResource(@"I0188a") as string, 
               "HR:",
               Application.Current.TryFindResource(@"I0187c") as string, 
-              ((VALLEVEX.Data.Collections.HR)VALLEVEX.Data.Static.Collections.GlobalHRCollection.LastOrDefault()).hr.ToString(), 
+              VALLEVEX.Data.Static.Collections.GlobalHRCollection.GetCurrentHR()?.hr.ToString(), 
               LocalizationHelper.GetLocalizedValue(
                  Application.Current.TryFindResource(@"I0185a") as string, 
                  Application.Current.TryFindResource(@"I0187d") as string)

@@ -88,6 +88,12 @@ namespace VALLEVEX.Data.Collections
             return minimumSample;
         }
 
+        /// <summary>The value at the browse position (the lowest before browsing); null if none.</summary>
+        public HR GetCurrentHR()
+        {
+            return sortedHRList.Count == 0 ? null : sortedHRList[current < 0 ? 0 : current];
+        }
+
         /// <summary>Sample of the next higher (up) or lower value from the browse position.</summary>
         public long NextHR(bool up)
         {
