@@ -109,7 +109,7 @@ namespace VALLEVEX.Test
                 if (!_patientIDRegex.IsMatch(ID) || !_patientIDRegex.IsMatch(IdTextBox.Text))
                 {
                     //Error: Invalid ID
-                    messageTxtBlock.Text = _invalidNameMsg;
+                    messageTxtBlock.Text = _invalidIDMsg;
                     ret = false;
                 }
             }
@@ -118,7 +118,7 @@ namespace VALLEVEX.Test
                 if (!_patientNameRegex.IsMatch(FirstName) || !_patientNameRegex.IsMatch(firstNameTextBox.Text))
                 {
                     //Error: invalid first name
-                    messageTxtBlock.Text = _invalidIDMsg;
+                    messageTxtBlock.Text = _invalidNameMsg;
                     ret = false;
 
                     // Only the message changes here; the result is already false.
@@ -154,7 +154,7 @@ namespace VALLEVEX.Test
                 if (!_patientIDRegex.IsMatch(ID))
                 {
                     //Error: Invalid ID
-                    messageTxtBlock.Text = _invalidNameMsg;
+                    messageTxtBlock.Text = _invalidIDMsg;
                     ret = false;
                 }
             }
@@ -163,7 +163,7 @@ namespace VALLEVEX.Test
                 if (!_patientNameRegex.IsMatch(FirstName))
                 {
                     //Error: invalid first name
-                    messageTxtBlock.Text = _invalidIDMsg;
+                    messageTxtBlock.Text = _invalidNameMsg;
                     ret = false;
 
                     if (!_patientNameRegex.IsMatch(LastName))
