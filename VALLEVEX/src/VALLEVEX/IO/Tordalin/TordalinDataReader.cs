@@ -444,8 +444,11 @@ namespace VALLEVEX.IO.Tordalin
 
                         DispatherMessageBox.Show(errorMes, Constants.Error, MessageBoxButton.OK, MessageBoxImage.Error);
                     }
-                    catch
+                    catch (Exception copyError)
                     {
+                        // A failed copy (disk full, file locked) is shown like the other backup
+                        // failures before the repair goes on.
+                        DispatherMessageBox.Show(copyError.Message, Constants.Error, MessageBoxButton.OK, MessageBoxImage.Error);
                     }
                 }
                 else
