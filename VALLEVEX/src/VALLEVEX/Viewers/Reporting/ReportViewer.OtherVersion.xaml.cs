@@ -381,7 +381,7 @@ namespace VALLEVEX.Viewers.Reporting
                         // The page size chosen above is passed to generation. The resulting
                         // service is stored in Nerves.Report, which SaveAsPDF and
                         // TemplateEditor_AfterReportGenerated read later.
-                        VALLEVEX.Data.Nerves.Report = (VALLEVEX.Data.Report.ECGReportGenerationService)Dispatcher.Invoke((Func<string, VALLEVEX.Data.Report.ECGReportGenerationService>)VALLEVEX.Data.StaticHelpers.GenerateReport, DEFAULT_WIDTH, DEFAULT_HEIGHT);
+                        VALLEVEX.Data.Nerves.Report = (VALLEVEX.Data.Report.ECGReportGenerationService)Dispatcher.Invoke((Func<int, int, VALLEVEX.Data.Report.ECGReportGenerationService>)VALLEVEX.Data.StaticHelpers.GenerateReport, DEFAULT_WIDTH, DEFAULT_HEIGHT);
                         stWatch.Stop();
                         // "tac" records the time to generate; the stopwatch restarts so that "tic"
                         // records the time to finish.
