@@ -993,6 +993,9 @@ namespace VALLEVEX.Viewers.TemplatesViewer {
 				return;
 			}
 			if (e.Key == Key.Delete) {
+				if (TemplatesPanel.SelectedItems.Count <= 0) {
+					return;
+				}
 				// Delete is swallowed while the tile shows all beats overlaid, because no single
 				// beat is current.
 				var overlayAllIsChecked = ((ItemTemplateControl)TemplatesPanel.SelectedItems[0]).modeCheck.IsChecked;
